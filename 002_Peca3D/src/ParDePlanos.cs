@@ -1,0 +1,16 @@
+namespace Peca3D
+{
+    /// <summary>
+    /// Par de planos exibido.
+    /// </summary>
+    public enum ParDePlanos
+    {
+        /// <summary>
+        /// Automatico is zero, so a default ParDePlanos holds it.
+        /// </summary>
+        Automatico = 0,
+        XZeYZ = 1,
+        XYeYZ = 2,
+        XYeXZ = 3
+    }
+}

@@ -6,10 +6,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using MQTTnet.Client;
-using MQTTnet.Packets;
 using LANLENOR.BD;
 using LANLENOR.Class;
-using gv = LANLENOR.Class.GlobalVariables;
 
 namespace LANLENOR
 {

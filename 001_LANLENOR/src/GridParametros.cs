@@ -277,7 +277,7 @@ namespace LANLENOR
 
             // Starting state: readable parameters show nothing until read; write-only ones show
             // SomenteEscrita.
-            DefinirEstado(p.Chave, p.Legivel ? EstadoParametro.Vazio : EstadoParametro.SomenteEscrita, null);
+            DefinirEstado(p.Chave, p.Legivel ? EstadoParametro.Vazio : EstadoParametro.SoEscrita, null);
         }
 
         private DataGridViewCell CriarCelulaNovo(ParametroCatalogo p)
@@ -497,7 +497,7 @@ namespace LANLENOR
                         || e == EstadoParametro.SemResposta)
                     {
                         DefinirEstado(par.Key, conhecido ? EstadoParametro.Lido
-                            : (p.Legivel ? EstadoParametro.Vazio : EstadoParametro.SomenteEscrita), null);
+                            : (p.Legivel ? EstadoParametro.Vazio : EstadoParametro.SoEscrita), null);
                     }
                 }
             }
@@ -747,7 +747,7 @@ namespace LANLENOR
                 // Reverting to neutral gives Lido if a device value is known, otherwise Vazio or
                 // SomenteEscrita, the same rule used when the row is built.
                 DefinirEstado(p.Chave, comparavel ? EstadoParametro.Lido
-                    : (p.Legivel ? EstadoParametro.Vazio : EstadoParametro.SomenteEscrita), null);
+                    : (p.Legivel ? EstadoParametro.Vazio : EstadoParametro.SoEscrita), null);
             }
             else
             {

@@ -34,8 +34,8 @@ namespace LANLENOR
                 cmd.Parameters.AddWithValue("@cli_unidade", elementList.cli_unidade);
                 cmd.Parameters.AddWithValue("@cli_ativo", 1);
                 cmd.Parameters.AddWithValue("@cli_excluir", 0);
-                cmd.Parameters.AddWithValue("@cli_fk_empresa", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
-                cmd.Parameters.AddWithValue("@cli_fk_id_login_password", LANLENOR.gv.GlobalVariables.idUsuarioLogado);
+                cmd.Parameters.AddWithValue("@cli_fk_empresa", gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@cli_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado);
                 rowAffected = cmd.ExecuteNonQuery();
                 // Returns false on a database error as well as when nothing was inserted.
                 return rowAffected > 0;
@@ -63,8 +63,8 @@ namespace LANLENOR
                     new NpgsqlParameter("@cli_unidade", elementList.cli_unidade),
                     new NpgsqlParameter("@cli_ativo", 1),
                     new NpgsqlParameter("@cli_excluir", 0),
-                    new NpgsqlParameter("@cli_fk_empresa", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado),
-                    new NpgsqlParameter("@cli_fk_id_login_password", LANLENOR.gv.GlobalVariables.idUsuarioLogado)
+                    new NpgsqlParameter("@cli_fk_empresa", gv.GlobalVariables.id_empresaUsuarioLogado),
+                    new NpgsqlParameter("@cli_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
                 }
             };
 
@@ -88,7 +88,7 @@ namespace LANLENOR
                 }
             };
 
-            cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+            cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
             return cmd.ExecuteNonQuery() > 0;
         }
         /// <summary>
@@ -108,7 +108,7 @@ namespace LANLENOR
                     new NpgsqlParameter("@cli_id_client", elementList.cli_id_client)
                 }
             };
-            cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+            cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
             return cmd.ExecuteNonQuery() > 0;
         }
@@ -137,7 +137,7 @@ namespace LANLENOR
             {
                 NpgsqlCommand cmd = new NpgsqlCommand(queryCommand) { Connection = mConexion.getConexionPostgreSQL() };
                 cmd.Parameters.AddWithValue("@id", idCliente);
-                cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 dr = cmd.ExecuteReader(CommandBehavior.Default);
 
                 if (dr.Read())
@@ -194,7 +194,7 @@ namespace LANLENOR
                 NpgsqlCommand cmd = new NpgsqlCommand(sqlCommand);
                 cmd.Connection = mConexion.getConexionPostgreSQL();
                 cmd.Parameters.AddWithValue("@nome", nomeCliente);
-                cmd.Parameters.AddWithValue("@idEmpresa", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@idEmpresa", gv.GlobalVariables.id_empresaUsuarioLogado);
                 // The parameter is added only under the same condition that appends @idIgnorar to
                 // the SQL, so the text and the parameter list always match.
                 if (idClienteIgnorar > 0)
@@ -234,7 +234,7 @@ namespace LANLENOR
             {
                 NpgsqlCommand cmd = new NpgsqlCommand(sqlCommand, mConexion.getConexionPostgreSQL());
                 cmd.Parameters.AddWithValue("@id", idCliente);
-                cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 result = cmd.ExecuteNonQuery() > 0;
             }
             catch (NpgsqlException ex)
@@ -269,7 +269,7 @@ namespace LANLENOR
                 NpgsqlCommand cmd = new NpgsqlCommand(sqlCommand, mConexion.getConexionPostgreSQL());
                 cmd.Parameters.AddWithValue("@novoNome", novoNome);
                 cmd.Parameters.AddWithValue("@id", idCliente);
-                cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 result = cmd.ExecuteNonQuery() > 0;
             }
             catch (NpgsqlException ex)
@@ -338,7 +338,7 @@ namespace LANLENOR
                 // @filtroBuscaEmpresa is always bound, even when the empty-filter clause does not
                 // use it.
                 cmd.Parameters.AddWithValue("@filtroBuscaEmpresa", "%" + filtro + "%");
-                cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 dr = cmd.ExecuteReader(CommandBehavior.Default);
 
                 while (dr.Read())
@@ -385,7 +385,7 @@ namespace LANLENOR
             // @excluirCliente is not referenced in the clause, so soft-deleted clients are still
             // counted and listed.
             parametros.Add(new NpgsqlParameter("@excluirCliente", 0));
-            parametros.Add(new NpgsqlParameter("@idEmpresaUsuario", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado));
+            parametros.Add(new NpgsqlParameter("@idEmpresaUsuario", gv.GlobalVariables.id_empresaUsuarioLogado));
 
             string wherePart;
             if (!string.IsNullOrEmpty(filtro))
@@ -628,7 +628,7 @@ namespace LANLENOR
             {
                 NpgsqlCommand cmd = new NpgsqlCommand(queryCommand, mConexion.getConexionPostgreSQL());
                 cmd.Parameters.AddWithValue("@cli_nome", nomeCliente);
-                cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 count = Convert.ToInt32(cmd.ExecuteScalar());
             }
             catch (NpgsqlException ex)
@@ -699,7 +699,7 @@ namespace LANLENOR
             try
             {
                 NpgsqlCommand cmd = new NpgsqlCommand(queryCommand, mConexion.getConexionPostgreSQL());
-                cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 NpgsqlDataReader dr = cmd.ExecuteReader(CommandBehavior.Default);
 
                 while (dr.Read())
@@ -737,7 +737,7 @@ namespace LANLENOR
             int distancia = CalcularDistanciaLevenshtein(nome1, nome2);
             // The limit grows with the length of the typed name, so short names tolerate fewer
             // edits than long ones.
-            double distanciaPermitida = contaCaracteres(nome1) * LANLENOR.gv.GlobalVariables.g_FatorDistanciaLevenshtein; // x% de diferença permitida
+            double distanciaPermitida = contaCaracteres(nome1) * gv.GlobalVariables.g_FatorDistanciaLevenshtein; // x% de diferença permitida
 
             // The comparison is strict, so when the limit is a whole number, a distance equal to
             // it is rejected.
@@ -807,7 +807,7 @@ namespace LANLENOR
             {
                 NpgsqlCommand cmd = new NpgsqlCommand(queryCommand, mConexion.getConexionPostgreSQL());
                 cmd.Parameters.AddWithValue("@cli_unidade", cli_unidade);
-                cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 count = Convert.ToInt32(cmd.ExecuteScalar());
             }
             catch (NpgsqlException ex)
@@ -835,7 +835,7 @@ namespace LANLENOR
             try
             {
                 NpgsqlCommand cmd = new NpgsqlCommand(queryCommand, mConexion.getConexionPostgreSQL());
-                cmd.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 NpgsqlDataReader dr = cmd.ExecuteReader(CommandBehavior.Default);
 
                 while (dr.Read())
@@ -874,7 +874,7 @@ namespace LANLENOR
                 @"SELECT id_area_acesso FROM area_acesso WHERE aa_fk_id_company = @idEmpresa ORDER BY id_area_acesso";
             NpgsqlConnection cn = mConexion.getConexionPostgreSQL();
             NpgsqlCommand cmd = new NpgsqlCommand(selectCommand, cn);
-            cmd.Parameters.AddWithValue("@idEmpresa", LANLENOR.gv.GlobalVariables.g_LoginPasswordIdEmpresa);
+            cmd.Parameters.AddWithValue("@idEmpresa", gv.GlobalVariables.g_LoginPasswordIdEmpresa);
 
             try
             {

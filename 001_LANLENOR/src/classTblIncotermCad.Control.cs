@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using static LANLENOR.gv.GlobalVariables;
+using static gv.GlobalVariables;
 using static LANLENOR.GetSetManagement.GetSetGlobal;
 
 namespace LANLENOR

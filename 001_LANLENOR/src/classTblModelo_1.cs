@@ -1,7 +1,7 @@
 using LANLENOR.BD;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
-using LANLENOR.gv;
+using gv;
 using Npgsql;
 using System;
 using System.Collections.Generic;

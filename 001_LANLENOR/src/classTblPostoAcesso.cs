@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using Npgsql;
 using LANLENOR.BD;
 using LANLENOR.Class;
-using SIA.gv;
+using gv;
 using LANLENOR.GetSetManagement;
 using System;
 using System.Collections.Generic;

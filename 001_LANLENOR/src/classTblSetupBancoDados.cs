@@ -277,7 +277,7 @@ namespace LANLENOR
                     Connection = mConexion.getConexionPostgreSQL()
                 };
                 consulta.Parameters.AddWithValue("@id", idSetupBancoDados);
-                consulta.Parameters.AddWithValue("@idEmpresaLogada", LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado);
+                consulta.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
                 registro = consulta.ExecuteReader();
 

@@ -2,7 +2,7 @@ using Npgsql;
 using LANLENOR.BD;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
-using SIA.gv;
+using gv;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -38,7 +38,7 @@ namespace LANLENOR
                         snapshot.Add(new SnapshotReconciliacaoAnexo { Pendente = pendente, IdAnexo = pendente.IdAnexoPreparado });
                         ids.Add(pendente.IdAnexoPreparado);
                     }
-                    var idUsuario = LANLENOR.gv.GlobalVariables.idUsuarioLogado;
+                    var idUsuario = gv.GlobalVariables.idUsuarioLogado;
                     var consulta = await Task.Run(() => ServicoFluxo != null ? ServicoFluxo.ConsultarEstadoAnexos(ids, idUsuario) : new Dictionary<int, AprovacaoAnexoEstado>());
                     bool huboRemocaoInesperada = false;
                     foreach (var item in snapshot)
@@ -133,8 +133,8 @@ namespace LANLENOR
                 MostrarAvisoBloqueioAnexos();
                 return;
             }
-            var idUsuario = LANLENOR.gv.GlobalVariables.idUsuarioLogado;
-            var idEmpresa = LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado;
+            var idUsuario = gv.GlobalVariables.idUsuarioLogado;
+            var idEmpresa = gv.GlobalVariables.id_empresaUsuarioLogado;
             var progresso = new Progress<ProgressoEnvio>(p =>
             {
                 if (toolStripProgressBar != null) toolStripProgressBar.Style = p.Indeterminado
@@ -165,7 +165,7 @@ namespace LANLENOR
                 {
                     var retentar = MessageBox.Show(
                         LanguageManager.T("frmAprovacao_anexo_reintentar_confirmacion"),
-                        LANLENOR.gv.GlobalVariables.g_TextoGeralMensagem,
+                        gv.GlobalVariables.g_TextoGeralMensagem,
                         MessageBoxButtons.YesNo,
                         MessageBoxIcon.Question,
                         MessageBoxDefaultButton.Button2);
@@ -181,13 +181,13 @@ namespace LANLENOR
                 if (resultado.AnexoReconciliadoRemover != null) _anexosPendentes.Remove(resultado.AnexoReconciliadoRemover);
                 if (resultado.MotivoInterrupcao == MotivoInterrupcaoEnvio.VinculadoOutraInstancia)
                 {
-                    MessageBox.Show(LanguageManager.T("frmAprovacao_anexo_vinculado_por_otra_instancia"), LANLENOR.gv.GlobalVariables.g_TextoGeralMensagem,
+                    MessageBox.Show(LanguageManager.T("frmAprovacao_anexo_vinculado_por_otra_instancia"), gv.GlobalVariables.g_TextoGeralMensagem,
                         MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
                 if (!resultado.Sucesso)
                 {
-                    MessageBox.Show(resultado.Mensagem, LANLENOR.gv.GlobalVariables.g_TextoGeralMensagem,
+                    MessageBox.Show(resultado.Mensagem, gv.GlobalVariables.g_TextoGeralMensagem,
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
@@ -440,9 +440,9 @@ namespace LANLENOR
         {
             try
             {
-                var request = (FtpWebRequest)WebRequest.Create(LANLENOR.gv.GlobalVariables.g_FTPHost + nomeRemoto);
+                var request = (FtpWebRequest)WebRequest.Create(gv.GlobalVariables.g_FTPHost + nomeRemoto);
                 request.Method = WebRequestMethods.Ftp.UploadFile;
-                request.Credentials = new NetworkCredential(LANLENOR.gv.GlobalVariables.g_FTPUsuario, LANLENOR.gv.GlobalVariables.g_FTPSenha);
+                request.Credentials = new NetworkCredential(gv.GlobalVariables.g_FTPUsuario, gv.GlobalVariables.g_FTPSenha);
                 request.UseBinary = true;
                 request.UsePassive = UsarModoPassivoFtpNaCentral();
                 // Rewinding here makes the upload independent of any earlier reader that moved the
@@ -513,8 +513,8 @@ namespace LANLENOR
         internal void DispararCompensacaoPosCommit()
         {
             if (ServicoFluxo == null) return;
-            var idUsuario = LANLENOR.gv.GlobalVariables.idUsuarioLogado;
-            var idEmpresa = LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado;
+            var idUsuario = gv.GlobalVariables.idUsuarioLogado;
+            var idEmpresa = gv.GlobalVariables.id_empresaUsuarioLogado;
             // The task is not awaited. Errors are logged and never reach the commit that has
             // already happened.
             Task.Run(() =>
@@ -534,8 +534,8 @@ namespace LANLENOR
         private void tsmiCompensarAdjuntos_Click(object sender, EventArgs e)
         {
             if (ServicoFluxo == null || _detalheFluxo == null || !_detalheFluxo.PodeCompensarAnexos) return;
-            var idUsuario = LANLENOR.gv.GlobalVariables.idUsuarioLogado;
-            var idEmpresa = LANLENOR.gv.GlobalVariables.id_empresaUsuarioLogado;
+            var idUsuario = gv.GlobalVariables.idUsuarioLogado;
+            var idEmpresa = gv.GlobalVariables.id_empresaUsuarioLogado;
             DefinirEnvioEmAndamento(true);
             Task.Run(() =>
             {
@@ -570,9 +570,9 @@ namespace LANLENOR
             if (String.IsNullOrEmpty(nomeRemoto)) return false;
             try
             {
-                var request = (FtpWebRequest)WebRequest.Create(LANLENOR.gv.GlobalVariables.g_FTPHost + nomeRemoto);
+                var request = (FtpWebRequest)WebRequest.Create(gv.GlobalVariables.g_FTPHost + nomeRemoto);
                 request.Method = WebRequestMethods.Ftp.DeleteFile;
-                request.Credentials = new NetworkCredential(LANLENOR.gv.GlobalVariables.g_FTPUsuario, LANLENOR.gv.GlobalVariables.g_FTPSenha);
+                request.Credentials = new NetworkCredential(gv.GlobalVariables.g_FTPUsuario, gv.GlobalVariables.g_FTPSenha);
                 request.UsePassive = UsarModoPassivoFtpNaCentral();
                 using (request.GetResponse()) { return true; }
             }
@@ -625,7 +625,7 @@ namespace LANLENOR
             bool painelHabilitado = pnl_acciones != null && pnl_acciones.Enabled;
             bool listaHabilitada = dgvAprovacoes != null && dgvAprovacoes.Enabled;
             bool anexosHabilitado = dgvAdjuntos != null && dgvAdjuntos.Enabled;
-            var idUsuario = LANLENOR.gv.GlobalVariables.idUsuarioLogado;
+            var idUsuario = gv.GlobalVariables.idUsuarioLogado;
             _anexosOcupados = true;
             if (pnl_acciones != null) pnl_acciones.Enabled = false;
             if (dgvAprovacoes != null) dgvAprovacoes.Enabled = false;

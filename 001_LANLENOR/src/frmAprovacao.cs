@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using gv = global::LANLENOR.Class.GlobalVariables;
 
 namespace LANLENOR {
 	public partial class frmAprovacao : Form, LANLENOR.Class.IFormularioTraduzivel {

@@ -15,7 +15,6 @@ using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
 using SIA.Interfaces;
 using LANLENOR.Properties;
-using gv = SIA.GlobalVariables;
 
 namespace LANLENOR
 {

@@ -12,7 +12,6 @@ using MailKit.Security;
 using MimeKit;
 using MimeKit.Utils;
 using MQTTnet.Client;
-using MQTTnet.Exceptions;
 using Mysqlx.Notice;
 using Npgsql;
 using NpgsqlTypes;

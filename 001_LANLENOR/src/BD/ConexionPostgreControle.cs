@@ -6,7 +6,7 @@ namespace LANLENOR.BD
     {
         protected List<(string Host, string Database, string Username, string Password)> conexoesPostgreControle = new List<(string, string, string, string)>
         {
-            (Host: "203.0.113.10", Database: "admin_siacontrol", Username: "db_user", Password: "<DB_PASSWORD>")
+            (Host: System.Configuration.ConfigurationManager.AppSettings["DbHost"], Database: System.Configuration.ConfigurationManager.AppSettings["DbNameControle"], Username: System.Configuration.ConfigurationManager.AppSettings["DbUser"], Password: System.Configuration.ConfigurationManager.AppSettings["DbPassword"])
         };
         public ConexionPostgreControle()
         { } // ConexionPostgreControle()

@@ -6,7 +6,7 @@ namespace LANLENOR.BD
     {
         protected List<(string Host, string Database, string Username, string Password)> conexoes = new List<(string, string, string, string)>
         {
-            (Host: "db.example", Database: "admin_siacontrol", Username: "db_user_2", Password: "<DB_PASSWORD>")
+            (Host: System.Configuration.ConfigurationManager.AppSettings["MySqlHost"], Database: System.Configuration.ConfigurationManager.AppSettings["MySqlDatabase"], Username: System.Configuration.ConfigurationManager.AppSettings["MySqlUser"], Password: System.Configuration.ConfigurationManager.AppSettings["MySqlPassword"])
         };
         public ConexionSIAControle()
         { } // ConexionSIAControle()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -347,7 +348,7 @@ namespace LANLENOR.Class
         {
             // Apenas formulários criados nesta thread (thread de UI) são seguros de
             // tocar — garante que nunca fazemos cross-thread em controles WinForms.
-            Form[] abertos = FormsAbertosHelper.ObterFormsDaThreadAtual();
+            List<Form> abertos = FormsAbertosHelper.ObterFormsDaThreadAtual();
             foreach (Form formulario in abertos)
             {
                 // Forms that don't implement IFormularioTraduzivel are skipped and keep their

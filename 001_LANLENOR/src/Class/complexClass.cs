@@ -1,9 +1,7 @@
 using Npgsql;
 using NpgsqlTypes;
 using LANLENOR.BD;
-using SIA.Classes;
 using LANLENOR.GetSetManagement;
-using SIA.gv;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,7 +14,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using static LANLENOR.gv.GlobalVariables;
+using static gv.GlobalVariables;
 
 namespace LANLENOR.Class
 {

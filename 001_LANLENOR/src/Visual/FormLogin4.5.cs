@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Npgsql;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
-using SIA.gv;
+using gv;
 
 namespace LANLENOR.Visual
 {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using FontAwesome.Sharp;
-using gv = LANLENOR.Class.GlobalVariables;
 using System.Text.Json;
 using SIA.Busines;
 using LANLENOR.Class;

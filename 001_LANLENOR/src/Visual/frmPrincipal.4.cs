@@ -168,7 +168,7 @@ namespace LANLENOR.Visual
                 this.mConexionSIAControle = new ConexionNpgsqlPostgreControle();
                 this.FormClosing += this.frmPrincipal_FormClosing;
                 string brokerIpServerMQTT = "203.0.113.10";
-                string idClienteMQTT = string.Format("{0}", (object)LANLENOR.gv.GlobalVariables.g_IdLoginPassword);
+                string idClienteMQTT = string.Format("{0}", (object)gv.GlobalVariables.g_IdLoginPassword);
                 this.mqttService = new frmPrincipal.MqttService();
                 this.Load += (EventHandler)(async (sender, e) => await this.mqttService.Start(brokerIpServerMQTT, idClienteMQTT, (Action<bool>)(status => this.UpdateStatusImage(status))));
                 this.Load += (EventHandler)(async (sender, e) => await this.VerificarConexaoInternetPeriodicamente());
@@ -271,9 +271,9 @@ namespace LANLENOR.Visual
             activarProductoToolStripMenuItem.Visible = f_MenuAcessivel(28); // GESTAO_PRODUTOS_ATIVAR_PRODUTO
             if (gv.GlobalVariables.g_UsuarioAdministrador)
             { activarProductoToolStripMenuItem.Visible = true; }
-            if (LANLENOR.gv.GlobalVariables.g_AtivarAtualizacao == 1)
+            if (gv.GlobalVariables.g_AtivarAtualizacao == 1)
             {
-                if (LANLENOR.gv.GlobalVariables.g_HabilitaAtualizacaoObrigatoria == 0)
+                if (gv.GlobalVariables.g_HabilitaAtualizacaoObrigatoria == 0)
                 {
                     this.tsmiNovaAtualizacao2.Visible = true;
                     this.versionSoftwareToolStripMenuItem.Text = LanguageManager.T("comum_version_prefijo") + gv.GlobalVariables.g_SoftwareVersaoPrincipal.ToString() + "."
@@ -983,7 +983,7 @@ namespace LANLENOR.Visual
             this.tsllblVersaoSoftware.Text = LANLENOR.Class.generalClass.getAtualVersaoDisponivel();
             this.tslUsuario.Text = gv.GlobalVariables.g_PessoaNome + " (" + gv.GlobalVariables.g_PessoaEmail + ")";
 
-            if (LANLENOR.gv.GlobalVariables.g_AtivarVideo == 1 && LANLENOR.gv.GlobalVariables.g_AtivarAtualizacao == 1)
+            if (gv.GlobalVariables.g_AtivarVideo == 1 && gv.GlobalVariables.g_AtivarAtualizacao == 1)
             {
                 frmVideoAtualizacao updateVideo = new frmVideoAtualizacao();
                 updateVideo.Show();

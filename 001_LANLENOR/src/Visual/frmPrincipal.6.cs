@@ -1,4 +1,3 @@
-using MQTTnet.Server;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
 using LANLENOR.Visual.Classes;
@@ -14,7 +13,6 @@ using LANLENOR.MQTTClient;
 using MQTTnet;
 using MQTTnet.Client;
 using LANLENOR.Visual.Telas.NetWork.User;
-using MQTTnet.Formatter;
 
 namespace LANLENOR.Visual
 {

@@ -23,7 +23,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using gv = LANLENOR.Class.GlobalVariables;
 
 namespace LANLENOR.Visual
 {

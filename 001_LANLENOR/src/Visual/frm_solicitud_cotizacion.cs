@@ -1,4 +1,3 @@
-using MQTTnet.Packets;
 using Npgsql;
 using LANLENOR.Class;
 using LANLENOR.Properties;

@@ -1,7 +1,4 @@
 using LANLENOR.Class;
-using SIA.Forms;
-using SIA.Forms.Escal3D;
-using SIA.UserControl;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-using CefSharp.DevTools.Page;
 using ScottPlot;
 using ScottPlot.Plottables;
 using System;

@@ -237,6 +237,175 @@ CREATE TABLE setup_banco_dados (
 -- == P5 ==
 
 -- == P6 ==
+-- Device registration, device and probe catalog, device setups.
+
+-- Catalog (read-only pickers: CatalogoDados4X; models and inputs: frmCadastroNovoDispositivo.7.cs).
+CREATE TABLE tipo_dispositivo (
+    id_tipo_dispositivo serial PRIMARY KEY,
+    td_nome text,
+    td_ativar integer DEFAULT 1,
+    td_excluir integer DEFAULT 0
+);
+
+CREATE TABLE modelo_dispositivo (
+    id_modelo_dispositivo serial PRIMARY KEY,
+    md_nome text,
+    md_fk_id_tipo_dispositivo integer,
+    md_quantidade_entradas smallint,
+    md_ativar integer DEFAULT 1,
+    md_excluir integer DEFAULT 0
+);
+
+CREATE TABLE grandeza (
+    id_grandeza serial PRIMARY KEY,
+    gr_nome text
+);
+
+CREATE TABLE modelo_dispositivo_entrada (
+    mde_fk_id_modelo_dispositivo integer,
+    mde_numero smallint,
+    mde_nome text,
+    mde_fk_id_grandeza integer
+);
+
+-- ts_codigo_firmware: the probe type code the reader reports (frmConfiguracaoReader.3.cs).
+CREATE TABLE tipo_sonda (
+    id_tipo_sonda serial PRIMARY KEY,
+    ts_nome text,
+    ts_codigo_firmware smallint
+);
+
+CREATE TABLE modelo_sonda (
+    id_modelo_sonda serial PRIMARY KEY,
+    ms_nome text,
+    ms_resumo text,
+    ms_fk_id_tipo_sonda integer,
+    ms_ativar integer DEFAULT 1,
+    ms_excluir integer DEFAULT 0
+);
+
+-- The physical device (its chip id, compared without case) and its inputs' nicknames.
+CREATE TABLE dispositivo (
+    id_dispositivo text PRIMARY KEY,
+    di_fk_id_tipo_dispositivo integer,
+    di_fk_id_modelo_dispositivo integer,
+    di_fk_id_company integer,
+    di_id_usuario integer
+);
+
+CREATE TABLE dispositivo_entrada (
+    de_fk_id_dispositivo text,
+    de_numero_entrada smallint,
+    de_apelido text,
+    de_fk_id_company integer,
+    de_id_usuario integer,
+    de_timestamp timestamp DEFAULT now(),
+    UNIQUE (de_fk_id_dispositivo, de_numero_entrada)
+);
+
+-- The nickname insert names no company: the input takes its device's company.
+CREATE FUNCTION f_dispositivo_entrada_empresa() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.de_fk_id_company IS NULL THEN
+        SELECT di_fk_id_company INTO NEW.de_fk_id_company FROM dispositivo WHERE id_dispositivo = NEW.de_fk_id_dispositivo;
+    END IF;
+    RETURN NEW;
+END $$;
+
+CREATE TRIGGER tg_dispositivo_entrada_empresa BEFORE INSERT ON dispositivo_entrada
+    FOR EACH ROW EXECUTE FUNCTION f_dispositivo_entrada_empresa();
+
+-- A probe registration (rd_ativo/rd_excluir are booleans; thickness in mm).
+CREATE TABLE registro_dispositivo (
+    rd_id_registro_dispositivo serial PRIMARY KEY,
+    rd_id_arquivo text,
+    rd_id_modelo text,
+    rd_id_sonda text,
+    rd_nome_sonda text,
+    rd_id_dispositivo text,
+    rd_numero_entrada smallint,
+    rd_id_ordem_compra integer,
+    rd_id_codigo_produto integer,
+    rd_versao_produto text,
+    rd_numero_serie text,
+    rd_espessura_nominal_mm numeric,
+    rd_espessura_maxima_mm numeric,
+    rd_espessura_minima_mm numeric,
+    rd_desgaste_maximo_mm numeric,
+    rd_desgaste_maximo_percentual numeric,
+    rd_comentario text,
+    rd_id_perfil_alerta integer,
+    rd_timestamp_utc timestamp DEFAULT (now() AT TIME ZONE 'utc'),
+    rd_id_empresa integer,
+    rd_id_login integer,
+    rd_id_area_acesso integer,
+    rd_id_posto_acesso integer,
+    rd_id_grupo_acesso integer,
+    rd_ativo boolean DEFAULT true,
+    rd_excluir boolean DEFAULT false
+);
+
+-- Which device input a registration used, and when (hv_fim NULL = still linked).
+CREATE TABLE historico_vinculo (
+    hv_fk_id_registro_dispositivo integer,
+    hv_fk_id_dispositivo text,
+    hv_numero_entrada smallint,
+    hv_id_usuario_inicio integer,
+    hv_fim timestamp,
+    hv_id_usuario_fim integer
+);
+
+-- Probe calibration: written by the reader screen (frmConfiguracaoReader.3.cs), closed by the registration.
+CREATE TABLE calibracao (
+    id_calibracao serial PRIMARY KEY,
+    ca_fk_id_registro_dispositivo integer,
+    ca_fk_id_dispositivo text,
+    ca_numero_entrada smallint,
+    ca_fk_id_tipo_sonda integer,
+    ca_fk_id_modelo_sonda integer,
+    ca_resultado smallint,
+    ca_situacao text,
+    ca_bancada_id_usuario integer,
+    ca_campo_em timestamp,
+    ca_campo_id_usuario integer,
+    ca_campo_leitura numeric,
+    ca_fim_em timestamp,
+    ca_fk_id_company integer
+);
+
+-- Device setups (classTblSetupDispositivo): a named copy of a device's parameters.
+CREATE TABLE setup_dispositivo (
+    id_setup_dispositivo serial PRIMARY KEY,
+    sd_tipo smallint,
+    sd_nome text,
+    sd_comentario text,
+    sd_device_id bigint,
+    sd_apelido text,
+    sd_firmware text,
+    sd_perfil text,
+    sd_idioma text,
+    sd_ativar integer DEFAULT 1,
+    sd_excluir integer DEFAULT 0,
+    sd_timestamp timestamptz DEFAULT now(),
+    sd_fk_id_company integer,
+    sd_id_usuario integer
+);
+
+-- One name per company and device kind (reader/gateway).
+CREATE UNIQUE INDEX uq_setup_dispositivo_nome ON setup_dispositivo (sd_fk_id_company, sd_tipo, sd_nome);
+
+CREATE TABLE setup_dispositivo_item (
+    id_setup_dispositivo_item serial PRIMARY KEY,
+    sdi_fk_id_setup_dispositivo integer REFERENCES setup_dispositivo ON DELETE CASCADE,
+    sdi_sequencia integer,
+    sdi_chave text,
+    sdi_valor text,
+    sdi_texto text,
+    sdi_id_categoria integer,
+    sdi_categoria text,
+    sdi_definicao text
+);
 
 -- == P7 ==
 

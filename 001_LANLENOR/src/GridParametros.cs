@@ -187,7 +187,7 @@ namespace LANLENOR
         /// Configurar Filtro (Filtro+Faixa+Peso+Tubo) usa o do filtro; Configurar
         /// Dispositivo (restante) usa o complemento.
         /// </summary>
-        public void Montar(CatalogoDispositivo catalogo, Func<ParametroCatalogo, bool> incluir)
+        public void Montar(CatalogoDispositivo catalogo, Func<ParametroCatalogo, bool> incluir = null)
         {
             _catalogo = catalogo;
             // While _carregando is true, Dgv_CellValueChanged ignores edits, so filling the grid
@@ -378,7 +378,7 @@ namespace LANLENOR
         }
 
         /// <summary>Registra o estado da linha e pinta a cor de status.</summary>
-        public void DefinirEstado(string chave, EstadoParametro estado, string detalhe)
+        public void DefinirEstado(string chave, EstadoParametro estado, string detalhe = null)
         {
             if (!_linhas.TryGetValue(chave, out DataGridViewRow linha))
             {

@@ -159,10 +159,6 @@ namespace LANLENOR
 
         private static ArquivoImportado LerExcel(string caminho)
         {
-            // EPPlus refuses to open a package until a license context is set, so this must come
-            // before the ExcelPackage is created.
-            OfficeOpenXml.ExcelPackage.LicenseContext = OfficeOpenXml.LicenseContext.Commercial;
-
             ArquivoImportado arq = new ArquivoImportado { EhJson = false, Tipo = string.Empty, Idioma = string.Empty };
 
             // ReadWrite sharing lets the file be read while it is still open in Excel.

@@ -6,7 +6,7 @@ namespace LANLENOR
     /// </summary>
     internal sealed class FiltroGrade4X
     {
-        public FiltroGrade4X(string chaveTexto, System.Func<ParametroCatalogo, bool> passa, bool ehAlterados)
+        public FiltroGrade4X(string chaveTexto, System.Func<ParametroCatalogo, bool> passa, bool ehAlterados = false)
         {
             ChaveTexto = chaveTexto;
             Passa = passa;

@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
-using SIA.Interfaces;
 using LANLENOR.Properties;
 
 namespace LANLENOR

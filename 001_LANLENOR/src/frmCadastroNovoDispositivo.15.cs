@@ -8,8 +8,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using LANLENOR.Forms.Modais;
-using LANLENOR.Interfaces;
 
 namespace LANLENOR
 {

@@ -1,15 +1,7 @@
-using AppUserControl;
-using DevExtremeDataGrid;
-using FontAwesome.Sharp;
-using gcewarningnotificate;
 using Npgsql;
-using Peca3DV3;
 using LANLENOR.BD;
 using LANLENOR.Class;
-using SIA.Classes;
 using LANLENOR.GetSetManagement;
-using SIA.UserControls;
-using SIA.UserControls.SIA.Core.UI.Components;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -31,7 +23,7 @@ namespace LANLENOR
         /// it in finally, so callers never hold a connection between the page query and the count
         /// query.
         /// </summary>
-        internal class classCadastroNovoDispositivo
+        internal partial class classCadastroNovoDispositivo
         {
             /// <summary>
             /// Returns one page of the logged-in company's probe registrations, newest id first. On

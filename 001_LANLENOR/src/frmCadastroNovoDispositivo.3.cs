@@ -1,8 +1,6 @@
 using _4XCAD;
 using LANLENOR.BD;
 using LANLENOR.Class;
-using CadastroPessoa;
-using FontAwesome.Sharp;
 using Newtonsoft.Json;
 using Peca3D;
 using System;
@@ -19,7 +17,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using static gv.GlobalVariables;
-using _4XCAD.Forms;
 
 namespace LANLENOR
 {

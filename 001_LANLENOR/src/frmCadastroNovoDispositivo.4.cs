@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows.Controls.Primitives;
 using System.Windows.Forms;
 using LANLENOR.Class;
-using L = LANLENOR.Class.Localizacao;
 
 namespace LANLENOR
 {

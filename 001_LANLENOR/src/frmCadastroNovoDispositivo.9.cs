@@ -10,18 +10,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using Aspose.CAD.FileFormats.Collada.ColladaEntities.Base;
-using CefSharp;
-using Fluent;
-using Google.Apis.Json;
-using ICSharpCode.AvalonEdit.Document;
-using ICSharpCode.AvalonEdit.Editing;
-using ICSharpCode.AvalonEdit.Highlighting;
-using ICSharpCode.AvalonEdit.Highlighting.Xshd;
-using MQTTnet;
-using MQTTnet.Client;
 using LANLENOR.Class;
-using SIA.UserControls;
 using Npgsql;
 using ScottPlot.Plottables;
 

@@ -8,25 +8,17 @@ using Npgsql;
 
 using NpgsqlTypes;
 
-using FontAwesome.Sharp;
 
-using LANLENOR.Class.AppUpdates;
 
-using LANLENOR.Class.FCMs;
 
-using LANLENOR.Forms;
 
 using LANLENOR.GetSetManagement;
 
-using LANLENOR.UserControler;
 
 using LANLENOR.Class;
 
-using LANLENOR.Working;
 
-using LANLENOR.History;
 
-using LANLENOR.ControlFormConfig;
 
 using System;
 
@@ -64,35 +56,20 @@ using System.Threading;
 
 using System.Windows.Forms;
 
-using static LANLENOR.Classclasses.CalibracaoCalibragem;
 
-using PecaMQ = LANLENOR.Classclasses.CalibracaoCalibragem.tblMQRegistroDispositivoTables;
 
-using RegistroMQ = LANLENOR.Classclasses.CalibracaoCalibragem.MQregistro_dispositivo;
 
-using ReceptorMqtt = LANLENOR.Class.Mqtt.ReceptorMqtt;
 
-using clsConexaoMySql = LANLENOR.Class.conexaoMySql;
 
-using clsControleLOG = LANLENOR.Class.Logs.LANLENORLogger;
 
-using clsFuncaoGlobal = LANLENOR.Class.FuncoesGlobais;
 
-using clsFuncaoMQTT = LANLENOR.Classclasses.FuncoesMQTT;
 
-using clsGlobalVar = LANLENOR.Class.variaveisGlobais;
 
-using clsTblLogErroMQTT = LANLENOR.Classclasses.tblLogErroMQTTTables;
 
-using clsTblRegistroDispositivo = LANLENOR.Classclasses.tblRegistroDispositivoTables;
 
-using clsTblTipoSensor = LANLENOR.Classclasses.tblTipoSensorTables;
 
-using clsUserVar = LANLENOR.Class.userVariaveis;
 
-using LANLENOR.Class.Spinner;
 
-using LANLENOR.Controller;
 
 
 namespace LANLENOR
@@ -316,7 +293,6 @@ namespace LANLENOR
         private const int registrosPorPagina = 32;
         private bool carregandoDados;
         private bool isLastPage;
-        private bool _atualizandoDesgaste;
         private const int _pageSizeVirtual = 200;
         private int _geracaoCargaVirtual;
         private bool _cargaVirtualEmAndamento;

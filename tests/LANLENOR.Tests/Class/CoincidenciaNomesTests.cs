@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using LANLENOR.Class;
 using Xunit;
 
-namespace LANLENOR.Tests.P1
+namespace LANLENOR.Tests.Class
 {
     public class CoincidenciaNomesTests
     {

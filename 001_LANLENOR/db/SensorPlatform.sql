@@ -233,6 +233,147 @@ CREATE TABLE setup_banco_dados (
 -- == P3 ==
 
 -- == P4 ==
+-- File approval workflow (AprovacaoServicoNpgsql, classTblAprovacaoArquivo): a process per file
+-- chain, a cycle per revision, the functional groups of a cycle and their approvers, the trail of
+-- interactions and the attachments of observations. States are the texts of AprovacaoTextos.
+
+CREATE TABLE arquivo_aprovacao_processo (
+    id_arquivo_aprovacao_processo serial PRIMARY KEY,
+    aap_fk_id_company integer,
+    aap_fk_id_solicitante integer,
+    aap_solicitante_nome_snapshot text,
+    aap_solicitante_email_snapshot text,
+    aap_estado varchar(30),
+    aap_fk_id_processo_origem integer,
+    aap_data_estado timestamp,
+    aap_data_conclusao timestamp,
+    aap_data_cancelamento timestamp,
+    aap_fk_id_executor_cancelamento integer,
+    aap_justificativa_cancelamento text
+);
+
+CREATE TABLE arquivo_aprovacao_ciclo (
+    id_arquivo_aprovacao_ciclo serial PRIMARY KEY,
+    aac_fk_id_processo integer,
+    aac_fk_id_arquivo integer,
+    aac_fk_id_ciclo_anterior integer,
+    aac_fk_id_company integer,
+    aac_fk_id_criador integer,
+    aac_numero_ciclo integer,
+    aac_estado varchar(30),
+    aac_obsoleto smallint DEFAULT 0,
+    aac_revisao_snapshot text,
+    aac_nome_local_snapshot text,
+    aac_nome_remoto_snapshot text,
+    aac_hash_sha256 text,
+    aac_resposta text,
+    aac_data_criacao timestamp DEFAULT now(),
+    aac_data_armazenamento timestamp,
+    aac_data_ativacao timestamp,
+    aac_data_conclusao timestamp
+);
+
+CREATE TABLE arquivo_aprovacao_grupo (
+    id_arquivo_aprovacao_grupo serial PRIMARY KEY,
+    aag_fk_id_ciclo integer,
+    aag_fk_id_grupo_funcional integer,
+    aag_fk_id_company integer,
+    aag_grupo_nome_snapshot text,
+    aag_estado varchar(30),
+    aag_nivel_ativo integer,
+    aag_data_estado timestamp
+);
+
+CREATE TABLE arquivo_aprovacao_responsabilidade (
+    id_arquivo_aprovacao_responsabilidade serial PRIMARY KEY,
+    aar_fk_id_grupo integer,
+    aar_fk_id_usuario integer,
+    aar_fk_id_company integer,
+    aar_usuario_nome_snapshot text,
+    aar_usuario_email_snapshot text,
+    aar_nivel integer,
+    aar_estado varchar(30),
+    aar_texto_decisao text,
+    aar_data_disponibilizacao timestamp,
+    aar_data_decisao timestamp,
+    aar_fk_id_responsabilidade_substituta integer,
+    aar_fk_id_executor_substituicao integer,
+    aar_justificativa_substituicao text
+);
+
+CREATE TABLE arquivo_aprovacao_interacao (
+    id_arquivo_aprovacao_interacao serial PRIMARY KEY,
+    aai_fk_id_processo integer,
+    aai_fk_id_ciclo integer,
+    aai_fk_id_grupo integer,
+    aai_fk_id_responsabilidade integer,
+    aai_fk_id_usuario integer,
+    aai_fk_id_company integer,
+    aai_tipo varchar(30),
+    aai_texto text,
+    aai_data timestamp DEFAULT now()
+);
+
+CREATE TABLE arquivo_aprovacao_interacao_anexo (
+    id_arquivo_aprovacao_interacao_anexo serial PRIMARY KEY,
+    aaia_chave_idempotencia uuid CONSTRAINT uq_aaia_chave_idempotencia UNIQUE,
+    aaia_fk_id_ciclo integer,
+    aaia_fk_id_responsabilidade integer,
+    aaia_fk_id_interacao integer,
+    aaia_fk_id_usuario integer,
+    aaia_fk_id_company integer,
+    aaia_estado varchar(30),
+    aaia_nome_remoto text,
+    aaia_nome_original text,
+    aaia_extensao text,
+    aaia_hash_sha256 text,
+    aaia_tamanho_bytes bigint,
+    aaia_nota text,
+    aaia_ordem integer,
+    aaia_data_criacao timestamp DEFAULT now(),
+    aaia_data_armazenamento timestamp,
+    aaia_data_vinculo timestamp,
+    aaia_data_cancelamento timestamp,
+    aaia_data_remocao_remoto timestamp,
+    aaia_fk_id_executor_cancelamento integer,
+    aaia_motivo_cancelamento text
+);
+
+-- Only the process is inserted with its company; the queries filter the child rows by their own
+-- company column too, so each child takes the company of the row it belongs to.
+CREATE FUNCTION f_aprovacao_empresa_do_pai() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF TG_TABLE_NAME = 'arquivo_aprovacao_ciclo' THEN
+        NEW.aac_fk_id_company := COALESCE(NEW.aac_fk_id_company, (SELECT aap_fk_id_company
+            FROM arquivo_aprovacao_processo WHERE id_arquivo_aprovacao_processo = NEW.aac_fk_id_processo));
+    ELSIF TG_TABLE_NAME = 'arquivo_aprovacao_grupo' THEN
+        NEW.aag_fk_id_company := COALESCE(NEW.aag_fk_id_company, (SELECT aac_fk_id_company
+            FROM arquivo_aprovacao_ciclo WHERE id_arquivo_aprovacao_ciclo = NEW.aag_fk_id_ciclo));
+    ELSIF TG_TABLE_NAME = 'arquivo_aprovacao_responsabilidade' THEN
+        NEW.aar_fk_id_company := COALESCE(NEW.aar_fk_id_company, (SELECT aag_fk_id_company
+            FROM arquivo_aprovacao_grupo WHERE id_arquivo_aprovacao_grupo = NEW.aar_fk_id_grupo));
+    ELSIF TG_TABLE_NAME = 'arquivo_aprovacao_interacao' THEN
+        NEW.aai_fk_id_company := COALESCE(NEW.aai_fk_id_company, (SELECT aap_fk_id_company
+            FROM arquivo_aprovacao_processo WHERE id_arquivo_aprovacao_processo = NEW.aai_fk_id_processo));
+    ELSE
+        NEW.aaia_fk_id_company := COALESCE(NEW.aaia_fk_id_company, (SELECT aac_fk_id_company
+            FROM arquivo_aprovacao_ciclo WHERE id_arquivo_aprovacao_ciclo = NEW.aaia_fk_id_ciclo));
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_aac_empresa BEFORE INSERT ON arquivo_aprovacao_ciclo
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aag_empresa BEFORE INSERT ON arquivo_aprovacao_grupo
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aar_empresa BEFORE INSERT ON arquivo_aprovacao_responsabilidade
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aai_empresa BEFORE INSERT ON arquivo_aprovacao_interacao
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aaia_empresa BEFORE INSERT ON arquivo_aprovacao_interacao_anexo
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
 
 -- == P5 ==
 

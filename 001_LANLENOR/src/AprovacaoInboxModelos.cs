@@ -32,7 +32,7 @@ namespace LANLENOR
         public string Solicitante { get; set; }                 //< Usuario que solicitou a aprovacao.
         public DateTime? DataSolicitacao { get; set; }          //< Data em que a aprovacao foi solicitada.
         public DateTime? Prazo { get; set; }                    //< Prazo para aprovacao.
-        public SituacaoAprovacao Situacao { get; set; }         //< Situacao atual da responsabilidade.
+        public EstadoResponsabilidadeAprovacao Situacao { get; set; }         //< Situacao atual da responsabilidade.
         public int IdUsuarioResponsavel { get; set; }           //< Identificador do usuario responsavel pela atribuicao.
         public bool AguardandoNivelAnterior { get; set; }       //< Indica se ainda aguarda aprovacao de nivel anterior.
     }
@@ -54,14 +54,14 @@ namespace LANLENOR
     {
         public AprovacaoFiltro()
         {
-            Situacoes = new List<SituacaoAprovacao>();
+            Situacoes = new List<EstadoResponsabilidadeAprovacao>();
         }
 
         public int IdUsuario { get; set; }                      //< Usuario que abriu a caixa.
         public int IdEmpresa { get; set; }                      //< Empresa atual.
         public string Texto { get; set; }                       //< Busca textual livre.
         public int? IdGrupo { get; set; }                       //< Grupo selecionado, ou nulo para todos.
-        public List<SituacaoAprovacao> Situacoes { get; set; }  //< Situacoes a incluir na listagem.
+        public List<EstadoResponsabilidadeAprovacao> Situacoes { get; set; }  //< Situacoes a incluir na listagem.
         public DateTime? PeriodoInicio { get; set; }            //< Inicio do periodo de solicitacao.
         public DateTime? PeriodoFim { get; set; }               //< Fim do periodo de solicitacao.
     }

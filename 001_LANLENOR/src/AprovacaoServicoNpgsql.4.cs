@@ -370,7 +370,7 @@ namespace LANLENOR
         // Recuperacao guiada de preparacao abandonada
         // ----------------------------------------------------------------------
         // So leitura. Autoriza apenas administrador da empresa do ciclo, ciclo ainda
-        // PREPARANDO, dados do arquivo validos e criacao acima do limiar de abandono.
+        // AGUARDANDO_ARMAZENAMENTO, dados do arquivo validos e criacao acima do limiar de abandono.
         public AprovacaoDiagnosticoPreparacao PrepararDiagnosticoRecuperacao(int idCiclo, int idUsuario)
         {
             lock (mTravaOperacao)
@@ -448,7 +448,7 @@ namespace LANLENOR
         private AprovacaoDiagnosticoPreparacao MontarDiagnostico(DadosBrutosDiagnostico brutos, NpgsqlConnection conexao, int idCiclo, int idUsuario)
         {
             int idEmpresa = brutos.IdEmpresa;
-            if (brutos.Estado != EstadoCicloAprovacao.Preparando)
+            if (brutos.Estado != EstadoCicloAprovacao.AguardandoArmazenamento)
                 return AprovacaoDiagnosticoPreparacao.Negado(LanguageManager.T("mb_c4800f4623"));
 
             string crypto = brutos.Crypto;
@@ -508,7 +508,7 @@ namespace LANLENOR
                     if (!EhAdministradorDaEmpresa(conexao, transacao, idAdministrador, contexto.IdEmpresa))
                     { transacao.Rollback(); return AprovacaoPreparacaoResultado.Erro(LanguageManager.T("")); }
                     // Ciclo nao esta mais em preparacao: negado.
-                    if (contexto.Estado != EstadoCicloAprovacao.Preparando)
+                    if (contexto.Estado != EstadoCicloAprovacao.AguardandoArmazenamento)
                     { transacao.Rollback(); return AprovacaoPreparacaoResultado.Erro(LanguageManager.T("mb_2327b46030")); }
                     // Divergencia de hash do ciclo: negado.
                     if (!string.Equals(AprovacaoTextos.NormalizarHash(contexto.Hash), hashNormalizado, StringComparison.Ordinal))

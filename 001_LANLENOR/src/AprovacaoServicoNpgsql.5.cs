@@ -13,7 +13,7 @@ namespace LANLENOR
         // ------------------------------------------------------------------
         // CompensarPreparacaoAbandonada
         //
-        // Remove um ciclo que ficou parado em PREPARADO depois de uma
+        // Remove um ciclo que ficou parado em AGUARDANDO_ARMAZENAMENTO depois de uma
         // preparacao abandonada. So o administrador da empresa do processo
         // pode executar a compensacao.
         //
@@ -49,7 +49,7 @@ namespace LANLENOR
                         return AprovacaoResultado.Erro(LanguageManager.T("mb_0099d55e0e"));
                     }
 
-                    if (contexto.Estado != EstadoCicloAprovacao.Preparado)
+                    if (contexto.Estado != EstadoCicloAprovacao.AguardandoArmazenamento)
                     {
                         transacao.Rollback();
                         return AprovacaoResultado.Erro(LanguageManager.T("mb_2327b46030"));

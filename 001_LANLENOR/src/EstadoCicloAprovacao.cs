@@ -65,4 +65,38 @@ namespace LANLENOR
         CicloSucessorExistente,
         FalhaTecnica
     }
+
+    public enum PerfilConsultaAprovacao
+    {
+        PendentesParaMim,
+        AprovadasPorMim,
+        ObservadasPorMim,
+        MinhasSolicitacoes
+    }
+
+    public enum TipoInteracaoAprovacao
+    {
+        NovaRevisao,
+        ArmazenamentoConfirmado,
+        EnvioRevisao,
+        Aprovacao,
+        Observacao,
+        InicioCorrecao,
+        Resposta,
+        Cancelamento,
+        Substituicao,
+        Liberacao,
+        RemocaoGrupo,
+        AdicaoGrupo,
+        ReadicaoGrupo
+    }
+
+    internal enum ResultadoDestinoLocal
+    {
+        Ok,
+        NomeInvalido,
+        DiretorioInexistente,
+        ForaDaPastaAutorizada,
+        ErroDeCaminho
+    }
 }

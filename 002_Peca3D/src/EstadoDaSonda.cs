@@ -12,6 +12,11 @@ namespace Peca3D
 
         Cadastrado,
 
-        Escolhido
+        Escolhido,
+
+        // Os nomes que o programa usa, com os mesmos valores.
+        Atual = Escolhido,
+        Gravada = Cadastrado,
+        Pendente = SemRegistro
     }
 }

@@ -11,6 +11,12 @@ namespace Peca3D
         Automatico = 0,
         XZeYZ = 1,
         XYeYZ = 2,
-        XYeXZ = 3
+        XYeXZ = 3,
+
+        // Os nomes que o programa usa: o par que contém o eixo (Sonda = o par da normal da sonda).
+        Sonda = Automatico,
+        DoZ = XZeYZ,
+        DoY = XYeYZ,
+        DoX = XYeXZ
     }
 }

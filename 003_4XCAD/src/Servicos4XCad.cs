@@ -51,3 +51,12 @@ namespace _4XCAD
         void AdicionarArquivoNoSia(string caminho, string fileId, long janelaCad);
     }
 }
+
+namespace _4XCAD
+{
+    // O hospedeiro instalado (frmPrincipal > 4XCAD); null ate o primeiro clique.
+    public static class Servicos4XCad
+    {
+        public static I4XCadHospedeiro Atual { get; set; }
+    }
+}

@@ -230,6 +230,33 @@ CREATE TABLE setup_banco_dados (
     sbd_fk_id_company integer
 );
 
+-- Functional groups and their member users (classTblGrupoFuncional); the level is per member.
+CREATE TABLE grupo_funcional (
+    id_grupo_funcional serial PRIMARY KEY,
+    gf_nome_grupo_funcional text,
+    gf_objetivo text,
+    gf_ativar integer,
+    gf_excluir integer,
+    gf_id_usuario integer,
+    gf_fk_id_company integer
+);
+
+CREATE TABLE grupo_funcional_usuario (
+    id_grupo_funcional_usuario serial PRIMARY KEY,
+    gfu_fk_id_grupo_funcional integer,
+    gfu_fk_id_login_password integer,
+    gfu_id_usuario integer,
+    gfu_nivel integer,
+    gfu_fk_id_company integer
+);
+
+-- Password reset requests of a login; removed with the user (classTblUsuarioSimples).
+CREATE TABLE login_password_reset_senha (
+    id_login_password_reset_senha serial PRIMARY KEY,
+    lprs_fk_id_login_password integer,
+    lprs_fk_id_company integer
+);
+
 -- == P3 ==
 
 -- == P4 ==

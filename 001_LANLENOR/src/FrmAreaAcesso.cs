@@ -575,7 +575,7 @@ namespace LANLENOR
             // Se a consulta de vínculos não puder ser feita, o operador é informado e a
             // exclusão é cancelada.
             var resultadoConsulta = new complexClass().consultarVinculosInternos(_mapaVinculosInternosAreaAcesso, iD_area_acesso);
-            if (resultadoConsulta.Status != StatusExclusaoPermanente.DadosEncontrados)
+            if (resultadoConsulta.Status != StatusConsultaVinculos.Ok)
             {
                 MessageBox.Show(
                     LANLENOR.Class.LanguageManager.T(""),

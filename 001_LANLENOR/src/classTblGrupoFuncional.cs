@@ -729,8 +729,8 @@ namespace LANLENOR
                 transacao = conn.BeginTransaction();
 
                 const string insertSql = @"INSERT INTO grupo_funcional
-                                  (gf_nome_grupo_funcional, gf_objetivo, gf_ativar, gf_excluir, gf_id_usuario)
-                                  VALUES (@gf_nome, @gf_objetivo, 1, 0, @gf_id_usuario)
+                                  (gf_nome_grupo_funcional, gf_objetivo, gf_ativar, gf_excluir, gf_id_usuario, gf_fk_id_company)
+                                  VALUES (@gf_nome, @gf_objetivo, 1, 0, @gf_id_usuario, @idEmpresaLogada)
                                   RETURNING id_grupo_funcional;";
 
                 using (var cmd = new NpgsqlCommand(insertSql, conn))
@@ -739,12 +739,13 @@ namespace LANLENOR
                     cmd.Parameters.AddWithValue("@gf_nome", elementList.gf_nome_grupo_funcional);
                     cmd.Parameters.AddWithValue("@gf_objetivo", elementList.gf_objetivo ?? "");
                     cmd.Parameters.AddWithValue("@gf_id_usuario", gv.GlobalVariables.idUsuarioLogado);
+                    cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                     novoId = Convert.ToInt32(cmd.ExecuteScalar());
                 }
 
                 const string insertUsuarioSql = @"INSERT INTO grupo_funcional_usuario
-                                            (gfu_fk_id_grupo_funcional, gfu_fk_id_login_password, gfu_id_usuario, gfu_nivel)
-                                            VALUES (@idGrupo, @idUsuario, @idGravador, @nivel);";
+                                            (gfu_fk_id_grupo_funcional, gfu_fk_id_login_password, gfu_id_usuario, gfu_nivel, gfu_fk_id_company)
+                                            VALUES (@idGrupo, @idUsuario, @idGravador, @nivel, @idEmpresaLogada);";
 
                 if (usuariosNiveis != null)
                 {
@@ -756,6 +757,7 @@ namespace LANLENOR
                             cmd.Parameters.AddWithValue("@idGrupo", novoId);
                             cmd.Parameters.AddWithValue("@idUsuario", par.Key);
                             cmd.Parameters.AddWithValue("@idGravador", gv.GlobalVariables.idUsuarioLogado);
+                            cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                             cmd.Parameters.AddWithValue("@nivel", par.Value);
                             cmd.ExecuteNonQuery();
                         }
@@ -839,8 +841,8 @@ namespace LANLENOR
                 }
 
                 const string insertUsuarioSql = @"INSERT INTO grupo_funcional_usuario
-                                        (gfu_fk_id_grupo_funcional, gfu_fk_id_login_password, gfu_id_usuario, gfu_nivel)
-                                        VALUES (@idGrupo, @idUsuario, @idGravador, @nivel);";
+                                        (gfu_fk_id_grupo_funcional, gfu_fk_id_login_password, gfu_id_usuario, gfu_nivel, gfu_fk_id_company)
+                                        VALUES (@idGrupo, @idUsuario, @idGravador, @nivel, @idEmpresaLogada);";
 
                 const string updateNivelSql = @"UPDATE grupo_funcional_usuario
                                         SET gfu_nivel = @nivel
@@ -870,6 +872,7 @@ namespace LANLENOR
                             cmd.Parameters.AddWithValue("@idGrupo", elementList.id_grupo_funcional);
                             cmd.Parameters.AddWithValue("@idUsuario", par.Key);
                             cmd.Parameters.AddWithValue("@idGravador", gv.GlobalVariables.idUsuarioLogado);
+                            cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                             cmd.Parameters.AddWithValue("@nivel", par.Value);
                             cmd.ExecuteNonQuery();
                         }

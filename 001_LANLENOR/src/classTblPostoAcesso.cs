@@ -1,4 +1,3 @@
-using Google.Apis.Util;
 using Newtonsoft.Json;
 using Npgsql;
 using LANLENOR.BD;

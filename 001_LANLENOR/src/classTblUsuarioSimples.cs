@@ -625,7 +625,7 @@ namespace LANLENOR
             cmdAlterarPessoa.Parameters.Add(new NpgsqlParameter("@pessoa_id_login_senha", GlobalVariables.idUsuarioLogado));
             cmdAlterarPessoa.Parameters.Add(new NpgsqlParameter("@pessoa_id_empresa", GlobalVariables.id_empresaUsuarioLogado));
             cmdAlterarPessoa.Parameters.Add(new NpgsqlParameter("@pessoa_ativar", lp_ativa_ativo));
-            cmdAlterarPessoa.Parameters.Add(new NpgsqlParameter("@pessoa_excluir", lp_excluir_ativo));
+            cmdAlterarPessoa.Parameters.Add(new NpgsqlParameter("@pessoa_excluir", (object)lp_excluir_ativo));
 
             int numRows = cmdAlterarPessoa.ExecuteNonQuery();
             vetor[0] = numRows > 0 ? 1 : 0;

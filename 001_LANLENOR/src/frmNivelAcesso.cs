@@ -75,7 +75,6 @@ namespace LANLENOR
             mclassTblNivelAcesso = new classTblNivelAcesso();
             elementList = new GetSetGlobal();
             vGetSetG = new List<GetSetGlobal>();
-            this.Load += new EventHandler(frmNivelAcesso_Load);
         }
         public frmNivelAcesso(bool sendCellValuesToParent)
         {
@@ -92,8 +91,6 @@ namespace LANLENOR
             txtGrupoAcesso.Text = "ADMINISTRADOR";
 
             cargar("1");
-            dgvDatos.CellContentClick += new DataGridViewCellEventHandler(dgvDatos_CellContentClick);
-            dgvDatos.CellValueChanged += new DataGridViewCellEventHandler(dgvDatos_CellValueChanged);
             if (ChildFormOpacity > 0)
             {
                 this.Opacity = ChildFormOpacity;

@@ -98,7 +98,6 @@ namespace LANLENOR
             // Load init default values
             cargar("1");
 
-            Load += new System.EventHandler(this.frmPermissaoSistema_Load);
 
             foreach (DataGridViewColumn column in this.dgvDatos.Columns)
             {
@@ -290,13 +289,13 @@ namespace LANLENOR
                 for (int i = 0; i < vGetSetParteSistema.Count(); i++)
                 {
                     dgvDatos.RowTemplate.Height = ROW_HEIGTH;
-                    if (permissoesPorParte.TryGetValue(vGetSetParteSistema[i].id_lanlenor_parte_sistema, out LANLENOR.GetSetManagement.GetSetGlobal permissao))
+                    if (permissoesPorParte.TryGetValue(vGetSetParteSistema[i].id_sia_parte_sistema, out LANLENOR.GetSetManagement.GetSetGlobal permissao))
                     {
-                        dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_lanlenor_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, idGrupoAcesso, permissao.rps_acessar, permissao.rps_somente_leitura, permissao.rps_agregar, permissao.rps_alterar, permissao.rps_excluir, permissao.rps_excluir_permanente, permissao.rps_recuperar });
+                        dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_sia_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, idGrupoAcesso, permissao.rps_acessar, permissao.rps_somente_leitura, permissao.rps_agregar, permissao.rps_alterar, permissao.rps_excluir, permissao.rps_excluir_permanente, permissao.rps_recuperar });
                     }
                     else
                     {
-                        dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_lanlenor_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, 0, 0, 0, 0, 0, 0, 0, 0 });
+                        dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_sia_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, 0, 0, 0, 0, 0, 0, 0, 0 });
 
                     }
                 }
@@ -340,13 +339,13 @@ namespace LANLENOR
                     for (int i = 0; i < vGetSetParteSistema.Count(); i++)
                     {
                         dgvDatos.RowTemplate.Height = 20;
-                        if (permissoesPorParte.TryGetValue(vGetSetParteSistema[i].id_lanlenor_parte_sistema, out LANLENOR.GetSetManagement.GetSetGlobal permissao))
+                        if (permissoesPorParte.TryGetValue(vGetSetParteSistema[i].id_sia_parte_sistema, out LANLENOR.GetSetManagement.GetSetGlobal permissao))
                         {
-                            dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_lanlenor_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, permissao.rps_id_grupo_acesso, permissao.rps_acessar, permissao.rps_somente_leitura, permissao.rps_agregar, permissao.rps_alterar, permissao.rps_excluir, permissao.rps_excluir_permanente, permissao.rps_recuperar });
+                            dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_sia_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, permissao.rps_id_grupo_acesso, permissao.rps_acessar, permissao.rps_somente_leitura, permissao.rps_agregar, permissao.rps_alterar, permissao.rps_excluir, permissao.rps_excluir_permanente, permissao.rps_recuperar });
                         }
                         else
                         {
-                            dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_lanlenor_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, 0, 0, 0, 0, 0, 0, 0, 0 });
+                            dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_sia_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, 0, 0, 0, 0, 0, 0, 0, 0 });
 
                         }
                     }
@@ -382,7 +381,7 @@ namespace LANLENOR
                         dgvDatos.RowTemplate.Height = ROW_HEIGTH;
                         if (i >= vGetSetRolePermissaoSistema.Count())
                         {
-                            dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_lanlenor_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, 0, 0, 0, 0, 0, 0, 0, 0 });
+                            dgvDatos.Rows.Add(new object[] { vGetSetParteSistema[i].id_sia_parte_sistema, vGetSetParteSistema[i].sps_nome, vGetSetParteSistema[i].sps_comentario, 0, 0, 0, 0, 0, 0, 0, 0 });
 
                         }
                     }
@@ -575,7 +574,7 @@ namespace LANLENOR
                         if (!dgvDatos.Rows[i].IsNewRow)
                         {
                             LANLENOR.GetSetManagement.GetSetGlobal elementList = new LANLENOR.GetSetManagement.GetSetGlobal();
-                            elementList.id_lanlenor_parte_sistema = Convert.ToInt32(dgvDatos.Rows[i].Cells["idParteDoSistema"].Value);
+                            elementList.id_sia_parte_sistema = Convert.ToInt32(dgvDatos.Rows[i].Cells["idParteDoSistema"].Value);
                             elementList.rps_r_parte_sistema = dgvDatos.Rows[i].Cells["nomeParteDoSistema"].Value.ToString();
                             elementList.rps_acessar = Convert.ToInt16(dgvDatos.Rows[i].Cells["acessar"].Value);
                             elementList.rps_somente_leitura = Convert.ToInt16(dgvDatos.Rows[i].Cells["leitura"].Value);
@@ -645,12 +644,12 @@ namespace LANLENOR
 
                 foreach (LANLENOR.GetSetManagement.GetSetGlobal vGetSetParte in vGetSetParteSistema)
                 {
-                    if (!permissoesPorParte.ContainsKey(vGetSetParte.id_lanlenor_parte_sistema))
+                    if (!permissoesPorParte.ContainsKey(vGetSetParte.id_sia_parte_sistema))
                     {
                         mclassTblPermissaoSistema.fa_InserirNovoPostoAcessoAux(
                             grupo.rps_id_grupo_acesso,
                             grupo.rps_r_grupo_acesso,
-                            vGetSetParte.id_lanlenor_parte_sistema,
+                            vGetSetParte.id_sia_parte_sistema,
                             vGetSetParte.sps_nome);
                     }
                 }
@@ -672,7 +671,7 @@ namespace LANLENOR
                     LANLENOR.GetSetManagement.GetSetGlobal vGetSetElementList = new LANLENOR.GetSetManagement.GetSetGlobal();
                     vGetSetElementList.rps_id_grupo_acesso = Convert.ToInt16(vRow.Cells["idGrupoAcesso"].Value);
                     vGetSetElementList.rps_r_grupo_acesso = vRow.Cells["nomeGrupoAcesso"].Value.ToString();
-                    vGetSetElementList.id_lanlenor_parte_sistema = Convert.ToInt32(vRow.Cells["idParteDoSistema"].Value);
+                    vGetSetElementList.id_sia_parte_sistema = Convert.ToInt32(vRow.Cells["idParteDoSistema"].Value);
                     vGetSetElementList.rps_r_parte_sistema = vRow.Cells["nomeParteDoSistema"].Value.ToString();
                     if (vGetSetElementList.rps_id_grupo_acesso == 0)
                     {
@@ -707,7 +706,7 @@ namespace LANLENOR
                             LANLENOR.GetSetManagement.GetSetGlobal elementList = new LANLENOR.GetSetManagement.GetSetGlobal();
                             elementList.rps_id_grupo_acesso = Convert.ToInt16(dgvDatos.Rows[i].Cells["idGrupoAcesso"].Value);
                             elementList.rps_r_grupo_acesso = dgvDatos.Rows[i].Cells["nomeGrupoAcesso"].Value.ToString();
-                            elementList.id_lanlenor_parte_sistema = Convert.ToInt32(dgvDatos.Rows[i].Cells["idParteDoSistema"].Value);
+                            elementList.id_sia_parte_sistema = Convert.ToInt32(dgvDatos.Rows[i].Cells["idParteDoSistema"].Value);
                             elementList.rps_r_parte_sistema = dgvDatos.Rows[i].Cells["nomeParteDoSistema"].Value.ToString();
                             if (elementList.rps_id_grupo_acesso == 0)
                             {
@@ -715,7 +714,7 @@ namespace LANLENOR
                                 {
                                     idGrupoAcesso = vGetSetGrupoAcesso[vcount].rps_id_grupo_acesso;
                                     nameGrupoAcesso = vGetSetGrupoAcesso[vcount].rps_r_grupo_acesso;
-                                    mclassTblPermissaoSistema.fa_InserirNovoPostoAcessoAux(idGrupoAcesso, nameGrupoAcesso, elementList.id_lanlenor_parte_sistema, elementList.rps_r_parte_sistema);
+                                    mclassTblPermissaoSistema.fa_InserirNovoPostoAcessoAux(idGrupoAcesso, nameGrupoAcesso, elementList.id_sia_parte_sistema, elementList.rps_r_parte_sistema);
                                     vcount = vcount + 1;
                                 }
                                 catch (Exception ex)

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Npgsql;
+
+namespace LANLENOR.Tests.P2
+{
+    /// <summary>
+    /// Drives a screen as a user does: reads its controls, clicks its toolbar buttons and answers the
+    /// message boxes and input boxes it opens (each answer is a DialogResult, or a string typed into an
+    /// input box before OK). A dialog with no answer left is closed with its first button and counted.
+    /// </summary>
+    internal sealed class Tela : IDisposable
+    {
+        private readonly Form _form;
+        private readonly Queue<object> _respostas = new Queue<object>();
+        private readonly Timer _timer = new Timer { Interval = 50 };
+
+        public int DialogosSemResposta { get; private set; }
+        public int Dialogos { get; private set; }
+
+        public Tela(Form form)
+        {
+            _form = form;
+            _timer.Tick += Responder;
+            _timer.Start();
+        }
+
+        public Tela Mostrar()
+        {
+            _form.Show();
+            Application.DoEvents();
+            return this;
+        }
+
+        public T Campo<T>(string nome) where T : class
+            => (T)_form.GetType().GetField(nome, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(_form);
+
+        public void Escrever(string campo, object valor) => Campo<Control>(campo).Text = Convert.ToString(valor);
+
+        /// <summary>Clicks a toolbar button (or button) after queueing the answers to the dialogs it opens.</summary>
+        public void Clicar(string botao, params object[] respostas)
+        {
+            foreach (object resposta in respostas)
+                _respostas.Enqueue(resposta);
+            object item = Campo<object>(botao);
+            if (item is ToolStripItem ts)
+                ts.PerformClick();
+            else
+                ((Button)item).PerformClick();
+            Application.DoEvents();
+        }
+
+        /// <summary>Clicks the grid row whose first cell is the id, as the user selects it.</summary>
+        public void SelecionarLinha(object id, string grid = "dgvDatos")
+        {
+            DataGridView dgv = Campo<DataGridView>(grid);
+            DataGridViewRow linha = dgv.Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[0].Value) == Convert.ToString(id));
+            dgv.CurrentCell = linha.Cells[0];
+            linha.Selected = true;
+            Invocar("dgvDatos_CellClick", dgv, new DataGridViewCellEventArgs(0, linha.Index));
+        }
+
+        public bool TemLinha(object id, string grid = "dgvDatos")
+            => Campo<DataGridView>(grid).Rows.Cast<DataGridViewRow>().Any(r => Convert.ToString(r.Cells[0].Value) == Convert.ToString(id));
+
+        public object Invocar(string metodo, params object[] argumentos)
+            => _form.GetType().GetMethod(metodo, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(_form, argumentos);
+
+        private void Responder(object sender, EventArgs e)
+        {
+            foreach (Form dialogo in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (!dialogo.Modal || !(dialogo.GetType() == typeof(Form) || dialogo.GetType().Name == "MessageBoxForm"))
+                    continue;
+                Dialogos++;
+                List<Control> controles = Todos(dialogo).ToList();
+                Button botao;
+                if (_respostas.Count == 0)
+                {
+                    DialogosSemResposta++;
+                    botao = controles.OfType<Button>().First();
+                }
+                else
+                {
+                    object resposta = _respostas.Dequeue();
+                    if (resposta is string texto)
+                    {
+                        controles.OfType<TextBox>().First().Text = texto;
+                        resposta = DialogResult.OK;
+                    }
+                    botao = controles.OfType<Button>().First(b => b.DialogResult == (DialogResult)resposta || b.Text.Replace("&", "") == resposta.ToString());
+                }
+                botao.PerformClick();
+                return;
+            }
+        }
+
+        private static IEnumerable<Control> Todos(Control pai)
+            => pai.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Todos(c)));
+
+        public void Dispose()
+        {
+            _timer.Stop();
+            _timer.Dispose();
+            if (!_form.IsDisposed)
+                _form.Close();
+            _form.Dispose();
+        }
+
+        /// <summary>One value from the main database.</summary>
+        public static object Valor(string sql, params (string nome, object valor)[] parametros)
+        {
+            using (var conexao = new NpgsqlConnection(Infra.SessaoTeste.ConexaoPrincipal))
+            {
+                conexao.Open();
+                using (var comando = new NpgsqlCommand(sql, conexao))
+                {
+                    foreach (var p in parametros)
+                        comando.Parameters.AddWithValue(p.nome, p.valor);
+                    return comando.ExecuteScalar();
+                }
+            }
+        }
+    }
+}

@@ -19,7 +19,10 @@ namespace LANLENOR
         Recusado,
         SemResposta,
         NaFila,
-        SoEscrita
+        SoEscrita,
+        Erro,
+        Pendente,
+        Inalterado
     }
 
     public enum EstadoCicloAprovacao

@@ -378,7 +378,7 @@ namespace LANLENOR
         }
 
         /// <summary>Registra o estado da linha e pinta a cor de status.</summary>
-        public void DefinirEstado(string chave, EstadoParametro estado, string detalhe)
+        public void DefinirEstado(string chave, EstadoParametro estado, string detalhe = null)
         {
             if (!_linhas.TryGetValue(chave, out DataGridViewRow linha))
             {

@@ -1,4 +1,3 @@
-using FontAwesome.Sharp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;

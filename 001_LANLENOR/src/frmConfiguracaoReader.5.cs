@@ -15,7 +15,6 @@ namespace LANLENOR
     /// </summary>
     public partial class frmConfiguracaoReader : Form, Class.IFormularioTraduzivel
     {
-        private ModoLeituraReader _modoLeitura;
 
         /// <summary>
         /// Le o reader - primeiro o lote inteiro (ConversaGateway.LerTudoRemotoAsync);

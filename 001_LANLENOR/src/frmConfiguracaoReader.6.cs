@@ -1,5 +1,3 @@
-using GanttChart;
-using Microsoft.Web.WebView2.WinForms;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
 using System;
@@ -929,7 +927,7 @@ namespace LANLENOR
                     Handle,
                     IntPtr.Zero,
                     IntPtr.Zero,
-                    RDW_INVALIDATE | RDW_ERASE | RDW_FRAME | RDW_ALLCHILDREN);
+                    V4X_RDW_INVALIDATE | V4X_RDW_ERASE | V4X_RDW_FRAME | V4X_RDW_ALLCHILDREN);
             }
             catch (Exception erro)
             {

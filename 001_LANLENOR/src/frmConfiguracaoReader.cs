@@ -246,7 +246,7 @@ namespace LANLENOR
         private VinculoDispositivo mVinculo4X;
         private int mGeracaoVinculo4X;
         private Font mFontePequenaNegrito4X;
-        private AvisosTemporarios4X mAvisos4X = new AvisosTemporarios4X();
+        private AvisosTemporarios4X mAvisos4X;
         private BotaoFecharAviso4X mFecharAviso4X;
         private BotaoFecharAviso4X mFecharSimulada4X;
         private bool mSimuladaFechada4X;
@@ -285,8 +285,8 @@ namespace LANLENOR
                 Perfil = () => txtPerfil.Text,
                 Contexto = nameof(frmConfiguracaoReader)
             });
-            ConfigurarBotaoBarra4X(mSetup4X.BotaoGuardar, "setup-guardar");
-            ConfigurarBotaoBarra4X(mSetup4X.BotaoUsar, "setup-usar");
+            ConfigurarBotaoBarra4X(mSetup4X.BotaoGuardar, "setup-guardar", null);
+            ConfigurarBotaoBarra4X(mSetup4X.BotaoUsar, "setup-usar", null);
 
             // The separator must already be in toolStrip1. If it is not, IndexOf returns -1 and
             // the buttons go to the start of the bar.

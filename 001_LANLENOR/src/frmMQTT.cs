@@ -2,16 +2,13 @@ using Newtonsoft.Json.Linq;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
 using LANLENOR.Properties;
-using LANLENOR.UI.Components;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using Velopack.Locators;
-using static Google.Apis.Requests.BatchRequest;
 using static gv.GlobalVariables;
-using static LANLENOR.frmListViewComponents;
 namespace LANLENOR
 {
     public partial class frmMQTT : Form, IFormularioTraduzivel
@@ -463,7 +460,7 @@ namespace LANLENOR
             CargarDatosCliente();
             complexClass ca = new complexClass();
             ResultadoConsultaVinculos vinculos = ca.consultarVinculosInternos(_mapaVinculosInternosCliente, elementList.cli_id_client);
-            if (vinculos.Status != ResultadoConsultaVinculos.StatusConsulta.Concluido)
+            if (vinculos.Status != StatusConsultaVinculos.Ok)
             {
                 MessageBox.Show(LanguageManager.T("mb_b3612541e1"), gv.GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;

@@ -49,7 +49,7 @@ namespace LANLENOR.Class
             barra.Height = estilo.E(ALTURA);
         }
 
-        public void Botao(ToolStripItem item, string icone, System.Drawing.Color? corUnica)
+        public void Botao(ToolStripItem item, string icone, System.Drawing.Color? corUnica = null)
         {
             item.DisplayStyle = ToolStripItemDisplayStyle.Image;
             item.Image = mEstilo.Icone(icone, 20, corUnica, Tema4X.Fundo);

@@ -16,7 +16,7 @@ namespace LANLENOR
         ConexionNpgsqlPostgreSQL mConexion;
         List<GetSetGlobal> vGetSetG;
         ConexionNpgsqlPostgreControle mConexionLANLENORControle;
-        // ID da empresa logada (lanlenor_controle_acesso.id_lanlenor_controle_acesso).
+        // ID da empresa logada (lanlenor_controle_acesso.id_sia_controle_acesso).
         // -1 indica que ainda nao foi consultado.
         long _idScaEmpresaLogada = -1;
 
@@ -262,7 +262,7 @@ namespace LANLENOR
             int ATIVAR = 1;
 
             // Consulta SQL para buscar os registros de controle de acesso de acordo com o filtro e o estado
-            string sql = "SELECT lanlenor_controle_acesso.id_lanlenor_controle_acesso, lanlenor_controle_acesso.sca_key, lanlenor_controle_acesso.sca_id_empresa, " +
+            string sql = "SELECT lanlenor_controle_acesso.id_sia_controle_acesso, lanlenor_controle_acesso.sca_key, lanlenor_controle_acesso.sca_id_empresa, " +
                 "lanlenor_controle_acesso.sca_id_login_password, lanlenor_controle_acesso.sca_nome_pessoa, lanlenor_controle_acesso.sca_sobrenome_pessoa, " +
                 "lanlenor_controle_acesso.sca_timestamp " +
                 "FROM lanlenor_controle_acesso ";
@@ -289,7 +289,7 @@ namespace LANLENOR
                         " AND lanlenor_controle_acesso.sca_ativa = @ativar " +
                         " AND lanlenor_controle_acesso.sca_excluir = @excluir ";
                 }
-                sql += " ORDER BY lanlenor_controle_acesso.id_lanlenor_controle_acesso DESC ";
+                sql += " ORDER BY lanlenor_controle_acesso.id_sia_controle_acesso DESC ";
 
                 // Cria o comando SQL com os parâmetros adequados
                 var cmd = new NpgsqlCommand(sql);
@@ -323,7 +323,7 @@ namespace LANLENOR
                 {
                     GetSetGlobal element = new GetSetGlobal();
 
-                    element.id_lanlenor_controle_acesso = Convert.ToInt32(drReader.GetInt32(posicaoID));
+                    element.id_sia_controle_acesso = Convert.ToInt32(drReader.GetInt32(posicaoID));
                     element.sca_key = drReader.GetString(posicaoKey);
                     element.sca_id_empresa = Convert.ToInt32(drReader.GetInt32(posicaoIdEmpresa));
                     element.sca_id_login_password = Convert.ToInt32(drReader.GetInt32(posicaoLoginPassword));
@@ -562,7 +562,7 @@ namespace LANLENOR
             if (_idScaEmpresaLogada < 0)
             {
                 GetSetGlobal ctrl = f_BuscaControleAcessoEmpresa();
-                _idScaEmpresaLogada = ctrl != null ? ctrl.id_lanlenor_controle_acesso : 0;
+                _idScaEmpresaLogada = ctrl != null ? ctrl.id_sia_controle_acesso : 0;
             }
             return _idScaEmpresaLogada;
         }
@@ -573,7 +573,7 @@ namespace LANLENOR
         {
             GetSetGlobal element = null;
 
-            string sql = "SELECT lanlenor_controle_acesso.id_lanlenor_controle_acesso, lanlenor_controle_acesso.sca_key, " +
+            string sql = "SELECT lanlenor_controle_acesso.id_sia_controle_acesso, lanlenor_controle_acesso.sca_key, " +
                 "lanlenor_controle_acesso.sca_id_login_password " +
                 "FROM lanlenor_controle_acesso " +
                 "WHERE lanlenor_controle_acesso.sca_id_empresa = @idEmpresa " +
@@ -600,7 +600,7 @@ namespace LANLENOR
                 if (drReader.Read())
                 {
                     element = new GetSetGlobal();
-                    element.id_lanlenor_controle_acesso = drReader.GetInt32(posicaoId);
+                    element.id_sia_controle_acesso = drReader.GetInt32(posicaoId);
                     element.sca_key = drReader.IsDBNull(posicaoKey) ? "" : drReader.GetString(posicaoKey);
                     element.sca_id_login_password = drReader.GetInt32(posicaoIdLoginPassword);
                 }
@@ -681,11 +681,11 @@ namespace LANLENOR
                 // O login fica em kas_id_login_password: usa o sca_id_login_password e, se estiver
                 // vazio, vincula o usuario logado ao registro do controle.
                 long loginPasswordScaControle = ctrl.sca_id_login_password;
-                if (loginPasswordScaControle == 0 && f_VincularScaIdLoginPassword(ctrl.id_lanlenor_controle_acesso, idLoginPassword))
+                if (loginPasswordScaControle == 0 && f_VincularScaIdLoginPassword(ctrl.id_sia_controle_acesso, idLoginPassword))
                 {
                     loginPasswordScaControle = idLoginPassword;
                 }
-                long idScaEmpresa = ctrl.id_lanlenor_controle_acesso;
+                long idScaEmpresa = ctrl.id_sia_controle_acesso;
 
                 // 2) Persiste ativa_software: atualiza se ja existir, senao insere um novo registro
                 bool persistiu;
@@ -1112,7 +1112,7 @@ namespace LANLENOR
                 string sqlParte =
                     "INSERT INTO lanlenor_parte_sistema (id_lanlenor_parte_sistema, sps_sequencia, sps_nome, sps_comentario, " +
                     " sps_ativo, sps_excluir, sps_fk_id_login_password, sps_fk_id_company) " +
-                    "SELECT (SELECT COALESCE(MAX(x.id_lanlenor_parte_sistema), 0) FROM lanlenor_parte_sistema x) " +
+                    "SELECT (SELECT COALESCE(MAX(x.id_sia_parte_sistema), 0) FROM lanlenor_parte_sistema x) " +
                     " + ROW_NUMBER() OVER (ORDER BY m.sps_sequencia), m.sps_sequencia, m.sps_nome, m.sps_comentario, m.sps_ativo, m.sps_excluir, @idLoginPassword, @idEmpresa " +
                     "FROM lanlenor_parte_sistema m " +
                     "WHERE m.sps_fk_id_company = @empresaModelo AND CAST(m.sps_ativo AS INTEGER) = 1 AND m.sps_excluir = 0 " +
@@ -1137,7 +1137,7 @@ namespace LANLENOR
             List<GetSetGlobal> parteLista = new List<GetSetGlobal>();
             try
             {
-                string sqlPartes = "SELECT lanlenor_parte_sistema.id_lanlenor_parte_sistema, lanlenor_parte_sistema.sps_nome " +
+                string sqlPartes = "SELECT lanlenor_parte_sistema.id_sia_parte_sistema, lanlenor_parte_sistema.sps_nome " +
                     "FROM lanlenor_parte_sistema " +
                     "WHERE lanlenor_parte_sistema.sps_fk_id_company = @idEmpresa " +
                     " AND CAST(lanlenor_parte_sistema.sps_ativo AS INTEGER) = 1 " +
@@ -1152,7 +1152,7 @@ namespace LANLENOR
                 while (drPartes.Read())
                 {
                     GetSetGlobal element = new GetSetGlobal();
-                    element.id_lanlenor_parte_sistema = Convert.ToInt32(drPartes.GetValue(posParteId));
+                    element.id_sia_parte_sistema = Convert.ToInt32(drPartes.GetValue(posParteId));
                     element.sps_nome = drPartes.IsDBNull(posParteNome) ? "" : drPartes.GetString(posParteNome);
                     parteLista.Add(element);
                 }
@@ -1201,7 +1201,7 @@ namespace LANLENOR
                     NpgsqlCommand cmdPermissao = new NpgsqlCommand(sqlPermissao, mConexion.getConexionPostgreSQL());
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@nomeParte", parteLista[i].sps_nome));
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@nomeGrupo", nomeGrupo));
-                    cmdPermissao.Parameters.Add(new NpgsqlParameter("@idParte", parteLista[i].id_lanlenor_parte_sistema));
+                    cmdPermissao.Parameters.Add(new NpgsqlParameter("@idParte", parteLista[i].id_sia_parte_sistema));
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@idGrupo", idGrupoAcesso));
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@idLoginPassword", idLoginPassword));
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@idEmpresa", idEmpresa));

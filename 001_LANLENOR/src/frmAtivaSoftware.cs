@@ -686,7 +686,7 @@ namespace LANLENOR
                 long scaIdLogin = infoControle.sca_id_login_password;
                 if (scaIdLogin == 0 &&
                     gv.GlobalVariables.g_UsuarioAdministrador &&
-                    mclassTblAtivaSoftware.f_VincularScaIdLoginPassword(infoControle.id_lanlenor_controle_acesso,
+                    mclassTblAtivaSoftware.f_VincularScaIdLoginPassword(infoControle.id_sia_controle_acesso,
                         gv.GlobalVariables.g_IdLoginPassword))
                 {
                     scaIdLogin = gv.GlobalVariables.g_IdLoginPassword;
@@ -697,14 +697,14 @@ namespace LANLENOR
                 if (existente == null)
                 {
                     idAtivacao = mclassTblAtivaSoftware.agregarAtivaSoftware(keyDigitada,
-                        infoControle.id_lanlenor_controle_acesso, scaIdLogin, keyValida);
+                        infoControle.id_sia_controle_acesso, scaIdLogin, keyValida);
                     operacaoOk = idAtivacao > 0;
                 }
                 else
                 {
                     idAtivacao = existente.id_key_ativa_software;
                     operacaoOk = mclassTblAtivaSoftware.alterarAtivaSoftware(idAtivacao,
-                        keyDigitada, infoControle.id_lanlenor_controle_acesso, scaIdLogin, keyValida);
+                        keyDigitada, infoControle.id_sia_controle_acesso, scaIdLogin, keyValida);
                 }
             });
 

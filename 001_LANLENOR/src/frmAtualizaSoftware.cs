@@ -1,7 +1,6 @@
 using MySql.Data.MySqlClient;
 using Npgsql;
 using OfficeOpenXml;
-using OfficeOpenXml.Filter;
 using OfficeOpenXml.Style;
 using System;
 using System.Data;
@@ -16,7 +15,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using static LANLENOR.Class.CitaUtilities;
 using static System.Resources.ResXFileRef;
 
 namespace LANLENOR

@@ -24,11 +24,11 @@ namespace LANLENOR.Class
 		{
 			private MQTTnet.Client.IMqttClient mqttClient;
 
-			public async Task Start(string brokerIp, string clientId, Action<string> callback = null)
+			public async Task Start(string brokerIp, string clientId, Action<bool> callback = null)
 			{
 				var factory = new MQTTnet.MqttFactory();
 				var options = new MQTTnet.Client.MqttClientOptionsBuilder()
-					.WithWebSocketServer(ws => ws.WithUri("ws://203.0.113.10:8083/mqtt"))
+					.WithWebSocketServer(ws => ws.WithUri("ws://" + brokerIp + ":8083/mqtt"))
 					.WithClientId(clientId)
 					.WithCredentials("<mqtt-user>", "<mqtt-password>")
 					.Build();
@@ -36,6 +36,7 @@ namespace LANLENOR.Class
 
 				mqttClient.ConnectedAsync += async e => {
 					Console.WriteLine("MQTT connected");
+					callback?.Invoke(true);
 					await mqttClient.SubscribeAsync(new MQTTnet.MqttTopicFilterBuilder()
 						.WithTopic("testtopic/#")
 						.WithQualityOfServiceLevel(MQTTnet.Protocol.MqttQualityOfServiceLevel.AtMostOnce)
@@ -45,10 +46,10 @@ namespace LANLENOR.Class
 				mqttClient.ApplicationMessageReceivedAsync += async e => {
 					string msg = System.Text.Encoding.UTF8.GetString(e.ApplicationMessage.PayloadSegment.ToArray());
 					Console.WriteLine("Received MQTT message: " + msg);
-					callback?.Invoke(msg);
 				};
 
 				mqttClient.DisconnectedAsync += async e => {
+					callback?.Invoke(false);
 					Console.WriteLine("MQTT reconnecting");
 					await Task.Delay(TimeSpan.FromSeconds(5));
 					await mqttClient.ConnectAsync(options, CancellationToken.None);

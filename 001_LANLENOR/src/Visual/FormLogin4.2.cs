@@ -557,16 +557,13 @@ namespace LANLENOR.Visual
 
         internal partial class classAuxLogin
         {
-            private LANLENOR.BD.ConexionNpgsqlPostgreSQL mConexion;
-            private List<LANLENOR.GetSetManagement.GetSetGlobal> vGetSetG;
-            private LANLENOR.BD.ConexionNpgsqlPostgreControle mConexionLANLENORControle;
             private const int SEQ_PARTE_SISTEMA_ATIVA_SOFTWARE = 29;
 
             public classAuxLogin()
             {
                 this.mConexion = new LANLENOR.BD.ConexionNpgsqlPostgreSQL();
                 this.vGetSetG = new List<LANLENOR.GetSetManagement.GetSetGlobal>();
-                this.mConexionLANLENORControle = new LANLENOR.BD.ConexionNpgsqlPostgreControle();
+                this.mConexionSIAControle = new LANLENOR.BD.ConexionNpgsqlPostgreControle();
             }
         }
     }

@@ -5,14 +5,7 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using FontAwesome.Sharp;
-using System.Text.Json;
-using SIA.Busines;
 using LANLENOR.Class;
-using MQTTnet;
-using MQTTnet.Client;
-using Microsoft.Web.WebView2.WinForms;
-using Microsoft.Web.WebView2.Core;
 using System.Linq;
 
 namespace LANLENOR.Visual

@@ -1,14 +1,7 @@
-using FontAwesome.Sharp;
-using Google.Apis.Auth.OAuth2;
-using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Npgsql;
 using LANLENOR.BD;
-using LANLENOR.BD.Conexao;
-using LANLENOR.BD.ImportacaoExcel;
-using LANLENOR.BD.ImportarArquivo;
 using LANLENOR.Class;
-using SIA.OrdemDeCompra;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -20,30 +13,12 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Runtime;
 using System.Security.Policy;
-using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using SIA.DAL;
 using LANLENOR.Properties;
-using LANLENOR.Visual.calculoMudanca;
 using LANLENOR.Visual.comunidade;
-using LANLENOR.Visual.controleEmail;
-using LANLENOR.Visual.documentacao.frm_documentacao;
-using LANLENOR.Visual.Documentacao.frmlocalcaminho;
-using LANLENOR.Visual.ExportarProducao;
-using LANLENOR.Visual.Faturamento;
-using LANLENOR.Visual.googleCalendar;
 using LANLENOR.Visual.help;
-using LANLENOR.Visual.helpPdf;
-using LANLENOR.Visual.Notiflog.cs;
-using LANLENOR.Visual.OrderFull;
-using LANLENOR.Visual.PlanoFinanceiroEmpresa;
-using LANLENOR.Visual.pointofsale;
-using LANLENOR.Visual.processamento;
-using LANLENOR.Visual.termo.JanelaLateral;
-using LANLENOR.Visual.vendaMinuto.frmPrincipalVendaMinuto;
 using LANLENOR.Visual.videoAtualizacao;
-using Twilio;
 using _4XCAD;
 
 namespace LANLENOR.Visual
@@ -166,10 +141,9 @@ namespace LANLENOR.Visual
                 tspbProgressBarPrincipal.Visible = false;
                 tslbPercetPrincipal.Visible = false;
                 this.mConexionSIAControle = new ConexionNpgsqlPostgreControle();
-                this.FormClosing += this.frmPrincipal_FormClosing;
-                string brokerIpServerMQTT = "203.0.113.10";
+                string brokerIpServerMQTT = System.Configuration.ConfigurationManager.AppSettings["MqttBrokerIp"];
                 string idClienteMQTT = string.Format("{0}", (object)gv.GlobalVariables.g_IdLoginPassword);
-                this.mqttService = new frmPrincipal.MqttService();
+                this.mqttService = new complexClass.MqttService();
                 this.Load += (EventHandler)(async (sender, e) => await this.mqttService.Start(brokerIpServerMQTT, idClienteMQTT, (Action<bool>)(status => this.UpdateStatusImage(status))));
                 this.Load += (EventHandler)(async (sender, e) => await this.VerificarConexaoInternetPeriodicamente());
             }

@@ -7,109 +7,11 @@ using System.Windows.Forms;
 
 using LANLENOR.Class;
 using LANLENOR.Visual;
-using LANLENOR.Visual.protocolo_mqtt;
 
 namespace LANLENOR.Visual
 {
 	public partial class frmPrincipal : Form, LANLENOR.Class.IFormularioTraduzivel
 	{
-        private ToolStripMenuItem solicitacionToolStripMenuItem;
-        private ToolStripMenuItem cotizacionToolStripMenuItem;
-        private ToolStripMenuItem ordenDeCompraToolStripMenuItem;
-
-        private Label lblVersaoSoftware;
-        private ToolStripMenuItem tsmiCadastroBase;
-        private ToolStripMenuItem cotizacionExternaToolStripMenuItem;
-        private ToolStripMenuItem fabricaccionExternaToolStripMenuItem;
-        private ToolStripMenuItem liberaccionDeModeloToolStripMenuItem;
-        private ToolStripMenuItem tecnicoToolStripMenuItem;
-        private ToolStripMenuItem familiaProductoToolStripMenuItem;
-        private ToolStripMenuItem materialInternoToolStripMenuItem1;
-
-        private ToolStripMenuItem tsmiComercial;
-        private ToolStripMenuItem sistemaToolStripMenuItem;
-        private ToolStripMenuItem tsmiMoeda;
-        private ToolStripMenuItem tsmiIncoterm;
-        private ToolStripMenuItem tsmiUnidade;
-        private ToolStripMenuItem tsmiPais;
-        private ToolStripMenuItem tsmiLogistica;
-        private ToolStripMenuItem tsmiFornecedores;
-        
-        private ToolStripMenuItem tsmiTarefaCronograma;
-        private ToolStripMenuItem tsmiGanttChart;
-
-        private ToolStripMenuItem clienteToolStripMenuItem2;
-        private ToolStripMenuItem tsmiOrdemDeCompra;
-        private ToolStripMenuItem tsmiUsuario;
-        private ToolStripMenuItem produtoToolStripMenuItem1;
-        private ToolStripMenuItem planoIndividualToolStripMenuItem;
-        private ToolStripMenuItem tipoDeMaquinaToolStripMenuItem;
-        private ToolStripMenuItem tsmiCodigoProducto2;
-        private ToolStripMenuItem tsmiHelp;
-        private ToolStripMenuItem aboutToolStripMenuItem;
-        private ToolStripMenuItem tsmiAutor;
-        
-        private ToolStripMenuItem tsmiFamiliaMaquina;
-        private ToolStripMenuItem tsmiGrupoFuncional;
-        private ToolStripMenuItem tsmiGrupoAcesso;
-        private ToolStripMenuItem tsmiAreaAcesso;
-        private ToolStripMenuItem tsmiConfiguracao;
-        private ToolStripMenuItem tsmiConexion;
-        private ToolStripMenuItem tsmiBaseDeDado;
-        private ToolStripMenuItem tsmiFTP;
-        private ToolStripMenuItem tsmiIdioma;
-
-        private ToolStripMenuItem activarProductoToolStripMenuItem;
-        private ToolStripMenuItem tsmiNovaAtualizacao2;
-        private ToolStripMenuItem tsmiPostoDeAcesso;
-        private ToolStripMenuItem tsmiAdmistracaoRole;
-        private ToolStripMenuItem tsmiPermissaoPorFuncao;
-        private ToolStripMenuItem tsmiPermDoSistema;
-        private ToolStripMenuItem tsmiTrocarUsuario;
-        private ToolStripMenuItem tsmiSairTelaPrincipal;
-        private ToolStripMenuItem tsmiNomeCodRef;
-        private ToolStripMenuItem tsmiControle;
-        private ToolStripMenuItem envioDePulsoToolStripMenuItem;
-        private ToolStripMenuItem tsmiPulsoFecharTodasIntancias;
-        
-        private ToolStripMenuItem ferramentasToolStripMenuItem;
-        
-
-        private Label lblPorta;
-        private ToolStripMenuItem tsmiEncontrarPorta;
-        private Label lblip;
-        private ToolStripMenuItem tsmiEncontrarIP;
-        private ToolStripMenuItem tsmiOrdemDeCompra2;
-        private ToolStripLabel tsllblVersaoSoftware;
-        private ToolStripMenuItem tsmiActualizacaoVideo;
-        private ToolStripMenuItem ioTToolStripMenuItem;
-        private ToolStripMenuItem tsmiNovoDispositivo2;
-        private ToolStripMenuItem calculosDeCanaisToolStripMenuItem;
-        private ToolStripMenuItem tipoDeMercadoToolStripMenuItem;
-        private ToolStripMenuItem introduccionToolStripMenuItem;
-        private ToolStripLabel toolStripLabel2;
-        private ToolStripMenuItem tsmiProdutosPorOrdemDeCompra;
-        private ToolStripMenuItem desarrolloToolStripMenuItem;
-        private ToolStripMenuItem produtosEnDesarrolloToolStripMenuItem;
-        private ToolStripMenuItem planeamientoToolStripMenuItem;
-        private ToolStripMenuItem cronogramaToolStripMenuItem;
-        private ToolStripMenuItem tipoDePlanoToolStripMenuItem;
-        private ToolStripMenuItem tsmiListaArquivos;
-        private ToolStripMenuItem etapasDoProcesoToolStripMenuItem;
-        private ToolStripMenuItem gruposDeEtapasDelProcesoToolStripMenuItem;
-        private ToolStripMenuItem tsmiDispositivo;
-        private ToolStripMenuItem tsmiNovoDispositivo;
-        private ToolStripMenuItem tsmi8SIM;
-        private ToolStripMenuItem tsmi4XCAD;
-        private ToolStripMenuItem tsmiSetupDispositivo;
-        private ToolStripMenuItem tsmiPerfilAlerta;
-        private ToolStripMenuItem ubicarSensoresToolStripMenuItem;
-        private ToolStripMenuItem tsmiRenovarSessao;
-        private ToolStripMenuItem cambiToolStripMenuItem;
-        private ToolStripMenuItem tsmiComunidade;
-        private ToolStripMenuItem tsmiRevisaoAprovacao;
-        private ToolStripMenuItem tsmiOrcamento;
-
         /// <summary>
         /// Forces the language selector to be shown and clickable whatever state the designer or
         /// permission logic left it in.

@@ -1,18 +1,11 @@
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
-using LANLENOR.Visual.Classes;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.Eventing.Reader;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using static FormLogin4.classAuxLogin;
-using System.Text.Json;
-using Velopack;
-using LANLENOR.MQTTClient;
-using MQTTnet;
-using MQTTnet.Client;
-using LANLENOR.Visual.Telas.NetWork.User;
+using static LANLENOR.Visual.FormLogin4.classAuxLogin;
 
 namespace LANLENOR.Visual
 {

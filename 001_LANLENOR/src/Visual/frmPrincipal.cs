@@ -1,18 +1,6 @@
 using Newtonsoft.Json;
-using Peca.Class;
 using LANLENOR.BD;
-using LANLENOR.BD.Models;
 using LANLENOR.Class;
-using LANLENOR.Class.Atualizacao;
-using LANLENOR.Class.Relatorio;
-using LANLENOR.Data;
-using LANLENOR.Visual.Compartilhadas;
-using LANLENOR.Visual.EngenhariaDesenvolvimento.Cronograma;
-using LANLENOR.Visual.PlanoEPeca;
-using LANLENOR.Visual.Resources;
-using LANLENOR.Visual.Visualizador;
-using LANLENOR.Visual.Visualizador2;
-using LANLENOR.Visual.VisualizadorOrdemCompra;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -59,6 +47,7 @@ namespace LANLENOR.Visual
         // a cada reconstrucao do indice.
         private Dictionary<string, List<string>> mApelidosBusca4X;
         private const string V4X_PREFIXO_TEXTO = "frmPrincipal_V4X_";
+        private static readonly Color V4X_FUNDO_INICIO = Color.FromArgb(238, 241, 245);
         private const string V4X_CHAVE_INICIO = "__inicio4x";
         private const int V4X_RECUO_NIVEL = 16;
         private Panel mPnlArvore4X;
@@ -79,8 +68,8 @@ namespace LANLENOR.Visual
         private string mChaveMotivoSemPendencias4X;
         private AprovacaoServicoNpgsql mServicoPendencias4X;
 
-        private ConexionNpgsqlPostgreControle mConexionLANLENORControle;
-        private MqttService mqttService;
+        private ConexionNpgsqlPostgreControle mConexionSIAControle;
+        private complexClass.MqttService mqttService;
         private Task monitoramentoConexao;
         private bool isClosing;
         private IContainer components;

@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Threading;
+using LANLENOR.Class;
+using LANLENOR.Tests.Infra;
+using Npgsql;
+using Xunit;
+
+namespace LANLENOR.Tests.P1
+{
+    public class AtualizacaoTests
+    {
+        [Fact]
+        public void AgendadorBaixaAVersaoAlvoDoFeedEAvisa()
+        {
+            string raiz = Path.Combine(Path.GetTempPath(), "lanlenor-feed-" + Guid.NewGuid().ToString("N"));
+            string feed = Directory.CreateDirectory(Path.Combine(raiz, "feed")).FullName;
+            string pacotes = Directory.CreateDirectory(Path.Combine(raiz, "packages")).FullName;
+            string pacote = Path.Combine(feed, AtualizacaoAmbiente.PackId + "-9.1.0-full.nupkg");
+            using (ZipArchive zip = ZipFile.Open(pacote, ZipArchiveMode.Create))
+                using (StreamWriter escritor = new StreamWriter(zip.CreateEntry("lib/app/LANLENOR.txt").Open()))
+                    escritor.Write("9.1.0");
+            byte[] bytes = File.ReadAllBytes(pacote);
+            File.WriteAllText(Path.Combine(feed, "releases.estavel.json"),
+                "{\"Assets\":[{\"PackageId\":\"" + AtualizacaoAmbiente.PackId + "\",\"Version\":\"9.1.0\",\"Type\":\"Full\"," +
+                "\"FileName\":\"" + Path.GetFileName(pacote) + "\",\"SHA1\":\"" + Hex(SHA1.Create().ComputeHash(bytes)) + "\"," +
+                "\"SHA256\":\"" + Hex(SHA256.Create().ComputeHash(bytes)) + "\",\"Size\":" + bytes.Length + "}]}");
+
+            // As VelopackApp.Run does for an installed copy (Run itself would call shell32 here).
+            DefinirInstalacao(new Velopack.Locators.TestVelopackLocator(AtualizacaoAmbiente.PackId, "9.0.0", pacotes, null));
+            int idVersao;
+            using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
+            {
+                controle.Open();
+                using (var comando = new NpgsqlCommand(
+                    "INSERT INTO sia_controle_versao (scv_url_feed, scv_versao_alvo, scv_atualizacao_silenciosa, scv_percentual_rollout, scv_canal) " +
+                    "VALUES (@feed, '9.1.0', 1, 100, 'estavel') RETURNING id_sia_controle_versao", controle))
+                {
+                    comando.Parameters.AddWithValue("feed", feed);
+                    idVersao = Convert.ToInt32(comando.ExecuteScalar());
+                }
+            }
+            var pronta = new ManualResetEventSlim();
+            EventHandler avisar = (s, e) => pronta.Set();
+            AtualizacaoAgendador.AtualizacaoPronta += avisar;
+            try
+            {
+                AtualizacaoAgendador.IniciarEmSegundoPlano();
+
+                Assert.True(pronta.Wait(TimeSpan.FromSeconds(60)));
+                Assert.Equal("9.1.0", AtualizacaoAgendador.VersaoPronta);
+                Assert.False(AtualizacaoAgendador.BaixandoAgora);
+                Assert.True(File.Exists(Path.Combine(pacotes, Path.GetFileName(pacote))));
+            }
+            finally
+            {
+                AtualizacaoAgendador.AtualizacaoPronta -= avisar;
+                AtualizacaoAgendador.Cancelar();
+                DefinirInstalacao(null);
+                using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
+                {
+                    controle.Open();
+                    using (var comando = new NpgsqlCommand("DELETE FROM sia_controle_versao WHERE id_sia_controle_versao = @id", controle))
+                    {
+                        comando.Parameters.AddWithValue("id", idVersao);
+                        comando.ExecuteNonQuery();
+                    }
+                }
+                Directory.Delete(raiz, true);
+            }
+        }
+
+        [Fact]
+        public void AtualizadorLegadoMostraVersaoENotas()
+        {
+            gv.GlobalVariables.g_scg_descricao_atualizacao = "Notas " + Guid.NewGuid().ToString("N");
+            gv.GlobalVariables.g_SoftwareVersaoPrincipal = 3;
+            gv.GlobalVariables.g_SoftwareVersaoMenor = 4;
+
+            // As frmPrincipal.versionSoftwareToolStripMenuItem_Click opens it.
+            using (var tela = new frmAtualizaSoftware(true))
+            {
+                tela.Show();
+                Assert.Equal(gv.GlobalVariables.g_scg_descricao_atualizacao, tela.Controls.Find("txtDescricaoAtualizacao", true)[0].Text);
+                Assert.Contains("3.4.", tela.Controls.Find("lblVersaoSoftware", true)[0].Text);
+            }
+        }
+
+        private static void DefinirInstalacao(Velopack.Locators.IVelopackLocator instalacao)
+        {
+            const BindingFlags estatico = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(Velopack.Locators.VelopackLocator).GetMethod("SetCurrentLocator", estatico).Invoke(null, new object[] { instalacao });
+            typeof(AtualizacaoAmbiente).GetField("_ehVelopackCalculado", estatico).SetValue(null, false);
+        }
+
+        private static string Hex(byte[] hash) => BitConverter.ToString(hash).Replace("-", string.Empty);
+    }
+}

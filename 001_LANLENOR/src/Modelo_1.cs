@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
 using gv;
-using classTblModelo_1 = LANLENOR.ClassCatalog.classRegistrationAPPTable.classTblModelo_1;
+using classTblModelo_1 = LANLENOR.classTblModelo_1;
 
 namespace LANLENOR
 {

@@ -276,6 +276,7 @@ namespace LANLENOR
                 ConfigurarColunasDispDispSeNecessario();
                 IniciarTimerExpiracaoDispDisp();
                 IniciarTimerMonitorCOM();
+                IniciarLeituraPortasCOM();
             }
             catch (Exception)
             {

@@ -247,6 +247,53 @@ namespace LANLENOR
 
         #endregion
 
+        private System.Threading.Timer _leituraPortasCOM;
+        private int _lendoPortasCOM;
+
+        /// <summary>O Mono nunca dispara SerialPort.DataReceived: nele, as portas abertas são lidas aqui.</summary>
+        private void IniciarLeituraPortasCOM()
+        {
+            if (_leituraPortasCOM != null || Type.GetType("Mono.Runtime") == null)
+            {
+                return;
+            }
+            _leituraPortasCOM = new System.Threading.Timer(LerPortasCOM, null, 100, 100);
+            FormClosed += (s, e) => _leituraPortasCOM.Dispose();
+        }
+
+        private void LerPortasCOM(object estado)
+        {
+            if (Interlocked.Exchange(ref _lendoPortasCOM, 1) == 1)
+            {
+                return;
+            }
+            try
+            {
+                List<SerialPort> portas;
+                lock (_lockPortaCOM)
+                {
+                    portas = new List<SerialPort>(_portasCOMCandidatas);
+                    portas.AddRange(_portasCOMObservadas);
+                    if (_portaCOMAtiva != null && !portas.Contains(_portaCOMAtiva)) portas.Add(_portaCOMAtiva);
+                }
+                foreach (SerialPort porta in portas)
+                {
+                    try
+                    {
+                        if (porta.IsOpen && porta.BytesToRead > 0) OnSerialDataReceived(porta, null);
+                    }
+                    catch (Exception)
+                    {
+                        // A port closed under the read is dropped by the detection.
+                    }
+                }
+            }
+            finally
+            {
+                Interlocked.Exchange(ref _lendoPortasCOM, 0);
+            }
+        }
+
         #region Comandos pela porta ativa
 
         /// <summary>Uma linha terminada em \n para a porta ativa; false sem porta aberta ou se a escrita falha.</summary>

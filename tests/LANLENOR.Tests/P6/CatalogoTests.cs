@@ -12,19 +12,7 @@ namespace LANLENOR.Tests.P6
 
         public CatalogoTests(SessaoTeste sessao) { mSessao = sessao; }
 
-        internal static int Inserir(string sql, params object[] valores)
-        {
-            using (var c = new NpgsqlConnection(SessaoTeste.ConexaoPrincipal))
-            {
-                c.Open();
-                using (var cmd = new NpgsqlCommand(sql, c))
-                {
-                    for (int i = 0; i < valores.Length; i++) cmd.Parameters.AddWithValue("p" + i, valores[i]);
-                    return Convert.ToInt32(cmd.ExecuteScalar());
-                }
-            }
-        }
-
+        internal static int Inserir(string sql, params object[] valores) => Convert.ToInt32(Roteiro.Valor(sql, valores));
         internal static int NovoTipo(string nome, int ativar = 1) =>
             Inserir("INSERT INTO tipo_dispositivo (td_nome, td_ativar, td_excluir) VALUES (@p0, @p1, 0) RETURNING id_tipo_dispositivo", nome, ativar);
 

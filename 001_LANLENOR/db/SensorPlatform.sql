@@ -78,6 +78,21 @@ CREATE TABLE login_empresa (
     logemp_fk_id_empresa integer
 );
 
+-- classAuxCadastro (sign-up) writes id_login_empresa itself, with 0 when it has none, as MySQL
+-- (where the code came from) takes 0 in an auto-increment column: the next id is given here.
+CREATE FUNCTION f_login_empresa_id_zero() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.id_login_empresa = 0 THEN
+        NEW.id_login_empresa := nextval(pg_get_serial_sequence('login_empresa', 'id_login_empresa'));
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_login_empresa_id_zero BEFORE INSERT ON login_empresa
+    FOR EACH ROW EXECUTE FUNCTION f_login_empresa_id_zero();
+
 -- Read on this connection by the login (FormLogin4.4.cs consultaKeyControleAcessoUsuario) and by
 -- the user link guard (complexClass whitelist). No rows are shipped.
 CREATE TABLE sia_controle_acesso_usuario (

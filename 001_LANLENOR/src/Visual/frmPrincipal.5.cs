@@ -563,7 +563,7 @@ namespace LANLENOR.Visual
 
         private void tsmiFrmMQTT_teste_2_Click(object sender, EventArgs e)
         {
-            mqtt_1 Broker = new mqtt_1();
+            frmMQTT Broker = new frmMQTT();
             Broker.ShowDialog();
         }
 

@@ -1,0 +1,76 @@
+using System;
+using System.Windows.Forms;
+using LANLENOR.Tests.Infra;
+using LANLENOR.Visual;
+using Npgsql;
+using Xunit;
+
+namespace LANLENOR.Tests.P1
+{
+    public class CadastroInicialTests
+    {
+        private static Form Preencher(string email, string senha, string confirmacao)
+        {
+            // As the login's "fazer cadastro" link opens it (modal there; shown here so the test drives it).
+            var tela = new frmCadastroInicial();
+            tela.Show();
+            tela.Controls.Find("txtNome", true)[0].Text = "Nova";
+            tela.Controls.Find("txtSobrenome", true)[0].Text = "Pessoa";
+            tela.Controls.Find("txtEmail", true)[0].Text = email;
+            tela.Controls.Find("txtSenha", true)[0].Text = senha;
+            tela.Controls.Find("txtConfirmarSenha", true)[0].Text = confirmacao;
+            return tela;
+        }
+
+        private static long Contar(string sql, string email)
+        {
+            using (var conexao = new NpgsqlConnection(SessaoTeste.ConexaoPrincipal))
+            {
+                conexao.Open();
+                using (var comando = new NpgsqlCommand(sql, conexao))
+                {
+                    comando.Parameters.AddWithValue("email", email);
+                    return Convert.ToInt64(comando.ExecuteScalar());
+                }
+            }
+        }
+
+        [Fact]
+        public void CadastroGravaLoginPessoaEEmpresaEUmSegundoComOMesmoEmailERecusado()
+        {
+            string email = "cadastro." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@lanlenor.local";
+            using (var dialogos = new Dialogos())
+            {
+                using (Form tela = Preencher(email, "segredo", "segredo"))
+                {
+                    ((Button)tela.Controls.Find("btnCadastrar", true)[0]).PerformClick();
+                    Assert.Equal(DialogResult.OK, tela.DialogResult);
+                }
+                Assert.Equal(1, Contar("SELECT COUNT(*) FROM login_password lp JOIN pessoa p ON p.fk_pessoa_id_login_password = lp.id_login_password " +
+                    "JOIN login_empresa le ON le.logemp_fk_id_login_password = lp.id_login_password " +
+                    "WHERE lp.lp_login = @email AND lp.lp_password = 'segredo' AND p.pessoa_email = @email AND p.pessoa_nome = 'Nova'", email));
+
+                using (Form tela = Preencher(email.ToUpperInvariant(), "outra", "outra"))
+                {
+                    ((Button)tela.Controls.Find("btnCadastrar", true)[0]).PerformClick();
+                    Assert.NotEqual(DialogResult.OK, tela.DialogResult);
+                }
+                Assert.Equal("frmCadastroInicial_EmailExistente", dialogos.Textos[dialogos.Textos.Count - 1]);
+                Assert.Equal(1, Contar("SELECT COUNT(*) FROM login_password WHERE lower(lp_login) = lower(@email)", email));
+            }
+        }
+
+        [Fact]
+        public void CadastroComSenhasDiferentesNaoGrava()
+        {
+            string email = "cadastro." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@lanlenor.local";
+            using (var dialogos = new Dialogos())
+            using (Form tela = Preencher(email, "segredo", "segredo2"))
+            {
+                ((Button)tela.Controls.Find("btnCadastrar", true)[0]).PerformClick();
+                Assert.Equal(new[] { "frmCadastroInicial_SenhasDiferentes" }, dialogos.Textos);
+            }
+            Assert.Equal(0, Contar("SELECT COUNT(*) FROM login_password WHERE lp_login = @email", email));
+        }
+    }
+}

@@ -722,7 +722,7 @@ namespace LANLENOR
                     await Task.Run(() =>
                     {
                         int empresaProgGrupoAdmin = gv.GlobalVariables.g_LoginPasswordIdEmpresa;
-                        long usuarioProg = gv.GlobalVariables.g_IdLoginPassword;
+                        int usuarioProg = gv.GlobalVariables.g_IdLoginPassword;
 
                         if (mclassTblAtivaSoftware.f_GrupoAcessoEhDaEmpresa(idGrupoAcessoAdministrador, empresaProgGrupoAdmin))
                         {

@@ -49,7 +49,7 @@ namespace LANLENOR.Visual
             //      LANLENOR.CONTROLE.EMAIL.SCA_SENHA — mantemos o sensor_login_password sincronizado.
             if (!loginInfo.existeLoginPassword)
             {
-                classAuxLogin.AdminLANLENORControlInfo adminInfo = null;
+                classAuxLogin.AdminSIAControlInfo adminInfo = null;
                 bool loginJaExisteNoSoftware = false;
                 string loginAdminProvisionado = null;
                 bool refazerAutenticacao = false;
@@ -60,14 +60,14 @@ namespace LANLENOR.Visual
                     loginJaExisteNoSoftware = mclassAuxLogin.f_ExisteLoginNoSensorPlatform(txtuser.Text);
                     if (!loginJaExisteNoSoftware)
                     {
-                        adminInfo = mclassAuxLogin.f_BuscaAdminLANLENORControl(txtuser.Text);
+                        adminInfo = mclassAuxLogin.f_BuscaAdminSIAControl(txtuser.Text);
                     }
                     else
                     {
                         loginAdminProvisionado = mclassAuxLogin.f_BuscaLoginAdminProvisionado(txtuser.Text);
                         if (loginAdminProvisionado != null)
                         {
-                            adminInfo = mclassAuxLogin.f_BuscaAdminLANLENORControl(txtuser.Text);
+                            adminInfo = mclassAuxLogin.f_BuscaAdminSIAControl(txtuser.Text);
                         }
                     }
                 });
@@ -87,7 +87,7 @@ namespace LANLENOR.Visual
                             novoIdLoginPassword = mclassAuxLogin.f_ProvisionarAdminNoSensorPlatform(adminInfo, txtpass.Text);
                             if (novoIdLoginPassword > 0)
                             {
-                                mclassAuxLogin.f_AtualizaScaIdLoginPassword(adminInfo.id_lanlenor_controle_acesso, novoIdLoginPassword);
+                                mclassAuxLogin.f_AtualizaScaIdLoginPassword(adminInfo.id_sia_controle_acesso, novoIdLoginPassword);
                             }
                         });
 

@@ -16,7 +16,7 @@ namespace LANLENOR
         ConexionNpgsqlPostgreSQL mConexion;
         List<GetSetGlobal> vGetSetG;
         ConexionNpgsqlPostgreControle mConexionLANLENORControle;
-        // ID da empresa logada (lanlenor_controle_acesso.id_sia_controle_acesso).
+        // ID da empresa logada (lanlenor_controle_acesso.id_lanlenor_controle_acesso).
         // -1 indica que ainda nao foi consultado.
         long _idScaEmpresaLogada = -1;
 
@@ -262,7 +262,7 @@ namespace LANLENOR
             int ATIVAR = 1;
 
             // Consulta SQL para buscar os registros de controle de acesso de acordo com o filtro e o estado
-            string sql = "SELECT lanlenor_controle_acesso.id_sia_controle_acesso, lanlenor_controle_acesso.sca_key, lanlenor_controle_acesso.sca_id_empresa, " +
+            string sql = "SELECT lanlenor_controle_acesso.id_lanlenor_controle_acesso, lanlenor_controle_acesso.sca_key, lanlenor_controle_acesso.sca_id_empresa, " +
                 "lanlenor_controle_acesso.sca_id_login_password, lanlenor_controle_acesso.sca_nome_pessoa, lanlenor_controle_acesso.sca_sobrenome_pessoa, " +
                 "lanlenor_controle_acesso.sca_timestamp " +
                 "FROM lanlenor_controle_acesso ";
@@ -289,7 +289,7 @@ namespace LANLENOR
                         " AND lanlenor_controle_acesso.sca_ativa = @ativar " +
                         " AND lanlenor_controle_acesso.sca_excluir = @excluir ";
                 }
-                sql += " ORDER BY lanlenor_controle_acesso.id_sia_controle_acesso DESC ";
+                sql += " ORDER BY lanlenor_controle_acesso.id_lanlenor_controle_acesso DESC ";
 
                 // Cria o comando SQL com os parâmetros adequados
                 var cmd = new NpgsqlCommand(sql);
@@ -573,7 +573,7 @@ namespace LANLENOR
         {
             GetSetGlobal element = null;
 
-            string sql = "SELECT lanlenor_controle_acesso.id_sia_controle_acesso, lanlenor_controle_acesso.sca_key, " +
+            string sql = "SELECT lanlenor_controle_acesso.id_lanlenor_controle_acesso, lanlenor_controle_acesso.sca_key, " +
                 "lanlenor_controle_acesso.sca_id_login_password " +
                 "FROM lanlenor_controle_acesso " +
                 "WHERE lanlenor_controle_acesso.sca_id_empresa = @idEmpresa " +
@@ -1112,7 +1112,7 @@ namespace LANLENOR
                 string sqlParte =
                     "INSERT INTO lanlenor_parte_sistema (id_lanlenor_parte_sistema, sps_sequencia, sps_nome, sps_comentario, " +
                     " sps_ativo, sps_excluir, sps_fk_id_login_password, sps_fk_id_company) " +
-                    "SELECT (SELECT COALESCE(MAX(x.id_sia_parte_sistema), 0) FROM lanlenor_parte_sistema x) " +
+                    "SELECT (SELECT COALESCE(MAX(x.id_lanlenor_parte_sistema), 0) FROM lanlenor_parte_sistema x) " +
                     " + ROW_NUMBER() OVER (ORDER BY m.sps_sequencia), m.sps_sequencia, m.sps_nome, m.sps_comentario, m.sps_ativo, m.sps_excluir, @idLoginPassword, @idEmpresa " +
                     "FROM lanlenor_parte_sistema m " +
                     "WHERE m.sps_fk_id_company = @empresaModelo AND CAST(m.sps_ativo AS INTEGER) = 1 AND m.sps_excluir = 0 " +
@@ -1137,7 +1137,7 @@ namespace LANLENOR
             List<GetSetGlobal> parteLista = new List<GetSetGlobal>();
             try
             {
-                string sqlPartes = "SELECT lanlenor_parte_sistema.id_sia_parte_sistema, lanlenor_parte_sistema.sps_nome " +
+                string sqlPartes = "SELECT lanlenor_parte_sistema.id_lanlenor_parte_sistema, lanlenor_parte_sistema.sps_nome " +
                     "FROM lanlenor_parte_sistema " +
                     "WHERE lanlenor_parte_sistema.sps_fk_id_company = @idEmpresa " +
                     " AND CAST(lanlenor_parte_sistema.sps_ativo AS INTEGER) = 1 " +

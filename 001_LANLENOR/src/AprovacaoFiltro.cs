@@ -68,6 +68,7 @@ namespace LANLENOR
         System.Collections.Generic.IList<AprovacaoAnexoObservacao> ListarAnexosParaCompensar(int idUsuario, int idEmpresa);
         System.Collections.Generic.IList<AprovacaoAnexoObservacao> CompensarAnexosAbandonados(int idAdministrador, int idEmpresa);
         AprovacaoResultado MarcarRemocaoRemotoConcluida(int idAnexo, int idUsuario);
+        bool EhAdministradorDaCentral(int idUsuario, int idEmpresa);
     }
 
     /// <summary>

@@ -1,8 +1,5 @@
-using FontAwesome.Sharp;
 using Newtonsoft.Json;
 using LANLENOR.Class;
-using SIA.Services;
-using SIA.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,3 @@
-using Google.Apis.Drive.v3;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -9,7 +8,6 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using LANLENOR.Class;
 using System.Windows.Forms;
-using static LANLENOR.ServicoAprovacao;
 
 namespace LANLENOR
 {
@@ -99,6 +97,177 @@ namespace LANLENOR
             ConfigurarEventos();
             CarregarFiltros();
             CarregarAprovacoes();
+        }
+
+        /// <summary>
+        /// Hooks the virtual grid, the selection, the search timer, the filters and the tabs to
+        /// their handlers. Runs once, from the Load handler.
+        /// </summary>
+        private void ConfigurarEventos()
+        {
+            ConfigurarMenuContextoGrid();
+            ConfigurarAnexos();
+            ConfigurarFiltroSituacao();
+            ConfigurarFiltroGrupoPorFormulario();
+            ConfigurarGridsDeDetalhe();
+            dgvAprovacoes.CellValueNeeded += (s, e) => CellValueNeededFluxo(e);
+            dgvAprovacoes.Scroll += (s, e) => ScrollFluxo();
+            dgvAprovacoes.SelectionChanged += dgvAprovacoes_SelectionChanged;
+            // Typing restarts the timer, so the list reloads once the user stops typing.
+            txt_buscar.TextChanged += (s, e) => { timerBuscaAprovacao.Stop(); timerBuscaAprovacao.Start(); };
+            timerBuscaAprovacao.Tick += timerBuscaAprovacao_Tick;
+            chkFiltroPeriodo.CheckedChanged += FiltroAlterado;
+            dtpPeriodoInicio.ValueChanged += FiltroAlterado;
+            dtpPeriodoFim.ValueChanged += FiltroAlterado;
+            chkTodosLosProcesos.CheckedChanged += FiltroAlterado;
+            tabControlAprovacao.SelectedIndexChanged += tabControlAprovacao_SelectedIndexChanged;
+        }
+
+        /// <summary>
+        /// "All processes" is offered only to an administrator of the company; the service checks
+        /// the right again on every query.
+        /// </summary>
+        private void CarregarFiltros()
+        {
+            chkTodosLosProcesos.Visible = ServicoFluxo != null && ServicoFluxo.EhAdministradorDaCentral(
+                gv.GlobalVariables.idUsuarioLogado, gv.GlobalVariables.id_empresaUsuarioLogado);
+        }
+
+        private void CarregarAprovacoes()
+        {
+            CarregarFluxoReal();
+        }
+
+        /// <summary>
+        /// Reloads the list for the new filter, except while the filters are being set in code.
+        /// </summary>
+        private void FiltroAlterado(object sender, EventArgs e)
+        {
+            if (mCarregando)
+                return;
+            CarregarAprovacoes();
+        }
+
+        private void timerBuscaAprovacao_Tick(object sender, EventArgs e)
+        {
+            timerBuscaAprovacao.Stop();
+            FiltroAlterado(sender, e);
+        }
+
+        private void dgvAprovacoes_SelectionChanged(object sender, EventArgs e)
+        {
+            // Selections made in code load the detail themselves; closing the form clears the
+            // selection too, after the detail grids are gone.
+            if (_carregandoFluxo || Disposing || IsDisposed)
+                return;
+            CarregarDetalheFluxo();
+        }
+
+        /// <summary>
+        /// Every tab lists the same grid with another profile: the grid and its revision
+        /// description move to the selected tab, then the list reloads.
+        /// </summary>
+        private void tabControlAprovacao_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            TabPage aba = tabControlAprovacao.SelectedTab;
+            Control origem = dgvAprovacoes.Parent;
+            if (aba != null && origem != aba)
+            {
+                while (origem.Controls.Count > 0)
+                    aba.Controls.Add(origem.Controls[0]);
+            }
+            CarregarAprovacoes();
+        }
+
+        private void tsbSair_Click(object sender, EventArgs e)
+        {
+            this.Close();
+        }
+
+        private void tsbAtualizar_Click(object sender, EventArgs e)
+        {
+            CarregarAprovacoes();
+        }
+
+        /// <summary>
+        /// Clears text, period, "all processes", group and status filters, then reloads once.
+        /// </summary>
+        private void tsbLimpar_Click(object sender, EventArgs e)
+        {
+            mCarregando = true;
+            try
+            {
+                txt_buscar.Text = string.Empty;
+                chkFiltroPeriodo.Checked = false;
+                chkTodosLosProcesos.Checked = false;
+                LimparFiltroGrupo(false);
+                LimpezaDaSituacaoAcionada(sender, e);
+            }
+            finally
+            {
+                mCarregando = false;
+            }
+            timerBuscaAprovacao.Stop();
+            CarregarAprovacoes();
+        }
+
+        private void btnAprobar_Click(object sender, EventArgs e)
+        {
+            AprovarNoFluxoReal();
+        }
+
+        private void btnRechazar_Click(object sender, EventArgs e)
+        {
+            ObservarNoFluxoReal();
+        }
+
+        /// <summary>
+        /// A file with a list shows the list's files in the attachments grid; otherwise the
+        /// revision file itself is downloaded.
+        /// </summary>
+        private void btnVerArchivo_Click(object sender, EventArgs e)
+        {
+            if (!TentarExibirArquivosDaListaNosAdjuntos())
+                BaixarRevisaoSelecionada();
+        }
+
+        private void IniciarProgresso()
+        {
+            toolStripProgressBar.Minimum = 0;
+            toolStripProgressBar.Maximum = 100;
+            AtualizarProgresso(0);
+        }
+
+        /// <summary>
+        /// The percentage is clamped to 0..100, because ToolStripProgressBar.Value throws outside
+        /// Minimum..Maximum.
+        /// </summary>
+        private void AtualizarProgresso(int percentual)
+        {
+            percentual = Math.Max(0, Math.Min(100, percentual));
+            toolStripProgressBar.Value = percentual;
+            toolStripLabel.Text = percentual + "%";
+            toolStrip1.Refresh();
+        }
+
+        private void FinalizarProgresso()
+        {
+            AtualizarProgresso(100);
+        }
+
+        /// <summary>
+        /// The cycle number goes just before the revision, as in the attachments grid.
+        /// </summary>
+        private void AplicarOrdemColunaCicloGrid()
+        {
+            try
+            {
+                colCiclo.DisplayIndex = colVersion.DisplayIndex;
+            }
+            catch (Exception ex)
+            {
+                ErroHelper.Registrar(ex, "frmAprovacao.AplicarOrdemColunaCicloGrid");
+            }
         }
 
         private void ConfigurarGrid()

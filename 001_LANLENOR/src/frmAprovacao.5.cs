@@ -3,14 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using LANLENOR.Class;
-using SIA.UI.Presentation;
-using SIA.UI.Presentation.Helpers;
-using SIA.UI.Presentation.Models;
-using SIA.UI.Presentation.Services;
-using SIA.UI.Presentation.Views;
 using static LANLENOR.Class.LanguageManager;
-using Google.Apis.Drive.v3;
-using Google.Apis.Auth.OAuth2.Requests;
 using MySql.Data.MySqlClient;
 
 namespace LANLENOR {

@@ -596,7 +596,7 @@ namespace LANLENOR
                 _reconciliacaoPendenteGeracao = geracao;
                 return;
             }
-            _ = ExecutarReconciliacaoAnexosAsync(geracao);
+            ExecutarReconciliacaoAnexosAsync(geracao);
         }
     }
 }

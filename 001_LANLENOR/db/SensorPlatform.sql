@@ -241,3 +241,41 @@ CREATE TABLE setup_banco_dados (
 -- == P7 ==
 
 -- == P8 ==
+-- Probe charts, alert profiles, thickness cuts, CAD link.
+
+-- Alert profiles (classTblPerfilAlerta): flags read with GetInt32; pa_timestamp is read as UTC
+-- (HoraLocal). A title is unique per company among the profiles not deleted: Adicionar, Alterar
+-- and Recuperar turn a clash on uq_perfil_alerta_titulo into ExcecaoTituloDePerfil.
+CREATE TABLE perfil_alerta (
+    id_perfil_alerta serial PRIMARY KEY,
+    pa_titulo varchar,
+    pa_ativar integer DEFAULT 1,
+    pa_excluir integer DEFAULT 0,
+    pa_timestamp timestamp DEFAULT (now() AT TIME ZONE 'utc'),
+    pa_id_usuario integer,
+    pa_fk_id_company integer
+);
+
+CREATE UNIQUE INDEX uq_perfil_alerta_titulo ON perfil_alerta (pa_fk_id_company, pa_titulo) WHERE pa_excluir = 0;
+
+-- The levels go with their profile (a permanent delete removes only perfil_alerta).
+CREATE TABLE perfil_alerta_nivel (
+    id_perfil_alerta_nivel serial PRIMARY KEY,
+    pan_fk_id_perfil_alerta integer NOT NULL REFERENCES perfil_alerta (id_perfil_alerta) ON DELETE CASCADE,
+    pan_ordem smallint,
+    pan_nome varchar,
+    pan_inicio_percentual numeric(5,2),
+    pan_cor varchar(7),
+    pan_fk_id_company integer
+);
+
+-- registro_dispositivo is the registration screen's table (P6); the columns this part reads are
+-- added to it here, and it is made here when that section has not made it yet. A profile in use
+-- can't be deleted (ExcluirPermanente, SqlState 23503).
+CREATE TABLE IF NOT EXISTS registro_dispositivo (
+    id_registro_dispositivo serial PRIMARY KEY
+);
+ALTER TABLE registro_dispositivo
+    ADD COLUMN IF NOT EXISTS rd_id_empresa integer,
+    ADD COLUMN IF NOT EXISTS rd_excluir boolean DEFAULT false,
+    ADD COLUMN IF NOT EXISTS rd_id_perfil_alerta integer REFERENCES perfil_alerta (id_perfil_alerta);

@@ -39,6 +39,17 @@ namespace LANLENOR
         public ExcecaoTituloDePerfil(string titulo, Exception interna) : base(titulo, interna) { }
     }
 
+    /// <summary>A fonte dos perfis que a tela frmPerfilAlerta usa (classTblPerfilAlerta.Criar).</summary>
+    internal interface IFontePerfilAlerta
+    {
+        List<PerfilAlertaGravado> Pagina(string depoisDoTitulo, int depoisDoId, int tamanho);
+        int Adicionar(string titulo, IList<NivelAlerta4X> niveis);
+        bool Alterar(int id, string titulo, IList<NivelAlerta4X> niveis);
+        bool Excluir(int id);
+        bool Recuperar(int id);
+        int ExcluirPermanente(int id);
+    }
+
     /// <summary>
     /// Acesso as tabelas perfil_alerta e perfil_alerta_nivel. Toda consulta vai
     /// parametrizada e filtrada pela empresa do usuario logado.

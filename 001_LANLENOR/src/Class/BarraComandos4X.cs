@@ -31,7 +31,7 @@ namespace LANLENOR.Class
         public BarraComandos4X(
             ToolStrip barra,
             Estilo4X estilo,
-            ToolStripItem destaque)
+            ToolStripItem destaque = null)
         {
             mBarra = barra;
             mEstilo = estilo;
@@ -49,7 +49,7 @@ namespace LANLENOR.Class
             barra.Height = estilo.E(ALTURA);
         }
 
-        public void Botao(ToolStripItem item, string icone, System.Drawing.Color? corUnica)
+        public void Botao(ToolStripItem item, string icone, System.Drawing.Color? corUnica = null)
         {
             item.DisplayStyle = ToolStripItemDisplayStyle.Image;
             item.Image = mEstilo.Icone(icone, 20, corUnica, Tema4X.Fundo);

@@ -1,6 +1,4 @@
 using System.Drawing;
-using ScottPlot;
-using ScottPlot.WinForms;
 
 namespace LANLENOR.Class
 {

@@ -235,6 +235,21 @@ CREATE TABLE setup_banco_dados (
 -- == P4 ==
 
 -- == P5 ==
+-- Purchase orders, their products, budgets, schedule tasks and schedule versions (Gantt).
+
+-- Schedule tasks (classTblTarefaCronogramaCad). Rows with tcr_fk_id_empresa <= 0 are public to
+-- every company. tcr_ordem_exibicao is 0 when no sequence was typed.
+CREATE TABLE tarefa_cronograma (
+    id_tarefa_cronograma serial PRIMARY KEY,
+    tcr_nome text,
+    tcr_etapa text,
+    tcr_ordem_exibicao integer NOT NULL DEFAULT 0,
+    tcr_comentario text,
+    tcr_ativo integer NOT NULL DEFAULT 1,
+    tcr_excluir integer NOT NULL DEFAULT 0,
+    tcr_fk_id_empresa integer,
+    tcr_fk_id_login_password integer
+);
 
 -- == P6 ==
 

@@ -418,6 +418,21 @@ CREATE TRIGGER tg_aaia_empresa BEFORE INSERT ON arquivo_aprovacao_interacao_anex
     FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
 
 -- == P5 ==
+-- Purchase orders, their products, budgets, schedule tasks and schedule versions (Gantt).
+
+-- Schedule tasks (classTblTarefaCronogramaCad). Rows with tcr_fk_id_empresa <= 0 are public to
+-- every company. tcr_ordem_exibicao is 0 when no sequence was typed.
+CREATE TABLE tarefa_cronograma (
+    id_tarefa_cronograma serial PRIMARY KEY,
+    tcr_nome text,
+    tcr_etapa text,
+    tcr_ordem_exibicao integer NOT NULL DEFAULT 0,
+    tcr_comentario text,
+    tcr_ativo integer NOT NULL DEFAULT 1,
+    tcr_excluir integer NOT NULL DEFAULT 0,
+    tcr_fk_id_empresa integer,
+    tcr_fk_id_login_password integer
+);
 
 -- == P6 ==
 -- Device registration, device and probe catalog, device setups.

@@ -804,7 +804,7 @@ namespace LANLENOR.Class
 
 				for (int i = 0; filtros != null && i < filtros.Count; i++)
 				{
-					comando.Parameters.Add(new NpgsqlParameter($"@valor{i}", NpgsqlTypes.NpgsqlDbType.Text)
+					comando.Parameters.Add(new NpgsqlParameter($"@valor{i}", NpgsqlTypes.NpgsqlDbType.Unknown)
 					{
 						Value = filtros[i].Item3
 					});
@@ -850,7 +850,7 @@ namespace LANLENOR.Class
 
 				for (int i = 1; i < filtros.Count; i++) // Começa a partir do segundo filtro
 				{
-					comando.Parameters.Add(new NpgsqlParameter($"@valor{i}", NpgsqlTypes.NpgsqlDbType.Text) // Confirma o tipo correto da coluna
+					comando.Parameters.Add(new NpgsqlParameter($"@valor{i}", NpgsqlTypes.NpgsqlDbType.Unknown) // o servidor infere o tipo da coluna
 					{
 						Value = filtros[i].Item3
 					});

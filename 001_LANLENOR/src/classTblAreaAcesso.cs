@@ -478,7 +478,7 @@ namespace LANLENOR
                 "SELECT DISTINCT rpp_id_posto_acesso, rpp_r_posto_acesso FROM role_permissao_posto WHERE rpp_id_company = @idEmpresaLogada";
 
             // Conectar-se ao banco de dados e executar a query
-            using (NpgsqlConnection connection = mConexion.getConexionPostgreSQL())
+            NpgsqlConnection connection = mConexion.getConexionPostgreSQL();
             {
                 using (NpgsqlCommand command = new NpgsqlCommand(query, connection))
                 {

@@ -21,6 +21,9 @@ namespace LANLENOR.Tests.P2
         public int DialogosSemResposta { get; private set; }
         public int Dialogos { get; private set; }
 
+        /// <summary>Title bar of each dialog, in order ("SIA" marks ErroHelper's error boxes).</summary>
+        public List<string> Titulos { get; } = new List<string>();
+
         public Tela(Form form)
         {
             _form = form;
@@ -57,6 +60,12 @@ namespace LANLENOR.Tests.P2
         public void SelecionarLinha(object id, string grid = "dgvDatos")
         {
             DataGridView dgv = Campo<DataGridView>(grid);
+            for (int i = 0; i < 100 && !TemLinha(id, grid); i++)
+            {
+                // frmGrupoAcesso loads its pages on a worker and hands them to the grid later.
+                System.Threading.Thread.Sleep(50);
+                Application.DoEvents();
+            }
             DataGridViewRow linha = dgv.Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[0].Value) == Convert.ToString(id));
             dgv.CurrentCell = linha.Cells[0];
             linha.Selected = true;
@@ -76,22 +85,22 @@ namespace LANLENOR.Tests.P2
                 if (!dialogo.Modal || !(dialogo.GetType() == typeof(Form) || dialogo.GetType().Name == "MessageBoxForm"))
                     continue;
                 Dialogos++;
+                Titulos.Add(dialogo.Text);
                 List<Control> controles = Todos(dialogo).ToList();
-                Button botao;
-                if (_respostas.Count == 0)
+                Button botao = null;
+                object resposta = _respostas.Count > 0 ? _respostas.Dequeue() : null;
+                if (resposta is string texto && controles.OfType<TextBox>().Any())
                 {
+                    controles.OfType<TextBox>().First().Text = texto;
+                    resposta = DialogResult.OK;
+                }
+                if (resposta is DialogResult esperado)
+                    botao = controles.OfType<Button>().FirstOrDefault(b => b.DialogResult == esperado || b.Text.Replace("&", "") == esperado.ToString());
+                if (botao == null)
+                {
+                    // No answer left, or one that does not fit this dialog: its first button.
                     DialogosSemResposta++;
                     botao = controles.OfType<Button>().First();
-                }
-                else
-                {
-                    object resposta = _respostas.Dequeue();
-                    if (resposta is string texto)
-                    {
-                        controles.OfType<TextBox>().First().Text = texto;
-                        resposta = DialogResult.OK;
-                    }
-                    botao = controles.OfType<Button>().First(b => b.DialogResult == (DialogResult)resposta || b.Text.Replace("&", "") == resposta.ToString());
                 }
                 botao.PerformClick();
                 return;

@@ -1,0 +1,101 @@
+using System;
+using System.Windows.Forms;
+using LANLENOR.Tests.Infra;
+using Xunit;
+
+namespace LANLENOR.Tests.P2
+{
+    /// <summary>Access areas, access groups and stations, each opened as the Sistema menu opens it.</summary>
+    public class CadastrosAcessoTests : IClassFixture<SessaoTeste>
+    {
+        private readonly SessaoTeste _sessao;
+
+        public CadastrosAcessoTests(SessaoTeste sessao)
+        {
+            _sessao = sessao;
+        }
+
+        private static int Id(string tabela, string prefixo, string nome, int empresa)
+            => Convert.ToInt32(Tela.Valor($"SELECT COALESCE(MAX(id_{tabela}), 0) FROM {tabela} WHERE {prefixo}_nome = @n AND {prefixo}_fk_id_company = @e", ("n", nome), ("e", empresa)));
+
+        /// <summary>
+        /// Add two, soft-delete the first, rename the second (to the first's name where the screen allows
+        /// it), recover the first (then under a new name typed in the input box), delete it permanently.
+        /// </summary>
+        private void CicloCompleto(Form form, string tabela, string prefixo, bool conflito = true)
+        {
+            string marca = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            string a = "A " + marca, b = "B " + marca, c = "C " + marca;
+            using (Tela tela = new Tela(form).Mostrar())
+            {
+                tela.Escrever("txt_Descricao", a);
+                tela.Clicar("tsbAdicinar", DialogResult.Yes);
+                tela.Escrever("txt_Descricao", b);
+                tela.Clicar("tsbAdicinar", DialogResult.Yes);
+                int idA = Id(tabela, prefixo, a, _sessao.IdEmpresa), idB = Id(tabela, prefixo, b, _sessao.IdEmpresa);
+                Assert.True(idA > 0 && idB > 0);
+
+                tela.SelecionarLinha(idA);
+                tela.Clicar("tsbExcluir", DialogResult.Yes);
+                Assert.Equal(1, Tela.Valor($"SELECT {prefixo}_excluir FROM {tabela} WHERE id_{tabela} = @id", ("id", idA)));
+
+                tela.SelecionarLinha(idB);
+                string nomeB = conflito ? a : b + " 2";
+                tela.Escrever("txt_Descricao", nomeB);
+                tela.Clicar("tsbAlterar", DialogResult.Yes);
+                Assert.Equal(nomeB, Tela.Valor($"SELECT {prefixo}_nome FROM {tabela} WHERE id_{tabela} = @id", ("id", idB)));
+
+                tela.SelecionarLinha(idA);
+                tela.Clicar("tsbRecuperarExcluido", conflito ? new object[] { DialogResult.Yes, c } : new object[] { DialogResult.Yes });
+                Assert.Equal(conflito ? c : a, Tela.Valor($"SELECT {prefixo}_nome FROM {tabela} WHERE id_{tabela} = @id AND {prefixo}_excluir = 0", ("id", idA)));
+
+                tela.SelecionarLinha(idA);
+                tela.Clicar("tsbExcluirPerm", DialogResult.Yes);
+                Assert.Equal(0L, Tela.Valor($"SELECT COUNT(*) FROM {tabela} WHERE id_{tabela} = @id", ("id", idA)));
+            }
+        }
+
+        [Fact]
+        public void AreaDeAcessoCompletaCicloECriaAsPermissoesPorPosto()
+        {
+            _sessao.Aplicar();
+            string marca = "N " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            using (Tela tela = new Tela(new frmAreaAcesso { ExecuteCellDoubleClick = false }).Mostrar())
+            {
+                tela.Escrever("txt_Descricao", marca);
+                tela.Clicar("tsbAdicinar", DialogResult.Yes);
+            }
+            int id = Id("area_acesso", "aa", marca, _sessao.IdEmpresa);
+            Assert.Equal(1L, Tela.Valor("SELECT COUNT(*) FROM role_permissao_posto WHERE rpp_id_area_acesso = @a AND rpp_id_posto_acesso = @p", ("a", id), ("p", _sessao.IdPostoAcesso)));
+            // The area screen refuses a name that any area, even a deleted one, holds: no conflict to recover from.
+            CicloCompleto(new frmAreaAcesso { ExecuteCellDoubleClick = false }, "area_acesso", "aa", false);
+        }
+
+        [Fact]
+        public void GrupoDeAcessoCompletaCiclo()
+        {
+            _sessao.Aplicar();
+            CicloCompleto(new frmGrupoAcesso { ExecuteCellDoubleClick = false }, "grupo_acesso", "ga");
+        }
+
+        [Fact]
+        public void PostoDeAcessoCompletaCiclo()
+        {
+            _sessao.Aplicar();
+            CicloCompleto(new frmPostoAcesso { ExecuteCellDoubleClick = false }, "posto_acesso", "pa");
+        }
+
+        [Fact]
+        public void ExclusaoDefinitivaDePostoEmUsoEBloqueada()
+        {
+            _sessao.Aplicar();
+            using (Tela tela = new Tela(new frmPostoAcesso { ExecuteCellDoubleClick = false }).Mostrar())
+            {
+                tela.SelecionarLinha(_sessao.IdPostoAcesso);
+                tela.Clicar("tsbExcluirPerm", DialogResult.OK);
+                Assert.Equal(1, tela.Dialogos);
+            }
+            Assert.Equal(1L, Tela.Valor("SELECT COUNT(*) FROM posto_acesso WHERE id_posto_acesso = @id", ("id", _sessao.IdPostoAcesso)));
+        }
+    }
+}

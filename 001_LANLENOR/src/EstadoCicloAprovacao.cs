@@ -19,7 +19,10 @@ namespace LANLENOR
         Recusado,
         SemResposta,
         NaFila,
-        SoEscrita
+        SoEscrita,
+        Erro,
+        Pendente,
+        Inalterado
     }
 
     public enum EstadoCicloAprovacao
@@ -64,5 +67,39 @@ namespace LANLENOR
         ContextoExpirado,
         CicloSucessorExistente,
         FalhaTecnica
+    }
+
+    public enum PerfilConsultaAprovacao
+    {
+        PendentesParaMim,
+        AprovadasPorMim,
+        ObservadasPorMim,
+        MinhasSolicitacoes
+    }
+
+    public enum TipoInteracaoAprovacao
+    {
+        NovaRevisao,
+        ArmazenamentoConfirmado,
+        EnvioRevisao,
+        Aprovacao,
+        Observacao,
+        InicioCorrecao,
+        Resposta,
+        Cancelamento,
+        Substituicao,
+        Liberacao,
+        RemocaoGrupo,
+        AdicaoGrupo,
+        ReadicaoGrupo
+    }
+
+    internal enum ResultadoDestinoLocal
+    {
+        Ok,
+        NomeInvalido,
+        DiretorioInexistente,
+        ForaDaPastaAutorizada,
+        ErroDeCaminho
     }
 }

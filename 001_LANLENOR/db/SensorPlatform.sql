@@ -419,6 +419,209 @@ CREATE TABLE tarefa_cronograma (
     tcr_fk_id_login_password integer
 );
 
+-- Purchase orders (frmOrdemCompra, classTblOrdemCompra). The dates are written and read as timestamps.
+CREATE TABLE ordem_compra (
+    id_ordem_compra serial PRIMARY KEY,
+    oc_codigo text,
+    oc_status_percent real,
+    oc_local_entrega text,
+    oc_data_ordem_compra timestamp,
+    oc_data_recebimento timestamp,
+    oc_data_divulgacao_interna timestamp,
+    oc_data_entrega_cliente timestamp,
+    oc_data_entrega_proveedor timestamp,
+    oc_status_ordem_compra text,
+    oc_comentario text,
+    oc_id_arquivo integer,
+    oc_id_cliente integer,
+    oc_id_login_password integer,
+    oc_ativo integer NOT NULL DEFAULT 1,
+    oc_excluir integer NOT NULL DEFAULT 0,
+    oc_fk_id_empresa integer,
+    oc_timestamp timestamp DEFAULT now()
+);
+
+-- Products of a purchase order (frmProdutoOrdemCompra). The "exluir" spelling is the code's.
+CREATE TABLE produto_ordem_compra (
+    id_produto_ordem_compra serial PRIMARY KEY,
+    poc_fk_id_ordem_compra integer,
+    poc_fk_id_codigo_produto integer,
+    poc_fk_id_material_produto_fabricante integer,
+    poc_fk_id_fornecedor integer,
+    poc_quantidade_produto integer,
+    poc_comentario text,
+    poc_id_arquivo_geral integer,
+    poc_id_arquivo_individual integer,
+    poc_ativar_produto integer NOT NULL DEFAULT 1,
+    poc_exluir_produto integer NOT NULL DEFAULT 0,
+    poc_fk_id_login_password integer,
+    poc_fk_id_company integer,
+    poc_timestamp timestamp DEFAULT now()
+);
+
+-- Quotation diary: only checked for links to orders and their products.
+CREATE TABLE cotizacao_diario (
+    id_cotizacao_diario serial PRIMARY KEY,
+    cdi_fk_id_ordem_compra integer,
+    cdi_fk_id_produto_ordem_compra integer,
+    cdi_fk_id_empresa integer
+);
+
+-- Schedules of a product of an order and their saved versions (ServicosHospedeiroGantt).
+-- Times are ticks (100 ns) from the project start.
+CREATE TABLE cronograma (
+    id_cronograma serial PRIMARY KEY,
+    crg_fk_id_empresa integer,
+    crg_fk_id_ordem_compra integer,
+    crg_fk_id_produto_ordem_compra integer,
+    crg_excluir integer NOT NULL DEFAULT 0
+);
+
+CREATE TABLE cronograma_versao (
+    id_cronograma_versao serial PRIMARY KEY,
+    crv_fk_id_cronograma integer NOT NULL,
+    crv_numero_versao integer NOT NULL,
+    crv_fk_id_versao_anterior integer,
+    crv_comentario text,
+    crv_fk_id_login_password integer,
+    crv_data_inicio_projeto timestamp NOT NULL,
+    crv_agora_ticks bigint NOT NULL DEFAULT 0,
+    crv_oc_numero text,
+    crv_oc_cliente_nome text,
+    crv_oc_data_recebimento timestamp,
+    crv_fk_id_codigo_produto integer,
+    crv_produto_codigo text,
+    crv_produto_nome text,
+    crv_produto_quantidade integer,
+    crv_produto_material text,
+    crv_janela_esquerda integer,
+    crv_janela_topo integer,
+    crv_janela_largura integer,
+    crv_janela_altura integer,
+    crv_janela_estado integer,
+    crv_distancia_divisor integer,
+    crv_aba_selecionada integer,
+    crv_versao_layout_abas integer,
+    crv_resolucao_tempo integer,
+    crv_zoom double precision,
+    crv_largura_menor integer,
+    crv_largura_maior integer,
+    crv_mostrar_relacoes integer,
+    crv_mostrar_folga integer,
+    crv_mostrar_instrucoes integer,
+    crv_cor_tarefa_rotulo integer,
+    crv_cor_tarefa_borda integer,
+    crv_cor_tarefa_fundo integer,
+    crv_cor_tarefa_progresso integer,
+    crv_cor_tarefa_folga integer,
+    crv_cor_critica_rotulo integer,
+    crv_cor_critica_borda integer,
+    crv_cor_critica_fundo integer,
+    crv_cor_critica_progresso integer,
+    crv_cor_critica_folga integer,
+    crv_cor_cabecalho_texto integer,
+    crv_cor_cabecalho_borda integer,
+    crv_cor_cabecalho_claro integer,
+    crv_cor_cabecalho_escuro integer,
+    crv_snapshot_binario bytea,
+    crv_snapshot_hash text,
+    crv_snapshot_tamanho integer,
+    crv_snapshot_formato text,
+    crv_ativo integer NOT NULL DEFAULT 1,
+    crv_publicado integer NOT NULL DEFAULT 0,
+    crv_data_publicacao timestamp,
+    crv_excluir integer NOT NULL DEFAULT 0,
+    crv_timestamp timestamp NOT NULL DEFAULT now(),
+    crv_fk_id_company integer
+);
+
+CREATE TABLE cronograma_versao_tarefa (
+    id_cronograma_versao_tarefa serial PRIMARY KEY,
+    cvt_fk_id_cronograma_versao integer NOT NULL,
+    cvt_indice_local integer NOT NULL,
+    cvt_nome text,
+    cvt_fk_id_tarefa_cronograma integer,
+    cvt_inicio_ticks bigint NOT NULL,
+    cvt_fim_ticks bigint NOT NULL,
+    cvt_duracao_ticks bigint NOT NULL,
+    cvt_duracao_trabalho_ticks bigint,
+    cvt_percentual_concluido double precision,
+    cvt_colapsada integer,
+    cvt_trabalha_sabado integer,
+    cvt_trabalha_domingo integer,
+    cvt_inicio_real_ticks bigint,
+    cvt_fim_real_ticks bigint,
+    cvt_entrega integer,
+    cvt_indice_grupo integer,
+    cvt_indice_split integer,
+    cvt_ordem_parte integer,
+    cvt_fk_id_company integer
+);
+
+CREATE TABLE cronograma_versao_precedente (
+    id_cronograma_versao_precedente serial PRIMARY KEY,
+    cvp_fk_id_cronograma_versao integer NOT NULL,
+    cvp_indice_precedente integer NOT NULL,
+    cvp_indice_dependente integer NOT NULL,
+    cvp_paralelo numeric,
+    cvp_fk_id_company integer
+);
+
+CREATE TABLE cronograma_versao_recurso (
+    id_cronograma_versao_recurso serial PRIMARY KEY,
+    cvr_fk_id_cronograma_versao integer NOT NULL,
+    cvr_indice_tarefa integer NOT NULL,
+    cvr_ordem integer NOT NULL,
+    cvr_fk_id_login_password integer,
+    cvr_nome text,
+    cvr_fk_id_company integer
+);
+
+CREATE TABLE cronograma_versao_coluna (
+    id_cronograma_versao_coluna serial PRIMARY KEY,
+    cvc_fk_id_cronograma_versao integer NOT NULL,
+    cvc_nome text,
+    cvc_largura integer,
+    cvc_ordem_exibicao integer,
+    cvc_fk_id_company integer
+);
+
+-- The version INSERTs do not write the company column that every reader filters on: a version
+-- takes the company of its schedule, and its rows take the company of their version.
+CREATE FUNCTION f_cronograma_versao_empresa() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.crv_fk_id_company IS NULL THEN
+        SELECT crg_fk_id_empresa INTO NEW.crv_fk_id_company FROM cronograma WHERE id_cronograma = NEW.crv_fk_id_cronograma;
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_cronograma_versao_empresa BEFORE INSERT ON cronograma_versao
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_empresa();
+
+-- Arguments: the row's version column and its company column.
+CREATE FUNCTION f_cronograma_versao_filha_empresa() RETURNS trigger
+LANGUAGE plpgsql AS $$
+DECLARE
+    empresa integer;
+BEGIN
+    SELECT crv_fk_id_company INTO empresa FROM cronograma_versao
+     WHERE id_cronograma_versao = (to_jsonb(NEW) ->> TG_ARGV[0])::integer;
+    RETURN jsonb_populate_record(NEW, jsonb_build_object(TG_ARGV[1], empresa));
+END
+$$;
+
+CREATE TRIGGER tg_cronograma_versao_tarefa_empresa BEFORE INSERT ON cronograma_versao_tarefa
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_filha_empresa('cvt_fk_id_cronograma_versao', 'cvt_fk_id_company');
+CREATE TRIGGER tg_cronograma_versao_precedente_empresa BEFORE INSERT ON cronograma_versao_precedente
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_filha_empresa('cvp_fk_id_cronograma_versao', 'cvp_fk_id_company');
+CREATE TRIGGER tg_cronograma_versao_recurso_empresa BEFORE INSERT ON cronograma_versao_recurso
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_filha_empresa('cvr_fk_id_cronograma_versao', 'cvr_fk_id_company');
+CREATE TRIGGER tg_cronograma_versao_coluna_empresa BEFORE INSERT ON cronograma_versao_coluna
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_filha_empresa('cvc_fk_id_cronograma_versao', 'cvc_fk_id_company');
+
 -- == P6 ==
 -- Device registration, device and probe catalog, device setups.
 

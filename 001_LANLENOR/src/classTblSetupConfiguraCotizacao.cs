@@ -74,7 +74,7 @@ namespace LANLENOR
                 new NpgsqlParameter("@cli_nome", elementList.cli_nome),
                 new NpgsqlParameter("@cli_unidade", elementList.cli_unidade),
                 new NpgsqlParameter("@cli_ativo", 1),
-                new NpgsqlParameter("@cli_excluir", 0),
+                new NpgsqlParameter("@cli_excluir", (object)0),
                 new NpgsqlParameter("@cli_fk_empresa", GlobalVariables.id_empresaUsuarioLogado),
                 new NpgsqlParameter("@cli_fk_id_login_password", GlobalVariables.idUsuarioLogado)
             }

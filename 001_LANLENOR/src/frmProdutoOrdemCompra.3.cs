@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using static LANLENOR.frmEtapaProcesso;
 using System.Security.Cryptography;
 using LANLENOR.Class;
-using SIA.Forms.controls;
 using LANLENOR.GetSetManagement;
 
 namespace LANLENOR

@@ -378,9 +378,7 @@ namespace LANLENOR
             this.txtComentario.SelectionStart = this.txtComentario.Text.Length;
         }
 
-        public delegate void ClientSelectedEventHandler(List<LANLENOR.GetSetManagement.GetSetGlobal> elementList);
         public event ClientSelectedEventHandler ClientSelected;
-        public delegate void ProdutoOrdemCompraSelecionadoEventHandler(object sender, ProdutoOrdemCompraSelecionadoEventArgs e);
         public event ProdutoOrdemCompraSelecionadoEventHandler ProdutoOrdemCompraSelecionado;
         public double ChildFormOpacity { get; set; }
         public bool PanelEditVisible { get; set; }

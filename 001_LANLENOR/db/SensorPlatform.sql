@@ -230,13 +230,350 @@ CREATE TABLE setup_banco_dados (
     sbd_fk_id_company integer
 );
 
+-- Functional groups and their member users (classTblGrupoFuncional); the level is per member.
+CREATE TABLE grupo_funcional (
+    id_grupo_funcional serial PRIMARY KEY,
+    gf_nome_grupo_funcional text,
+    gf_objetivo text,
+    gf_ativar integer,
+    gf_excluir integer,
+    gf_id_usuario integer,
+    gf_fk_id_company integer
+);
+
+CREATE TABLE grupo_funcional_usuario (
+    id_grupo_funcional_usuario serial PRIMARY KEY,
+    gfu_fk_id_grupo_funcional integer,
+    gfu_fk_id_login_password integer,
+    gfu_id_usuario integer,
+    gfu_nivel integer,
+    gfu_fk_id_company integer
+);
+
+-- Password reset requests of a login; removed with the user (classTblUsuarioSimples).
+CREATE TABLE login_password_reset_senha (
+    id_login_password_reset_senha serial PRIMARY KEY,
+    lprs_fk_id_login_password integer,
+    lprs_fk_id_company integer
+);
+
 -- == P3 ==
 
 -- == P4 ==
+-- File approval workflow (AprovacaoServicoNpgsql, classTblAprovacaoArquivo): a process per file
+-- chain, a cycle per revision, the functional groups of a cycle and their approvers, the trail of
+-- interactions and the attachments of observations. States are the texts of AprovacaoTextos.
+
+CREATE TABLE arquivo_aprovacao_processo (
+    id_arquivo_aprovacao_processo serial PRIMARY KEY,
+    aap_fk_id_company integer,
+    aap_fk_id_solicitante integer,
+    aap_solicitante_nome_snapshot text,
+    aap_solicitante_email_snapshot text,
+    aap_estado varchar(30),
+    aap_fk_id_processo_origem integer,
+    aap_data_estado timestamp,
+    aap_data_conclusao timestamp,
+    aap_data_cancelamento timestamp,
+    aap_fk_id_executor_cancelamento integer,
+    aap_justificativa_cancelamento text
+);
+
+CREATE TABLE arquivo_aprovacao_ciclo (
+    id_arquivo_aprovacao_ciclo serial PRIMARY KEY,
+    aac_fk_id_processo integer,
+    aac_fk_id_arquivo integer,
+    aac_fk_id_ciclo_anterior integer,
+    aac_fk_id_company integer,
+    aac_fk_id_criador integer,
+    aac_numero_ciclo integer,
+    aac_estado varchar(30),
+    aac_obsoleto smallint DEFAULT 0,
+    aac_revisao_snapshot text,
+    aac_nome_local_snapshot text,
+    aac_nome_remoto_snapshot text,
+    aac_hash_sha256 text,
+    aac_resposta text,
+    aac_data_criacao timestamp DEFAULT now(),
+    aac_data_armazenamento timestamp,
+    aac_data_ativacao timestamp,
+    aac_data_conclusao timestamp
+);
+
+CREATE TABLE arquivo_aprovacao_grupo (
+    id_arquivo_aprovacao_grupo serial PRIMARY KEY,
+    aag_fk_id_ciclo integer,
+    aag_fk_id_grupo_funcional integer,
+    aag_fk_id_company integer,
+    aag_grupo_nome_snapshot text,
+    aag_estado varchar(30),
+    aag_nivel_ativo integer,
+    aag_data_estado timestamp
+);
+
+CREATE TABLE arquivo_aprovacao_responsabilidade (
+    id_arquivo_aprovacao_responsabilidade serial PRIMARY KEY,
+    aar_fk_id_grupo integer,
+    aar_fk_id_usuario integer,
+    aar_fk_id_company integer,
+    aar_usuario_nome_snapshot text,
+    aar_usuario_email_snapshot text,
+    aar_nivel integer,
+    aar_estado varchar(30),
+    aar_texto_decisao text,
+    aar_data_disponibilizacao timestamp,
+    aar_data_decisao timestamp,
+    aar_fk_id_responsabilidade_substituta integer,
+    aar_fk_id_executor_substituicao integer,
+    aar_justificativa_substituicao text
+);
+
+CREATE TABLE arquivo_aprovacao_interacao (
+    id_arquivo_aprovacao_interacao serial PRIMARY KEY,
+    aai_fk_id_processo integer,
+    aai_fk_id_ciclo integer,
+    aai_fk_id_grupo integer,
+    aai_fk_id_responsabilidade integer,
+    aai_fk_id_usuario integer,
+    aai_fk_id_company integer,
+    aai_tipo varchar(30),
+    aai_texto text,
+    aai_data timestamp DEFAULT now()
+);
+
+CREATE TABLE arquivo_aprovacao_interacao_anexo (
+    id_arquivo_aprovacao_interacao_anexo serial PRIMARY KEY,
+    aaia_chave_idempotencia uuid CONSTRAINT uq_aaia_chave_idempotencia UNIQUE,
+    aaia_fk_id_ciclo integer,
+    aaia_fk_id_responsabilidade integer,
+    aaia_fk_id_interacao integer,
+    aaia_fk_id_usuario integer,
+    aaia_fk_id_company integer,
+    aaia_estado varchar(30),
+    aaia_nome_remoto text,
+    aaia_nome_original text,
+    aaia_extensao text,
+    aaia_hash_sha256 text,
+    aaia_tamanho_bytes bigint,
+    aaia_nota text,
+    aaia_ordem integer,
+    aaia_data_criacao timestamp DEFAULT now(),
+    aaia_data_armazenamento timestamp,
+    aaia_data_vinculo timestamp,
+    aaia_data_cancelamento timestamp,
+    aaia_data_remocao_remoto timestamp,
+    aaia_fk_id_executor_cancelamento integer,
+    aaia_motivo_cancelamento text
+);
+
+-- Only the process is inserted with its company; the queries filter the child rows by their own
+-- company column too, so each child takes the company of the row it belongs to.
+CREATE FUNCTION f_aprovacao_empresa_do_pai() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF TG_TABLE_NAME = 'arquivo_aprovacao_ciclo' THEN
+        NEW.aac_fk_id_company := COALESCE(NEW.aac_fk_id_company, (SELECT aap_fk_id_company
+            FROM arquivo_aprovacao_processo WHERE id_arquivo_aprovacao_processo = NEW.aac_fk_id_processo));
+    ELSIF TG_TABLE_NAME = 'arquivo_aprovacao_grupo' THEN
+        NEW.aag_fk_id_company := COALESCE(NEW.aag_fk_id_company, (SELECT aac_fk_id_company
+            FROM arquivo_aprovacao_ciclo WHERE id_arquivo_aprovacao_ciclo = NEW.aag_fk_id_ciclo));
+    ELSIF TG_TABLE_NAME = 'arquivo_aprovacao_responsabilidade' THEN
+        NEW.aar_fk_id_company := COALESCE(NEW.aar_fk_id_company, (SELECT aag_fk_id_company
+            FROM arquivo_aprovacao_grupo WHERE id_arquivo_aprovacao_grupo = NEW.aar_fk_id_grupo));
+    ELSIF TG_TABLE_NAME = 'arquivo_aprovacao_interacao' THEN
+        NEW.aai_fk_id_company := COALESCE(NEW.aai_fk_id_company, (SELECT aap_fk_id_company
+            FROM arquivo_aprovacao_processo WHERE id_arquivo_aprovacao_processo = NEW.aai_fk_id_processo));
+    ELSE
+        NEW.aaia_fk_id_company := COALESCE(NEW.aaia_fk_id_company, (SELECT aac_fk_id_company
+            FROM arquivo_aprovacao_ciclo WHERE id_arquivo_aprovacao_ciclo = NEW.aaia_fk_id_ciclo));
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_aac_empresa BEFORE INSERT ON arquivo_aprovacao_ciclo
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aag_empresa BEFORE INSERT ON arquivo_aprovacao_grupo
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aar_empresa BEFORE INSERT ON arquivo_aprovacao_responsabilidade
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aai_empresa BEFORE INSERT ON arquivo_aprovacao_interacao
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aaia_empresa BEFORE INSERT ON arquivo_aprovacao_interacao_anexo
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
 
 -- == P5 ==
 
 -- == P6 ==
+-- Device registration, device and probe catalog, device setups.
+
+-- Catalog (read-only pickers: CatalogoDados4X; models and inputs: frmCadastroNovoDispositivo.7.cs).
+CREATE TABLE tipo_dispositivo (
+    id_tipo_dispositivo serial PRIMARY KEY,
+    td_nome text,
+    td_ativar integer DEFAULT 1,
+    td_excluir integer DEFAULT 0
+);
+
+CREATE TABLE modelo_dispositivo (
+    id_modelo_dispositivo serial PRIMARY KEY,
+    md_nome text,
+    md_fk_id_tipo_dispositivo integer,
+    md_quantidade_entradas smallint,
+    md_ativar integer DEFAULT 1,
+    md_excluir integer DEFAULT 0
+);
+
+CREATE TABLE grandeza (
+    id_grandeza serial PRIMARY KEY,
+    gr_nome text
+);
+
+CREATE TABLE modelo_dispositivo_entrada (
+    mde_fk_id_modelo_dispositivo integer,
+    mde_numero smallint,
+    mde_nome text,
+    mde_fk_id_grandeza integer
+);
+
+-- ts_codigo_firmware: the probe type code the reader reports (frmConfiguracaoReader.3.cs).
+CREATE TABLE tipo_sonda (
+    id_tipo_sonda serial PRIMARY KEY,
+    ts_nome text,
+    ts_codigo_firmware smallint
+);
+
+CREATE TABLE modelo_sonda (
+    id_modelo_sonda serial PRIMARY KEY,
+    ms_nome text,
+    ms_resumo text,
+    ms_fk_id_tipo_sonda integer,
+    ms_ativar integer DEFAULT 1,
+    ms_excluir integer DEFAULT 0
+);
+
+-- The physical device (its chip id, compared without case) and its inputs' nicknames.
+CREATE TABLE dispositivo (
+    id_dispositivo text PRIMARY KEY,
+    di_fk_id_tipo_dispositivo integer,
+    di_fk_id_modelo_dispositivo integer,
+    di_fk_id_company integer,
+    di_id_usuario integer
+);
+
+CREATE TABLE dispositivo_entrada (
+    de_fk_id_dispositivo text,
+    de_numero_entrada smallint,
+    de_apelido text,
+    de_fk_id_company integer,
+    de_id_usuario integer,
+    de_timestamp timestamp DEFAULT now(),
+    UNIQUE (de_fk_id_dispositivo, de_numero_entrada)
+);
+
+-- The nickname insert names no company: the input takes its device's company.
+CREATE FUNCTION f_dispositivo_entrada_empresa() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.de_fk_id_company IS NULL THEN
+        SELECT di_fk_id_company INTO NEW.de_fk_id_company FROM dispositivo WHERE id_dispositivo = NEW.de_fk_id_dispositivo;
+    END IF;
+    RETURN NEW;
+END $$;
+
+CREATE TRIGGER tg_dispositivo_entrada_empresa BEFORE INSERT ON dispositivo_entrada
+    FOR EACH ROW EXECUTE FUNCTION f_dispositivo_entrada_empresa();
+
+-- A probe registration (rd_ativo/rd_excluir are booleans; thickness in mm).
+CREATE TABLE registro_dispositivo (
+    rd_id_registro_dispositivo serial PRIMARY KEY,
+    rd_id_arquivo text,
+    rd_id_modelo text,
+    rd_id_sonda text,
+    rd_nome_sonda text,
+    rd_id_dispositivo text,
+    rd_numero_entrada smallint,
+    rd_id_ordem_compra integer,
+    rd_id_codigo_produto integer,
+    rd_versao_produto text,
+    rd_numero_serie text,
+    rd_espessura_nominal_mm numeric,
+    rd_espessura_maxima_mm numeric,
+    rd_espessura_minima_mm numeric,
+    rd_desgaste_maximo_mm numeric,
+    rd_desgaste_maximo_percentual numeric,
+    rd_comentario text,
+    rd_id_perfil_alerta integer,
+    rd_timestamp_utc timestamp DEFAULT (now() AT TIME ZONE 'utc'),
+    rd_id_empresa integer,
+    rd_id_login integer,
+    rd_id_area_acesso integer,
+    rd_id_posto_acesso integer,
+    rd_id_grupo_acesso integer,
+    rd_ativo boolean DEFAULT true,
+    rd_excluir boolean DEFAULT false
+);
+
+-- Which device input a registration used, and when (hv_fim NULL = still linked).
+CREATE TABLE historico_vinculo (
+    hv_fk_id_registro_dispositivo integer,
+    hv_fk_id_dispositivo text,
+    hv_numero_entrada smallint,
+    hv_id_usuario_inicio integer,
+    hv_fim timestamp,
+    hv_id_usuario_fim integer
+);
+
+-- Probe calibration: written by the reader screen (frmConfiguracaoReader.3.cs), closed by the registration.
+CREATE TABLE calibracao (
+    id_calibracao serial PRIMARY KEY,
+    ca_fk_id_registro_dispositivo integer,
+    ca_fk_id_dispositivo text,
+    ca_numero_entrada smallint,
+    ca_fk_id_tipo_sonda integer,
+    ca_fk_id_modelo_sonda integer,
+    ca_resultado smallint,
+    ca_situacao text,
+    ca_bancada_id_usuario integer,
+    ca_campo_em timestamp,
+    ca_campo_id_usuario integer,
+    ca_campo_leitura numeric,
+    ca_fim_em timestamp,
+    ca_fk_id_company integer
+);
+
+-- Device setups (classTblSetupDispositivo): a named copy of a device's parameters.
+CREATE TABLE setup_dispositivo (
+    id_setup_dispositivo serial PRIMARY KEY,
+    sd_tipo smallint,
+    sd_nome text,
+    sd_comentario text,
+    sd_device_id bigint,
+    sd_apelido text,
+    sd_firmware text,
+    sd_perfil text,
+    sd_idioma text,
+    sd_ativar integer DEFAULT 1,
+    sd_excluir integer DEFAULT 0,
+    sd_timestamp timestamptz DEFAULT now(),
+    sd_fk_id_company integer,
+    sd_id_usuario integer
+);
+
+-- One name per company and device kind (reader/gateway).
+CREATE UNIQUE INDEX uq_setup_dispositivo_nome ON setup_dispositivo (sd_fk_id_company, sd_tipo, sd_nome);
+
+CREATE TABLE setup_dispositivo_item (
+    id_setup_dispositivo_item serial PRIMARY KEY,
+    sdi_fk_id_setup_dispositivo integer REFERENCES setup_dispositivo ON DELETE CASCADE,
+    sdi_sequencia integer,
+    sdi_chave text,
+    sdi_valor text,
+    sdi_texto text,
+    sdi_id_categoria integer,
+    sdi_categoria text,
+    sdi_definicao text
+);
 
 -- == P7 ==
 

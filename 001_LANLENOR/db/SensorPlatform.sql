@@ -78,6 +78,21 @@ CREATE TABLE login_empresa (
     logemp_fk_id_empresa integer
 );
 
+-- classAuxCadastro (sign-up) writes id_login_empresa itself, with 0 when it has none, as MySQL
+-- (where the code came from) takes 0 in an auto-increment column: the next id is given here.
+CREATE FUNCTION f_login_empresa_id_zero() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.id_login_empresa = 0 THEN
+        NEW.id_login_empresa := nextval(pg_get_serial_sequence('login_empresa', 'id_login_empresa'));
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_login_empresa_id_zero BEFORE INSERT ON login_empresa
+    FOR EACH ROW EXECUTE FUNCTION f_login_empresa_id_zero();
+
 -- Read on this connection by the login (FormLogin4.4.cs consultaKeyControleAcessoUsuario) and by
 -- the user link guard (complexClass whitelist). No rows are shipped.
 CREATE TABLE sia_controle_acesso_usuario (
@@ -403,6 +418,21 @@ CREATE TRIGGER tg_aaia_empresa BEFORE INSERT ON arquivo_aprovacao_interacao_anex
     FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
 
 -- == P5 ==
+-- Purchase orders, their products, budgets, schedule tasks and schedule versions (Gantt).
+
+-- Schedule tasks (classTblTarefaCronogramaCad). Rows with tcr_fk_id_empresa <= 0 are public to
+-- every company. tcr_ordem_exibicao is 0 when no sequence was typed.
+CREATE TABLE tarefa_cronograma (
+    id_tarefa_cronograma serial PRIMARY KEY,
+    tcr_nome text,
+    tcr_etapa text,
+    tcr_ordem_exibicao integer NOT NULL DEFAULT 0,
+    tcr_comentario text,
+    tcr_ativo integer NOT NULL DEFAULT 1,
+    tcr_excluir integer NOT NULL DEFAULT 0,
+    tcr_fk_id_empresa integer,
+    tcr_fk_id_login_password integer
+);
 
 -- == P6 ==
 -- Device registration, device and probe catalog, device setups.

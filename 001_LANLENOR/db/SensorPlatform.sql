@@ -636,13 +636,118 @@ CREATE TABLE perfil_alerta_nivel (
     pan_fk_id_company integer
 );
 
--- registro_dispositivo is the registration screen's table (P6); the columns this part reads are
--- added to it here, and it is made here when that section has not made it yet. A profile in use
--- can't be deleted (ExcluirPermanente, SqlState 23503).
-CREATE TABLE IF NOT EXISTS registro_dispositivo (
-    id_registro_dispositivo serial PRIMARY KEY
+-- A profile in use by a registration (P6's registro_dispositivo) can't be deleted
+-- (ExcluirPermanente, SqlState 23503).
+ALTER TABLE registro_dispositivo ADD CONSTRAINT fk_registro_dispositivo_perfil_alerta
+    FOREIGN KEY (rd_id_perfil_alerta) REFERENCES perfil_alerta (id_perfil_alerta);
+
+-- The packets the devices send (written by the gateway service, read by the probe charts and the
+-- CAD link). The probe's own columns (pid_id_sensor_software, pid_nome_sensor_software,
+-- pid_dado_atual) hold a one-probe packet; a packet of several probes has one leitura_sonda row
+-- per probe. The pid_sonda*_ ... pid_chave_pacote columns are the 4XMQTT fields.
+CREATE TABLE "pacoteInfoDesgaste" (
+    pid_id bigserial PRIMARY KEY,
+    pid_timestamp_utc timestamptz DEFAULT now(),
+    pid_id_empresa integer,
+    pid_id_sensor_software varchar,
+    pid_nome_sensor_software varchar,
+    pid_dado_atual double precision,
+    pid_dado_anterior_1 double precision,
+    pid_dado_anterior_2 double precision,
+    pid_dado_anterior_3 double precision,
+    pid_wear_rate_mm_h double precision,
+    pid_status varchar,
+    pid_id_arquivo_projeto_software varchar,
+    pid_id_modelo_3d_software varchar,
+    pid_id_dispositivo_hardware varchar,
+    pid_codigo_produto varchar,
+    pid_revisao_produto varchar,
+    pid_numero_ordem_compra varchar,
+    pid_rssi_intensidade_sinal_recebido double precision,
+    pid_contador_numero_pacote bigint,
+    pid_vida_bateria double precision,
+    pid_battery_voltage double precision,
+    pid_packet_loss_pct double precision,
+    pid_latency_ms double precision,
+    pid_temperature_sensor double precision,
+    pid_alert_flag varchar,
+    pid_raw_payload_json text,
+    pid_desvio_desgaste_vs_esperado_pct double precision,
+    pid_quantidade_medicoes_sugerida_restante integer,
+    pid_intervalo_medicao_sugerido_horas double precision,
+    pid_modo_otimizacao_bateria varchar,
+    pid_sonda1_desgaste_mm double precision,
+    pid_sonda1_estado varchar,
+    pid_sonda1_estagio varchar,
+    pid_sonda1_rt_ohm double precision,
+    pid_sonda1_modelo varchar,
+    pid_sonda1_tipo varchar,
+    pid_sonda1_estado_id integer,
+    pid_sonda2_desgaste_mm double precision,
+    pid_sonda2_estado varchar,
+    pid_sonda2_estagio varchar,
+    pid_sonda2_rt_ohm double precision,
+    pid_sonda2_modelo varchar,
+    pid_sonda2_tipo varchar,
+    pid_sonda2_estado_id integer,
+    pid_snr_db double precision,
+    pid_id_gateway varchar,
+    pid_apelido_dispositivo varchar,
+    pid_simulado boolean,
+    pid_autenticado boolean,
+    pid_versao_pacote varchar,
+    pid_motivo_tx varchar,
+    pid_placa_rev varchar,
+    pid_flags varchar,
+    pid_origem varchar,
+    pid_chave_pacote varchar
 );
-ALTER TABLE registro_dispositivo
-    ADD COLUMN IF NOT EXISTS rd_id_empresa integer,
-    ADD COLUMN IF NOT EXISTS rd_excluir boolean DEFAULT false,
-    ADD COLUMN IF NOT EXISTS rd_id_perfil_alerta integer REFERENCES perfil_alerta (id_perfil_alerta);
+
+-- One reading of one registered probe, out of a packet.
+CREATE TABLE leitura_sonda (
+    id_leitura_sonda bigserial PRIMARY KEY,
+    ls_fk_pid_id bigint REFERENCES "pacoteInfoDesgaste" (pid_id) ON DELETE CASCADE,
+    ls_fk_id_registro_dispositivo integer,
+    ls_id_empresa integer,
+    ls_timestamp_utc timestamptz,
+    ls_valor numeric
+);
+
+CREATE INDEX ix_leitura_sonda_registro ON leitura_sonda (ls_fk_id_registro_dispositivo, ls_timestamp_utc);
+
+-- Per-probe summary and time bars (60 s, 15 min, 1 h, 1 day) of leitura_sonda, read by the chart
+-- instead of the raw readings when there are many: views over the readings.
+CREATE VIEW leitura_sonda_resumo AS
+SELECT ls_fk_id_registro_dispositivo AS lsr_fk_id_registro_dispositivo, ls_id_empresa AS lsr_id_empresa,
+       COUNT(*) AS lsr_quantidade, MIN(ls_timestamp_utc) AS lsr_primeira_em, MAX(ls_timestamp_utc) AS lsr_ultima_em,
+       (array_agg(id_leitura_sonda ORDER BY ls_timestamp_utc DESC, ls_fk_pid_id DESC))[1] AS lsr_id_leitura_ultima
+  FROM leitura_sonda
+ WHERE ls_valor IS NOT NULL
+ GROUP BY ls_fk_id_registro_dispositivo, ls_id_empresa;
+
+CREATE VIEW leitura_sonda_barra AS
+SELECT r.segundos AS lsb_resolucao_s, ls_fk_id_registro_dispositivo AS lsb_fk_id_registro_dispositivo, ls_id_empresa AS lsb_id_empresa,
+       date_bin(make_interval(secs => r.segundos), ls_timestamp_utc, timestamptz '2000-01-01 00:00:00+00') AS lsb_inicio,
+       MIN(ls_timestamp_utc) AS lsb_primeira_em, MAX(ls_timestamp_utc) AS lsb_ultima_em,
+       (array_agg(ls_valor ORDER BY ls_timestamp_utc, ls_fk_pid_id))[1] AS lsb_valor_primeira,
+       (array_agg(ls_fk_pid_id ORDER BY ls_timestamp_utc, ls_fk_pid_id))[1] AS lsb_id_primeira,
+       (array_agg(ls_valor ORDER BY ls_timestamp_utc DESC, ls_fk_pid_id DESC))[1] AS lsb_valor_ultima,
+       (array_agg(ls_fk_pid_id ORDER BY ls_timestamp_utc DESC, ls_fk_pid_id DESC))[1] AS lsb_id_ultima,
+       MIN(ls_valor) AS lsb_minimo, MAX(ls_valor) AS lsb_maximo, COUNT(*) AS lsb_quantidade
+  FROM leitura_sonda CROSS JOIN (VALUES (60), (900), (3600), (86400)) AS r (segundos)
+ WHERE ls_valor IS NOT NULL
+ GROUP BY 1, 2, 3, 4;
+
+-- The chart's gap rules per company and user: one general row (no probe) and one per probe.
+CREATE TABLE grafico_regra_vazio (
+    id_grafico_regra_vazio serial PRIMARY KEY,
+    grv_id_empresa integer,
+    grv_id_usuario integer,
+    grv_id_sonda text,
+    grv_usa_propria boolean,
+    grv_limite_segundos integer,
+    grv_eliminar_vazios boolean,
+    grv_alterado_em timestamptz
+);
+
+CREATE UNIQUE INDEX uq_grafico_regra_vazio ON grafico_regra_vazio (grv_id_empresa, grv_id_usuario, (coalesce(grv_id_sonda, '')));

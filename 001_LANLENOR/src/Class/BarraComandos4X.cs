@@ -122,7 +122,7 @@ namespace LANLENOR.Class
             percentual.TextChanged += AoMudarPercentual;
         }
 
-        public ToolStripLabel NovoRotulo(string nome, System.Drawing.Image imagem)
+        public ToolStripLabel NovoRotulo(string nome, System.Drawing.Image imagem = null)
         {
             return new System.Windows.Forms.ToolStripLabel()
             {

@@ -1,7 +1,6 @@
 using ScottPlot;
 using ScottPlot.WinForms;
 using LANLENOR.BD;
-using SIA.Lp;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

@@ -10,17 +10,12 @@ using System.Security.Policy;
 using System.Windows.Forms;
 using ListView = System.Windows.Forms.ListView;
 using LANLENOR.Class;
-using LANLENOR.Class.Banco;
-using LANLENOR.Class.Conexao;
-using SIA.Forms;
-using SIA.ToolConjuntoSonda;
 using System.Collections.Concurrent;
 using System.Data.SqlClient;
 using System.IO.Pipes;
 using System.Media;
 using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;
-using LANLENOR.Visual.P1_emendas;
 
 namespace LANLENOR.Visual.graficoSonda {
     public partial class graficoSonda : Form, IFormularioTraduzivel {

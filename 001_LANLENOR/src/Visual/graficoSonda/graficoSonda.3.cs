@@ -2,7 +2,6 @@ using FontAwesome.Sharp;
 using Npgsql;
 using LANLENOR.BD;
 using LANLENOR.Class;
-using SIA.Formularios;
 using ScottPlot;
 using ScottPlot.Plottables;
 using ScottPlot.WinForms;

@@ -47,7 +47,7 @@ namespace LANLENOR.Visual.graficoSonda
 
         private void AjustarJanela4X()
         {
-            Rectangle tela = Screen.FromPoint(Cursor.Position).WorkingArea;
+            Rectangle tela = Screen.FromPoint(System.Windows.Forms.Cursor.Position).WorkingArea;
             int largura = Math.Min(E4X(1200), tela.Width - E4X(V4X_FOLGA_TELA));
             int altura = Math.Min(E4X(V4X_ALTURA_JANELA), tela.Height - E4X(V4X_FOLGA_TELA));
             FormBorderStyle = FormBorderStyle.Sizable;
@@ -91,6 +91,8 @@ namespace LANLENOR.Visual.graficoSonda
             // The deferred call can arrive after the window was closed; touching controls then
             // would throw on a disposed form.
             if (IsDisposed) return;
+            ExecutarPasso4X(CriarBotaoApagarDadosSonda, "apagarDados");
+            ExecutarPasso4X(IniciarAoVivo, "aoVivo");
             ExecutarPasso4X(ArrumarBotoesDaAbertura4X, "botoes");
             ExecutarPasso4X(IniciarPeca4X, "peca");
             ExecutarPasso4X(AtualizarTextos4X, "textos");

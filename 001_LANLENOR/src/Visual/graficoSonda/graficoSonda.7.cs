@@ -13,8 +13,6 @@ using Npgsql;
 using NpgsqlTypes;
 using LANLENOR.BD;
 using LANLENOR.Class;
-using LANLENOR.Class.Language;
-using LANLENOR.Class.gSonda;
 
 namespace LANLENOR.Visual.graficoSonda
 {

@@ -13,8 +13,6 @@ using System.Diagnostics;
 using System.Media;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using LANLENOR.UI.Controles;
-using LANLENOR.UI.Tema;
 using LANLENOR.BD;
 using Newtonsoft.Json;
 using ScottPlot;

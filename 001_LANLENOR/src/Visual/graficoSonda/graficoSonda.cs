@@ -534,66 +534,6 @@ namespace LANLENOR.Visual.graficoSonda
         /// that the absolute 0.001 alone would treat as different.
         /// </summary>
         private const double TOLERANCIA_Y_RELATIVA = 0.000001d;
-        #region Componentes do Windows Forms
-
-        private System.ComponentModel.IContainer components = null;
-        private ScottPlot.WinForms.FormsPlot gspDesgasteTempo;
-        private System.Windows.Forms.TabControl tabControl1;
-        private System.Windows.Forms.TabPage tabPage1;
-        private System.Windows.Forms.TabPage tabPage2;
-        private System.Windows.Forms.DataGridView dgvDatosDesgasteTempo;
-        private System.Windows.Forms.TabControl tabControl2;
-        private System.Windows.Forms.TabPage tabPage3;
-        private System.Windows.Forms.TabPage tabPage4;
-        private System.Windows.Forms.TabPage tabPage5;
-        private System.Windows.Forms.TabPage tabPage6;
-        private System.Windows.Forms.TabPage tabPage7;
-        private System.Windows.Forms.TabPage tabPage8;
-        private System.Windows.Forms.TabPage tabPage9;
-        private System.Windows.Forms.TabPage tabPage10;
-        private System.Windows.Forms.ToolStrip toolStrip1;
-        private System.Windows.Forms.ToolStripProgressBar tsbProgressBar;
-        private System.Windows.Forms.ToolStripLabel toolStripLabel;
-        private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
-        private System.Windows.Forms.ToolStripButton tsbSair;
-        private System.Windows.Forms.ToolStripButton tsbSalvarEnviar;
-        private System.Windows.Forms.ToolStripButton tsbGuardar;
-        private System.Windows.Forms.ToolStripButton tsbAdicinar;
-        private System.Windows.Forms.ToolStripButton tsbAlterar;
-        private System.Windows.Forms.ToolStripButton tsbClearUpload;
-        private System.Windows.Forms.ToolStripButton tsbExcluirPerm;
-        private System.Windows.Forms.ToolStripButton tsbRecuperarExcluido;
-        private System.Windows.Forms.ToolStripButton tsbExcluir;
-        private System.Windows.Forms.ToolStripButton tsbSendUpload;
-        private System.Windows.Forms.ToolStripLabel tslTotalResultado;
-        private System.Windows.Forms.ToolStripButton tsbAtualizaGrid;
-        private System.Windows.Forms.ToolStripButton tsbFiltro;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidTimestampUtc;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidStatus;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidDadoAtual;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidWearRateMmH;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidVidaBateria;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidBatteryVoltage;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidRssiIntensidadeSinalRecebido;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidContadorNumeroPacote;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidPacketLossPct;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidLatencyMs;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidTemperatureSensor;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidAlertFlag;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidCodigoProduto;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidRevisaoProduto;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidNomeSensorSoftware;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidNumeroOrdemCompra;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidIdArquivoProjetoSoftware;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidIdModelo3dSoftware;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidIdSensorSoftware;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidIdDispositivoHardware;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidDesvioDesgasteVsEsperadoPct;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidQuantidadeMedicoesSugeridaRestante;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidIntervaloMedicaoSugeridoHoras;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidModoOtimizacaoBateria;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colPidRawPayloadJson;
-        #endregion
 
         // -- Gestão do botão de apagar os dados da sonda observada -------------
         private void TsbApagarDadosSonda_Click(object sender, System.EventArgs e)

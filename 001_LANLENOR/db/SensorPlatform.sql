@@ -622,6 +622,100 @@ CREATE TRIGGER tg_cronograma_versao_recurso_empresa BEFORE INSERT ON cronograma_
 CREATE TRIGGER tg_cronograma_versao_coluna_empresa BEFORE INSERT ON cronograma_versao_coluna
     FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_filha_empresa('cvc_fk_id_cronograma_versao', 'cvc_fk_id_company');
 
+-- Budgets (classTblOrcamentoDados). orc_codigo is "n/year", numbered per company and year;
+-- orc_fk_id_orcamento points a revision at the budget it revises. Money columns are numeric.
+CREATE TABLE orcamento (
+    id_orcamento serial PRIMARY KEY,
+    orc_codigo text,
+    orc_revisao integer NOT NULL DEFAULT 1,
+    orc_fk_id_orcamento integer,
+    orc_fk_id_client integer NOT NULL,
+    orc_fk_id_login_password integer NOT NULL,
+    orc_referencia text,
+    orc_referencia_cliente text,
+    orc_descricao text,
+    orc_contato_nome text,
+    orc_contato_email text,
+    orc_contato_telefone text,
+    orc_data_emissao timestamp,
+    orc_data_validade timestamp,
+    orc_data_envio timestamp,
+    orc_data_resposta_cliente timestamp,
+    orc_moeda text,
+    orc_fk_id_moeda integer,
+    orc_taxa_cambio numeric,
+    orc_condicao_pagamento text,
+    orc_incoterm text,
+    orc_fk_id_incoterm integer,
+    orc_prazo_entrega_dias integer,
+    orc_local_entrega text,
+    orc_garantia text,
+    orc_subtotal numeric NOT NULL DEFAULT 0,
+    orc_desconto numeric NOT NULL DEFAULT 0,
+    orc_desconto_marcado integer NOT NULL DEFAULT 0,
+    orc_impostos numeric NOT NULL DEFAULT 0,
+    orc_frete numeric NOT NULL DEFAULT 0,
+    orc_valor_total numeric NOT NULL DEFAULT 0,
+    orc_custo_estimado numeric,
+    orc_margem_percentual numeric,
+    orc_margem_marcada integer NOT NULL DEFAULT 0,
+    orc_situacao text,
+    orc_probabilidade_fechamento integer,
+    orc_motivo_perda text,
+    orc_concorrente_vencedor text,
+    orc_valor_final_negociado numeric,
+    orc_comentario text,
+    orc_ativar integer NOT NULL DEFAULT 1,
+    orc_excluir integer NOT NULL DEFAULT 0,
+    orc_fk_id_empresa integer
+);
+
+CREATE TABLE orcamento_item (
+    id_orcamento_item serial PRIMARY KEY,
+    ori_fk_id_orcamento integer NOT NULL,
+    ori_fk_id_codigo_produto integer,
+    ori_ordem integer,
+    ori_descricao text,
+    ori_referencia_cliente text,
+    ori_quantidade numeric NOT NULL DEFAULT 0,
+    ori_medida_unitaria numeric,
+    ori_unidade text,
+    ori_fk_id_unidade integer,
+    ori_preco_unitario numeric NOT NULL DEFAULT 0,
+    ori_desconto_percentual numeric NOT NULL DEFAULT 0,
+    ori_desconto_marcado integer NOT NULL DEFAULT 0,
+    ori_preco_total numeric NOT NULL DEFAULT 0,
+    ori_prazo_fabricacao_dias integer,
+    ori_fk_id_mat_interno integer,
+    ori_material_descricao text,
+    ori_revisao text,
+    ori_nome_arquivo text,
+    ori_tamanho_arquivo_mb numeric,
+    ori_nome_remoto text,
+    ori_anexo_estado text,
+    ori_anexo_hash text,
+    ori_data_armazenamento timestamp,
+    ori_data_remocao_remoto timestamp,
+    ori_ativar integer NOT NULL DEFAULT 1,
+    ori_excluir integer NOT NULL DEFAULT 0,
+    ori_fk_id_company integer
+);
+
+-- The item INSERT does not write ori_fk_id_company, which the item read and the DELETE before a
+-- rewrite filter on: an item takes the company of its budget.
+CREATE FUNCTION f_orcamento_item_empresa() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.ori_fk_id_company IS NULL THEN
+        SELECT orc_fk_id_empresa INTO NEW.ori_fk_id_company FROM orcamento WHERE id_orcamento = NEW.ori_fk_id_orcamento;
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_orcamento_item_empresa BEFORE INSERT ON orcamento_item
+    FOR EACH ROW EXECUTE FUNCTION f_orcamento_item_empresa();
+
 -- == P6 ==
 -- Device registration, device and probe catalog, device setups.
 

@@ -843,10 +843,10 @@ namespace LANLENOR
         /// </summary>
         private void btnOpenFrmOrdemCompra_Click(object sender, EventArgs e)
         {
-            Class.LoadingOverlay.OpenFormComCarregamento<LANLENOR.Visual.frmOrdemCompra>(this,btnOpenFrmOrdemCompra,
+            Class.LoadingOverlay.OpenFormComCarregamento<LANLENOR.frmOrdemCompra>(this,btnOpenFrmOrdemCompra,
                 () =>
                 {
-                    return new Visual.frmOrdemCompra
+                    return new frmOrdemCompra
                     {
                         HidePanel = true,
 
@@ -867,8 +867,8 @@ namespace LANLENOR
             if (!ValidarOrdemCompraInformada(out int idOrdemCompraFiltro))
                 return;
 
-            Class.LoadingOverlay.OpenFormComCarregamento<LANLENOR.Visual.frmProdutoOrdemCompra>(this,btnOpenFrmProdOrdemCompra,
-                () => new Visual.frmProdutoOrdemCompra
+            Class.LoadingOverlay.OpenFormComCarregamento<LANLENOR.frmProdutoOrdemCompra>(this,btnOpenFrmProdOrdemCompra,
+                () => new frmProdutoOrdemCompra
                 {
                     ChildFormOpacity = 1.0,
                     PanelEditVisible = false,
@@ -907,7 +907,7 @@ namespace LANLENOR
             return true;
         }
 
-        private void OcultarToolStripProdOrdemCompra(LANLENOR.Visual.frmProdutoOrdemCompra frm)
+        private void OcultarToolStripProdOrdemCompra(LANLENOR.frmProdutoOrdemCompra frm)
         {
             try
             {
@@ -920,7 +920,7 @@ namespace LANLENOR
             catch (Exception) { }
         }
 
-        private void AplicarFiltroOrdemCompra(LANLENOR.Visual.frmProdutoOrdemCompra frm, int idOrdemCompra)
+        private void AplicarFiltroOrdemCompra(LANLENOR.frmProdutoOrdemCompra frm, int idOrdemCompra)
         {
             try
             {
@@ -936,7 +936,7 @@ namespace LANLENOR
             catch (Exception) { }
         }
 
-        private void OcultarLinhasSuperioresProdOrdemCompra(LANLENOR.Visual.frmProdutoOrdemCompra frm)
+        private void OcultarLinhasSuperioresProdOrdemCompra(LANLENOR.frmProdutoOrdemCompra frm)
         {
             try
             {

@@ -558,7 +558,7 @@ namespace LANLENOR.Visual
             this.txtPassword.PasswordChar = '*';
             this.txtPassword.Size = new System.Drawing.Size(219, 20);
             this.txtPassword.TabIndex = 20;
-            this.txtPassword.Text = "<ftp-password>";
+            this.txtPassword.Text = System.Configuration.ConfigurationManager.AppSettings["FtpPassword"];
             // 
             // txtUserName
             // 
@@ -566,7 +566,7 @@ namespace LANLENOR.Visual
             this.txtUserName.Name = "txtUserName";
             this.txtUserName.Size = new System.Drawing.Size(219, 20);
             this.txtUserName.TabIndex = 19;
-            this.txtUserName.Text = "ftpuser";
+            this.txtUserName.Text = System.Configuration.ConfigurationManager.AppSettings["FtpUser"];
             // 
             // txtServer
             // 
@@ -574,7 +574,7 @@ namespace LANLENOR.Visual
             this.txtServer.Name = "txtServer";
             this.txtServer.Size = new System.Drawing.Size(219, 20);
             this.txtServer.TabIndex = 18;
-            this.txtServer.Text = "ftp://203.0.113.10";
+            this.txtServer.Text = System.Configuration.ConfigurationManager.AppSettings["FtpServer"];
             // 
             // button1
             // 

@@ -18,17 +18,22 @@ namespace LANLENOR.Tests.P2
         private readonly Queue<object> _respostas = new Queue<object>();
         private readonly Timer _timer = new Timer { Interval = 50 };
 
+        /// <summary>Drives a modal screen that the form opens (a picker), once per screen.</summary>
+        public Action<Form> AoAbrirModal { get; set; }
+        private readonly HashSet<Form> _modaisVistos = new HashSet<Form>();
+
         public int DialogosSemResposta { get; private set; }
         public int Dialogos { get; private set; }
 
         /// <summary>Title bar of each dialog, in order ("SIA" marks ErroHelper's error boxes).</summary>
         public List<string> Titulos { get; } = new List<string>();
 
-        public Tela(Form form)
+        public Tela(Form form, bool responderDialogos = true)
         {
             _form = form;
             _timer.Tick += Responder;
-            _timer.Start();
+            if (responderDialogos)
+                _timer.Start();
         }
 
         public Tela Mostrar()
@@ -82,8 +87,14 @@ namespace LANLENOR.Tests.P2
         {
             foreach (Form dialogo in Application.OpenForms.Cast<Form>().ToList())
             {
-                if (!dialogo.Modal || !(dialogo.GetType() == typeof(Form) || dialogo.GetType().Name == "MessageBoxForm"))
+                if (!dialogo.Modal)
                     continue;
+                if (!(dialogo.GetType() == typeof(Form) || dialogo.GetType().Name == "MessageBoxForm"))
+                {
+                    if (AoAbrirModal != null && _modaisVistos.Add(dialogo))
+                        AoAbrirModal(dialogo);
+                    continue;
+                }
                 Dialogos++;
                 Titulos.Add(dialogo.Text);
                 List<Control> controles = Todos(dialogo).ToList();

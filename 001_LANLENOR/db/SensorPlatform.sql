@@ -78,6 +78,21 @@ CREATE TABLE login_empresa (
     logemp_fk_id_empresa integer
 );
 
+-- classAuxCadastro (sign-up) writes id_login_empresa itself, with 0 when it has none, as MySQL
+-- (where the code came from) takes 0 in an auto-increment column: the next id is given here.
+CREATE FUNCTION f_login_empresa_id_zero() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.id_login_empresa = 0 THEN
+        NEW.id_login_empresa := nextval(pg_get_serial_sequence('login_empresa', 'id_login_empresa'));
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_login_empresa_id_zero BEFORE INSERT ON login_empresa
+    FOR EACH ROW EXECUTE FUNCTION f_login_empresa_id_zero();
+
 -- Read on this connection by the login (FormLogin4.4.cs consultaKeyControleAcessoUsuario) and by
 -- the user link guard (complexClass whitelist). No rows are shipped.
 CREATE TABLE sia_controle_acesso_usuario (
@@ -260,11 +275,776 @@ CREATE TABLE login_password_reset_senha (
 -- == P3 ==
 
 -- == P4 ==
+-- File approval workflow (AprovacaoServicoNpgsql, classTblAprovacaoArquivo): a process per file
+-- chain, a cycle per revision, the functional groups of a cycle and their approvers, the trail of
+-- interactions and the attachments of observations. States are the texts of AprovacaoTextos.
+
+CREATE TABLE arquivo_aprovacao_processo (
+    id_arquivo_aprovacao_processo serial PRIMARY KEY,
+    aap_fk_id_company integer,
+    aap_fk_id_solicitante integer,
+    aap_solicitante_nome_snapshot text,
+    aap_solicitante_email_snapshot text,
+    aap_estado varchar(30),
+    aap_fk_id_processo_origem integer,
+    aap_data_estado timestamp,
+    aap_data_conclusao timestamp,
+    aap_data_cancelamento timestamp,
+    aap_fk_id_executor_cancelamento integer,
+    aap_justificativa_cancelamento text
+);
+
+CREATE TABLE arquivo_aprovacao_ciclo (
+    id_arquivo_aprovacao_ciclo serial PRIMARY KEY,
+    aac_fk_id_processo integer,
+    aac_fk_id_arquivo integer,
+    aac_fk_id_ciclo_anterior integer,
+    aac_fk_id_company integer,
+    aac_fk_id_criador integer,
+    aac_numero_ciclo integer,
+    aac_estado varchar(30),
+    aac_obsoleto smallint DEFAULT 0,
+    aac_revisao_snapshot text,
+    aac_nome_local_snapshot text,
+    aac_nome_remoto_snapshot text,
+    aac_hash_sha256 text,
+    aac_resposta text,
+    aac_data_criacao timestamp DEFAULT now(),
+    aac_data_armazenamento timestamp,
+    aac_data_ativacao timestamp,
+    aac_data_conclusao timestamp
+);
+
+CREATE TABLE arquivo_aprovacao_grupo (
+    id_arquivo_aprovacao_grupo serial PRIMARY KEY,
+    aag_fk_id_ciclo integer,
+    aag_fk_id_grupo_funcional integer,
+    aag_fk_id_company integer,
+    aag_grupo_nome_snapshot text,
+    aag_estado varchar(30),
+    aag_nivel_ativo integer,
+    aag_data_estado timestamp
+);
+
+CREATE TABLE arquivo_aprovacao_responsabilidade (
+    id_arquivo_aprovacao_responsabilidade serial PRIMARY KEY,
+    aar_fk_id_grupo integer,
+    aar_fk_id_usuario integer,
+    aar_fk_id_company integer,
+    aar_usuario_nome_snapshot text,
+    aar_usuario_email_snapshot text,
+    aar_nivel integer,
+    aar_estado varchar(30),
+    aar_texto_decisao text,
+    aar_data_disponibilizacao timestamp,
+    aar_data_decisao timestamp,
+    aar_fk_id_responsabilidade_substituta integer,
+    aar_fk_id_executor_substituicao integer,
+    aar_justificativa_substituicao text
+);
+
+CREATE TABLE arquivo_aprovacao_interacao (
+    id_arquivo_aprovacao_interacao serial PRIMARY KEY,
+    aai_fk_id_processo integer,
+    aai_fk_id_ciclo integer,
+    aai_fk_id_grupo integer,
+    aai_fk_id_responsabilidade integer,
+    aai_fk_id_usuario integer,
+    aai_fk_id_company integer,
+    aai_tipo varchar(30),
+    aai_texto text,
+    aai_data timestamp DEFAULT now()
+);
+
+CREATE TABLE arquivo_aprovacao_interacao_anexo (
+    id_arquivo_aprovacao_interacao_anexo serial PRIMARY KEY,
+    aaia_chave_idempotencia uuid CONSTRAINT uq_aaia_chave_idempotencia UNIQUE,
+    aaia_fk_id_ciclo integer,
+    aaia_fk_id_responsabilidade integer,
+    aaia_fk_id_interacao integer,
+    aaia_fk_id_usuario integer,
+    aaia_fk_id_company integer,
+    aaia_estado varchar(30),
+    aaia_nome_remoto text,
+    aaia_nome_original text,
+    aaia_extensao text,
+    aaia_hash_sha256 text,
+    aaia_tamanho_bytes bigint,
+    aaia_nota text,
+    aaia_ordem integer,
+    aaia_data_criacao timestamp DEFAULT now(),
+    aaia_data_armazenamento timestamp,
+    aaia_data_vinculo timestamp,
+    aaia_data_cancelamento timestamp,
+    aaia_data_remocao_remoto timestamp,
+    aaia_fk_id_executor_cancelamento integer,
+    aaia_motivo_cancelamento text
+);
+
+-- Only the process is inserted with its company; the queries filter the child rows by their own
+-- company column too, so each child takes the company of the row it belongs to.
+CREATE FUNCTION f_aprovacao_empresa_do_pai() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF TG_TABLE_NAME = 'arquivo_aprovacao_ciclo' THEN
+        NEW.aac_fk_id_company := COALESCE(NEW.aac_fk_id_company, (SELECT aap_fk_id_company
+            FROM arquivo_aprovacao_processo WHERE id_arquivo_aprovacao_processo = NEW.aac_fk_id_processo));
+    ELSIF TG_TABLE_NAME = 'arquivo_aprovacao_grupo' THEN
+        NEW.aag_fk_id_company := COALESCE(NEW.aag_fk_id_company, (SELECT aac_fk_id_company
+            FROM arquivo_aprovacao_ciclo WHERE id_arquivo_aprovacao_ciclo = NEW.aag_fk_id_ciclo));
+    ELSIF TG_TABLE_NAME = 'arquivo_aprovacao_responsabilidade' THEN
+        NEW.aar_fk_id_company := COALESCE(NEW.aar_fk_id_company, (SELECT aag_fk_id_company
+            FROM arquivo_aprovacao_grupo WHERE id_arquivo_aprovacao_grupo = NEW.aar_fk_id_grupo));
+    ELSIF TG_TABLE_NAME = 'arquivo_aprovacao_interacao' THEN
+        NEW.aai_fk_id_company := COALESCE(NEW.aai_fk_id_company, (SELECT aap_fk_id_company
+            FROM arquivo_aprovacao_processo WHERE id_arquivo_aprovacao_processo = NEW.aai_fk_id_processo));
+    ELSE
+        NEW.aaia_fk_id_company := COALESCE(NEW.aaia_fk_id_company, (SELECT aac_fk_id_company
+            FROM arquivo_aprovacao_ciclo WHERE id_arquivo_aprovacao_ciclo = NEW.aaia_fk_id_ciclo));
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_aac_empresa BEFORE INSERT ON arquivo_aprovacao_ciclo
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aag_empresa BEFORE INSERT ON arquivo_aprovacao_grupo
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aar_empresa BEFORE INSERT ON arquivo_aprovacao_responsabilidade
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aai_empresa BEFORE INSERT ON arquivo_aprovacao_interacao
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
+CREATE TRIGGER tg_aaia_empresa BEFORE INSERT ON arquivo_aprovacao_interacao_anexo
+    FOR EACH ROW EXECUTE FUNCTION f_aprovacao_empresa_do_pai();
 
 -- == P5 ==
+-- Purchase orders, their products, budgets, schedule tasks and schedule versions (Gantt).
+
+-- Schedule tasks (classTblTarefaCronogramaCad). Rows with tcr_fk_id_empresa <= 0 are public to
+-- every company. tcr_ordem_exibicao is 0 when no sequence was typed.
+CREATE TABLE tarefa_cronograma (
+    id_tarefa_cronograma serial PRIMARY KEY,
+    tcr_nome text,
+    tcr_etapa text,
+    tcr_ordem_exibicao integer NOT NULL DEFAULT 0,
+    tcr_comentario text,
+    tcr_ativo integer NOT NULL DEFAULT 1,
+    tcr_excluir integer NOT NULL DEFAULT 0,
+    tcr_fk_id_empresa integer,
+    tcr_fk_id_login_password integer
+);
+
+-- Purchase orders (frmOrdemCompra, classTblOrdemCompra). The dates are written and read as timestamps.
+CREATE TABLE ordem_compra (
+    id_ordem_compra serial PRIMARY KEY,
+    oc_codigo text,
+    oc_status_percent real,
+    oc_local_entrega text,
+    oc_data_ordem_compra timestamp,
+    oc_data_recebimento timestamp,
+    oc_data_divulgacao_interna timestamp,
+    oc_data_entrega_cliente timestamp,
+    oc_data_entrega_proveedor timestamp,
+    oc_status_ordem_compra text,
+    oc_comentario text,
+    oc_id_arquivo integer,
+    oc_id_cliente integer,
+    oc_id_login_password integer,
+    oc_ativo integer NOT NULL DEFAULT 1,
+    oc_excluir integer NOT NULL DEFAULT 0,
+    oc_fk_id_empresa integer,
+    oc_timestamp timestamp DEFAULT now()
+);
+
+-- Products of a purchase order (frmProdutoOrdemCompra). The "exluir" spelling is the code's.
+CREATE TABLE produto_ordem_compra (
+    id_produto_ordem_compra serial PRIMARY KEY,
+    poc_fk_id_ordem_compra integer,
+    poc_fk_id_codigo_produto integer,
+    poc_fk_id_material_produto_fabricante integer,
+    poc_fk_id_fornecedor integer,
+    poc_quantidade_produto integer,
+    poc_comentario text,
+    poc_id_arquivo_geral integer,
+    poc_id_arquivo_individual integer,
+    poc_ativar_produto integer NOT NULL DEFAULT 1,
+    poc_exluir_produto integer NOT NULL DEFAULT 0,
+    poc_fk_id_login_password integer,
+    poc_fk_id_company integer,
+    poc_timestamp timestamp DEFAULT now()
+);
+
+-- Quotation diary: only checked for links to orders and their products.
+CREATE TABLE cotizacao_diario (
+    id_cotizacao_diario serial PRIMARY KEY,
+    cdi_fk_id_ordem_compra integer,
+    cdi_fk_id_produto_ordem_compra integer,
+    cdi_fk_id_empresa integer
+);
+
+-- Schedules of a product of an order and their saved versions (ServicosHospedeiroGantt).
+-- Times are ticks (100 ns) from the project start.
+CREATE TABLE cronograma (
+    id_cronograma serial PRIMARY KEY,
+    crg_fk_id_empresa integer,
+    crg_fk_id_ordem_compra integer,
+    crg_fk_id_produto_ordem_compra integer,
+    crg_excluir integer NOT NULL DEFAULT 0
+);
+
+CREATE TABLE cronograma_versao (
+    id_cronograma_versao serial PRIMARY KEY,
+    crv_fk_id_cronograma integer NOT NULL,
+    crv_numero_versao integer NOT NULL,
+    crv_fk_id_versao_anterior integer,
+    crv_comentario text,
+    crv_fk_id_login_password integer,
+    crv_data_inicio_projeto timestamp NOT NULL,
+    crv_agora_ticks bigint NOT NULL DEFAULT 0,
+    crv_oc_numero text,
+    crv_oc_cliente_nome text,
+    crv_oc_data_recebimento timestamp,
+    crv_fk_id_codigo_produto integer,
+    crv_produto_codigo text,
+    crv_produto_nome text,
+    crv_produto_quantidade integer,
+    crv_produto_material text,
+    crv_janela_esquerda integer,
+    crv_janela_topo integer,
+    crv_janela_largura integer,
+    crv_janela_altura integer,
+    crv_janela_estado integer,
+    crv_distancia_divisor integer,
+    crv_aba_selecionada integer,
+    crv_versao_layout_abas integer,
+    crv_resolucao_tempo integer,
+    crv_zoom double precision,
+    crv_largura_menor integer,
+    crv_largura_maior integer,
+    crv_mostrar_relacoes integer,
+    crv_mostrar_folga integer,
+    crv_mostrar_instrucoes integer,
+    crv_cor_tarefa_rotulo integer,
+    crv_cor_tarefa_borda integer,
+    crv_cor_tarefa_fundo integer,
+    crv_cor_tarefa_progresso integer,
+    crv_cor_tarefa_folga integer,
+    crv_cor_critica_rotulo integer,
+    crv_cor_critica_borda integer,
+    crv_cor_critica_fundo integer,
+    crv_cor_critica_progresso integer,
+    crv_cor_critica_folga integer,
+    crv_cor_cabecalho_texto integer,
+    crv_cor_cabecalho_borda integer,
+    crv_cor_cabecalho_claro integer,
+    crv_cor_cabecalho_escuro integer,
+    crv_snapshot_binario bytea,
+    crv_snapshot_hash text,
+    crv_snapshot_tamanho integer,
+    crv_snapshot_formato text,
+    crv_ativo integer NOT NULL DEFAULT 1,
+    crv_publicado integer NOT NULL DEFAULT 0,
+    crv_data_publicacao timestamp,
+    crv_excluir integer NOT NULL DEFAULT 0,
+    crv_timestamp timestamp NOT NULL DEFAULT now(),
+    crv_fk_id_company integer
+);
+
+CREATE TABLE cronograma_versao_tarefa (
+    id_cronograma_versao_tarefa serial PRIMARY KEY,
+    cvt_fk_id_cronograma_versao integer NOT NULL,
+    cvt_indice_local integer NOT NULL,
+    cvt_nome text,
+    cvt_fk_id_tarefa_cronograma integer,
+    cvt_inicio_ticks bigint NOT NULL,
+    cvt_fim_ticks bigint NOT NULL,
+    cvt_duracao_ticks bigint NOT NULL,
+    cvt_duracao_trabalho_ticks bigint,
+    cvt_percentual_concluido double precision,
+    cvt_colapsada integer,
+    cvt_trabalha_sabado integer,
+    cvt_trabalha_domingo integer,
+    cvt_inicio_real_ticks bigint,
+    cvt_fim_real_ticks bigint,
+    cvt_entrega integer,
+    cvt_indice_grupo integer,
+    cvt_indice_split integer,
+    cvt_ordem_parte integer,
+    cvt_fk_id_company integer
+);
+
+CREATE TABLE cronograma_versao_precedente (
+    id_cronograma_versao_precedente serial PRIMARY KEY,
+    cvp_fk_id_cronograma_versao integer NOT NULL,
+    cvp_indice_precedente integer NOT NULL,
+    cvp_indice_dependente integer NOT NULL,
+    cvp_paralelo numeric,
+    cvp_fk_id_company integer
+);
+
+CREATE TABLE cronograma_versao_recurso (
+    id_cronograma_versao_recurso serial PRIMARY KEY,
+    cvr_fk_id_cronograma_versao integer NOT NULL,
+    cvr_indice_tarefa integer NOT NULL,
+    cvr_ordem integer NOT NULL,
+    cvr_fk_id_login_password integer,
+    cvr_nome text,
+    cvr_fk_id_company integer
+);
+
+CREATE TABLE cronograma_versao_coluna (
+    id_cronograma_versao_coluna serial PRIMARY KEY,
+    cvc_fk_id_cronograma_versao integer NOT NULL,
+    cvc_nome text,
+    cvc_largura integer,
+    cvc_ordem_exibicao integer,
+    cvc_fk_id_company integer
+);
+
+-- The version INSERTs do not write the company column that every reader filters on: a version
+-- takes the company of its schedule, and its rows take the company of their version.
+CREATE FUNCTION f_cronograma_versao_empresa() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.crv_fk_id_company IS NULL THEN
+        SELECT crg_fk_id_empresa INTO NEW.crv_fk_id_company FROM cronograma WHERE id_cronograma = NEW.crv_fk_id_cronograma;
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_cronograma_versao_empresa BEFORE INSERT ON cronograma_versao
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_empresa();
+
+-- Arguments: the row's version column and its company column.
+CREATE FUNCTION f_cronograma_versao_filha_empresa() RETURNS trigger
+LANGUAGE plpgsql AS $$
+DECLARE
+    empresa integer;
+BEGIN
+    SELECT crv_fk_id_company INTO empresa FROM cronograma_versao
+     WHERE id_cronograma_versao = (to_jsonb(NEW) ->> TG_ARGV[0])::integer;
+    RETURN jsonb_populate_record(NEW, jsonb_build_object(TG_ARGV[1], empresa));
+END
+$$;
+
+CREATE TRIGGER tg_cronograma_versao_tarefa_empresa BEFORE INSERT ON cronograma_versao_tarefa
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_filha_empresa('cvt_fk_id_cronograma_versao', 'cvt_fk_id_company');
+CREATE TRIGGER tg_cronograma_versao_precedente_empresa BEFORE INSERT ON cronograma_versao_precedente
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_filha_empresa('cvp_fk_id_cronograma_versao', 'cvp_fk_id_company');
+CREATE TRIGGER tg_cronograma_versao_recurso_empresa BEFORE INSERT ON cronograma_versao_recurso
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_filha_empresa('cvr_fk_id_cronograma_versao', 'cvr_fk_id_company');
+CREATE TRIGGER tg_cronograma_versao_coluna_empresa BEFORE INSERT ON cronograma_versao_coluna
+    FOR EACH ROW EXECUTE FUNCTION f_cronograma_versao_filha_empresa('cvc_fk_id_cronograma_versao', 'cvc_fk_id_company');
+
+-- Budgets (classTblOrcamentoDados). orc_codigo is "n/year", numbered per company and year;
+-- orc_fk_id_orcamento points a revision at the budget it revises. Money columns are numeric.
+CREATE TABLE orcamento (
+    id_orcamento serial PRIMARY KEY,
+    orc_codigo text,
+    orc_revisao integer NOT NULL DEFAULT 1,
+    orc_fk_id_orcamento integer,
+    orc_fk_id_client integer NOT NULL,
+    orc_fk_id_login_password integer NOT NULL,
+    orc_referencia text,
+    orc_referencia_cliente text,
+    orc_descricao text,
+    orc_contato_nome text,
+    orc_contato_email text,
+    orc_contato_telefone text,
+    orc_data_emissao timestamp,
+    orc_data_validade timestamp,
+    orc_data_envio timestamp,
+    orc_data_resposta_cliente timestamp,
+    orc_moeda text,
+    orc_fk_id_moeda integer,
+    orc_taxa_cambio numeric,
+    orc_condicao_pagamento text,
+    orc_incoterm text,
+    orc_fk_id_incoterm integer,
+    orc_prazo_entrega_dias integer,
+    orc_local_entrega text,
+    orc_garantia text,
+    orc_subtotal numeric NOT NULL DEFAULT 0,
+    orc_desconto numeric NOT NULL DEFAULT 0,
+    orc_desconto_marcado integer NOT NULL DEFAULT 0,
+    orc_impostos numeric NOT NULL DEFAULT 0,
+    orc_frete numeric NOT NULL DEFAULT 0,
+    orc_valor_total numeric NOT NULL DEFAULT 0,
+    orc_custo_estimado numeric,
+    orc_margem_percentual numeric,
+    orc_margem_marcada integer NOT NULL DEFAULT 0,
+    orc_situacao text,
+    orc_probabilidade_fechamento integer,
+    orc_motivo_perda text,
+    orc_concorrente_vencedor text,
+    orc_valor_final_negociado numeric,
+    orc_comentario text,
+    orc_ativar integer NOT NULL DEFAULT 1,
+    orc_excluir integer NOT NULL DEFAULT 0,
+    orc_fk_id_empresa integer
+);
+
+CREATE TABLE orcamento_item (
+    id_orcamento_item serial PRIMARY KEY,
+    ori_fk_id_orcamento integer NOT NULL,
+    ori_fk_id_codigo_produto integer,
+    ori_ordem integer,
+    ori_descricao text,
+    ori_referencia_cliente text,
+    ori_quantidade numeric NOT NULL DEFAULT 0,
+    ori_medida_unitaria numeric,
+    ori_unidade text,
+    ori_fk_id_unidade integer,
+    ori_preco_unitario numeric NOT NULL DEFAULT 0,
+    ori_desconto_percentual numeric NOT NULL DEFAULT 0,
+    ori_desconto_marcado integer NOT NULL DEFAULT 0,
+    ori_preco_total numeric NOT NULL DEFAULT 0,
+    ori_prazo_fabricacao_dias integer,
+    ori_fk_id_mat_interno integer,
+    ori_material_descricao text,
+    ori_revisao text,
+    ori_nome_arquivo text,
+    ori_tamanho_arquivo_mb numeric,
+    ori_nome_remoto text,
+    ori_anexo_estado text,
+    ori_anexo_hash text,
+    ori_data_armazenamento timestamp,
+    ori_data_remocao_remoto timestamp,
+    ori_ativar integer NOT NULL DEFAULT 1,
+    ori_excluir integer NOT NULL DEFAULT 0,
+    ori_fk_id_company integer
+);
+
+-- The item INSERT does not write ori_fk_id_company, which the item read and the DELETE before a
+-- rewrite filter on: an item takes the company of its budget.
+CREATE FUNCTION f_orcamento_item_empresa() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.ori_fk_id_company IS NULL THEN
+        SELECT orc_fk_id_empresa INTO NEW.ori_fk_id_company FROM orcamento WHERE id_orcamento = NEW.ori_fk_id_orcamento;
+    END IF;
+    RETURN NEW;
+END
+$$;
+
+CREATE TRIGGER tg_orcamento_item_empresa BEFORE INSERT ON orcamento_item
+    FOR EACH ROW EXECUTE FUNCTION f_orcamento_item_empresa();
 
 -- == P6 ==
+-- Device registration, device and probe catalog, device setups.
+
+-- Catalog (read-only pickers: CatalogoDados4X; models and inputs: frmCadastroNovoDispositivo.7.cs).
+CREATE TABLE tipo_dispositivo (
+    id_tipo_dispositivo serial PRIMARY KEY,
+    td_nome text,
+    td_ativar integer DEFAULT 1,
+    td_excluir integer DEFAULT 0
+);
+
+CREATE TABLE modelo_dispositivo (
+    id_modelo_dispositivo serial PRIMARY KEY,
+    md_nome text,
+    md_fk_id_tipo_dispositivo integer,
+    md_quantidade_entradas smallint,
+    md_ativar integer DEFAULT 1,
+    md_excluir integer DEFAULT 0
+);
+
+CREATE TABLE grandeza (
+    id_grandeza serial PRIMARY KEY,
+    gr_nome text
+);
+
+CREATE TABLE modelo_dispositivo_entrada (
+    mde_fk_id_modelo_dispositivo integer,
+    mde_numero smallint,
+    mde_nome text,
+    mde_fk_id_grandeza integer
+);
+
+-- ts_codigo_firmware: the probe type code the reader reports (frmConfiguracaoReader.3.cs).
+CREATE TABLE tipo_sonda (
+    id_tipo_sonda serial PRIMARY KEY,
+    ts_nome text,
+    ts_codigo_firmware smallint
+);
+
+CREATE TABLE modelo_sonda (
+    id_modelo_sonda serial PRIMARY KEY,
+    ms_nome text,
+    ms_resumo text,
+    ms_fk_id_tipo_sonda integer,
+    ms_ativar integer DEFAULT 1,
+    ms_excluir integer DEFAULT 0
+);
+
+-- The physical device (its chip id, compared without case) and its inputs' nicknames.
+CREATE TABLE dispositivo (
+    id_dispositivo text PRIMARY KEY,
+    di_fk_id_tipo_dispositivo integer,
+    di_fk_id_modelo_dispositivo integer,
+    di_fk_id_company integer,
+    di_id_usuario integer
+);
+
+CREATE TABLE dispositivo_entrada (
+    de_fk_id_dispositivo text,
+    de_numero_entrada smallint,
+    de_apelido text,
+    de_fk_id_company integer,
+    de_id_usuario integer,
+    de_timestamp timestamp DEFAULT now(),
+    UNIQUE (de_fk_id_dispositivo, de_numero_entrada)
+);
+
+-- The nickname insert names no company: the input takes its device's company.
+CREATE FUNCTION f_dispositivo_entrada_empresa() RETURNS trigger
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.de_fk_id_company IS NULL THEN
+        SELECT di_fk_id_company INTO NEW.de_fk_id_company FROM dispositivo WHERE id_dispositivo = NEW.de_fk_id_dispositivo;
+    END IF;
+    RETURN NEW;
+END $$;
+
+CREATE TRIGGER tg_dispositivo_entrada_empresa BEFORE INSERT ON dispositivo_entrada
+    FOR EACH ROW EXECUTE FUNCTION f_dispositivo_entrada_empresa();
+
+-- A probe registration (rd_ativo/rd_excluir are booleans; thickness in mm).
+CREATE TABLE registro_dispositivo (
+    rd_id_registro_dispositivo serial PRIMARY KEY,
+    rd_id_arquivo text,
+    rd_id_modelo text,
+    rd_id_sonda text,
+    rd_nome_sonda text,
+    rd_id_dispositivo text,
+    rd_numero_entrada smallint,
+    rd_id_ordem_compra integer,
+    rd_id_codigo_produto integer,
+    rd_versao_produto text,
+    rd_numero_serie text,
+    rd_espessura_nominal_mm numeric,
+    rd_espessura_maxima_mm numeric,
+    rd_espessura_minima_mm numeric,
+    rd_desgaste_maximo_mm numeric,
+    rd_desgaste_maximo_percentual numeric,
+    rd_comentario text,
+    rd_id_perfil_alerta integer,
+    rd_timestamp_utc timestamp DEFAULT (now() AT TIME ZONE 'utc'),
+    rd_id_empresa integer,
+    rd_id_login integer,
+    rd_id_area_acesso integer,
+    rd_id_posto_acesso integer,
+    rd_id_grupo_acesso integer,
+    rd_ativo boolean DEFAULT true,
+    rd_excluir boolean DEFAULT false
+);
+
+-- Which device input a registration used, and when (hv_fim NULL = still linked).
+CREATE TABLE historico_vinculo (
+    hv_fk_id_registro_dispositivo integer,
+    hv_fk_id_dispositivo text,
+    hv_numero_entrada smallint,
+    hv_id_usuario_inicio integer,
+    hv_fim timestamp,
+    hv_id_usuario_fim integer
+);
+
+-- Probe calibration: written by the reader screen (frmConfiguracaoReader.3.cs), closed by the registration.
+CREATE TABLE calibracao (
+    id_calibracao serial PRIMARY KEY,
+    ca_fk_id_registro_dispositivo integer,
+    ca_fk_id_dispositivo text,
+    ca_numero_entrada smallint,
+    ca_fk_id_tipo_sonda integer,
+    ca_fk_id_modelo_sonda integer,
+    ca_resultado smallint,
+    ca_situacao text,
+    ca_bancada_id_usuario integer,
+    ca_campo_em timestamp,
+    ca_campo_id_usuario integer,
+    ca_campo_leitura numeric,
+    ca_fim_em timestamp,
+    ca_fk_id_company integer
+);
+
+-- Device setups (classTblSetupDispositivo): a named copy of a device's parameters.
+CREATE TABLE setup_dispositivo (
+    id_setup_dispositivo serial PRIMARY KEY,
+    sd_tipo smallint,
+    sd_nome text,
+    sd_comentario text,
+    sd_device_id bigint,
+    sd_apelido text,
+    sd_firmware text,
+    sd_perfil text,
+    sd_idioma text,
+    sd_ativar integer DEFAULT 1,
+    sd_excluir integer DEFAULT 0,
+    sd_timestamp timestamptz DEFAULT now(),
+    sd_fk_id_company integer,
+    sd_id_usuario integer
+);
+
+-- One name per company and device kind (reader/gateway).
+CREATE UNIQUE INDEX uq_setup_dispositivo_nome ON setup_dispositivo (sd_fk_id_company, sd_tipo, sd_nome);
+
+CREATE TABLE setup_dispositivo_item (
+    id_setup_dispositivo_item serial PRIMARY KEY,
+    sdi_fk_id_setup_dispositivo integer REFERENCES setup_dispositivo ON DELETE CASCADE,
+    sdi_sequencia integer,
+    sdi_chave text,
+    sdi_valor text,
+    sdi_texto text,
+    sdi_id_categoria integer,
+    sdi_categoria text,
+    sdi_definicao text
+);
 
 -- == P7 ==
 
 -- == P8 ==
+-- Probe charts, alert profiles, thickness cuts, CAD link.
+
+-- Alert profiles (classTblPerfilAlerta): flags read with GetInt32; pa_timestamp is read as UTC
+-- (HoraLocal). A title is unique per company among the profiles not deleted: Adicionar, Alterar
+-- and Recuperar turn a clash on uq_perfil_alerta_titulo into ExcecaoTituloDePerfil.
+CREATE TABLE perfil_alerta (
+    id_perfil_alerta serial PRIMARY KEY,
+    pa_titulo varchar,
+    pa_ativar integer DEFAULT 1,
+    pa_excluir integer DEFAULT 0,
+    pa_timestamp timestamp DEFAULT (now() AT TIME ZONE 'utc'),
+    pa_id_usuario integer,
+    pa_fk_id_company integer
+);
+
+CREATE UNIQUE INDEX uq_perfil_alerta_titulo ON perfil_alerta (pa_fk_id_company, pa_titulo) WHERE pa_excluir = 0;
+
+-- The levels go with their profile (a permanent delete removes only perfil_alerta).
+CREATE TABLE perfil_alerta_nivel (
+    id_perfil_alerta_nivel serial PRIMARY KEY,
+    pan_fk_id_perfil_alerta integer NOT NULL REFERENCES perfil_alerta (id_perfil_alerta) ON DELETE CASCADE,
+    pan_ordem smallint,
+    pan_nome varchar,
+    pan_inicio_percentual numeric(5,2),
+    pan_cor varchar(7),
+    pan_fk_id_company integer
+);
+
+-- A profile in use by a registration (P6's registro_dispositivo) can't be deleted
+-- (ExcluirPermanente, SqlState 23503).
+ALTER TABLE registro_dispositivo ADD CONSTRAINT fk_registro_dispositivo_perfil_alerta
+    FOREIGN KEY (rd_id_perfil_alerta) REFERENCES perfil_alerta (id_perfil_alerta);
+
+-- The packets the devices send (written by the gateway service, read by the probe charts and the
+-- CAD link). The probe's own columns (pid_id_sensor_software, pid_nome_sensor_software,
+-- pid_dado_atual) hold a one-probe packet; a packet of several probes has one leitura_sonda row
+-- per probe. The pid_sonda*_ ... pid_chave_pacote columns are the 4XMQTT fields.
+CREATE TABLE "pacoteInfoDesgaste" (
+    pid_id bigserial PRIMARY KEY,
+    pid_timestamp_utc timestamptz DEFAULT now(),
+    pid_id_empresa integer,
+    pid_id_sensor_software varchar,
+    pid_nome_sensor_software varchar,
+    pid_dado_atual double precision,
+    pid_dado_anterior_1 double precision,
+    pid_dado_anterior_2 double precision,
+    pid_dado_anterior_3 double precision,
+    pid_wear_rate_mm_h double precision,
+    pid_status varchar,
+    pid_id_arquivo_projeto_software varchar,
+    pid_id_modelo_3d_software varchar,
+    pid_id_dispositivo_hardware varchar,
+    pid_codigo_produto varchar,
+    pid_revisao_produto varchar,
+    pid_numero_ordem_compra varchar,
+    pid_rssi_intensidade_sinal_recebido double precision,
+    pid_contador_numero_pacote bigint,
+    pid_vida_bateria double precision,
+    pid_battery_voltage double precision,
+    pid_packet_loss_pct double precision,
+    pid_latency_ms double precision,
+    pid_temperature_sensor double precision,
+    pid_alert_flag varchar,
+    pid_raw_payload_json text,
+    pid_desvio_desgaste_vs_esperado_pct double precision,
+    pid_quantidade_medicoes_sugerida_restante integer,
+    pid_intervalo_medicao_sugerido_horas double precision,
+    pid_modo_otimizacao_bateria varchar,
+    pid_sonda1_desgaste_mm double precision,
+    pid_sonda1_estado varchar,
+    pid_sonda1_estagio varchar,
+    pid_sonda1_rt_ohm double precision,
+    pid_sonda1_modelo varchar,
+    pid_sonda1_tipo varchar,
+    pid_sonda1_estado_id integer,
+    pid_sonda2_desgaste_mm double precision,
+    pid_sonda2_estado varchar,
+    pid_sonda2_estagio varchar,
+    pid_sonda2_rt_ohm double precision,
+    pid_sonda2_modelo varchar,
+    pid_sonda2_tipo varchar,
+    pid_sonda2_estado_id integer,
+    pid_snr_db double precision,
+    pid_id_gateway varchar,
+    pid_apelido_dispositivo varchar,
+    pid_simulado boolean,
+    pid_autenticado boolean,
+    pid_versao_pacote varchar,
+    pid_motivo_tx varchar,
+    pid_placa_rev varchar,
+    pid_flags varchar,
+    pid_origem varchar,
+    pid_chave_pacote varchar
+);
+
+-- One reading of one registered probe, out of a packet.
+CREATE TABLE leitura_sonda (
+    id_leitura_sonda bigserial PRIMARY KEY,
+    ls_fk_pid_id bigint REFERENCES "pacoteInfoDesgaste" (pid_id) ON DELETE CASCADE,
+    ls_fk_id_registro_dispositivo integer,
+    ls_id_empresa integer,
+    ls_timestamp_utc timestamptz,
+    ls_valor numeric
+);
+
+CREATE INDEX ix_leitura_sonda_registro ON leitura_sonda (ls_fk_id_registro_dispositivo, ls_timestamp_utc);
+
+-- Per-probe summary and time bars (60 s, 15 min, 1 h, 1 day) of leitura_sonda, read by the chart
+-- instead of the raw readings when there are many: views over the readings.
+CREATE VIEW leitura_sonda_resumo AS
+SELECT ls_fk_id_registro_dispositivo AS lsr_fk_id_registro_dispositivo, ls_id_empresa AS lsr_id_empresa,
+       COUNT(*) AS lsr_quantidade, MIN(ls_timestamp_utc) AS lsr_primeira_em, MAX(ls_timestamp_utc) AS lsr_ultima_em,
+       (array_agg(id_leitura_sonda ORDER BY ls_timestamp_utc DESC, ls_fk_pid_id DESC))[1] AS lsr_id_leitura_ultima
+  FROM leitura_sonda
+ WHERE ls_valor IS NOT NULL
+ GROUP BY ls_fk_id_registro_dispositivo, ls_id_empresa;
+
+CREATE VIEW leitura_sonda_barra AS
+SELECT r.segundos AS lsb_resolucao_s, ls_fk_id_registro_dispositivo AS lsb_fk_id_registro_dispositivo, ls_id_empresa AS lsb_id_empresa,
+       date_bin(make_interval(secs => r.segundos), ls_timestamp_utc, timestamptz '2000-01-01 00:00:00+00') AS lsb_inicio,
+       MIN(ls_timestamp_utc) AS lsb_primeira_em, MAX(ls_timestamp_utc) AS lsb_ultima_em,
+       (array_agg(ls_valor ORDER BY ls_timestamp_utc, ls_fk_pid_id))[1] AS lsb_valor_primeira,
+       (array_agg(ls_fk_pid_id ORDER BY ls_timestamp_utc, ls_fk_pid_id))[1] AS lsb_id_primeira,
+       (array_agg(ls_valor ORDER BY ls_timestamp_utc DESC, ls_fk_pid_id DESC))[1] AS lsb_valor_ultima,
+       (array_agg(ls_fk_pid_id ORDER BY ls_timestamp_utc DESC, ls_fk_pid_id DESC))[1] AS lsb_id_ultima,
+       MIN(ls_valor) AS lsb_minimo, MAX(ls_valor) AS lsb_maximo, COUNT(*) AS lsb_quantidade
+  FROM leitura_sonda CROSS JOIN (VALUES (60), (900), (3600), (86400)) AS r (segundos)
+ WHERE ls_valor IS NOT NULL
+ GROUP BY 1, 2, 3, 4;
+
+-- The chart's gap rules per company and user: one general row (no probe) and one per probe.
+CREATE TABLE grafico_regra_vazio (
+    id_grafico_regra_vazio serial PRIMARY KEY,
+    grv_id_empresa integer,
+    grv_id_usuario integer,
+    grv_id_sonda text,
+    grv_usa_propria boolean,
+    grv_limite_segundos integer,
+    grv_eliminar_vazios boolean,
+    grv_alterado_em timestamptz
+);
+
+CREATE UNIQUE INDEX uq_grafico_regra_vazio ON grafico_regra_vazio (grv_id_empresa, grv_id_usuario, (coalesce(grv_id_sonda, '')));

@@ -33,6 +33,14 @@ namespace LANLENOR
             VinculoInternoDef.Direto(LanguageManager.T(""), "grupo_funcional_usuario", "gfu_id_usuario"),
             VinculoInternoDef.Direto(LanguageManager.T(""), "ativa_software", "kas_id_login_password"),
             VinculoInternoDef.Direto(LanguageManager.T(""), "sia_controle_acesso_usuario", "sca_id_login_password"),
+            VinculoInternoDef.Direto(LanguageManager.T(""), "ordem_compra", "oc_id_login_password"),
+            VinculoInternoDef.Direto(LanguageManager.T(""), "produto_ordem_compra", "poc_fk_id_login_password"),
+            VinculoInternoDef.Direto(LanguageManager.T(""), "arquivo_aprovacao_processo", "aap_fk_id_solicitante"),
+            VinculoInternoDef.Direto(LanguageManager.T(""), "arquivo_aprovacao_processo", "aap_fk_id_executor_cancelamento"),
+            VinculoInternoDef.Direto(LanguageManager.T(""), "arquivo_aprovacao_ciclo", "aac_fk_id_criador"),
+            VinculoInternoDef.Direto(LanguageManager.T(""), "arquivo_aprovacao_responsabilidade", "aar_fk_id_usuario"),
+            VinculoInternoDef.Direto(LanguageManager.T(""), "arquivo_aprovacao_responsabilidade", "aar_fk_id_executor_substituicao"),
+            VinculoInternoDef.Direto(LanguageManager.T(""), "arquivo_aprovacao_interacao", "aai_fk_id_usuario"),
             VinculoInternoDef.Especial(LanguageManager.T(""), "pessoa.pessoa_id_login_senha(registrador)"),
         };
 

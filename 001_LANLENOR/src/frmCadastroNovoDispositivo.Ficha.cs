@@ -131,7 +131,7 @@ namespace LANLENOR
                 AplicarPerfilNosCortes4X(guardado);
                 return;
             }
-            Task.Run(() => classTblPerfilAlerta.Criar().Carregar(new[] { id.Value })).ContinueWith(t =>
+            Task.Run(() => new classTblPerfilAlerta().Carregar(new[] { id.Value })).ContinueWith(t =>
             {
                 if (t.IsFaulted || IsDisposed || !IsHandleCreated)
                 {

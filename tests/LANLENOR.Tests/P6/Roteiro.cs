@@ -21,7 +21,7 @@ namespace LANLENOR.Tests.P6
 
         public static DateTime Inicio;
 
-        /// <summary>Answers for the dialogs the next steps open, in order.</summary>
+        /// <summary>Answers for the dialogs the next steps open, in order (a string is typed into an input box; a Func&lt;Form, bool&gt; drives a picker window until it returns true).</summary>
         public static bool Responder(params object[] respostas)
         {
             foreach (object r in respostas) mRespostas.Enqueue(r);
@@ -44,7 +44,15 @@ namespace LANLENOR.Tests.P6
                 respondedor.Tick += (s, e) =>
                 {
                     if (!dentro) return;
-                    ResponderDialogo();
+                    try
+                    {
+                        ResponderDialogo();
+                    }
+                    catch (Exception ex)
+                    {
+                        erro = erro ?? ex;
+                        inicio = DateTime.MinValue;
+                    }
                     if ((DateTime.Now - inicio).TotalSeconds > 30)
                     {
                         inicio = DateTime.Now;
@@ -90,6 +98,13 @@ namespace LANLENOR.Tests.P6
 
         private static void ResponderDialogo()
         {
+            if (mRespostas.Count > 0 && mRespostas.Peek() is Func<Form, bool> acao)
+            {
+                // A picker window is driven by the queued action until it says it is done.
+                Form janela = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (janela != null && acao(janela)) mRespostas.Dequeue();
+                return;
+            }
             foreach (Form dialogo in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (!dialogo.Modal || !(dialogo.GetType() == typeof(Form) || dialogo.GetType().Name == "MessageBoxForm"))
@@ -104,6 +119,12 @@ namespace LANLENOR.Tests.P6
                 else
                 {
                     object resposta = mRespostas.Dequeue();
+                    if (resposta is string texto && Todos(dialogo).OfType<TextBox>().Any())
+                    {
+                        // A text for an input box is typed in and confirmed.
+                        Todos(dialogo).OfType<TextBox>().First().Text = texto;
+                        resposta = DialogResult.OK;
+                    }
                     botao = botoes.First(b => (resposta is DialogResult d && b.DialogResult == d) || b.Text.Replace("&", "") == resposta.ToString());
                 }
                 botao.PerformClick();

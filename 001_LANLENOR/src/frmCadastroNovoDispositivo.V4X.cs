@@ -42,7 +42,6 @@ namespace LANLENOR
             }
             mVisual4XAplicado = true;
             mCasca4X.Executar(EstilizarFicha4X, "EstilizarFicha4X");
-            mCasca4X.Executar(MedirOrelhasFicha4X, "MedirOrelhasFicha4X");
             mCasca4X.Executar(EstilizarRegistros4X, "EstilizarRegistros4X");
             mCasca4X.Executar(CriarMenuDispositivos4X, "CriarMenuDispositivos4X");
             mCasca4X.Executar(EstilizarDispositivos4X, "EstilizarDispositivos4X");
@@ -240,6 +239,9 @@ namespace LANLENOR
         private void AoCarregar4X()
         {
             mModoApoio4X = ChildFormOpacity > 0;
+            // The tab strip is measured once the tab control has its handle, then cut off.
+            MedirOrelhasFicha4X();
+            RecortarFicha4X();
             MostrarEstadoInicial4X();
             DisporTela4X();
             mTempo4X.Start();
@@ -258,15 +260,16 @@ namespace LANLENOR
                 int espaco = E4X(V4X_ESPACO);
                 Rectangle area = Rectangle.Inflate(mRaiz4X.ClientRectangle, -espaco, -espaco);
 
-                int larguraConversa = LarguraConversa4X(area.Width);
+                int larguraLista = E4X(Width < E4X(V4X_JANELA_ESTREITA) ? V4X_LARGURA_LISTA_ESTREITA : V4X_LARGURA_LISTA);
+                mCartaoLista4X.Bounds = new Rectangle(area.Left, area.Top, larguraLista, area.Height);
+                int esquerda = area.Left + larguraLista + espaco;
+
+                // The conversation shares the width right of the list with the middle column.
+                int larguraConversa = LarguraConversa4X(area.Right - esquerda);
                 Rectangle conversa = new Rectangle(area.Right - larguraConversa, area.Top, larguraConversa, area.Height);
                 DisporConversa4X(conversa, espaco);
                 mDivisoria4X.Bounds = new Rectangle(conversa.Left - espaco, area.Top, espaco, area.Height);
 
-                int larguraLista = E4X(Width < E4X(V4X_JANELA_ESTREITA) ? V4X_LARGURA_LISTA_ESTREITA : V4X_LARGURA_LISTA);
-                mCartaoLista4X.Bounds = new Rectangle(area.Left, area.Top, larguraLista, area.Height);
-
-                int esquerda = area.Left + larguraLista + espaco;
                 int largura = Math.Max(E4X(V4X_MEIO_MINIMO) / 2, mDivisoria4X.Left - esquerda);
                 int alturaFicha = E4X(V4X_LINHAS_FICHA == 3 ? V4X_ALTURA_TOPO_TRES_LINHAS : V4X_ALTURA_TOPO);
                 mCartaoFicha4X.Bounds = new Rectangle(esquerda, area.Top, largura, alturaFicha);

@@ -100,6 +100,14 @@ CREATE TABLE sia_controle_versao (
     scv_aplicar_ate_utc timestamptz
 );
 
+-- The release in use: the login and "renew session" read the newest row (its text columns with
+-- GetString, so they are not null). No update is offered or downloaded from it.
+INSERT INTO sia_controle_versao (scv_atualizacao_obrigatoria, scv_ativar_atualizacao, scv_ativar_video, scv_url_video,
+    scv_versao_principal, scv_versao_menor, scv_versao_parche, scv_versao_build, scv_versao_revisao, scv_nota_abertura,
+    scv_descricao_atualizacao, scv_descricao_reduzida_atualizacao, scv_estado_desenvolvimento,
+    scv_atualizacao_silenciosa, scv_percentual_rollout)
+VALUES (0, 0, 0, '', 0, 0, 0, 0, 0, '', '', '', 'Beta', 0, 0);
+
 -- The system parts per company. The rows of a company, in sps_sequencia order, are the rows of
 -- gv.GlobalVariables.g_MatrizRole; activation copies company 1's rows to a new company.
 -- sps_ativo is compared with a bool parameter (classTblPermissaoSistema) and cast to integer elsewhere.

@@ -94,7 +94,7 @@ namespace LANLENOR.Visual
             // lblFazerCadastro
             // 
             this.lblFazerCadastro.AutoSize = true;
-            this.lblFazerCadastro.Location = new System.Drawing.Point(V4X_X_ROTULO, V4X_Y_DICA + 42);
+            this.lblFazerCadastro.Location = new System.Drawing.Point(V4X_X_ROTULO, V4X_Y_DICA + 38);
             this.lblFazerCadastro.Name = "lblFazerCadastro";
             this.lblFazerCadastro.TabIndex = 2;
             this.lblFazerCadastro.Click += new System.EventHandler(this.lblFazerCadastro_Click);
@@ -102,7 +102,7 @@ namespace LANLENOR.Visual
             // lblRecuperarSenha
             // 
             this.lblRecuperarSenha.AutoSize = true;
-            this.lblRecuperarSenha.Location = new System.Drawing.Point(V4X_X_CAMPO, V4X_Y_DICA + 42);
+            this.lblRecuperarSenha.Location = new System.Drawing.Point(V4X_X_ROTULO, V4X_Y_DICA + 60);
             this.lblRecuperarSenha.Name = "lblRecuperarSenha";
             this.lblRecuperarSenha.TabIndex = 3;
             this.lblRecuperarSenha.Click += new System.EventHandler(this.lblRecuperarSenha_Click);

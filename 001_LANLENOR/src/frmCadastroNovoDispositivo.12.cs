@@ -8,8 +8,6 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Web;
 using System.Windows.Forms;
-using MQTTnet;
-using MQTTnet.Protocol;
 using MySql.Data.MySqlClient;
 using MySqlX.XDevAPI;
 using Npgsql;
@@ -20,7 +18,6 @@ using LANLENOR.GetSetManagement;
 using LANLENOR.Visual;
 using LANLENOR.Visual.dispositivoDisponivel;
 using LANLENOR.Visual.graficoSonda;
-using UnifiedMetrology.DataManager.Visual.MapXCAD;
 
 namespace LANLENOR
 {

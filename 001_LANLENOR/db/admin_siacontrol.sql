@@ -232,6 +232,65 @@ CREATE TABLE sia_controle_busca_apelido (
 -- == P2 ==
 
 -- == P3 ==
+-- Community (Visual/comunidade/classTblComunidade): roadmap posts written by the maker, the
+-- users' support votes and their feedback. Flags are read with ::text IN ('1','t','true').
+
+CREATE TABLE sia_controle_publicacao (
+    id_scp serial PRIMARY KEY,
+    scp_titulo text,
+    scp_resumo text,
+    scp_descricao text,
+    scp_tipo text,
+    scp_status text,
+    scp_versao_alvo text,
+    scp_data_prevista date,
+    scp_data_entrega date,
+    scp_permite_voto boolean DEFAULT true,
+    scp_destaque boolean DEFAULT false,
+    scp_ordem integer DEFAULT 0,
+    scp_publicado boolean DEFAULT false,
+    scp_ativo integer DEFAULT 1,
+    scp_excluir integer DEFAULT 0,
+    scp_id_empresa integer
+);
+
+-- One support per post, company and user (the vote is an idempotent INSERT ... WHERE NOT EXISTS).
+CREATE TABLE sia_controle_publicacao_voto (
+    id_scv serial PRIMARY KEY,
+    scv_fk_id_scp integer,
+    scv_id_empresa integer,
+    scv_id_login_password integer,
+    scv_lp_login text,
+    scv_nome_pessoa text,
+    scv_sobrenome_pessoa text,
+    scv_criado_em timestamp DEFAULT now(),
+    UNIQUE (scv_fk_id_scp, scv_id_empresa, scv_id_login_password)
+);
+
+CREATE TABLE sia_controle_feedback (
+    id_scf serial PRIMARY KEY,
+    scf_tipo text,
+    scf_assunto text,
+    scf_descricao text,
+    scf_permite_publicar boolean,
+    scf_id_empresa integer,
+    scf_id_login_password integer,
+    scf_lp_login text,
+    scf_nome_pessoa text,
+    scf_sobrenome_pessoa text,
+    scf_email_pessoa text,
+    scf_ip_logado text,
+    scf_versao_sia text,
+    scf_maquina text,
+    scf_usuario_windows text,
+    scf_so text,
+    scf_idioma text,
+    scf_log_trecho text,
+    scf_status text DEFAULT 'recebido',
+    scf_fk_id_scp integer,
+    scf_excluir integer DEFAULT 0,
+    scf_criado_em timestamp DEFAULT now()
+);
 
 -- == P4 ==
 

@@ -6,6 +6,13 @@ using LANLENOR.Class;
 
 namespace LANLENOR
 {
+    internal enum TipoMovimentoCliente4X
+    {
+        Arquivo,
+        OrdemCompra,
+        CodigoProduto
+    }
+
     internal sealed class MovimentoCliente4X
     {
         public TipoMovimentoCliente4X Tipo;

@@ -12,13 +12,13 @@ namespace LANLENOR
     class classTablesCodigoProduto
     {
 
-        private ConexionMySql mConexion;
+        private ConexionMySqlSIAControle mConexion;
 
         private List<CodigoProduto> mcodigoProdutos;
 
         public classTablesCodigoProduto()
         {
-            mConexion = new ConexionMySql();
+            mConexion = new ConexionMySqlSIAControle();
 
             mcodigoProdutos = new List<CodigoProduto>();
 
@@ -28,12 +28,12 @@ namespace LANLENOR
         {
             System.Windows.Forms.MessageBox.Show(mcodigoProduto.cp_codigo_produto);
             MySqlCommand cmd = new MySqlCommand("INSERT INTO codigo_produto (cp_codigo_produto_anterior, cp_codigo_produto, cp_comentario, cp_fk_id_login_password, cp_fk_id_company) " +
-                        "values (@cp_codigo_produto_anterior, @cp_codigo_produto, @cp_comentario, @cp_fk_id_login_password, @cp_fk_id_company);", mConexion.getConexion());
+                        "values (@cp_codigo_produto_anterior, @cp_codigo_produto, @cp_comentario, @cp_fk_id_login_password, @cp_fk_id_company);", mConexion.getConexionSIAControle());
             cmd.Parameters.Add(new MySqlParameter("@cp_codigo_produto_anterior", ""));
             cmd.Parameters.Add(new MySqlParameter("@cp_codigo_produto", mcodigoProduto.cp_codigo_produto));
             cmd.Parameters.Add(new MySqlParameter("@cp_comentario", ""));
-            cmd.Parameters.Add(new MySqlParameter("@cp_fk_id_login_password", 1));
-            cmd.Parameters.Add(new MySqlParameter("@cp_fk_id_company", 1));
+            cmd.Parameters.Add(new MySqlParameter("@cp_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado));
+            cmd.Parameters.Add(new MySqlParameter("@cp_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado));
 
             return cmd.ExecuteNonQuery() > 0 ? true : false;
         }
@@ -42,7 +42,7 @@ namespace LANLENOR
         {
             System.Windows.Forms.MessageBox.Show(LanguageManager.T("cp_acf70a8134") + mcodigoProduto.cp_codigo_produto.ToString());
             MySqlCommand cmd = new MySqlCommand(" UPDATE codigo_produto SET cp_codigo_produto = @cp_codigo_produto " +
-                "WHERE cp_id_codigo_produto = @cp_id_codigo_produto", mConexion.getConexion());
+                "WHERE cp_id_codigo_produto = @cp_id_codigo_produto", mConexion.getConexionSIAControle());
             cmd.Parameters.Add(new MySqlParameter("@cp_codigo_produto", mcodigoProduto.cp_codigo_produto));
             cmd.Parameters.Add(new MySqlParameter("@cp_id_codigo_produto", mcodigoProduto.cp_id_codigo_produto));
 
@@ -54,7 +54,7 @@ namespace LANLENOR
 
             System.Windows.Forms.MessageBox.Show(LanguageManager.T("cp_e6843a7ebd"));
             MySqlCommand cmd = new MySqlCommand(" UPDATE codigo_produto SET cp_excluir = @excluirValor " +
-                "WHERE cp_id_codigo_produto = @cp_id_codigo_produto", mConexion.getConexion());
+                "WHERE cp_id_codigo_produto = @cp_id_codigo_produto", mConexion.getConexionSIAControle());
             cmd.Parameters.Add(new MySqlParameter("@excluirValor", excluirValor));
             cmd.Parameters.Add(new MySqlParameter("@cp_id_codigo_produto", mcodigoProduto.cp_id_codigo_produto));
 
@@ -83,7 +83,7 @@ namespace LANLENOR
                         " AND codigo_produto.cp_fk_id_company = @idEmpresa";
                 }
                 MySqlCommand cmd = new MySqlCommand(mySqlSelect);
-                cmd.Connection = mConexion.getConexion();
+                cmd.Connection = mConexion.getConexionSIAControle();
                 cmd.Parameters.Add(new MySqlParameter("@excluir", sExcluir));
                 cmd.Parameters.Add(new MySqlParameter("@ativar", sAtivar));
                 cmd.Parameters.Add(new MySqlParameter("@filtro", "%" + filtro + "%"));
@@ -106,7 +106,7 @@ namespace LANLENOR
             }
             finally
             {
-                mConexion.closeConexion();
+                mConexion.closeConexionSIAControle();
             }
 
             return mcodigoProdutos;

@@ -62,7 +62,7 @@ namespace LANLENOR
                     new NpgsqlParameter("@cli_nome", elementList.cli_nome),
                     new NpgsqlParameter("@cli_unidade", elementList.cli_unidade),
                     new NpgsqlParameter("@cli_ativo", 1),
-                    new NpgsqlParameter("@cli_excluir", 0),
+                    new NpgsqlParameter("@cli_excluir", (object)0),
                     new NpgsqlParameter("@cli_fk_empresa", gv.GlobalVariables.id_empresaUsuarioLogado),
                     new NpgsqlParameter("@cli_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
                 }
@@ -384,7 +384,7 @@ namespace LANLENOR
             List<NpgsqlParameter> parametros = new List<NpgsqlParameter>();
             // @excluirCliente is not referenced in the clause, so soft-deleted clients are still
             // counted and listed.
-            parametros.Add(new NpgsqlParameter("@excluirCliente", 0));
+            parametros.Add(new NpgsqlParameter("@excluirCliente", (object)0));
             parametros.Add(new NpgsqlParameter("@idEmpresaUsuario", gv.GlobalVariables.id_empresaUsuarioLogado));
 
             string wherePart;

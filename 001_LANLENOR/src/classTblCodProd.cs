@@ -5,7 +5,6 @@ using System.Linq;
 using LANLENOR.BD;
 using LANLENOR.GetSetManagement;
 using gv;
-using _4_Sia;
 using System.Windows.Forms;
 using Npgsql;
 using LANLENOR.Class;

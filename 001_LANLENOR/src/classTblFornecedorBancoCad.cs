@@ -228,7 +228,7 @@ namespace LANLENOR
 				new NpgsqlParameter("@fba_banco_nome", elementList.fba_banco_nome),
 				new NpgsqlParameter("@fba_numero_conta", elementList.fba_numero_conta),
 				new NpgsqlParameter("@fba_ativo", 1),
-				new NpgsqlParameter("@fba_excluir", 0),
+				new NpgsqlParameter("@fba_excluir", (object)0),
 				new NpgsqlParameter("@fba_fk_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado),
 				new NpgsqlParameter("@fba_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
 			}
@@ -577,7 +577,7 @@ namespace LANLENOR
             var ps = new List<NpgsqlParameter>();
             // The parameter list is new on each call. NpgsqlParameter objects are added to a
             // command's collection, so each command needs its own set.
-            ps.Add(new NpgsqlParameter("@excluirFornecedorBanco", 0));
+            ps.Add(new NpgsqlParameter("@excluirFornecedorBanco", (object)0));
             ps.Add(new NpgsqlParameter("@idEmpresaUsuario", gv.GlobalVariables.id_empresaUsuarioLogado));
             // Contexto do CAD: so os bancos do fornecedor DONO
             ps.Add(new NpgsqlParameter("@idFornecedorDono", _idFornecedorDono));

@@ -244,7 +244,7 @@ namespace LANLENOR
                     new NpgsqlParameter("@for_codigo", elementList.for_codigo),
                     new NpgsqlParameter("@for_razao_social", elementList.for_razao_social),
                     new NpgsqlParameter("@for_ativo", 1),
-                    new NpgsqlParameter("@for_excluir", 0),
+                    new NpgsqlParameter("@for_excluir", (object)0),
                     new NpgsqlParameter("@for_fk_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado),
                     new NpgsqlParameter("@for_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
                 }
@@ -649,7 +649,7 @@ namespace LANLENOR
         {
             List<NpgsqlParameter> parametros = new List<NpgsqlParameter>();
 
-            parametros.Add(new NpgsqlParameter("@excluirFornecedor", 0));
+            parametros.Add(new NpgsqlParameter("@excluirFornecedor", (object)0));
             parametros.Add(new NpgsqlParameter("@idEmpresaUsuario", gv.GlobalVariables.id_empresaUsuarioLogado));
 
             string whereSql;

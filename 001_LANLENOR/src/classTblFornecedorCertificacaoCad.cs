@@ -267,7 +267,7 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@fce_tipo", elementList.fce_tipo));
             cmd.Parameters.Add(new NpgsqlParameter("@fce_numero", elementList.fce_numero));
             cmd.Parameters.Add(new NpgsqlParameter("@fce_ativo", 1));
-            cmd.Parameters.Add(new NpgsqlParameter("@fce_excluir", 0));
+            cmd.Parameters.Add(new NpgsqlParameter("@fce_excluir", (object)0));
             cmd.Parameters.Add(new NpgsqlParameter("@fce_fk_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado));
             cmd.Parameters.Add(new NpgsqlParameter("@fce_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado));
 
@@ -612,7 +612,7 @@ namespace LANLENOR
             var parameters = new List<NpgsqlParameter>();
             // Every parameter returned here goes into the command, so this list and the WHERE text
             // are built together.
-            parameters.Add(new NpgsqlParameter("@excluirFornecedorCertificacao", 0));
+            parameters.Add(new NpgsqlParameter("@excluirFornecedorCertificacao", (object)0));
             parameters.Add(new NpgsqlParameter("@idEmpresaUsuario", gv.GlobalVariables.id_empresaUsuarioLogado));
             parameters.Add(new NpgsqlParameter("@idFornecedorDono", _idFornecedorDono));
 

@@ -174,7 +174,7 @@ namespace LANLENOR
                 new NpgsqlParameter("@fen_endereco", elementList.fen_endereco),
                 new NpgsqlParameter("@fen_cidade", elementList.fen_cidade),
                 new NpgsqlParameter("@fen_ativo", 1),
-                new NpgsqlParameter("@fen_excluir", 0),
+                new NpgsqlParameter("@fen_excluir", (object)0),
                 new NpgsqlParameter("@fen_fk_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado),
                 new NpgsqlParameter("@fen_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
         }
@@ -505,7 +505,7 @@ namespace LANLENOR
         private Tuple<string, List<NpgsqlParameter>> MontarWhereConsulta(string filtro)
         {
             List<NpgsqlParameter> parametros = new List<NpgsqlParameter>();
-            parametros.Add(new NpgsqlParameter("@excluirFornecedorEndereco", 0));
+            parametros.Add(new NpgsqlParameter("@excluirFornecedorEndereco", (object)0));
             parametros.Add(new NpgsqlParameter("@idEmpresaUsuario", gv.GlobalVariables.id_empresaUsuarioLogado));
             parametros.Add(new NpgsqlParameter("@idFornecedorDono", _idFornecedorDono));
 

@@ -2,7 +2,6 @@ using Npgsql;
 using LANLENOR.BD;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
-using LANLENOR.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -68,7 +67,7 @@ namespace LANLENOR
                      new NpgsqlParameter ("@inc_sigla", elementList.inc_sigla),
                      new NpgsqlParameter ("@inc_nome", elementList.inc_nome),
                      new NpgsqlParameter ("@inc_ativo", 1),
-                     new NpgsqlParameter ("@inc_excluir", 0),
+                     new NpgsqlParameter ("@inc_excluir", (object)0),
                      new NpgsqlParameter("@inc_fk_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado),
                      new NpgsqlParameter("@inc_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
                 }
@@ -373,7 +372,7 @@ namespace LANLENOR
         {
             List<NpgsqlParameter> parameters = new List<NpgsqlParameter>();
             // Bound but not named in the SQL. Npgsql leaves unreferenced parameters unused.
-            parameters.Add(new NpgsqlParameter("@excluirIncoterm", 0));
+            parameters.Add(new NpgsqlParameter("@excluirIncoterm", (object)0));
             parameters.Add(new NpgsqlParameter("@idEmpresaUsuario", gv.GlobalVariables.id_empresaUsuarioLogado));
 
             string where;

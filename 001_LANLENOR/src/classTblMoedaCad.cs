@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
-using static LANLENOR.BD;
+using LANLENOR.BD;
 
 namespace LANLENOR
 {
@@ -80,7 +80,7 @@ namespace LANLENOR
                     new NpgsqlParameter("@mo_codigo", elementList.mo_codigo),
                     new NpgsqlParameter("@mo_nome", elementList.mo_nome),
                     new NpgsqlParameter("@mo_ativo", 1),
-                    new NpgsqlParameter("@mo_excluir", 0),
+                    new NpgsqlParameter("@mo_excluir", (object)0),
                     new NpgsqlParameter("@mo_fk_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado),
                     new NpgsqlParameter("@mo_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
                 }
@@ -407,7 +407,7 @@ namespace LANLENOR
         {
             var parametros = new List<NpgsqlParameter>();
             // @excluirMoeda is added to every command that uses this clause.
-            parametros.Add(new NpgsqlParameter("@excluirMoeda", 0));
+            parametros.Add(new NpgsqlParameter("@excluirMoeda", (object)0));
             parametros.Add(new NpgsqlParameter("@idEmpresaUsuario", gv.GlobalVariables.id_empresaUsuarioLogado));
             string whereClause;
             if (!string.IsNullOrEmpty(filtro))

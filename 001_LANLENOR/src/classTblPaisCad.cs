@@ -100,7 +100,7 @@ namespace LANLENOR
                     new NpgsqlParameter("@pai_codigo_numerico", TextoOuDBNull(elementList.pai_codigo_numerico, false)),
                     new NpgsqlParameter("@pai_comentario", TextoOuDBNull(elementList.pai_comentario, false)),
                     new NpgsqlParameter("@pai_ativo", 1),
-                    new NpgsqlParameter("@pai_excluir", 0),
+                    new NpgsqlParameter("@pai_excluir", (object)0),
                     new NpgsqlParameter("@pai_fk_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado),
                     new NpgsqlParameter("@pai_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
                 }
@@ -427,7 +427,7 @@ namespace LANLENOR
         private Tuple<string, List<NpgsqlParameter>> MontarWhereConsulta(string filtro)
         {
             var listaParametros = new List<NpgsqlParameter>();                
-            listaParametros.Add(new NpgsqlParameter("@excluirPais", 0));
+            listaParametros.Add(new NpgsqlParameter("@excluirPais", (object)0));
             listaParametros.Add(new NpgsqlParameter("@idEmpresaUsuario", gv.GlobalVariables.id_empresaUsuarioLogado));
             listaParametros.Add(new NpgsqlParameter("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado));
 

@@ -1569,7 +1569,7 @@ namespace LANLENOR
             }
             CargarDatosFornecedor();
             ResultadoConsultaVinculos consulta = new complexClass().consultarVinculosInternos(_mapaVinculosInternosFornecedor, elementList.id_fornecedor);
-            if (consulta.Status != StatusExclusaoPermanente.Sucesso)
+            if (consulta.Status != StatusConsultaVinculos.Sucesso)
             {
                 MessageBox.Show(LanguageManager.T("mb_675ba65300"),
                     GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);

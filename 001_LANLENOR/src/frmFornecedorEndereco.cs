@@ -1,5 +1,4 @@
 using LANLENOR.Class;
-using LANLENOR.DAL;
 using LANLENOR.GetSetManagement;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ namespace LANLENOR.Class
     /// Marca no formulário uma chave de tradução e o texto de origem que ela guarda, para que a
     /// chave fique reservada mesmo quando o texto só é aplicado em tempo de execução.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ReservarTextoTraducaoAttribute : Attribute
     {
         public ReservarTextoTraducaoAttribute(string chave, string texto)

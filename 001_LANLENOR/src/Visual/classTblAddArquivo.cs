@@ -8,7 +8,6 @@ using Npgsql;
 using NpgsqlTypes;
 using LANLENOR.BD;
 using LANLENOR.GetSetManagement;
-using Models.Helpers;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
 using System.Net;

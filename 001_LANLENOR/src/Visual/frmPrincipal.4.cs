@@ -477,7 +477,7 @@ namespace LANLENOR.Visual
 
         private void produtoToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            FRMProductos cadastroProductos = new FRMProductos();
+            frmProduto cadastroProductos = new frmProduto();
             cadastroProductos.ShowDialog();
         }
         private void solicitacionToolStripMenuItem_Click(object sender, EventArgs e)
@@ -589,17 +589,17 @@ namespace LANLENOR.Visual
 
         private void OpenfrmProduto()
         {
-            frmProduto_2 childForm = new frmProduto_2
+            frmCodigoProduto childForm = new frmCodigoProduto
             {
                 ChildFormOpacity = 0.9,
                 PanelEditVisible = false,
                 PanelToolStripVisible = true
             };
-            childForm.rowSelected += new frmProduto_2.ClientSelectedEventHandler(ChildFormfrmCodigoProduto);
+            childForm.rowSelected += new frmCodigoProduto.ClientSelectedEventHandler(ChildFormfrmCodigoProduto);
             childForm.ShowDialog();
         }
 
-        private void ChildFormfrmCodigoProduto(object sender, frmProduto_2.ClientSelectedEventArgs e)
+        private void ChildFormfrmCodigoProduto(object sender, frmCodigoProduto.ClientSelectedEventArgs e)
         {
         }
 
@@ -616,18 +616,18 @@ namespace LANLENOR.Visual
             bool isSendCellValues = false;
             if (iDidentificador == 1)
             {
-                LANLENOR.Visual.Materiais.frmMatInterno cliente = new LANLENOR.Visual.Materiais.frmMatInterno();
+                LANLENOR.frmMatInterno cliente = new LANLENOR.frmMatInterno();
                 cliente.Show();
             }
             if (iDidentificador == 2)
             {
-                LANLENOR.Visual.Materiais.frmMatInterno cliente = new LANLENOR.Visual.Materiais.frmMatInterno();
+                LANLENOR.frmMatInterno cliente = new LANLENOR.frmMatInterno();
                 cliente.SendCellValuesToParent = isSendCellValues;
                 cliente.Show();
             }
             if (iDidentificador == 3)
             {
-                LANLENOR.Visual.Materiais.frmMatInterno cliente = new LANLENOR.Visual.Materiais.frmMatInterno();
+                LANLENOR.frmMatInterno cliente = new LANLENOR.frmMatInterno();
                 cliente.ExecuteCellDoubleClick = false;
                 cliente.Show();
             }

@@ -323,7 +323,7 @@ namespace LANLENOR
                 {
                     GetSetGlobal element = new GetSetGlobal();
 
-                    element.id_lanlenor_controle_acesso = Convert.ToInt32(drReader.GetInt32(posicaoID));
+                    element.id_sia_controle_acesso = Convert.ToInt32(drReader.GetInt32(posicaoID));
                     element.sca_key = drReader.GetString(posicaoKey);
                     element.sca_id_empresa = Convert.ToInt32(drReader.GetInt32(posicaoIdEmpresa));
                     element.sca_id_login_password = Convert.ToInt32(drReader.GetInt32(posicaoLoginPassword));
@@ -562,7 +562,7 @@ namespace LANLENOR
             if (_idScaEmpresaLogada < 0)
             {
                 GetSetGlobal ctrl = f_BuscaControleAcessoEmpresa();
-                _idScaEmpresaLogada = ctrl != null ? ctrl.id_lanlenor_controle_acesso : 0;
+                _idScaEmpresaLogada = ctrl != null ? ctrl.id_sia_controle_acesso : 0;
             }
             return _idScaEmpresaLogada;
         }
@@ -600,7 +600,7 @@ namespace LANLENOR
                 if (drReader.Read())
                 {
                     element = new GetSetGlobal();
-                    element.id_lanlenor_controle_acesso = drReader.GetInt32(posicaoId);
+                    element.id_sia_controle_acesso = drReader.GetInt32(posicaoId);
                     element.sca_key = drReader.IsDBNull(posicaoKey) ? "" : drReader.GetString(posicaoKey);
                     element.sca_id_login_password = drReader.GetInt32(posicaoIdLoginPassword);
                 }
@@ -681,11 +681,11 @@ namespace LANLENOR
                 // O login fica em kas_id_login_password: usa o sca_id_login_password e, se estiver
                 // vazio, vincula o usuario logado ao registro do controle.
                 long loginPasswordScaControle = ctrl.sca_id_login_password;
-                if (loginPasswordScaControle == 0 && f_VincularScaIdLoginPassword(ctrl.id_lanlenor_controle_acesso, idLoginPassword))
+                if (loginPasswordScaControle == 0 && f_VincularScaIdLoginPassword(ctrl.id_sia_controle_acesso, idLoginPassword))
                 {
                     loginPasswordScaControle = idLoginPassword;
                 }
-                long idScaEmpresa = ctrl.id_lanlenor_controle_acesso;
+                long idScaEmpresa = ctrl.id_sia_controle_acesso;
 
                 // 2) Persiste ativa_software: atualiza se ja existir, senao insere um novo registro
                 bool persistiu;
@@ -1152,7 +1152,7 @@ namespace LANLENOR
                 while (drPartes.Read())
                 {
                     GetSetGlobal element = new GetSetGlobal();
-                    element.id_lanlenor_parte_sistema = Convert.ToInt32(drPartes.GetValue(posParteId));
+                    element.id_sia_parte_sistema = Convert.ToInt32(drPartes.GetValue(posParteId));
                     element.sps_nome = drPartes.IsDBNull(posParteNome) ? "" : drPartes.GetString(posParteNome);
                     parteLista.Add(element);
                 }
@@ -1201,7 +1201,7 @@ namespace LANLENOR
                     NpgsqlCommand cmdPermissao = new NpgsqlCommand(sqlPermissao, mConexion.getConexionPostgreSQL());
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@nomeParte", parteLista[i].sps_nome));
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@nomeGrupo", nomeGrupo));
-                    cmdPermissao.Parameters.Add(new NpgsqlParameter("@idParte", parteLista[i].id_lanlenor_parte_sistema));
+                    cmdPermissao.Parameters.Add(new NpgsqlParameter("@idParte", parteLista[i].id_sia_parte_sistema));
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@idGrupo", idGrupoAcesso));
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@idLoginPassword", idLoginPassword));
                     cmdPermissao.Parameters.Add(new NpgsqlParameter("@idEmpresa", idEmpresa));

@@ -542,7 +542,7 @@ namespace LANLENOR.Class
 			try
 			{
 				MailMessage mailMessage = new MailMessage();
-				SmtpClient smtpClient = new SmtpClient("smtp.gmail.com"); // Exemplo, configure conforme necessário
+				SmtpClient smtpClient = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]); // Exemplo, configure conforme necessário
 
 				mailMessage.From = new MailAddress(from);
 				mailMessage.To.Add(toAddress);
@@ -567,7 +567,7 @@ namespace LANLENOR.Class
 			try
 			{
 				using (MailMessage mailMessage = new MailMessage())
-				using (SmtpClient smtpClient = new SmtpClient("smtp.gmail.com"))
+				using (SmtpClient smtpClient = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]))
 				{
 					mailMessage.From = new MailAddress(from);
 					foreach (var address in toAddresses)
@@ -605,7 +605,7 @@ namespace LANLENOR.Class
 			try
 			{
 				using (MailMessage mailMessage = new MailMessage())
-				using (SmtpClient smtpClient = new SmtpClient("smtp.gmail.com"))
+				using (SmtpClient smtpClient = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]))
 				{
 					mailMessage.From = new MailAddress(from);
 					foreach (var address in toAddresses)
@@ -654,7 +654,7 @@ namespace LANLENOR.Class
 			try
 			{
 				using (MailMessage mailMessage = new MailMessage())
-				using (SmtpClient smtpClient = new SmtpClient("smtp.gmail.com"))
+				using (SmtpClient smtpClient = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]))
 				{
 					mailMessage.From = new MailAddress(from);
 					foreach (var address in bccAddresses)

@@ -438,9 +438,9 @@ namespace LANLENOR.Visual
 
         private void tsmiPulsoFecharTodasIntancias_Click(object sender, EventArgs e)
         {
-            // The pulse is always sent to this fixed address and port; the menu item takes no
-            // input.
-            EnviarComandoDeEncerramento("203.0.113.10", 8083);
+            // The pulse is sent to the control host of the settings (ControleHost) on a fixed
+            // port; the menu item takes no input.
+            EnviarComandoDeEncerramento(System.Configuration.ConfigurationManager.AppSettings["ControleHost"], 8083);
         }
 
         /// <summary>

@@ -2636,7 +2636,7 @@ namespace LANLENOR.Visual
             try
             {
                 MailMessage mail = new MailMessage();
-                SmtpClient smtpClient = new SmtpClient("smtp.gmail.com");
+                SmtpClient smtpClient = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]);
 
                 mail.From = new MailAddress(from);
                 mail.To.Add(toAddress);
@@ -2660,7 +2660,7 @@ namespace LANLENOR.Visual
             try
             {
                 using (MailMessage mm = new MailMessage())
-                using (SmtpClient sc = new SmtpClient("smtp.gmail.com"))
+                using (SmtpClient sc = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]))
                 {
                     mm.From = new MailAddress(from);
 

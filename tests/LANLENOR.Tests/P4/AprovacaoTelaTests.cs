@@ -45,7 +45,7 @@ namespace LANLENOR.Tests.P4
         }
 
         [Fact]
-        public void BuscaPorTextoFiltraACaixa()
+        public void BuscaPorTextoFiltraACaixaELimparDesfazOFiltro()
         {
             EnvioAprovacao envio = mCenario.EnvioAtivo("busca", out int aprovador);
             EnvioAprovacao outro = mCenario.Enviar("outro", new List<int> { mCenario.CriarGrupoFuncional("Outro", aprovador, 0) });
@@ -60,6 +60,11 @@ namespace LANLENOR.Tests.P4
                 Controle<TextBox>(tela, "txt_buscar").Text = "busca-" + mCenario.Marca;
                 Assert.True(Bombear(() => grade.RowCount == 1, 5000));
                 Assert.True(Selecionar(tela, envio.IdProcesso));
+
+                // "Clear" drops every filter and lists both again.
+                Controle<ToolStrip>(tela, "toolStrip1").Items["tsbLimpar"].PerformClick();
+                Assert.Equal(string.Empty, Controle<TextBox>(tela, "txt_buscar").Text);
+                Assert.Equal(2, grade.RowCount);
             }
         }
 

@@ -100,6 +100,14 @@ CREATE TABLE sia_controle_versao (
     scv_aplicar_ate_utc timestamptz
 );
 
+-- The release in use: the login and "renew session" read the newest row (its text columns with
+-- GetString, so they are not null). No update is offered or downloaded from it.
+INSERT INTO sia_controle_versao (scv_atualizacao_obrigatoria, scv_ativar_atualizacao, scv_ativar_video, scv_url_video,
+    scv_versao_principal, scv_versao_menor, scv_versao_parche, scv_versao_build, scv_versao_revisao, scv_nota_abertura,
+    scv_descricao_atualizacao, scv_descricao_reduzida_atualizacao, scv_estado_desenvolvimento,
+    scv_atualizacao_silenciosa, scv_percentual_rollout)
+VALUES (0, 0, 0, '', 0, 0, 0, 0, 0, '', '', '', 'Beta', 0, 0);
+
 -- The system parts per company. The rows of a company, in sps_sequencia order, are the rows of
 -- gv.GlobalVariables.g_MatrizRole; activation copies company 1's rows to a new company.
 -- sps_ativo is compared with a bool parameter (classTblPermissaoSistema) and cast to integer elsewhere.
@@ -232,6 +240,65 @@ CREATE TABLE sia_controle_busca_apelido (
 -- == P2 ==
 
 -- == P3 ==
+-- Community (Visual/comunidade/classTblComunidade): roadmap posts written by the maker, the
+-- users' support votes and their feedback. Flags are read with ::text IN ('1','t','true').
+
+CREATE TABLE sia_controle_publicacao (
+    id_scp serial PRIMARY KEY,
+    scp_titulo text,
+    scp_resumo text,
+    scp_descricao text,
+    scp_tipo text,
+    scp_status text,
+    scp_versao_alvo text,
+    scp_data_prevista date,
+    scp_data_entrega date,
+    scp_permite_voto boolean DEFAULT true,
+    scp_destaque boolean DEFAULT false,
+    scp_ordem integer DEFAULT 0,
+    scp_publicado boolean DEFAULT false,
+    scp_ativo integer DEFAULT 1,
+    scp_excluir integer DEFAULT 0,
+    scp_id_empresa integer
+);
+
+-- One support per post, company and user (the vote is an idempotent INSERT ... WHERE NOT EXISTS).
+CREATE TABLE sia_controle_publicacao_voto (
+    id_scv serial PRIMARY KEY,
+    scv_fk_id_scp integer,
+    scv_id_empresa integer,
+    scv_id_login_password integer,
+    scv_lp_login text,
+    scv_nome_pessoa text,
+    scv_sobrenome_pessoa text,
+    scv_criado_em timestamp DEFAULT now(),
+    UNIQUE (scv_fk_id_scp, scv_id_empresa, scv_id_login_password)
+);
+
+CREATE TABLE sia_controle_feedback (
+    id_scf serial PRIMARY KEY,
+    scf_tipo text,
+    scf_assunto text,
+    scf_descricao text,
+    scf_permite_publicar boolean,
+    scf_id_empresa integer,
+    scf_id_login_password integer,
+    scf_lp_login text,
+    scf_nome_pessoa text,
+    scf_sobrenome_pessoa text,
+    scf_email_pessoa text,
+    scf_ip_logado text,
+    scf_versao_sia text,
+    scf_maquina text,
+    scf_usuario_windows text,
+    scf_so text,
+    scf_idioma text,
+    scf_log_trecho text,
+    scf_status text DEFAULT 'recebido',
+    scf_fk_id_scp integer,
+    scf_excluir integer DEFAULT 0,
+    scf_criado_em timestamp DEFAULT now()
+);
 
 -- == P4 ==
 

@@ -8,7 +8,6 @@ using Npgsql;
 using NpgsqlTypes;
 using LANLENOR.BD;
 using LANLENOR.GetSetManagement;
-using Models.Helpers;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
 using System.Net;
@@ -2637,7 +2636,7 @@ namespace LANLENOR.Visual
             try
             {
                 MailMessage mail = new MailMessage();
-                SmtpClient smtpClient = new SmtpClient("smtp.gmail.com");
+                SmtpClient smtpClient = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]);
 
                 mail.From = new MailAddress(from);
                 mail.To.Add(toAddress);
@@ -2661,7 +2660,7 @@ namespace LANLENOR.Visual
             try
             {
                 using (MailMessage mm = new MailMessage())
-                using (SmtpClient sc = new SmtpClient("smtp.gmail.com"))
+                using (SmtpClient sc = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]))
                 {
                     mm.From = new MailAddress(from);
 

@@ -1154,6 +1154,10 @@ $$;
 CREATE TRIGGER tg_orcamento_item_empresa BEFORE INSERT ON orcamento_item
     FOR EACH ROW EXECUTE FUNCTION f_orcamento_item_empresa();
 
+-- A budget saves its contact and terms as the client's (classTblClienteInfoAuxiliar.gravarOuAtualizar):
+-- the upsert's ON CONFLICT names this key, one live row per client and company.
+CREATE UNIQUE INDEX uq_cliente_info_auxiliar_cliente ON cliente_info_auxiliar (cia_fk_id_client, cia_fk_id_empresa) WHERE cia_excluir = 0;
+
 -- == P6 ==
 -- Device registration, device and probe catalog, device setups.
 

@@ -101,7 +101,7 @@ namespace LANLENOR
             this.colItemCodigo = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colItemDescricao = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colItemQuantidade = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.colItemUnidade = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.colItemUnidade = new System.Windows.Forms.DataGridViewComboBoxColumn();
             this.colItemPrecoUnitario = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colItemDesconto = new LANLENOR.ColunaDescontoComMarca();
             this.colItemTotal = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -785,7 +785,7 @@ namespace LANLENOR
         private System.Windows.Forms.DataGridViewTextBoxColumn colItemCodigo;
         private System.Windows.Forms.DataGridViewTextBoxColumn colItemDescricao;
         private System.Windows.Forms.DataGridViewTextBoxColumn colItemQuantidade;
-        private System.Windows.Forms.DataGridViewTextBoxColumn colItemUnidade;
+        private System.Windows.Forms.DataGridViewComboBoxColumn colItemUnidade;
         private System.Windows.Forms.DataGridViewTextBoxColumn colItemPrecoUnitario;
         private LANLENOR.ColunaDescontoComMarca colItemDesconto;
         private System.Windows.Forms.DataGridViewTextBoxColumn colItemTotal;

@@ -3,15 +3,18 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
+using LANLENOR.BD;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
+using Npgsql;
 
 namespace LANLENOR
 {
     /// <summary>
     /// Orcamentos (cotacoes) da empresa: lista, cabecalho com o cliente e os dados comerciais dele
-    /// (classTblClienteInfoAuxiliar), itens com produto, unidade e anexo no FTP (OrcamentoAnexoFtp),
-    /// inclusao, alteracao, nova revisao, exclusao logica e recuperacao. A lista passa por
+    /// (classTblClienteInfoAuxiliar), itens com produto (frmCodigoProduto_2), unidade da lista da
+    /// empresa e anexo no FTP (OrcamentoAnexoFtp), inclusao, alteracao, nova revisao, exclusao logica
+    /// e recuperacao. A lista passa por
     /// classTblOrcamento, que com FluxoOrcamento.Ativo le de classTblOrcamentoDados.
     /// </summary>
     public partial class frmOrcamento : Form
@@ -28,6 +31,8 @@ namespace LANLENOR
         private GetSetGlobal mCabecalho = new GetSetGlobal();
         /// <summary>Dados comerciais do cliente escolhido, com os ids de moeda e incoterm.</summary>
         private GetSetGlobal mInfoCliente;
+        /// <summary>Unidades que a empresa pode usar (dela e do catalogo comum), por simbolo.</summary>
+        private readonly Dictionary<string, int> mUnidades = new Dictionary<string, int>();
         private bool mPreenchendo;
 
         public bool ExecuteCellDoubleClick { get; set; } = true;
@@ -43,6 +48,7 @@ namespace LANLENOR
         private void frmOrcamento_Load(object sender, EventArgs e)
         {
             cargarBotao();
+            CarregarUnidades();
             limparCampos();
             cargar();
         }
@@ -79,6 +85,40 @@ namespace LANLENOR
                 mOrcamentos.Add(orcamento);
             }
             tslTotalResultado.Text = LanguageManager.T("comum_total_prefijo") + mOrcamentos.Count;
+        }
+
+        /// <summary>A lista da coluna de unidade: as unidades nao excluidas da empresa e do catalogo comum.</summary>
+        private void CarregarUnidades()
+        {
+            ConexionNpgsqlPostgreSQL conexao = new ConexionNpgsqlPostgreSQL();
+            try
+            {
+                using (NpgsqlCommand comando = new NpgsqlCommand("SELECT id_unidade, uni_simbolo FROM unidade WHERE uni_excluir = 0 " +
+                    "AND (uni_fk_id_empresa = @idEmpresa OR uni_fk_id_empresa = 0) ORDER BY uni_simbolo", conexao.getConexionPostgreSQL()))
+                {
+                    comando.Parameters.AddWithValue("@idEmpresa", gv.GlobalVariables.id_empresaUsuarioLogado);
+                    using (NpgsqlDataReader leitor = comando.ExecuteReader())
+                    {
+                        while (leitor.Read())
+                        {
+                            string simbolo = leitor.IsDBNull(1) ? "" : leitor.GetString(1);
+                            if (simbolo != "" && !mUnidades.ContainsKey(simbolo))
+                            {
+                                mUnidades[simbolo] = leitor.GetInt32(0);
+                                colItemUnidade.Items.Add(simbolo);
+                            }
+                        }
+                    }
+                }
+            }
+            catch (NpgsqlException erro)
+            {
+                ErroHelper.Mostrar(erro, "frmOrcamento.CarregarUnidades");
+            }
+            finally
+            {
+                conexao.closeConexionPostgreSQL();
+            }
         }
 
         private static string Data(DateTime? data) => data.HasValue ? data.Value.ToString("dd/MM/yyyy") : "";
@@ -183,6 +223,9 @@ namespace LANLENOR
 
         private void AdicionarLinhaItem(GetSetGlobal item)
         {
+            // Uma unidade ja gravada que saiu da lista (excluida) continua visivel na linha.
+            if (!string.IsNullOrEmpty(item.ori_unidade) && !colItemUnidade.Items.Contains(item.ori_unidade))
+                colItemUnidade.Items.Add(item.ori_unidade);
             int linha = dgvItens.Rows.Add(item.ori_codigo_produto, item.ori_descricao, item.ori_quantidade, item.ori_unidade,
                 item.ori_preco_unitario, item.ori_desconto_percentual, item.ori_preco_total, item.ori_prazo_fabricacao_dias, item.ori_nome_arquivo);
             dgvItens.Rows[linha].Tag = item;
@@ -257,7 +300,7 @@ namespace LANLENOR
             lblSimboloMoeda.Text = mclassTblOrcamentoDados.consultarSimboloMoeda(CodigoMoeda(cmbMoeda.SelectedItem), gv.GlobalVariables.id_empresaUsuarioLogado);
         }
 
-        /// <summary>Duplo clique: produto e unidade pelos seletores; o anexo envia ou baixa o arquivo.</summary>
+        /// <summary>Duplo clique: o produto pelo seletor; o anexo envia ou baixa o arquivo.</summary>
         private void dgvItens_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             if (e.RowIndex < 0 || dgvItens.Rows[e.RowIndex].IsNewRow)
@@ -269,20 +312,9 @@ namespace LANLENOR
                 frmCodigoProduto_2 picker = new frmCodigoProduto_2 { PnlFrmClienteEdt = false };
                 picker.CodigoSelecionado += (idCodigo, codigo1, codigo2, codigo3, codigo4, codigo5) =>
                 {
-                    item.ori_fk_id_codigo_produto = int.TryParse(idCodigo, out int id) ? id : (int?)null;
+                    item.ori_fk_id_codigo_produto = idCodigo > 0 ? idCodigo : (int?)null;
                     item.ori_codigo_produto = codigo1;
                     row.Cells[colItemCodigo.Index].Value = codigo1;
-                };
-                picker.ShowDialog(this);
-            }
-            else if (e.ColumnIndex == colItemUnidade.Index)
-            {
-                frmUnidade picker = new frmUnidade { ChildFormOpacity = 0.9, PanelEditVisible = false, PanelToolStripVisible = true };
-                picker.ClientSelected += (s, args) =>
-                {
-                    item.ori_fk_id_unidade = int.TryParse(args.ClientId, out int id) ? id : (int?)null;
-                    item.ori_unidade = args.ClientName;
-                    row.Cells[colItemUnidade.Index].Value = args.ClientName;
                 };
                 picker.ShowDialog(this);
             }
@@ -398,8 +430,12 @@ namespace LANLENOR
                 item.ori_desconto_marcado = ((CelulaDescontoComMarca)row.Cells[colItemDesconto.Index]).Marcado ? 1 : 0;
                 item.ori_preco_total = Numero(row.Cells[colItemTotal.Index].Value);
                 item.ori_prazo_fabricacao_dias = int.TryParse(Convert.ToString(row.Cells[colItemPrazo.Index].Value), out int prazo) ? prazo : (int?)null;
-                if (!item.ori_fk_id_unidade.HasValue)
-                    item.ori_unidade = Convert.ToString(row.Cells[colItemUnidade.Index].Value);
+                string simbolo = Convert.ToString(row.Cells[colItemUnidade.Index].Value) ?? "";
+                if (mUnidades.TryGetValue(simbolo, out int idUnidade))
+                    item.ori_fk_id_unidade = idUnidade;
+                else if (simbolo != item.ori_unidade)
+                    item.ori_fk_id_unidade = null;
+                item.ori_unidade = simbolo;
                 if (item.ori_fk_id_unidade.HasValue && mclassTblOrcamentoDados.UnidadeEstaExcluida(item.ori_fk_id_unidade.Value))
                 {
                     MessageBox.Show(this, LanguageManager.T("frmOrcamento_msg_unidade_excluida") + " " + item.ori_unidade, gv.GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Warning);

@@ -45,37 +45,50 @@ namespace LANLENOR.Tests.P5
         }
 
         /// <summary>
-        /// Runs the action; each modal box opened meanwhile gets the next answer: a DialogResult for a
-        /// MessageBox, a string typed into an InputBox (then OK). Returns the texts of the boxes seen.
-        /// A box with no answer left is closed with Cancel/No and noted as "(extra)".
+        /// Runs the action; each modal window opened meanwhile gets the next answer: a DialogResult
+        /// closes it with that result (MessageBox), a string is typed into its text boxes then OK
+        /// (InputBox), an Action&lt;Form&gt; drives it (a picker: choose a row). A window with no answer
+        /// left is cancelled and noted "(extra)". Returns the texts of the windows seen.
         /// </summary>
         public static List<string> Responder(Action acao, params object[] respostas)
         {
             var vistas = new List<string>();
             var fila = new Queue<object>(respostas);
+            var atendidas = new HashSet<Form>();
+            bool ocupado = false;
             var relogio = new Timer { Interval = 30 };
             relogio.Tick += (s, e) =>
             {
-                foreach (Form caixa in new List<Form>(OpenForms()))
+                if (ocupado)
+                    return;
+                ocupado = true;
+                try
                 {
-                    if (!caixa.Modal || !caixa.Visible || caixa.Tag as string == "respondida")
-                        continue;
-                    // Mono's MessageBox is its own Form class; Interaction.InputBox is a plain Form.
-                    if (!caixa.GetType().FullName.Contains("MessageBox") && caixa.GetType() != typeof(Form))
-                        continue;
-                    caixa.Tag = "respondida";
-                    object resposta = fila.Count > 0 ? fila.Dequeue() : null;
-                    vistas.Add(TextoDa(caixa) + (resposta == null ? " (extra)" : ""));
-                    if (resposta is string texto)
+                    foreach (Form janela in new List<Form>(OpenForms()))
                     {
-                        foreach (TextBox caixaTexto in Controles<TextBox>(caixa))
-                            caixaTexto.Text = texto;
-                        caixa.DialogResult = DialogResult.OK;
+                        if (!janela.Modal || !janela.Visible || !atendidas.Add(janela))
+                            continue;
+                        object resposta = fila.Count > 0 ? fila.Dequeue() : null;
+                        vistas.Add(TextoDa(janela) + (resposta == null ? " (extra)" : ""));
+                        if (resposta is Action<Form> conduzir)
+                        {
+                            conduzir(janela);
+                        }
+                        else if (resposta is string texto)
+                        {
+                            foreach (TextBox caixaTexto in Controles<TextBox>(janela))
+                                caixaTexto.Text = texto;
+                            janela.DialogResult = DialogResult.OK;
+                        }
+                        else
+                        {
+                            janela.DialogResult = resposta == null ? DialogResult.Cancel : (DialogResult)resposta;
+                        }
                     }
-                    else
-                    {
-                        caixa.DialogResult = resposta == null ? DialogResult.Cancel : (DialogResult)resposta;
-                    }
+                }
+                finally
+                {
+                    ocupado = false;
                 }
             };
             relogio.Start();
@@ -90,6 +103,51 @@ namespace LANLENOR.Tests.P5
                 relogio.Dispose();
             }
             return vistas;
+        }
+
+        /// <summary>A picker answer: waits for the grid to show the row whose id column holds the id, then double-clicks it.</summary>
+        public static Action<Form> Escolher(string grade, string colunaId, int id)
+        {
+            return janela =>
+            {
+                DataGridView dgv = Campo<DataGridView>(janela, grade);
+                int linha = -1;
+                Esperar(() => (linha = LinhaDoId(dgv, colunaId, id)) >= 0);
+                Chamar(janela, grade + "_CellDoubleClick", dgv, new DataGridViewCellEventArgs(0, linha));
+            };
+        }
+
+        /// <summary>An OpenFileDialog answer (Mono's own dialog form): types the path as the file name and opens it.</summary>
+        public static Action<Form> EscolherArquivo(string caminho)
+        {
+            return janela =>
+            {
+                foreach (ComboBox nome in Controles<ComboBox>(janela))
+                    if (nome.DropDownStyle == ComboBoxStyle.DropDown && nome.GetType() == typeof(ComboBox))
+                        nome.Text = caminho;
+                foreach (Button botao in Controles<Button>(janela))
+                    if (botao == janela.AcceptButton)
+                        botao.PerformClick();
+            };
+        }
+
+        /// <summary>Waits for the grid row whose id column holds the id and clicks it as the user does.</summary>
+        public static void ClicarLinha(Form form, string grade, string colunaId, int id)
+        {
+            DataGridView dgv = Campo<DataGridView>(form, grade);
+            int linha = -1;
+            Esperar(() => (linha = LinhaDoId(dgv, colunaId, id)) >= 0);
+            dgv.ClearSelection();
+            dgv.Rows[linha].Selected = true;
+            Chamar(form, grade + "_CellClick", dgv, new DataGridViewCellEventArgs(0, linha));
+        }
+
+        private static int LinhaDoId(DataGridView dgv, string colunaId, int id)
+        {
+            for (int i = 0; i < dgv.RowCount; i++)
+                if (Convert.ToString(dgv.Rows[i].Cells[colunaId].Value) == id.ToString())
+                    return i;
+            return -1;
         }
 
         private static IEnumerable<Form> OpenForms()
@@ -130,6 +188,8 @@ namespace LANLENOR.Tests.P5
                 }
             }
         }
+
+        public static int Id(string sql, params (string, object)[] parametros) => Convert.ToInt32(Escalar(sql, parametros));
 
         public static string Marca() => Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
     }

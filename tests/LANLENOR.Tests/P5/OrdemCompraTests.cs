@@ -1,0 +1,98 @@
+using System.Windows.Forms;
+using LANLENOR.Tests.Infra;
+using Xunit;
+using static LANLENOR.Tests.P5.Tela;
+
+namespace LANLENOR.Tests.P5
+{
+    /// <summary>Purchase orders (frmPrincipal: tsmiOrdemDeCompra).</summary>
+    public class OrdemCompraTests : IClassFixture<SessaoTeste>
+    {
+        private readonly SessaoTeste mSessao;
+
+        public OrdemCompraTests(SessaoTeste sessao)
+        {
+            mSessao = sessao;
+            sessao.Aplicar();
+        }
+
+        private (string, object) Empresa => ("@e", mSessao.IdEmpresa);
+
+        private int Cliente() => Id("INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, cli_fk_id_login_password) VALUES (@n, 'U', 1, 0, @e, @u) RETURNING cli_id_client",
+            ("@n", "CLIENTE " + Marca()), Empresa, ("@u", mSessao.IdLoginPassword));
+
+        private int Ordem(string codigo, int cliente, int excluir) => Id("INSERT INTO ordem_compra (oc_codigo, oc_id_cliente, oc_excluir, oc_fk_id_empresa, oc_id_login_password) " +
+            "VALUES (@c, @cli, @x, @e, @u) RETURNING id_ordem_compra", ("@c", codigo), ("@cli", cliente), ("@x", excluir), Empresa, ("@u", mSessao.IdLoginPassword));
+
+        private static frmOrdemCompra Abrir()
+        {
+            var form = new frmOrdemCompra { ExecuteCellDoubleClick = false };
+            form.Show();
+            Esperar(() => Campo<ToolStripLabel>(form, "toolStripLabel").Text == "100%");
+            return form;
+        }
+
+        private static object Coluna(string coluna, int id) => Escalar("SELECT " + coluna + " FROM ordem_compra WHERE id_ordem_compra = @id", ("@id", id));
+
+        [Fact]
+        public void IncluiComClienteEDocumentoAlteraEExclui()
+        {
+            int cliente = Cliente();
+            int arquivo = Id("INSERT INTO arquivo (arquivo_codigo_arquivo, arquivo_revisao, arquivo_nome_arquivo, arquivo_ativo, arquivo_excluir, arquivo_stop_download, " +
+                "arquivo_fk_id_company, arquivo_fk_id_login_senha) VALUES (@c, 'A', 'oc.pdf', 1, 0, 0, @e, @u) RETURNING id_arquivo",
+                ("@c", "DOC-" + Marca()), Empresa, ("@u", mSessao.IdLoginPassword));
+            string codigo = "OC-" + Marca();
+            using (var form = Abrir())
+            {
+                Responder(() => Campo<Button>(form, "btnOpenFrmCliente").PerformClick(), Escolher("dgvDatos", "Id", cliente));
+                Responder(() => Campo<Button>(form, "btnDocOrdemCompra").PerformClick(), Escolher("dgvDatos", "id_arquivo", arquivo));
+                Campo<TextBox>(form, "txtOrdemCompra").Text = codigo;
+                Responder(() => Campo<ToolStripButton>(form, "tsbAdicinar").PerformClick(), DialogResult.Yes);
+                int ordem = Id("SELECT id_ordem_compra FROM ordem_compra WHERE oc_codigo = @c AND oc_id_cliente = @cli AND oc_id_arquivo = @a",
+                    ("@c", codigo), ("@cli", cliente), ("@a", arquivo));
+
+                ClicarLinha(form, "dgvDatos", "id_ordem_compra", ordem);
+                Campo<TextBox>(form, "txtComentario").Text = "entrega parcial";
+                Responder(() => Campo<ToolStripButton>(form, "tsbAlterar").PerformClick(), DialogResult.Yes);
+                Assert.Equal("ENTREGA PARCIAL", Coluna("oc_comentario", ordem));
+
+                ClicarLinha(form, "dgvDatos", "id_ordem_compra", ordem);
+                Responder(() => Campo<ToolStripButton>(form, "tsbExcluir").PerformClick(), DialogResult.Yes);
+                Assert.Equal(1, Coluna("oc_excluir", ordem));
+            }
+        }
+
+        [Fact]
+        public void RecuperarComCodigoJaEmUsoPedeNovoCodigo()
+        {
+            int cliente = Cliente();
+            string codigo = "OC-" + Marca();
+            int excluida = Ordem(codigo, cliente, 1);
+            Ordem(codigo, cliente, 0);
+            using (var form = Abrir())
+            {
+                ClicarLinha(form, "dgvDatos", "id_ordem_compra", excluida);
+                Responder(() => Campo<ToolStripButton>(form, "tsbRecuperarExcluido").PerformClick(), DialogResult.Yes, codigo.ToLowerInvariant() + "-b");
+                Assert.Equal(0, Coluna("oc_excluir", excluida));
+                Assert.Equal(codigo + "-B", Coluna("oc_codigo", excluida));
+            }
+        }
+
+        [Fact]
+        public void ExclusaoPermanenteRecusaOrdemComProdutoEApagaSemEle()
+        {
+            int ordem = Ordem("OC-" + Marca(), Cliente(), 1);
+            int produto = Id("INSERT INTO produto_ordem_compra (poc_fk_id_ordem_compra, poc_fk_id_company) VALUES (@o, @e) RETURNING id_produto_ordem_compra", ("@o", ordem), Empresa);
+            using (var form = Abrir())
+            {
+                ClicarLinha(form, "dgvDatos", "id_ordem_compra", ordem);
+                Responder(() => Campo<ToolStripButton>(form, "tsbExcluirPerm").PerformClick(), DialogResult.OK);
+                Assert.Equal(1L, Escalar("SELECT COUNT(*) FROM ordem_compra WHERE id_ordem_compra = @id", ("@id", ordem)));
+
+                Escalar("DELETE FROM produto_ordem_compra WHERE id_produto_ordem_compra = @p", ("@p", produto));
+                Responder(() => Campo<ToolStripButton>(form, "tsbExcluirPerm").PerformClick(), DialogResult.Yes);
+                Assert.Equal(0L, Escalar("SELECT COUNT(*) FROM ordem_compra WHERE id_ordem_compra = @id", ("@id", ordem)));
+            }
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Net;
+using System.Windows.Forms;
+using LANLENOR.Tests.Infra;
+using LANLENOR.Visual;
+using Xunit;
+using static LANLENOR.Tests.P5.Tela;
+
+namespace LANLENOR.Tests.P5
+{
+    /// <summary>Quote request prototype (frmPrincipal: cotizacionToolStripMenuItem, a hidden menu).</summary>
+    public class SolicitudCotizacaoTests : IClassFixture<SessaoTeste>
+    {
+        private readonly SessaoTeste mSessao;
+
+        public SolicitudCotizacaoTests(SessaoTeste sessao)
+        {
+            mSessao = sessao;
+            sessao.Aplicar();
+        }
+
+        private static string BaixarDoFtp(string nome)
+        {
+            var ajustes = ConfigurationManager.AppSettings;
+            var pedido = (FtpWebRequest)WebRequest.Create(ajustes["FtpServer"] + "/" + nome);
+            pedido.Credentials = new NetworkCredential(ajustes["FtpUser"], ajustes["FtpPassword"]);
+            try
+            {
+                using (var resposta = pedido.GetResponse())
+                using (var leitor = new StreamReader(resposta.GetResponseStream()))
+                    return leitor.ReadToEnd();
+            }
+            catch (WebException)
+            {
+                return null;
+            }
+        }
+
+        [Fact]
+        public void EscolheClienteEEnviaOArquivoAoServidorFtp()
+        {
+            int cliente = Id("INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, cli_fk_id_login_password) VALUES (@n, 'U', 1, 0, @e, @u) " +
+                "RETURNING cli_id_client", ("@n", "CLIENTE " + Marca()), ("@e", mSessao.IdEmpresa), ("@u", mSessao.IdLoginPassword));
+            string nome = "sc-" + Marca() + ".txt";
+            string arquivo = Path.Combine(Path.GetTempPath(), nome);
+            File.WriteAllText(arquivo, "pedido de cotacao");
+            using (var form = new frm_solicitud_cotizacion())
+            {
+                form.Show();
+                Responder(() => Campo<Button>(form, "btn_sc_cliente").PerformClick(), Escolher("dgvDatos", "Id", cliente));
+                Responder(() => Campo<Button>(form, "btnUpload_1").PerformClick(), EscolherArquivo(arquivo));
+                Campo<ToolStripButton>(form, "toolStrip_btn_send_upload").PerformClick();
+                Esperar(() => BaixarDoFtp(nome) != null, 20000);
+                Assert.StartsWith("CLIENTE ", form.ClientName);
+            }
+            Assert.Equal("pedido de cotacao", BaixarDoFtp(nome));
+        }
+    }
+}

@@ -260,14 +260,7 @@ namespace LANLENOR
         /// </summary>
         private void AplicarOrdemColunaCicloGrid()
         {
-            try
-            {
-                colCiclo.DisplayIndex = colVersion.DisplayIndex;
-            }
-            catch (Exception ex)
-            {
-                ErroHelper.Registrar(ex, "frmAprovacao.AplicarOrdemColunaCicloGrid");
-            }
+            colCiclo.DisplayIndex = colVersion.DisplayIndex;
         }
 
         private void ConfigurarGrid()

@@ -35,15 +35,12 @@ namespace LANLENOR
             toolStripLabel = new System.Windows.Forms.ToolStripLabel();
             toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             tsbSair = new System.Windows.Forms.ToolStripButton();
-            tsbSalvarEnviar = new System.Windows.Forms.ToolStripButton();
-            tsbGuardar = new System.Windows.Forms.ToolStripButton();
             tsbAdicinar = new System.Windows.Forms.ToolStripButton();
             tsbAlterar = new System.Windows.Forms.ToolStripButton();
             tsbExcluirPerm = new System.Windows.Forms.ToolStripButton();
             tsbRecuperarExcluido = new System.Windows.Forms.ToolStripButton();
             tsbAtualizar = new System.Windows.Forms.ToolStripButton();
             tsbExcluir = new System.Windows.Forms.ToolStripButton();
-            tsbSendUpload = new System.Windows.Forms.ToolStripButton();
             tsbClearUpload = new System.Windows.Forms.ToolStripButton();
             dgvDatos = new System.Windows.Forms.DataGridView();
             Col1 = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -76,7 +73,7 @@ namespace LANLENOR
             // toolStrip1
             // 
             resources.ApplyResources(toolStrip1, "toolStrip1");
-            toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { toolStripProgressBar, toolStripLabel, toolStripSeparator1, tsbSair, tsbSalvarEnviar, tsbGuardar, tsbAdicinar, tsbAlterar, tsbExcluir, tsbExcluirPerm, tsbRecuperarExcluido, tsbAtualizar, tsbClearUpload, tsbSendUpload });
+            toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { toolStripProgressBar, toolStripLabel, toolStripSeparator1, tsbSair, tsbAdicinar, tsbAlterar, tsbExcluir, tsbExcluirPerm, tsbRecuperarExcluido, tsbAtualizar, tsbClearUpload });
             toolStrip1.Name = "toolStrip1";
             // 
             // toolStripProgressBar
@@ -102,22 +99,6 @@ namespace LANLENOR
             resources.ApplyResources(tsbSair, "tsbSair");
             tsbSair.Name = "tsbSair";
             tsbSair.Click += tsbSair_Click;
-            // 
-            // tsbSalvarEnviar
-            // 
-            tsbSalvarEnviar.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
-            tsbSalvarEnviar.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            tsbSalvarEnviar.Image = Properties.Resources.salvar_enviar;
-            resources.ApplyResources(tsbSalvarEnviar, "tsbSalvarEnviar");
-            tsbSalvarEnviar.Name = "tsbSalvarEnviar";
-            // 
-            // tsbGuardar
-            // 
-            tsbGuardar.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
-            tsbGuardar.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            tsbGuardar.Image = Properties.Resources.salvar;
-            resources.ApplyResources(tsbGuardar, "tsbGuardar");
-            tsbGuardar.Name = "tsbGuardar";
             // 
             // tsbAdicinar
             // 
@@ -172,14 +153,6 @@ namespace LANLENOR
             resources.ApplyResources(tsbExcluir, "tsbExcluir");
             tsbExcluir.Name = "tsbExcluir";
             tsbExcluir.Click += tsbExcluir_Click;
-            // 
-            // tsbSendUpload
-            // 
-            tsbSendUpload.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
-            tsbSendUpload.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            tsbSendUpload.Image = Properties.Resources.send_upload;
-            resources.ApplyResources(tsbSendUpload, "tsbSendUpload");
-            tsbSendUpload.Name = "tsbSendUpload";
             // 
             // tsbClearUpload
             // 
@@ -317,10 +290,7 @@ namespace LANLENOR
         private System.Windows.Forms.ToolStripLabel toolStripLabel;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.ToolStripButton tsbSair;
-        private System.Windows.Forms.ToolStripButton tsbSalvarEnviar;
-        private System.Windows.Forms.ToolStripButton tsbGuardar;
         private System.Windows.Forms.ToolStripButton tsbAdicinar;
-        private System.Windows.Forms.ToolStripButton tsbSendUpload;
         private System.Windows.Forms.ToolStripButton tsbClearUpload;
         private System.Windows.Forms.DataGridView dgvDatos;
         private System.Windows.Forms.Label lbl_buscar;

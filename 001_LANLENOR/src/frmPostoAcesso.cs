@@ -69,7 +69,7 @@ namespace LANLENOR
                 pnl_edt.Visible = PanelEditVisible;
                 pnl_toolStrip.Visible = PanelToolStripVisible;
 
-                foreach (ToolStripItem botao in new ToolStripItem[] { tsbAdicinar, tsbAlterar, tsbExcluir, tsbExcluirPerm, tsbRecuperarExcluido, tsbSalvarEnviar, tsbGuardar, tsbSendUpload })
+                foreach (ToolStripItem botao in new ToolStripItem[] { tsbAdicinar, tsbAlterar, tsbExcluir, tsbExcluirPerm, tsbRecuperarExcluido })
                 {
                     toolStrip1.Items.Remove(botao);
                 }

@@ -22,17 +22,10 @@ namespace LANLENOR.Tests.P5
         [Fact]
         public void GravaPublicaEReabreVersaoDoCronogramaDeUmProduto()
         {
-            var empresa = ("@e", (object)mSessao.IdEmpresa);
-            int cliente = Id("INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa) VALUES ('CLIENTE GANTT', 'U', 1, 0, @e) RETURNING cli_id_client", empresa);
-            int ordem = Id("INSERT INTO ordem_compra (oc_codigo, oc_id_cliente, oc_fk_id_empresa, oc_id_login_password) VALUES (@c, @cli, @e, @u) RETURNING id_ordem_compra",
-                ("@c", "OC-" + Marca()), ("@cli", cliente), empresa, ("@u", mSessao.IdLoginPassword));
-            int codigo = Id("INSERT INTO codigo_produto (cp_codigo_produto_1, cp_nome_produto, cp_ativo, cp_excluir, cp_fk_id_company) VALUES ('P-1', 'EIXO', 1, 0, @e) RETURNING cp_id_codigo_produto", empresa);
-            int produto = Id("INSERT INTO produto_ordem_compra (poc_fk_id_ordem_compra, poc_fk_id_codigo_produto, poc_quantidade_produto, poc_fk_id_company, poc_fk_id_login_password) " +
-                "VALUES (@o, @cp, 3, @e, @u) RETURNING id_produto_ordem_compra", ("@o", ordem), ("@cp", codigo), empresa, ("@u", mSessao.IdLoginPassword));
-            int corte = Id("INSERT INTO tarefa_cronograma (tcr_nome, tcr_etapa, tcr_fk_id_empresa, tcr_fk_id_login_password) VALUES (@n, '', @e, @u) RETURNING id_tarefa_cronograma",
-                ("@n", "CORTE " + Marca()), empresa, ("@u", mSessao.IdLoginPassword));
-            int solda = Id("INSERT INTO tarefa_cronograma (tcr_nome, tcr_etapa, tcr_fk_id_empresa, tcr_fk_id_login_password) VALUES (@n, '', @e, @u) RETURNING id_tarefa_cronograma",
-                ("@n", "SOLDA " + Marca()), empresa, ("@u", mSessao.IdLoginPassword));
+            int ordem = Ordem(mSessao, Cliente(mSessao));
+            int produto = Produto(mSessao, ordem, "EIXO");
+            int corte = Tarefa(mSessao, "CORTE " + Marca());
+            int solda = Tarefa(mSessao, "SOLDA " + Marca());
 
             CompatibilidadeArquivosSalvos.Registrar();
             ServicosGantt.Atual = new ServicosHospedeiroGantt();
@@ -58,7 +51,7 @@ namespace LANLENOR.Tests.P5
 
                 int versao = Id("SELECT v.id_cronograma_versao FROM cronograma_versao v JOIN cronograma c ON c.id_cronograma = v.crv_fk_id_cronograma " +
                     "WHERE c.crg_fk_id_produto_ordem_compra = @p AND v.crv_numero_versao = 1", ("@p", produto));
-                Assert.Equal(2L, Escalar("SELECT COUNT(*) FROM cronograma_versao_tarefa WHERE cvt_fk_id_cronograma_versao = @v AND cvt_fk_id_company = @e", ("@v", versao), empresa));
+                Assert.Equal(2L, Escalar("SELECT COUNT(*) FROM cronograma_versao_tarefa WHERE cvt_fk_id_cronograma_versao = @v AND cvt_fk_id_company = @e", ("@v", versao), ("@e", mSessao.IdEmpresa)));
                 Assert.Equal("SOLDA", Escalar("SELECT split_part(t.cvt_nome, ' ', 1) FROM cronograma_versao_tarefa t JOIN cronograma_versao_precedente p " +
                     "ON p.cvp_fk_id_cronograma_versao = t.cvt_fk_id_cronograma_versao AND p.cvp_indice_dependente = t.cvt_indice_local WHERE t.cvt_fk_id_cronograma_versao = @v", ("@v", versao)));
                 Assert.Equal(mSessao.IdLoginPassword, Escalar("SELECT cvr_fk_id_login_password FROM cronograma_versao_recurso WHERE cvr_fk_id_cronograma_versao = @v", ("@v", versao)));

@@ -20,9 +20,6 @@ namespace LANLENOR.Tests.P5
         private (string, object) Empresa => ("@e", mSessao.IdEmpresa);
         private (string, object) Usuario => ("@u", mSessao.IdLoginPassword);
 
-        private int Cliente() => Id("INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, cli_fk_id_login_password) VALUES (@n, 'U', 1, 0, @e, @u) " +
-            "RETURNING cli_id_client", ("@n", "CLIENTE " + Marca()), Empresa, Usuario);
-
         private int Unidade(string simbolo) => Id("INSERT INTO unidade (uni_simbolo, uni_nome, uni_ativo, uni_excluir, uni_fk_id_empresa, uni_fk_id_login_password) " +
             "VALUES (@s, @s, 1, 0, @e, @u) RETURNING id_unidade", ("@s", simbolo), Empresa, Usuario);
 
@@ -37,9 +34,8 @@ namespace LANLENOR.Tests.P5
         [Fact]
         public void GravaOrcamentoNumeradoComItensEDadosDoClienteEUmaRevisao()
         {
-            int cliente = Cliente();
-            int codigo = Id("INSERT INTO codigo_produto (cp_codigo_produto_1, cp_nome_produto, cp_ativo, cp_excluir, cp_fk_id_company, cp_fk_id_login_password) " +
-                "VALUES (@c, 'BUCHA', 1, 0, @e, @u) RETURNING cp_id_codigo_produto", ("@c", "P-" + Marca()), Empresa, Usuario);
+            int cliente = Cliente(mSessao);
+            int codigo = Codigo(mSessao, "BUCHA");
             string simbolo = "PC" + Marca().Substring(0, 3);
             int unidade = Unidade(simbolo);
             Escalar("INSERT INTO moeda (mo_codigo, mo_nome, mo_simbolo, mo_ativo, mo_excluir, mo_fk_id_empresa) VALUES ('EUR', 'Euro', 'E$', 1, 0, @e)", Empresa);
@@ -96,7 +92,7 @@ namespace LANLENOR.Tests.P5
         {
             int unidade = Unidade("UX" + Marca().Substring(0, 3));
             int orcamento = Id("INSERT INTO orcamento (orc_codigo, orc_revisao, orc_fk_id_client, orc_fk_id_login_password, orc_descricao, orc_fk_id_empresa) " +
-                "VALUES (@c, 1, @cli, @u, 'ORIGINAL', @e) RETURNING id_orcamento", ("@c", "900/1999"), ("@cli", Cliente()), Usuario, Empresa);
+                "VALUES (@c, 1, @cli, @u, 'ORIGINAL', @e) RETURNING id_orcamento", ("@c", "900/1999"), ("@cli", Cliente(mSessao)), Usuario, Empresa);
             Escalar("INSERT INTO orcamento_item (ori_fk_id_orcamento, ori_descricao, ori_quantidade, ori_fk_id_unidade) VALUES (@o, 'ITEM', 1, @un)",
                 ("@o", orcamento), ("@un", unidade));
             Escalar("UPDATE unidade SET uni_excluir = 1 WHERE id_unidade = @un", ("@un", unidade));

@@ -16,14 +16,6 @@ namespace LANLENOR.Tests.P5
             sessao.Aplicar();
         }
 
-        private (string, object) Empresa => ("@e", mSessao.IdEmpresa);
-
-        private int Cliente() => Id("INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, cli_fk_id_login_password) VALUES (@n, 'U', 1, 0, @e, @u) RETURNING cli_id_client",
-            ("@n", "CLIENTE " + Marca()), Empresa, ("@u", mSessao.IdLoginPassword));
-
-        private int Ordem(string codigo, int cliente, int excluir) => Id("INSERT INTO ordem_compra (oc_codigo, oc_id_cliente, oc_excluir, oc_fk_id_empresa, oc_id_login_password) " +
-            "VALUES (@c, @cli, @x, @e, @u) RETURNING id_ordem_compra", ("@c", codigo), ("@cli", cliente), ("@x", excluir), Empresa, ("@u", mSessao.IdLoginPassword));
-
         private static frmOrdemCompra Abrir()
         {
             var form = new frmOrdemCompra { ExecuteCellDoubleClick = false };
@@ -37,10 +29,8 @@ namespace LANLENOR.Tests.P5
         [Fact]
         public void IncluiComClienteEDocumentoAlteraEExclui()
         {
-            int cliente = Cliente();
-            int arquivo = Id("INSERT INTO arquivo (arquivo_codigo_arquivo, arquivo_revisao, arquivo_nome_arquivo, arquivo_ativo, arquivo_excluir, arquivo_stop_download, " +
-                "arquivo_fk_id_company, arquivo_fk_id_login_senha) VALUES (@c, 'A', 'oc.pdf', 1, 0, 0, @e, @u) RETURNING id_arquivo",
-                ("@c", "DOC-" + Marca()), Empresa, ("@u", mSessao.IdLoginPassword));
+            int cliente = Cliente(mSessao);
+            int arquivo = Arquivo(mSessao, "oc.pdf");
             string codigo = "OC-" + Marca();
             using (var form = Abrir())
             {
@@ -65,10 +55,10 @@ namespace LANLENOR.Tests.P5
         [Fact]
         public void RecuperarComCodigoJaEmUsoPedeNovoCodigo()
         {
-            int cliente = Cliente();
+            int cliente = Cliente(mSessao);
             string codigo = "OC-" + Marca();
-            int excluida = Ordem(codigo, cliente, 1);
-            Ordem(codigo, cliente, 0);
+            int excluida = Ordem(mSessao, cliente, codigo, 1);
+            Ordem(mSessao, cliente, codigo);
             using (var form = Abrir())
             {
                 ClicarLinha(form, "dgvDatos", "id_ordem_compra", excluida);
@@ -81,8 +71,8 @@ namespace LANLENOR.Tests.P5
         [Fact]
         public void ExclusaoPermanenteRecusaOrdemComProdutoEApagaSemEle()
         {
-            int ordem = Ordem("OC-" + Marca(), Cliente(), 1);
-            int produto = Id("INSERT INTO produto_ordem_compra (poc_fk_id_ordem_compra, poc_fk_id_company) VALUES (@o, @e) RETURNING id_produto_ordem_compra", ("@o", ordem), Empresa);
+            int ordem = Ordem(mSessao, Cliente(mSessao), null, 1);
+            int produto = Id("INSERT INTO produto_ordem_compra (poc_fk_id_ordem_compra, poc_fk_id_company) VALUES (@o, @e) RETURNING id_produto_ordem_compra", ("@o", ordem), ("@e", mSessao.IdEmpresa));
             using (var form = Abrir())
             {
                 ClicarLinha(form, "dgvDatos", "id_ordem_compra", ordem);

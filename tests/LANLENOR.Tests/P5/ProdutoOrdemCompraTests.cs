@@ -17,20 +17,6 @@ namespace LANLENOR.Tests.P5
             sessao.Aplicar();
         }
 
-        private (string, object) Empresa => ("@e", mSessao.IdEmpresa);
-        private (string, object) Usuario => ("@u", mSessao.IdLoginPassword);
-
-        private int Ordem()
-        {
-            int cliente = Id("INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, cli_fk_id_login_password) VALUES (@n, 'U', 1, 0, @e, @u) " +
-                "RETURNING cli_id_client", ("@n", "CLIENTE " + Marca()), Empresa, Usuario);
-            return Id("INSERT INTO ordem_compra (oc_codigo, oc_id_cliente, oc_fk_id_empresa, oc_id_login_password) VALUES (@c, @cli, @e, @u) RETURNING id_ordem_compra",
-                ("@c", "OC-" + Marca()), ("@cli", cliente), Empresa, Usuario);
-        }
-
-        private int Codigo() => Id("INSERT INTO codigo_produto (cp_codigo_produto_1, cp_nome_produto, cp_ativo, cp_excluir, cp_fk_id_company, cp_fk_id_login_password) " +
-            "VALUES (@c, 'FLANGE', 1, 0, @e, @u) RETURNING cp_id_codigo_produto", ("@c", "P-" + Marca()), Empresa, Usuario);
-
         private static frmProdutoOrdemCompra Abrir()
         {
             var form = new frmProdutoOrdemCompra { ExecuteCellDoubleClick = false };
@@ -51,10 +37,9 @@ namespace LANLENOR.Tests.P5
         [Fact]
         public void IncluiProdutoPelosSeletoresEAbreAConfiguracaoDaCotizacao()
         {
-            int ordem = Ordem();
-            int codigo = Codigo();
-            int arquivo = Id("INSERT INTO arquivo (arquivo_codigo_arquivo, arquivo_revisao, arquivo_nome_arquivo, arquivo_ativo, arquivo_excluir, arquivo_stop_download, " +
-                "arquivo_fk_id_company, arquivo_fk_id_login_senha) VALUES (@c, 'A', 'p.stp', 1, 0, 0, @e, @u) RETURNING id_arquivo", ("@c", "DES-" + Marca()), Empresa, Usuario);
+            int ordem = Ordem(mSessao, Cliente(mSessao));
+            int codigo = Codigo(mSessao, "FLANGE");
+            int arquivo = Arquivo(mSessao, "p.stp");
             string[] configuracao = null;
             using (var form = Abrir())
             {
@@ -81,11 +66,10 @@ namespace LANLENOR.Tests.P5
         [Fact]
         public void AlteraExcluiRecuperaEExcluiPermanenteSoSemCronograma()
         {
-            int ordem = Ordem();
-            int produto = Id("INSERT INTO produto_ordem_compra (poc_fk_id_ordem_compra, poc_fk_id_codigo_produto, poc_quantidade_produto, poc_id_arquivo_individual, " +
-                "poc_fk_id_company, poc_fk_id_login_password) VALUES (@o, @c, 1, 0, @e, @u) RETURNING id_produto_ordem_compra", ("@o", ordem), ("@c", Codigo()), Empresa, Usuario);
+            int ordem = Ordem(mSessao, Cliente(mSessao));
+            int produto = Produto(mSessao, ordem, "FLANGE");
             int cronograma = Id("INSERT INTO cronograma (crg_fk_id_empresa, crg_fk_id_ordem_compra, crg_fk_id_produto_ordem_compra) VALUES (@e, @o, @p) RETURNING id_cronograma",
-                Empresa, ("@o", ordem), ("@p", produto));
+                ("@e", mSessao.IdEmpresa), ("@o", ordem), ("@p", produto));
             using (var form = Abrir())
             {
                 Action escolherLinha = () =>

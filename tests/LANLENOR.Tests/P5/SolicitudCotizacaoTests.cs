@@ -41,8 +41,7 @@ namespace LANLENOR.Tests.P5
         [Fact]
         public void EscolheClienteEEnviaOArquivoAoServidorFtp()
         {
-            int cliente = Id("INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, cli_fk_id_login_password) VALUES (@n, 'U', 1, 0, @e, @u) " +
-                "RETURNING cli_id_client", ("@n", "CLIENTE " + Marca()), ("@e", mSessao.IdEmpresa), ("@u", mSessao.IdLoginPassword));
+            int cliente = Cliente(mSessao);
             string nome = "sc-" + Marca() + ".txt";
             string arquivo = Path.Combine(Path.GetTempPath(), nome);
             File.WriteAllText(arquivo, "pedido de cotacao");

@@ -9,8 +9,11 @@ namespace LANLENOR.Tests.P5
     /// <summary>Schedule tasks screen (frmPrincipal: tsmiTarefaCronograma).</summary>
     public class TarefaCronogramaTests : IClassFixture<SessaoTeste>
     {
+        private readonly SessaoTeste mSessao;
+
         public TarefaCronogramaTests(SessaoTeste sessao)
         {
+            mSessao = sessao;
             sessao.Aplicar();
         }
 
@@ -58,19 +61,11 @@ namespace LANLENOR.Tests.P5
             }
         }
     
-        private static int Inserir(string tarefa, int excluir)
-        {
-            return Convert.ToInt32(Escalar(
-                "INSERT INTO tarefa_cronograma (tcr_nome, tcr_etapa, tcr_comentario, tcr_ativo, tcr_excluir, tcr_fk_id_empresa, tcr_fk_id_login_password) " +
-                "VALUES (@n, '', '', 1, @x, @e, @u) RETURNING id_tarefa_cronograma",
-                ("@n", tarefa), ("@x", excluir), ("@e", gv.GlobalVariables.id_empresaUsuarioLogado), ("@u", gv.GlobalVariables.idUsuarioLogado)));
-        }
-
         [Fact]
         public void NomeQuaseIgualAUmaTarefaExistenteBloqueiaAGravacao()
         {
             string tarefa = "SOLDAGEM " + Marca();
-            Inserir(tarefa, 0);
+            Tarefa(mSessao, tarefa);
             using (var form = Abrir())
             {
                 Preencher(form, "", tarefa.ToLowerInvariant() + " ", "");
@@ -85,8 +80,8 @@ namespace LANLENOR.Tests.P5
         public void RecuperarComNomeJaEmUsoPedeNovoNome()
         {
             string tarefa = "MONTAGEM " + Marca();
-            int excluida = Inserir(tarefa, 1);
-            Inserir(tarefa, 0);
+            int excluida = Tarefa(mSessao, tarefa, 1);
+            Tarefa(mSessao, tarefa);
             using (var form = Abrir())
             {
                 Preencher(form, excluida.ToString(), "", "");

@@ -192,5 +192,29 @@ namespace LANLENOR.Tests.P5
         public static int Id(string sql, params (string, object)[] parametros) => Convert.ToInt32(Escalar(sql, parametros));
 
         public static string Marca() => Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+
+        /// <summary>Rows of the session's company, as its registry screens write them.</summary>
+        public static int Cliente(SessaoTeste sessao) => Id("INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, " +
+            "cli_fk_id_login_password) VALUES (@n, 'U', 1, 0, @e, @u) RETURNING cli_id_client", ("@n", "CLIENTE " + Marca()), ("@e", sessao.IdEmpresa), ("@u", sessao.IdLoginPassword));
+
+        public static int Ordem(SessaoTeste sessao, int cliente, string codigo = null, int excluir = 0) => Id("INSERT INTO ordem_compra (oc_codigo, oc_id_cliente, " +
+            "oc_excluir, oc_fk_id_empresa, oc_id_login_password) VALUES (@c, @cli, @x, @e, @u) RETURNING id_ordem_compra",
+            ("@c", codigo ?? "OC-" + Marca()), ("@cli", cliente), ("@x", excluir), ("@e", sessao.IdEmpresa), ("@u", sessao.IdLoginPassword));
+
+        public static int Codigo(SessaoTeste sessao, string nome) => Id("INSERT INTO codigo_produto (cp_codigo_produto_1, cp_nome_produto, cp_ativo, cp_excluir, " +
+            "cp_fk_id_company, cp_fk_id_login_password) VALUES (@c, @n, 1, 0, @e, @u) RETURNING cp_id_codigo_produto",
+            ("@c", "P-" + Marca()), ("@n", nome), ("@e", sessao.IdEmpresa), ("@u", sessao.IdLoginPassword));
+
+        public static int Produto(SessaoTeste sessao, int ordem, string nome) => Id("INSERT INTO produto_ordem_compra (poc_fk_id_ordem_compra, " +
+            "poc_fk_id_codigo_produto, poc_quantidade_produto, poc_id_arquivo_individual, poc_fk_id_company, poc_fk_id_login_password) " +
+            "VALUES (@o, @c, 3, 0, @e, @u) RETURNING id_produto_ordem_compra", ("@o", ordem), ("@c", Codigo(sessao, nome)), ("@e", sessao.IdEmpresa), ("@u", sessao.IdLoginPassword));
+
+        public static int Arquivo(SessaoTeste sessao, string nome) => Id("INSERT INTO arquivo (arquivo_codigo_arquivo, arquivo_revisao, arquivo_nome_arquivo, " +
+            "arquivo_ativo, arquivo_excluir, arquivo_stop_download, arquivo_fk_id_company, arquivo_fk_id_login_senha) VALUES (@c, 'A', @n, 1, 0, 0, @e, @u) " +
+            "RETURNING id_arquivo", ("@c", "DOC-" + Marca()), ("@n", nome), ("@e", sessao.IdEmpresa), ("@u", sessao.IdLoginPassword));
+
+        public static int Tarefa(SessaoTeste sessao, string nome, int excluir = 0) => Id("INSERT INTO tarefa_cronograma (tcr_nome, tcr_etapa, tcr_comentario, " +
+            "tcr_ativo, tcr_excluir, tcr_fk_id_empresa, tcr_fk_id_login_password) VALUES (@n, '', '', 1, @x, @e, @u) RETURNING id_tarefa_cronograma",
+            ("@n", nome), ("@x", excluir), ("@e", sessao.IdEmpresa), ("@u", sessao.IdLoginPassword));
     }
 }

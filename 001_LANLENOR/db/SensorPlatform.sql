@@ -586,7 +586,7 @@ CREATE TABLE lista_arquivo_item (
 CREATE TRIGGER tg_lista_arquivo_item_empresa BEFORE INSERT ON lista_arquivo_item
     FOR EACH ROW EXECUTE FUNCTION f_empresa_do_usuario('lai_fk_id_company', 'lai_id_usuario');
 
--- Files. arquivo_ativo/arquivo_stop_download are read with GetInt16. The approval columns
+-- Files. arquivo_ativo/arquivo_excluir/arquivo_stop_download are read with GetInt16. The approval columns
 -- (estado, liberacao, obsoleta, hash) are written by the approval flow (P4); a file saved
 -- without an approval process is released as it is saved.
 CREATE TABLE arquivo (
@@ -600,7 +600,7 @@ CREATE TABLE arquivo (
     arquivo_comentario text,
     arquivo_peso_produto_kg real,
     arquivo_ativo smallint,
-    arquivo_excluir integer,
+    arquivo_excluir smallint,
     arquivo_full_path_arquivo text,
     arquivo_nome_arquivo text,
     arquivo_tamanho_arquivo real,
@@ -695,6 +695,15 @@ CREATE TABLE produto (
     pdt_id_cliente integer,
     pdt_id_material_produto_fabricante integer,
     pdt_fk_id_company integer
+);
+
+-- A second purchase-order table that the client's link guard and card count (frmCliente, frmMQTT,
+-- complexClass whitelist); nothing writes it.
+CREATE TABLE ordem_compra2 (
+    id_ordem_compra2 serial PRIMARY KEY,
+    oc_id_cliente integer,
+    oc_id_login_password integer,
+    oc_fk_id_empresa integer
 );
 
 -- == P4 ==

@@ -161,9 +161,9 @@ namespace LANLENOR.Visual
                     {
                         FileInfo file = new FileInfo(selectedFile);
 
-                        var strUsername = "<FTP_USERNAME>";
-                        var strPassword = "<FTP_PASSWORD>";
-                        var strServer = "ftp://203.0.113.10";
+                        var strUsername = System.Configuration.ConfigurationManager.AppSettings["FtpUser"];
+                        var strPassword = System.Configuration.ConfigurationManager.AppSettings["FtpPassword"];
+                        var strServer = System.Configuration.ConfigurationManager.AppSettings["FtpServer"];
 
                         var inputParameter = new FtpSetting
                         {

@@ -177,7 +177,7 @@ namespace LANLENOR.Visual
                     foreach (var file in openFile.FileNames)
                     {
                         FileInfo fInfo = new FileInfo(file);
-                        FtpSetting _inputparameter = new FtpSetting() { Username = "ProductCode", Password = "<FTP_PASSWORD>", Server = "ftp://203.0.113.10", FileName = fInfo.Name, FullName = fInfo.FullName };
+                        FtpSetting _inputparameter = new FtpSetting() { Username = System.Configuration.ConfigurationManager.AppSettings["FtpUser"], Password = System.Configuration.ConfigurationManager.AppSettings["FtpPassword"], Server = System.Configuration.ConfigurationManager.AppSettings["FtpServer"], FileName = fInfo.Name, FullName = fInfo.FullName };
                         _inputParameters.Add(_inputparameter);
                     }
 

@@ -65,7 +65,8 @@ namespace LANLENOR.Tests.P3
                     object r = mRespostas.Count > 0 ? mRespostas.Dequeue() : DialogResult.OK;
                     dialogo.DialogResult = r is DialogResult d ? d : DialogResult.OK;
                 }
-                else if (dialogo.Controls.OfType<TextBox>().Any() && tipo.IndexOf("Input", StringComparison.OrdinalIgnoreCase) >= 0)
+                // Mono's Interaction.InputBox is a plain Form with a TextBox.
+                else if (dialogo.GetType() == typeof(Form) && dialogo.Controls.OfType<TextBox>().Any())
                 {
                     object r = mRespostas.Count > 0 ? mRespostas.Dequeue() : "";
                     dialogo.Controls.OfType<TextBox>().First().Text = r as string ?? "";

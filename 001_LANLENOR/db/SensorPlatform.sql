@@ -485,11 +485,13 @@ CREATE TABLE fornecedor_certificacao (
     fce_fk_id_login_password integer
 );
 
+-- Product families and materials keep their flags as text: they are written as '1'/'0' characters
+-- and compared with '0' literals (classTablesFamiliaProduto, classTablesMatInterno).
 CREATE TABLE familia_produto (
     id_familia_produto serial PRIMARY KEY,
     fprod_nome text,
-    fprod_ativo integer,
-    fprod_excluir integer,
+    fprod_ativo text,
+    fprod_excluir text,
     fprod_id_login_senha integer,
     fprod_fk_id_empresa integer
 );
@@ -498,8 +500,8 @@ CREATE TABLE material_produto_fabricante (
     id_material_produto_fabricante serial PRIMARY KEY,
     mp_nome text,
     mp_comentario text,
-    mp_ativo integer,
-    mp_excluir integer,
+    mp_ativo text,
+    mp_excluir text,
     mp_timestamp timestamp DEFAULT now(),
     mp_id_login_senha integer,
     mp_fk_id_empresa integer

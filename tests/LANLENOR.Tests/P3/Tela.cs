@@ -33,7 +33,7 @@ namespace LANLENOR.Tests.P3
             return this;
         }
 
-        /// <summary>Runs the action once, on the UI thread, when a form of type T is shown (e.g. a picker opened with ShowDialog).</summary>
+        /// <summary>Runs the action once, on the UI thread, when a form of type T is shown modally (a picker opened with ShowDialog).</summary>
         public Tela AoAbrir<T>(Action<T> acao) where T : Form
         {
             mAoAbrir.Add(new KeyValuePair<Type, Action<Form>>(typeof(T), f => acao((T)f)));
@@ -45,7 +45,7 @@ namespace LANLENOR.Tests.P3
             foreach (Form dialogo in Application.OpenForms.Cast<Form>().ToList())
             {
                 int i = mAoAbrir.FindIndex(a => a.Key == dialogo.GetType());
-                if (i >= 0 && dialogo.Visible)
+                if (i >= 0 && dialogo.Visible && dialogo.Modal)
                 {
                     Action<Form> acao = mAoAbrir[i].Value;
                     mAoAbrir.RemoveAt(i);
@@ -109,20 +109,28 @@ namespace LANLENOR.Tests.P3
             while (DateTime.Now < limite) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
         }
 
+        /// <summary>Index of the first row that matches, waiting for the grid to load it (rows are read by index: virtual grids share rows).</summary>
+        public static int Linha(DataGridView grade, Func<DataGridViewRow, bool> escolha)
+        {
+            int indice = -1;
+            Esperar(() => (indice = Enumerable.Range(0, grade.Rows.Count).Where(i => escolha(grade.Rows[i])).DefaultIfEmpty(-1).First()) >= 0);
+            return indice;
+        }
+
         /// <summary>Clicks a grid row as the user does (the form's CellClick handler).</summary>
         public static void ClicarLinha(DataGridView grade, Func<DataGridViewRow, bool> escolha)
         {
-            DataGridViewRow linha = grade.Rows.Cast<DataGridViewRow>().First(escolha);
-            grade.CurrentCell = linha.Cells.Cast<DataGridViewCell>().First(c => c.Visible);
+            int indice = Linha(grade, escolha);
+            grade.CurrentCell = grade.Rows[indice].Cells.Cast<DataGridViewCell>().First(c => c.Visible);
             MethodInfo m = typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.Instance | BindingFlags.NonPublic);
-            m.Invoke(grade, new object[] { new DataGridViewCellEventArgs(grade.CurrentCell.ColumnIndex, linha.Index) });
+            m.Invoke(grade, new object[] { new DataGridViewCellEventArgs(grade.CurrentCell.ColumnIndex, indice) });
         }
 
         public static void DuploClique(DataGridView grade, Func<DataGridViewRow, bool> escolha)
         {
-            DataGridViewRow linha = grade.Rows.Cast<DataGridViewRow>().First(escolha);
+            int indice = Linha(grade, escolha);
             MethodInfo m = typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic);
-            m.Invoke(grade, new object[] { new DataGridViewCellEventArgs(0, linha.Index) });
+            m.Invoke(grade, new object[] { new DataGridViewCellEventArgs(0, indice) });
         }
 
         public static object Escalar(string sql, params (string Nome, object Valor)[] parametros)

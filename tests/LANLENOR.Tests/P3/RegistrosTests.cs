@@ -1,0 +1,237 @@
+using System.Linq;
+using System.Windows.Forms;
+using LANLENOR.Tests.Infra;
+using Xunit;
+
+namespace LANLENOR.Tests.P3
+{
+    /// <summary>Countries, supplier addresses and bank accounts, product families, materials, machine types and families, file types, units.</summary>
+    public class RegistrosTests : IClassFixture<SessaoTeste>
+    {
+        private readonly SessaoTeste mSessao;
+
+        public RegistrosTests(SessaoTeste sessao)
+        {
+            mSessao = sessao;
+            sessao.Aplicar();
+        }
+
+        private static T Abrir<T>() where T : Form, new()
+        {
+            var form = new T();
+            form.Show();
+            Tela.Processar(800);
+            return form;
+        }
+
+        private static System.Func<DataGridViewRow, bool> Com(string coluna, object valor) =>
+            r => System.Convert.ToString(r.Cells[coluna].Value) == System.Convert.ToString(valor);
+
+        private int NovoFornecedor()
+        {
+            return (int)Tela.Escalar("INSERT INTO fornecedor (for_razao_social, for_ativo, for_excluir, for_fk_id_empresa, for_fk_id_login_password) " +
+                "VALUES (@r, 1, 0, @e, @u) RETURNING id_fornecedor", ("@r", Tela.Unico("FORN")), ("@e", mSessao.IdEmpresa), ("@u", mSessao.IdLoginPassword));
+        }
+
+        private void Clicar(Form form, string botao) => Tela.Campo<ToolStripButton>(form, botao).PerformClick();
+
+        [Fact]
+        public void PaisCadastradoPeloMenuEhEscolhidoNoEnderecoDoFornecedor()
+        {
+            string pais = Tela.Unico("PAIS");
+            int idFornecedor = NovoFornecedor();
+            using (var tela = new Tela())
+            {
+                frmPais paises = Abrir<frmPais>();
+                Tela.Campo<TextBox>(paises, "txtNome").Text = pais;
+                Tela.Campo<TextBox>(paises, "txtIso2").Text = "ZZ";
+                tela.Responder(DialogResult.Yes);
+                Clicar(paises, "tsbAdicinar");
+                object idPais = Tela.Escalar("SELECT id_pais FROM pais WHERE pai_nome = @n AND pai_fk_id_empresa = @e", ("@n", pais), ("@e", mSessao.IdEmpresa));
+                Assert.NotNull(idPais);
+
+                var endereco = new frmFornecedorEndereco(idFornecedor, "FORN");
+                endereco.Show();
+                Tela.Processar(800);
+                Tela.Campo<TextBox>(endereco, "txtEndereco").Text = "RUA UM 10";
+                Tela.Campo<TextBox>(endereco, "txtCidade").Text = "CIDADE";
+                Tela.Campo<ComboBox>(endereco, "cboTipo").SelectedIndex = 0;
+                tela.AoAbrir<frmPais>(seletor => Tela.DuploClique(Tela.Campo<DataGridView>(seletor, "dgvDatos"),
+                    Com("Id", idPais)));
+                Tela.Campo<Button>(endereco, "btnPais").PerformClick();
+                tela.Responder(DialogResult.Yes);
+                Clicar(endereco, "tsbAdicinar");
+                Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM fornecedor_endereco WHERE fen_fk_id_fornecedor = @f AND fen_fk_id_pais = @p AND fen_tipo = 'fiscal'",
+                    ("@f", idFornecedor), ("@p", idPais)));
+                Assert.True(endereco.HouveAlteracao);
+            }
+        }
+
+        [Fact]
+        public void ContaBancariaUsaAMoedaDoSeletorEFicaMascaradaSemPermissaoDeAlterar()
+        {
+            int idFornecedor = NovoFornecedor();
+            string codigoMoeda = Tela.Unico("B").Replace(" ", "").Substring(0, 8);
+            int idMoeda = (int)Tela.Escalar("INSERT INTO moeda (mo_codigo, mo_nome, mo_ativo, mo_excluir, mo_fk_id_empresa, mo_fk_id_login_password) " +
+                "VALUES (@c, 'M', 1, 0, @e, @u) RETURNING id_moeda", ("@c", codigoMoeda), ("@e", mSessao.IdEmpresa), ("@u", mSessao.IdLoginPassword));
+            using (var tela = new Tela())
+            {
+                var banco = new frmFornecedorBanco(idFornecedor, "FORN");
+                banco.Show();
+                Tela.Processar(800);
+                Tela.Campo<TextBox>(banco, "txtBancoNome").Text = "BANCO TESTE";
+                Tela.Campo<TextBox>(banco, "txtNumeroConta").Text = "123456789";
+                tela.AoAbrir<frmMoeda>(seletor => Tela.DuploClique(Tela.Campo<DataGridView>(seletor, "dgvDatos"), r => (string)r.Cells[1].Value == codigoMoeda));
+                Tela.Campo<Button>(banco, "btnMoeda").PerformClick();
+                tela.Responder(DialogResult.Yes);
+                Clicar(banco, "tsbAdicinar");
+                object idConta = Tela.Escalar("SELECT id_fornecedor_banco FROM fornecedor_banco WHERE fba_fk_id_fornecedor = @f AND fba_fk_id_moeda = @m AND fba_numero_conta = '123456789'",
+                    ("@f", idFornecedor), ("@m", idMoeda));
+                Assert.NotNull(idConta);
+                banco.Close();
+
+                // Sem a permissão de alterar do módulo (linha 41, coluna 3) o número aparece mascarado.
+                int[,] matriz = (int[,])gv.GlobalVariables.g_MatrizRole.Clone();
+                matriz[41, 3] = 0;
+                gv.GlobalVariables.g_MatrizRole = matriz;
+                var semPermissao = new frmFornecedorBanco(idFornecedor, "FORN");
+                semPermissao.Show();
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(semPermissao, "dgvDatos"), Com("Id", idConta));
+                Tela.Processar(200);
+                Assert.Equal("••••6789", Tela.Campo<TextBox>(semPermissao, "txtNumeroConta").Text);
+            }
+        }
+
+        [Fact]
+        public void FamiliaDeProdutoEMaterialInternoSaoCadastradosEOMaterialEhEscolhidoNoSeletor()
+        {
+            string familia = Tela.Unico("FAMILIA");
+            string material = Tela.Unico("MATERIAL");
+            using (var tela = new Tela())
+            {
+                var familias = new frmFamiliaProduto { ExecuteCellDoubleClick = false };
+                familias.Show();
+                Tela.Processar(800);
+                Tela.Campo<TextBox>(familias, "txt_Descricao").Text = familia;
+                tela.Responder(DialogResult.Yes);
+                Clicar(familias, "tsbAdicinar");
+                Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM familia_produto WHERE fprod_nome = @n AND fprod_fk_id_empresa = @e", ("@n", familia), ("@e", mSessao.IdEmpresa)));
+
+                frmMatInterno materiais = Abrir<frmMatInterno>();
+                Tela.Campo<TextBox>(materiais, "txt_Descricao").Text = material;
+                tela.Responder(DialogResult.Yes);
+                Clicar(materiais, "tsbAdicinar");
+                object idMaterial = Tela.Escalar("SELECT id_material_produto_fabricante FROM material_produto_fabricante WHERE mp_nome = @n", ("@n", material));
+                Assert.NotNull(idMaterial);
+
+                // Como frmProdutoOrdemCompra escolhe o material.
+                string[] escolhido = null;
+                var seletor = new frmMatInterno();
+                seletor.MaterialSelecionado += (id, nome) => escolhido = new[] { id, nome };
+                tela.AoAbrir<frmMatInterno>(f => Tela.DuploClique(Tela.Campo<DataGridView>(f, "dgvDatos"), Com("Col1", idMaterial)));
+                seletor.ShowDialog();
+                Assert.Equal(new[] { idMaterial.ToString(), material }, escolhido);
+            }
+        }
+
+        [Fact]
+        public void TipoDeMaquinaSoEhExcluidoDeVezSemCodigoDeProdutoQueOUse()
+        {
+            string tipo = Tela.Unico("TIPO MAQ");
+            int id = (int)Tela.Escalar("INSERT INTO tipo_maquina (tima_nome, tima_comentario, tima_ativo, tima_excluir, tima_fk_id_login_senha, tima_fk_id_company) " +
+                "VALUES (@n, '', 1, 0, @u, @e) RETURNING id_tipo_maquina", ("@n", tipo), ("@u", mSessao.IdLoginPassword), ("@e", mSessao.IdEmpresa));
+            Tela.Escalar("INSERT INTO codigo_produto (cp_codigo_produto_1, cp_fk_id_tipo_maquina, cp_fk_id_company, cp_ativo, cp_excluir) VALUES ('T', @t, @e, 1, 0)",
+                ("@t", id), ("@e", mSessao.IdEmpresa));
+            using (var tela = new Tela())
+            {
+                var form = new frmTipoMaquina { ExecuteCellDoubleClick = false };
+                form.Show();
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgvDatos"), Com("Col1", id));
+                Clicar(form, "tsbExcluirPerm");
+                Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM tipo_maquina WHERE id_tipo_maquina = @t", ("@t", id)));
+
+                Tela.Escalar("DELETE FROM codigo_produto WHERE cp_fk_id_tipo_maquina = @t", ("@t", id));
+                tela.Responder(DialogResult.Yes);
+                Clicar(form, "tsbExcluirPerm");
+                Assert.Equal(0L, Tela.Escalar("SELECT COUNT(*) FROM tipo_maquina WHERE id_tipo_maquina = @t", ("@t", id)));
+            }
+        }
+
+        [Fact]
+        public void FamiliaDeMaquinaCadastradaPeloMenuEAlterada()
+        {
+            string familia = Tela.Unico("FAM MAQ");
+            using (var tela = new Tela())
+            {
+                frmFamiliaMaquina form = Abrir<frmFamiliaMaquina>();
+                Tela.Campo<TextBox>(form, "txt_Descricao").Text = familia;
+                Tela.Campo<TextBox>(form, "txt_Comentario").Text = "primeira";
+                tela.Responder(DialogResult.Yes);
+                Clicar(form, "tsbAdicinar");
+                object id = Tela.Escalar("SELECT id_familia_maquina FROM familia_maquina WHERE fmaq_nome = @n AND fmaq_fk_id_company = @e", ("@n", familia), ("@e", mSessao.IdEmpresa));
+                Assert.NotNull(id);
+
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgvDatos"), Com("Col1", id));
+                Tela.Campo<TextBox>(form, "txt_Comentario").Text = "alterada";
+                tela.Responder(DialogResult.Yes, DialogResult.OK);
+                Clicar(form, "tsbAlterar");
+                Assert.Equal("alterada", Tela.Escalar("SELECT fmaq_comentario FROM familia_maquina WHERE id_familia_maquina = @i", ("@i", id)));
+            }
+        }
+
+        [Fact]
+        public void TipoDeArquivoExcluidoComNomeEmUsoEhRecuperadoComOutroNome()
+        {
+            string nome = Tela.Unico("TIPO ARQ");
+            string novoNome = Tela.Unico("TIPO NOVO");
+            using (var tela = new Tela())
+            {
+                frmTipoDesenho form = Abrir<frmTipoDesenho>();
+                Tela.Campo<TextBox>(form, "txt_Descricao").Text = nome;
+                tela.Responder(DialogResult.Yes);
+                Clicar(form, "tsbAdicinar");
+                object id = Tela.Escalar("SELECT id_tipo_desenho FROM tipo_desenho WHERE tide_nome = @n AND tide_fk_id_company = @e", ("@n", nome), ("@e", mSessao.IdEmpresa));
+                Assert.NotNull(id);
+
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgvDatos"), Com("Col1", id));
+                tela.Responder(DialogResult.Yes, DialogResult.OK);
+                Clicar(form, "tsbExcluir");
+                Assert.Equal(1, System.Convert.ToInt32(Tela.Escalar("SELECT tide_excluir FROM tipo_desenho WHERE id_tipo_desenho = @i", ("@i", id))));
+
+                // Outro tipo ativo com o mesmo nome: a recuperação pede um nome novo.
+                Tela.Escalar("INSERT INTO tipo_desenho (tide_nome, tide_comentario, tide_ativo, tide_excluir, tide_id_client, tide_fk_id_company) VALUES (@n, '', 1, 0, @u, @e)",
+                    ("@n", nome), ("@u", mSessao.IdLoginPassword), ("@e", mSessao.IdEmpresa));
+                Clicar(form, "tsbAtualizar");
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgvDatos"), Com("Col1", id));
+                tela.Responder(DialogResult.Yes, novoNome);
+                Clicar(form, "tsbRecuperarExcluido");
+                Assert.Equal(novoNome, Tela.Escalar("SELECT tide_nome FROM tipo_desenho WHERE id_tipo_desenho = @i AND tide_excluir = 0", ("@i", id)));
+            }
+        }
+
+        [Fact]
+        public void UnidadeCadastradaPeloMenuRecusaSimboloRepetidoEAUnidadeComumNaoSeAltera()
+        {
+            string simbolo = Tela.Unico("U").Replace(" ", "").Substring(0, 8);
+            object comum = Tela.Escalar("INSERT INTO unidade (uni_simbolo, uni_nome, uni_ativo, uni_excluir, uni_fk_id_empresa) VALUES (@s, 'comum', 1, 0, 0) RETURNING id_unidade",
+                ("@s", Tela.Unico("C").Replace(" ", "").Substring(0, 8)));
+            using (var tela = new Tela())
+            {
+                frmUnidade form = Abrir<frmUnidade>();
+                Tela.Campo<TextBox>(form, "txtSimbolo").Text = simbolo;
+                Tela.Campo<TextBox>(form, "txtNome").Text = "Unidade de teste";
+                tela.Responder(DialogResult.Yes);
+                Clicar(form, "tsbAdicinar");
+                Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM unidade WHERE uni_simbolo = @s AND uni_fk_id_empresa = @e", ("@s", simbolo), ("@e", mSessao.IdEmpresa)));
+
+                Tela.Campo<TextBox>(form, "txtSimbolo").Text = simbolo;
+                tela.Responder(DialogResult.Yes);
+                Clicar(form, "tsbAdicinar");
+                Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM unidade WHERE uni_simbolo = @s AND uni_fk_id_empresa = @e", ("@s", simbolo), ("@e", mSessao.IdEmpresa)));
+
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgvDatos"), Com("Id", comum));
+                Assert.False(Tela.Campo<ToolStripButton>(form, "tsbAlterar").Visible);
+            }
+        }
+    }
+}

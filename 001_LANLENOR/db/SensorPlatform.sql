@@ -485,11 +485,13 @@ CREATE TABLE fornecedor_certificacao (
     fce_fk_id_login_password integer
 );
 
+-- Product families and materials keep their flags as text: they are written as '1'/'0' characters
+-- and compared with '0' literals (classTablesFamiliaProduto, classTablesMatInterno).
 CREATE TABLE familia_produto (
     id_familia_produto serial PRIMARY KEY,
     fprod_nome text,
-    fprod_ativo integer,
-    fprod_excluir integer,
+    fprod_ativo text,
+    fprod_excluir text,
     fprod_id_login_senha integer,
     fprod_fk_id_empresa integer
 );
@@ -498,8 +500,8 @@ CREATE TABLE material_produto_fabricante (
     id_material_produto_fabricante serial PRIMARY KEY,
     mp_nome text,
     mp_comentario text,
-    mp_ativo integer,
-    mp_excluir integer,
+    mp_ativo text,
+    mp_excluir text,
     mp_timestamp timestamp DEFAULT now(),
     mp_id_login_senha integer,
     mp_fk_id_empresa integer
@@ -586,7 +588,7 @@ CREATE TABLE lista_arquivo_item (
 CREATE TRIGGER tg_lista_arquivo_item_empresa BEFORE INSERT ON lista_arquivo_item
     FOR EACH ROW EXECUTE FUNCTION f_empresa_do_usuario('lai_fk_id_company', 'lai_id_usuario');
 
--- Files. arquivo_ativo/arquivo_stop_download are read with GetInt16. The approval columns
+-- Files. arquivo_ativo/arquivo_excluir/arquivo_stop_download are read with GetInt16. The approval columns
 -- (estado, liberacao, obsoleta, hash) are written by the approval flow (P4); a file saved
 -- without an approval process is released as it is saved.
 CREATE TABLE arquivo (
@@ -600,7 +602,7 @@ CREATE TABLE arquivo (
     arquivo_comentario text,
     arquivo_peso_produto_kg real,
     arquivo_ativo smallint,
-    arquivo_excluir integer,
+    arquivo_excluir smallint,
     arquivo_full_path_arquivo text,
     arquivo_nome_arquivo text,
     arquivo_tamanho_arquivo real,
@@ -695,6 +697,15 @@ CREATE TABLE produto (
     pdt_id_cliente integer,
     pdt_id_material_produto_fabricante integer,
     pdt_fk_id_company integer
+);
+
+-- A second purchase-order table that the client's link guard and card count (frmCliente, frmMQTT,
+-- complexClass whitelist); nothing writes it.
+CREATE TABLE ordem_compra2 (
+    id_ordem_compra2 serial PRIMARY KEY,
+    oc_id_cliente integer,
+    oc_id_login_password integer,
+    oc_fk_id_empresa integer
 );
 
 -- == P4 ==

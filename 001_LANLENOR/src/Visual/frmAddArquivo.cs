@@ -317,16 +317,6 @@ namespace LANLENOR.Visual
                 return BitConverter.ToString(sha.ComputeHash(arquivo)).Replace("-", "").ToLowerInvariant();
         }
 
-        // Nome único do arquivo no servidor: hash da hora do servidor e do usuário (g_getCurrentServerTimeCryptography).
-        private static string NovoCrypto()
-        {
-            using (SHA256 sha = SHA256.Create())
-            {
-                byte[] semente = System.Text.Encoding.UTF8.GetBytes(DateTime.Now.Ticks + "|" + gv.GlobalVariables.idUsuarioLogado + "|" + Guid.NewGuid());
-                return BitConverter.ToString(sha.ComputeHash(semente)).Replace("-", "").Substring(0, 32).ToLowerInvariant();
-            }
-        }
-
         private static bool EnviarFtp(string caminhoLocal, string nomeRemoto)
         {
             try
@@ -414,16 +404,19 @@ namespace LANLENOR.Visual
                 NomeArquivo = i.NomeArquivo,
                 CaminhoLocal = i.CaminhoLocal,
                 TamanhoMb = i.TamanhoMb,
-                UploadCrypto = NovoCrypto(),
+                UploadCrypto = getServerTime.GetCurrentServerTimeCryptography(),
                 HashSha256 = HashSha256(i.CaminhoLocal)
             }).ToList();
         }
 
-        // O arquivo principal e os da lista vão ao FTP com o nome único + extensão.
+        // Nome no servidor: o código único da gravação (g_getCurrentServerTimeCryptography) + "_" + nome do arquivo.
+        private static string NomeRemoto(string crypto, string nomeArquivo) => crypto + "_" + nomeArquivo;
+
+        // O arquivo principal e os da lista vão ao FTP, cada um com o seu código único.
         private static bool EnviarArquivos(string caminho, string crypto, List<ItemArquivoParaGravar> itens)
         {
-            if (caminho != "" && !EnviarFtp(caminho, crypto + Path.GetExtension(caminho))) return false;
-            return itens.All(i => EnviarFtp(i.CaminhoLocal, i.UploadCrypto + Path.GetExtension(i.CaminhoLocal)));
+            if (caminho != "" && !EnviarFtp(caminho, NomeRemoto(crypto, Path.GetFileName(caminho)))) return false;
+            return itens.All(i => EnviarFtp(i.CaminhoLocal, NomeRemoto(i.UploadCrypto, i.NomeArquivo)));
         }
 
         // A cota contratada só vale para o servidor FTP do software; com o FTP próprio da empresa não há cota.
@@ -453,7 +446,7 @@ namespace LANLENOR.Visual
             if (!CabeNoArmazenamento(arquivo, itens)) return;
             if (MessageBox.Show(LanguageManager.T("mb_19dbfdaab8"), gv.GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
                 return;
-            string crypto = NovoCrypto();
+            string crypto = getServerTime.GetCurrentServerTimeCryptography();
             gv.GlobalVariables.g_getCurrentServerTimeCryptography = crypto;
             if (EmAprovacao)
             {
@@ -503,7 +496,7 @@ namespace LANLENOR.Visual
                 MessageBox.Show(LanguageManager.T(ChaveTraducao.Comum.ErroAplicarAlteracoes), gv.GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
-            string nomeRemoto = crypto + Path.GetExtension(caminho);
+            string nomeRemoto = NomeRemoto(crypto, Path.GetFileName(caminho));
             AprovacaoPreparacaoResultado confirmacao = EnviarArquivos(caminho, crypto, itens)
                 ? new AprovacaoServicoNpgsql().ConfirmarArmazenamento(gravacao.IdCiclo, idUsuario, nomeRemoto, hash) : null;
             if (confirmacao == null || !confirmacao.Sucesso)
@@ -574,7 +567,7 @@ namespace LANLENOR.Visual
             if (!CabeNoArmazenamento(arquivo, itens)) return;
             if (MessageBox.Show(LanguageManager.T("mb_6682612c56"), gv.GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
                 return;
-            string crypto = NovoCrypto();
+            string crypto = getServerTime.GetCurrentServerTimeCryptography();
             gv.GlobalVariables.g_getCurrentServerTimeCryptography = crypto;
             if (!EnviarArquivos(caminho, crypto, itens))
             {
@@ -622,7 +615,7 @@ namespace LANLENOR.Visual
             string destino = Path.Combine(gv.GlobalVariables.g_FTPLocalDownload ?? Path.GetTempPath(), atual.arquivo_nome_arquivo);
             try
             {
-                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(gv.GlobalVariables.g_FTPHost + atual.arquivo_upload_crypto + Path.GetExtension(atual.arquivo_nome_arquivo));
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(gv.GlobalVariables.g_FTPHost + NomeRemoto(atual.arquivo_upload_crypto, atual.arquivo_nome_arquivo));
                 request.Method = WebRequestMethods.Ftp.DownloadFile;
                 request.Credentials = new NetworkCredential(gv.GlobalVariables.g_FTPUsuario, gv.GlobalVariables.g_FTPSenha);
                 request.UseBinary = true;

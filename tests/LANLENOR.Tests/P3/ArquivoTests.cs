@@ -126,5 +126,30 @@ namespace LANLENOR.Tests.P3
             }
             Assert.Equal(new[] { idArquivo.ToString(), codigo, "B" }, escolhido);
         }
+
+        [Fact]
+        public void ArquivoQueNecessitaAprovacaoAbreOProcessoEConfirmaOArmazenamento()
+        {
+            int aprovador = (int)Tela.Escalar("INSERT INTO login_password (lp_login, lp_password, lp_ativar, lp_excluir, lp_tipo_usuario, lp_is_administrador, " +
+                "lp_fk_id_area_acesso, lp_fk_id_posto_acesso, lp_fk_id_company) VALUES (@l, 'x', 1, 0, 1, 0, @a, @p, @e) RETURNING id_login_password",
+                ("@l", Tela.Unico("aprovador").Replace(" ", ".") + "@lanlenor.local"), ("@a", mSessao.IdAreaAcesso), ("@p", mSessao.IdPostoAcesso), ("@e", mSessao.IdEmpresa));
+            int idGrupo = NovoGrupoComOUsuario();
+            Tela.Escalar("UPDATE grupo_funcional_usuario SET gfu_fk_id_login_password = @a, gfu_id_usuario = @a, gfu_nivel = 0 WHERE gfu_fk_id_grupo_funcional = @g",
+                ("@a", aprovador), ("@g", idGrupo));
+            string caminho = Path.Combine(Path.GetTempPath(), Tela.Unico("revisao").Replace(" ", "_") + ".pdf");
+            File.WriteAllText(caminho, "revisao " + Guid.NewGuid());
+            string codigo = Tela.Unico("APROV");
+            using (var tela = new Tela())
+            {
+                frmAddArquivo form = AbrirComArquivo(codigo, NovoTipoArquivo(), caminho);
+                var grupos = Tela.Campo<CheckedListBox>(form, "clbGrupos");
+                grupos.SetItemChecked(grupos.Items.Cast<System.Collections.Generic.KeyValuePair<int, string>>().ToList().FindIndex(g => g.Key == idGrupo), true);
+                Tela.Campo<CheckBox>(form, "chkNecessitaAprovacao").Checked = true;
+                tela.Responder(DialogResult.Yes);
+                Tela.Campo<ToolStripButton>(form, "tsbAdicinar").PerformClick();
+            }
+            Assert.Equal("PREPARADO", Tela.Escalar("SELECT c.aac_estado FROM arquivo_aprovacao_ciclo c JOIN arquivo a ON a.id_arquivo = c.aac_fk_id_arquivo " +
+                "WHERE a.arquivo_codigo_arquivo = @c AND a.arquivo_necessita_aprovacao = 1", ("@c", codigo)));
+        }
     }
 }

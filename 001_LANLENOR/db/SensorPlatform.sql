@@ -1341,6 +1341,21 @@ CREATE TABLE setup_dispositivo_item (
 );
 
 -- == P7 ==
+-- Technical values of each probe model (read by the reader screen when a model is picked) and the
+-- values kept with each approved calibration (one per key).
+CREATE TABLE modelo_sonda_valor (
+    msv_fk_id_modelo_sonda integer,
+    msv_chave text,
+    msv_valor numeric
+);
+
+CREATE TABLE calibracao_valor (
+    cv_fk_id_calibracao integer,
+    cv_chave text,
+    cv_papel text,
+    cv_valor numeric,
+    UNIQUE (cv_fk_id_calibracao, cv_chave)
+);
 
 -- == P8 ==
 -- Probe charts, alert profiles, thickness cuts, CAD link.

@@ -255,7 +255,9 @@ namespace LANLENOR
             linha.Cells[_dgv.Columns[ColDescricao].Index].ToolTipText = p.Descricao;
             // The default text cell is replaced by a cell type that fits the parameter (checkbox,
             // combo or text).
-            linha.Cells[_dgv.Columns[ColNovo].Index] = CriarCelulaNovo(p);
+            // Removed and inserted rather than assigned: Mono's cell collection inserts on assignment.
+            linha.Cells.RemoveAt(_dgv.Columns[ColNovo].Index);
+            linha.Cells.Insert(_dgv.Columns[ColNovo].Index, CriarCelulaNovo(p));
             linha.Tag = p;
 
             if (p.Perigoso)

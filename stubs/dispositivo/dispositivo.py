@@ -38,6 +38,7 @@ def parametros():
             ops=[(0, "Serial USB"), (1, "Wi-Fi"), (2, "MQTT")]),
         par(8, "intervalo_status", 4, "int", "gateway", "Intervalo de status", "Status interval", 60, local=True, min=10, max=3600, un="s", reinicio=True),
         par(9, "led", 4, "bool", "gateway", "LED", "LED", 1, local=True),
+        par(10, "radio_em_uso", 2, "texto", "gateway", "Rádio em uso", "Radio in use", "", local=True, acesso="ro"),
         par(20, "versao_firmware", 1, "texto", "reader", "Versão do firmware", "Firmware version", FW, remoto=True, acesso="ro"),
         par(21, "sim", 1, "bool", "reader", "Leitura simulada", "Simulated reading", 0, remoto=True),
         par(22, "intervalo_envio", 5, "int", "reader", "Intervalo de envio", "Send interval", 3, remoto=True, min=1, max=3600, un="s"),
@@ -146,13 +147,14 @@ class Gateway:
         cat = parametros()
         self.catalogo = cat
         self.gw = Aparelho("gateway", gateway_id, cat)
+        self.aplicar_radio()
         self.rd = Aparelho("reader", reader_id, cat)
         self.fila = []
         self.enviados = 0
         self.ultimo = None
         self.dormindo_ate = 0.0
         self.gw_reiniciando = False
-        self.proximo = None  # the reader's packets start once the program talks to the gateway
+        self.proximo = time.time() + 0.5
 
     # ---- output -------------------------------------------------------------------------------
     def enviar(self, obj):
@@ -163,14 +165,13 @@ class Gateway:
                 try:
                     dados = dados[os.write(self.fd, dados):]
                 except BlockingIOError:
-                    # Nobody reads the port: what waits on the line is dropped, as on a serial line.
-                    termios.tcflush(self.escravo, termios.TCIFLUSH)
+                    # A line full for two seconds is one nobody reads: what waits on it is dropped.
+                    if not select.select([], [self.fd], [], 2)[1]:
+                        termios.tcflush(self.escravo, termios.TCIFLUSH)
 
     # ---- input --------------------------------------------------------------------------------
     def linha(self, texto):
         texto = texto.strip()
-        if self.proximo is None:
-            self.proximo = time.time() + 1
         if not texto or self.gw_reiniciando:
             return
         if texto.startswith("{"):
@@ -238,7 +239,12 @@ class Gateway:
         self.gw.gravados = dict(self.gw.valores)
         self.enviar({"cmd": "save_all", "ok": True})
 
+    def aplicar_radio(self):
+        v = self.gw.valores
+        v["radio_em_uso"] = "SF%d %d dBm perfil %d" % (v["lora_sf"], v["lora_potencia"], v["profile"])
+
     def cmd_apply_lora(self, _):
+        self.aplicar_radio()
         self.enviar({"cmd": "apply_lora", "acao": "apply_lora", "ok": True})
 
     def cmd_sensores_lista(self, _):
@@ -265,6 +271,7 @@ class Gateway:
         def voltar():
             time.sleep(1.5)
             self.gw.valores = dict(self.gw.gravados)
+            self.aplicar_radio()
             self.gw_reiniciando = False
             self.enviar({"cmd": "boot", "boot": True, "fw": FW, "device_id": self.gw.ident})
         threading.Thread(target=voltar, daemon=True).start()
@@ -351,7 +358,7 @@ class Gateway:
     def relogio(self):
         while True:
             time.sleep(0.1)
-            if self.proximo is not None and not self.gw_reiniciando and time.time() >= max(self.proximo, self.dormindo_ate):
+            if not self.gw_reiniciando and time.time() >= max(self.proximo, self.dormindo_ate):
                 self.proximo = time.time() + self.rd.valores["intervalo_envio"]
                 self.pacote()
 

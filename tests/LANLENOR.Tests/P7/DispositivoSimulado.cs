@@ -8,30 +8,33 @@ using System.Threading;
 namespace LANLENOR.Tests.P7
 {
     /// <summary>
-    /// Starts the serial stand-in device (stubs/dispositivo/dispositivo.py: a USB gateway with reader
-    /// 1001 behind it) on a pseudo-terminal of its own, and hands the screens a channel on that port the
+    /// Starts the serial stand-in device (stubs/dispositivo/dispositivo.py: a USB gateway with a reader
+    /// of its own id behind it) on a pseudo-terminal of its own, and hands the screens a channel on that port the
     /// way the registration screen does: 9600 8N1, UTF-8, DTR/RTS, lines split on '\n'.
     /// </summary>
     public sealed class DispositivoSimulado : IDisposable
     {
-        public const long Reader = 1001;
-
         private readonly Process mProcesso;
 
         public DispositivoSimulado()
         {
-            Porta = Path.Combine(Path.GetTempPath(), "lanlenor-dispositivo-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Guid marca = Guid.NewGuid();
+            Porta = Path.Combine(Path.GetTempPath(), "lanlenor-dispositivo-" + marca.ToString("N").Substring(0, 8));
+            Reader = new Random(marca.GetHashCode()).Next(100000, 999999);
             string raiz = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py")))
                 raiz = Path.GetDirectoryName(raiz.TrimEnd(Path.DirectorySeparatorChar));
             mProcesso = Process.Start(new ProcessStartInfo("python3",
-                "\"" + Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py") + "\" --porta \"" + Porta + "\"")
+                "\"" + Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py") + "\" --porta \"" + Porta + "\" --reader " + Reader)
             { UseShellExecute = false, RedirectStandardOutput = true });
             for (int i = 0; i < 100 && !File.Exists(Porta); i++) Thread.Sleep(50);
             Stubs.Dispositivo.PortaSerialPty.Permitir();
         }
 
         public string Porta { get; }
+
+        /// <summary>Device id of the reader behind the gateway (unique per test, so its database rows are too).</summary>
+        public long Reader { get; }
 
         public Canal AbrirCanal() => new Canal(Porta);
 
@@ -63,8 +66,6 @@ namespace LANLENOR.Tests.P7
 
             public bool PortaAberta => mPorta.IsOpen;
 
-            public int Sessoes { get; private set; }
-
             public bool EnviarLinhaConfiguracao(string linha)
             {
                 if (!mPorta.IsOpen) return false;
@@ -72,17 +73,30 @@ namespace LANLENOR.Tests.P7
                 return true;
             }
 
-            public void IniciarSessaoConfiguracao() => Sessoes++;
+            public void IniciarSessaoConfiguracao() { }
 
-            public void EncerrarSessaoConfiguracao() => Sessoes--;
+            public void EncerrarSessaoConfiguracao() { }
 
             private void Ler()
             {
+                // Bytes, not ReadLine: Mono's ReadLine drops what it had read when it times out.
+                Decoder decodificador = Encoding.UTF8.GetDecoder();
+                byte[] bytes = new byte[4096];
+                char[] letras = new char[4096];
+                var linha = new StringBuilder();
                 while (mPorta.IsOpen)
                 {
-                    try { LinhaSerialRecebida?.Invoke(mPorta.ReadLine().TrimEnd('\r')); }
-                    catch (TimeoutException) { }
-                    catch (Exception) when (!mPorta.IsOpen) { }
+                    int lidos;
+                    try { lidos = mPorta.Read(bytes, 0, bytes.Length); }
+                    catch (TimeoutException) { continue; }
+                    catch (Exception) when (!mPorta.IsOpen) { return; }
+                    int n = decodificador.GetChars(bytes, 0, lidos, letras, 0);
+                    for (int i = 0; i < n; i++)
+                    {
+                        if (letras[i] != '\n') { linha.Append(letras[i]); continue; }
+                        LinhaSerialRecebida?.Invoke(linha.ToString().TrimEnd('\r'));
+                        linha.Clear();
+                    }
                 }
             }
 

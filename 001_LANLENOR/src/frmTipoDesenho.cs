@@ -1,161 +1,51 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
-using GlobalVariables = gv.GlobalVariables;
 
 namespace LANLENOR
 {
     /// <summary>
     /// Cadastro de tipos de arquivo (tabela tipo_desenho, mclassTblTipoDesenho), no molde de frmTipoMaquina; tide_id_client guarda o usuário que gravou.
     /// </summary>
-    public class frmTipoDesenho : Form, LANLENOR.Class.IFormularioTraduzivel
+    public class frmTipoDesenho : frmCadastroSimples4X<GetSetGlobal>
     {
-        private const int _posicaoMatrizParteSistemaTipoDesenho = 7; // GESTAO_PRODUTOS_CADASTRO_PROJETO_TIPO
-        private const int _pageSize = 200;
-        public static int ROW_HEIGTH = 20;
-
-        // Tabelas que referenciam a tipo de arquivo e bloqueiam a exclusão permanente.
+        // Tabelas que referenciam o tipo de arquivo e bloqueiam a exclusão permanente.
         private static readonly VinculoInternoDef[] _mapaVinculosInternosTipoDesenho = new VinculoInternoDef[]
         {
             VinculoInternoDef.Direto(LanguageManager.T(""), "arquivo", "arquivo_fk_id_tipo_arquivo"),
             VinculoInternoDef.Direto(LanguageManager.T(""), "desenho_tecnico", "desenho_fk_id_tipo_desenho")
         };
 
-        private mclassTblTipoDesenho mclassTbl;
-        private GetSetGlobal elementList;
-        private readonly List<int> _areasPorLinha = new List<int>();
-
-        private ToolStrip toolStrip1;
-        private ToolStripLabel tslTotalResultado;
-        private ToolStripButton tsbSair, tsbAdicinar, tsbAlterar, tsbExcluir, tsbExcluirPerm, tsbRecuperarExcluido, tsbAtualizar, tsbClearUpload;
-        private Panel pnl_toolStrip, pnl_edt, panel1;
-        private DataGridView dgvDatos;
-        private DataGridViewTextBoxColumn Col1, Col2, Col3;
-        private Label lbl_buscar, lbl_Identificador, lbl_Descripcion;
-        private TextBox txt_buscar, txt_Id, txt_Descricao;
+        private readonly mclassTblTipoDesenho mclassTbl = new mclassTblTipoDesenho();
+        private readonly GetSetGlobal elementList = new GetSetGlobal();
+        private TextBox txt_Id, txt_Descricao;
 
         public bool SendCellValuesToParent { get; set; } = true;
         public bool ExecuteCellDoubleClick { get; set; } = true;
-        public double ChildFormOpacity { get; set; }
-        public bool PanelEditVisible { get; set; }
-        public bool PanelToolStripVisible { get; set; }
-        public delegate void ClientSelectedEventHandler(object sender, ClientSelectedEventArgs e);
-        public event ClientSelectedEventHandler rowSelected;
 
-        public class ClientSelectedEventArgs : EventArgs
+        public frmTipoDesenho() : base(7) // GESTAO_PRODUTOS_CADASTRO_PROJETO_TIPO
         {
-            public string dgvCell_0 { get; set; }
-            public string dgvCell_1 { get; set; }
-            public string dgvCell_2 { get; set; }
+            var pnl_edt = new Panel { Dock = DockStyle.Top, Height = 60, Name = "pnl_edt" };
+            txt_Id = new TextBox { Name = "txt_Id", Location = new Point(8, 28), Width = 60, ReadOnly = true };
+            txt_Descricao = new TextBox { Name = "txt_Descricao", Location = new Point(76, 28), Width = 220, CharacterCasing = CharacterCasing.Upper };
+            pnl_edt.Controls.AddRange(new Control[] { Rotulo("lbl_Identificador", 8, 8), txt_Id, Rotulo("lbl_Descripcion", 76, 8), txt_Descricao });
+            Montar(pnl_edt, new Size(580, 440), "Col1", "Col2");
         }
 
-        public frmTipoDesenho()
+        protected override void cargar(string filtro = "")
         {
-            InitializeComponent();
-            complexClass.aplicarCorSelecaoLinhaDataGrid(dgvDatos);
-            mclassTbl = new mclassTblTipoDesenho();
-            elementList = new GetSetGlobal();
+            Listar(offset => mclassTbl.consultaPaginada(filtro, _pageSize, offset), t => t.id_area_acesso, t => t.tide_excluir, t => t.tide_ativo,
+                t => new object[] { t.id_tipo_desenho, t.tide_nome });
         }
 
-        public void AplicarIdioma()
+        protected override void dgvDatos_CellClick(int linha)
         {
-            try
-            {
-                Text = LanguageManager.T("frmTipoDesenho_Form_Text");
-                foreach (ToolStripItem item in toolStrip1.Items)
-                    if (item is ToolStripButton) item.Text = item.ToolTipText = LanguageManager.T("frmTipoDesenho_" + item.Name + "_Text");
-                foreach (Label rotulo in new[] { lbl_buscar, lbl_Identificador, lbl_Descripcion })
-                    rotulo.Text = LanguageManager.T("frmTipoDesenho_" + rotulo.Name + "_Text");
-                foreach (DataGridViewColumn coluna in dgvDatos.Columns)
-                    coluna.HeaderText = LanguageManager.T("frmTipoDesenho_" + coluna.Name + "_HeaderText");
-                complexClass.reemitirTotalResultadoIdioma(tslTotalResultado);
-            }
-            catch (Exception ex) { ErroHelper.Registrar(ex, "frmTipoDesenho.AplicarIdioma"); }
-        }
-
-        protected override void OnLoad(EventArgs e)
-        {
-            base.OnLoad(e);
-            AplicarIdioma();
-        }
-
-        private void frmTipoDesenho_Load(object sender, EventArgs e)
-        {
-            AplicarPermissao(GlobalVariables.g_IdAreaAcesso);
-            cargar();
-            if (ChildFormOpacity > 0)
-            {
-                Opacity = ChildFormOpacity;
-                pnl_edt.Visible = PanelEditVisible;
-                pnl_toolStrip.Visible = PanelToolStripVisible;
-                foreach (ToolStripItem item in new ToolStripItem[] { tsbAdicinar, tsbAlterar, tsbExcluir, tsbExcluirPerm, tsbRecuperarExcluido })
-                    toolStrip1.Items.Remove(item);
-            }
-        }
-
-        private void AplicarPermissao(int idAreaAcesso)
-        {
-            GetSetGlobal perm = new complexClass().getVisibilidadeBotoesCRUDSistema(_posicaoMatrizParteSistemaTipoDesenho, 1, 1, idAreaAcesso);
-            tsbAdicinar.Visible = perm.visibilidadeTSBbAdicinar;
-            tsbAlterar.Visible = perm.visibilidadeTSBAlterar;
-            tsbExcluir.Visible = perm.visibilidadeTSBExcluir;
-            tsbExcluirPerm.Visible = perm.visibilidadeTSBExcluirPerm;
-            tsbRecuperarExcluido.Visible = perm.visibilidadeTSBRecuperarExcluido;
-        }
-
-        private void cargar(string filtro = "")
-        {
-            dgvDatos.Rows.Clear();
-            _areasPorLinha.Clear();
-            complexClass complex = new complexClass();
-            var ranking = new Dictionary<int, int>();
-            int offset = 0;
-            List<GetSetGlobal> pagina;
-            do
-            {
-                pagina = mclassTbl.consultaPaginada(filtro, _pageSize, offset);
-                for (int i = 0; i < pagina.Count; i++)
-                {
-                    GetSetGlobal item = pagina[i];
-                    if (!ranking.ContainsKey(item.id_area_acesso))
-                        ranking[item.id_area_acesso] = complex.ObterPosicaoRanking(item.id_area_acesso);
-                    GetSetGlobal linha = complex.getVisibilidadeLinhaDataGrid(offset + i, ranking[item.id_area_acesso],
-                        item.tide_excluir, item.tide_ativo, dgvDatos.Rows.Count, _posicaoMatrizParteSistemaTipoDesenho);
-                    if (linha.visibilidadeLinhaDataGrid != 1) continue;
-                    dgvDatos.RowTemplate.Height = ROW_HEIGTH;
-                    dgvDatos.Rows.Add(item.id_tipo_desenho, item.tide_nome, "");
-                    dgvDatos.Rows[dgvDatos.Rows.Count - 1].DefaultCellStyle.BackColor = linha.statusLinhaColor;
-                    _areasPorLinha.Add(item.id_area_acesso);
-                }
-                offset += pagina.Count;
-            }
-            while (pagina.Count >= _pageSize);
-            tslTotalResultado.Text = LanguageManager.T("comum_total_prefijo") + dgvDatos.Rows.Count.ToString();
-        }
-
-        private void dgvDatos_CellClick(object sender, DataGridViewCellEventArgs e)
-        {
-            if (e.RowIndex < 0) return;
-            DataGridViewRow row = dgvDatos.Rows[e.RowIndex];
-            txt_Id.Text = Convert.ToString(row.Cells["Col1"].Value);
-            txt_Descricao.Text = Convert.ToString(row.Cells["Col2"].Value);
-            if (e.RowIndex < _areasPorLinha.Count) AplicarPermissao(_areasPorLinha[e.RowIndex]);
-        }
-
-        private void dgvDatos_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
-        {
-            if (!ExecuteCellDoubleClick || e.RowIndex < 0 || !SendCellValuesToParent) return;
-            DataGridViewRow row = dgvDatos.Rows[e.RowIndex];
-            rowSelected?.Invoke(this, new ClientSelectedEventArgs
-            {
-                dgvCell_0 = Convert.ToString(row.Cells[0].Value),
-                dgvCell_1 = Convert.ToString(row.Cells[1].Value),
-                dgvCell_2 = Convert.ToString(row.Cells[2].Value)
-            });
-            Close();
+            GetSetGlobal t = _linhas[linha];
+            txt_Id.Text = t.id_tipo_desenho.ToString();
+            txt_Descricao.Text = t.tide_nome;
+            AplicarPermissao(t.id_area_acesso);
         }
 
         private void cargarDatos()
@@ -164,197 +54,59 @@ namespace LANLENOR
             elementList.tide_nome = txt_Descricao.Text.Trim();
         }
 
-        private void limparDatos()
+        protected override void limparDatos()
         {
             txt_Id.Text = "";
             txt_Descricao.Text = "";
         }
 
-        private bool validaDados()
+        protected override void tsbAdicinar_Click(object sender, EventArgs e)
         {
-            if (txt_Descricao.Text.Trim() != "") return true;
-            MessageBox.Show(LanguageManager.T(ChaveTraducao.Generico.InformeDadosObrigatorios), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Information);
-            return false;
-        }
-
-        private void Gravou(bool gravou)
-        {
-            if (gravou)
-            {
-                cargar(txt_buscar.Text.Trim());
-                limparDatos();
-            }
-            else
-                MessageBox.Show(LanguageManager.T(ChaveTraducao.Comum.ErroAplicarAlteracoes), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Error);
-        }
-
-        private void tsbAdicinar_Click(object sender, EventArgs e)
-        {
-            if (!validaDados()) return;
-            if (MessageBox.Show(LanguageManager.T("mb_19dbfdaab8"), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
-                return;
+            if (!DadosInformados(txt_Descricao.Text.Trim() != "") || !Confirmar(LanguageManager.T("mb_19dbfdaab8"))) return;
             cargarDatos();
-            if (mclassTbl.fa_VerificaDuplicadoTipoDesenhoAtivo(0, elementList.tide_nome))
-            {
-                MessageBox.Show(LanguageManager.T(ChaveTraducao.Comum.RegistroExistente), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                return;
-            }
-            Gravou(mclassTbl.agregar(elementList));
+            if (!Repetido(mclassTbl.fa_VerificaDuplicadoTipoDesenhoAtivo(0, elementList.tide_nome)))
+                Gravou(mclassTbl.agregar(elementList));
         }
 
-        private void tsbAlterar_Click(object sender, EventArgs e)
+        protected override void tsbAlterar_Click(object sender, EventArgs e)
         {
-            if (!validaDados() || txt_Id.Text.Trim() == "") return;
-            if (MessageBox.Show(LanguageManager.T("mb_6682612c56"), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
-                return;
+            if (txt_Id.Text == "" || !DadosInformados(txt_Descricao.Text.Trim() != "") || !Confirmar(LanguageManager.T("mb_6682612c56"))) return;
             cargarDatos();
-            if (mclassTbl.fa_VerificaDuplicadoTipoDesenhoAtivo(elementList.id_tipo_desenho, elementList.tide_nome))
-            {
-                MessageBox.Show(LanguageManager.T(ChaveTraducao.Comum.RegistroExistente), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                return;
-            }
-            Gravou(mclassTbl.alterar(elementList));
+            if (!Repetido(mclassTbl.fa_VerificaDuplicadoTipoDesenhoAtivo(elementList.id_tipo_desenho, elementList.tide_nome)))
+                Gravou(mclassTbl.alterar(elementList));
         }
 
-        private void tsbExcluir_Click(object sender, EventArgs e)
+        protected override void tsbExcluir_Click(object sender, EventArgs e)
         {
-            if (!validaDados() || txt_Id.Text.Trim() == "") return;
-            if (MessageBox.Show(mensagens.mensagens.msg11, GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
-                return;
+            if (txt_Id.Text == "" || !Confirmar(mensagens.mensagens.msg11)) return;
             cargarDatos();
             Gravou(mclassTbl.excluir(elementList));
         }
 
-        /// <summary>Recupera o registro excluído; com o mesmo nome ativo pede outro nome ou exclui de vez.</summary>
-        private void tsbRecuperarExcluido_Click(object sender, EventArgs e)
+        protected override void tsbRecuperarExcluido_Click(object sender, EventArgs e)
         {
-            if (txt_Id.Text.Trim() == "")
-            {
-                MessageBox.Show(LanguageManager.T("mb_11286bc617"), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                return;
-            }
-            cargarDatos();
-            int id = elementList.id_tipo_desenho;
+            if (txt_Id.Text == "") return;
+            int id = int.Parse(txt_Id.Text);
             GetSetGlobal atual = mclassTbl.consultarTipoDesenhoPorId(id);
             if (atual == null || atual.tide_excluir != 1)
             {
-                MessageBox.Show(mensagens.mensagens.msgRecupExcluidoJaAtivo, GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Avisar(mensagens.mensagens.msgRecupExcluidoJaAtivo);
                 return;
             }
-            if (!mclassTbl.fa_VerificaDuplicadoTipoDesenhoAtivo(id, atual.tide_nome))
-            {
-                if (MessageBox.Show(LanguageManager.T("mb_a324da4876"), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
-                    Gravou(mclassTbl.recuperarExcluidoTipoDesenho(id));
-                return;
-            }
-            DialogResult resposta = MessageBox.Show(LanguageManager.T("mb_a0578b28ae") + atual.tide_nome + "'.\n"
-                + LanguageManager.T(ChaveTraducao.Generico.RecuperarAlterarNomeFazer) + LanguageManager.T(ChaveTraducao.Generico.RecuperarDeletarRegistro)
-                + LanguageManager.T(ChaveTraducao.Generico.RecuperarCancelarOperacao),
-                GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button3);
-            if (resposta == DialogResult.Yes)
-            {
-                string novoNome;
-                while (true)
-                {
-                    novoNome = Microsoft.VisualBasic.Interaction.InputBox(LanguageManager.T("mb_e80cf7991e"), GlobalVariables.g_TextoGeralMensagem, atual.tide_nome).Trim().ToUpper();
-                    if (novoNome == "") return;
-                    if (!mclassTbl.fa_VerificaDuplicadoTipoDesenhoAtivo(id, novoNome)) break;
-                    MessageBox.Show(LanguageManager.T(ChaveTraducao.Generico.RecuperarNovoNomeInvalido1) + novoNome + LanguageManager.T("mb_121c985456"),
-                        GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                }
-                Gravou(mclassTbl.recuperarExcluidoComNovoNomeTipoDesenho(id, novoNome));
-            }
-            else if (resposta == DialogResult.No)
-                ExcluirPermanente(id);
+            Recuperar(atual.tide_nome, LanguageManager.T("mb_a0578b28ae") + atual.tide_nome + "'.\n" + LanguageManager.T(ChaveTraducao.Generico.RecuperarAlterarNomeFazer)
+                    + LanguageManager.T(ChaveTraducao.Generico.RecuperarDeletarRegistro) + LanguageManager.T(ChaveTraducao.Generico.RecuperarCancelarOperacao),
+                nome => mclassTbl.fa_VerificaDuplicadoTipoDesenhoAtivo(id, nome), () => mclassTbl.recuperarExcluidoTipoDesenho(id),
+                nome => mclassTbl.recuperarExcluidoComNovoNomeTipoDesenho(id, nome), () => ExcluirDeVez(id));
         }
 
-        private void tsbExcluirPerm_Click(object sender, EventArgs e)
+        protected override void tsbExcluirPerm_Click(object sender, EventArgs e)
         {
-            if (txt_Id.Text.Trim() == "")
-            {
-                MessageBox.Show(LanguageManager.T("mb_11286bc617"), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                return;
-            }
-            cargarDatos();
-            ExcluirPermanente(elementList.id_tipo_desenho);
+            if (txt_Id.Text != "") ExcluirDeVez(int.Parse(txt_Id.Text));
         }
 
-        /// <summary>DELETE da tipo, só quando nenhuma tabela vinculada aponta para ela.</summary>
-        private void ExcluirPermanente(int id)
+        private void ExcluirDeVez(int id)
         {
-            complexClass complex = new complexClass();
-            ResultadoConsultaVinculos consulta = complex.consultarVinculosInternos(_mapaVinculosInternosTipoDesenho, id);
-            if (consulta.Status != StatusConsultaVinculos.Sucesso || consulta.Vinculos.Count > 0)
-            {
-                MessageBox.Show(LanguageManager.T("mb_7110f0372c") + complexClass.FormatarListaVinculos(consulta.Vinculos),
-                    GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                return;
-            }
-            if (MessageBox.Show(mensagens.mensagens.msg12, GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
-                return;
-            ResultadoExclusaoPermanente resultado = complex.excluirPermanenteComGuardaVinculos("tipo_desenho", "id_tipo_desenho", id, _mapaVinculosInternosTipoDesenho);
-            if (resultado.Status == StatusExclusaoPermanente.Sucesso)
-                Gravou(true);
-            else
-                MessageBox.Show(LanguageManager.T("mb_7110f0372c") + complexClass.FormatarListaVinculos(resultado.Vinculos),
-                    GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-        }
-
-        private void InitializeComponent()
-        {
-            pnl_toolStrip = new Panel { Dock = DockStyle.Top, Height = 32, BackColor = SystemColors.Window, Name = "pnl_toolStrip" };
-            toolStrip1 = new ToolStrip { Name = "toolStrip1", GripStyle = ToolStripGripStyle.Hidden };
-            tslTotalResultado = new ToolStripLabel { Name = "tslTotalResultado" };
-            tsbSair = Botao("tsbSair", Properties.Resources.Sair_cancelar, (s, e) => Close());
-            tsbAdicinar = Botao("tsbAdicinar", Properties.Resources.agregar, tsbAdicinar_Click);
-            tsbAlterar = Botao("tsbAlterar", Properties.Resources.alterar, tsbAlterar_Click);
-            tsbExcluir = Botao("tsbExcluir", Properties.Resources.deletar, tsbExcluir_Click);
-            tsbExcluirPerm = Botao("tsbExcluirPerm", Properties.Resources.deletar_permanente, tsbExcluirPerm_Click);
-            tsbRecuperarExcluido = Botao("tsbRecuperarExcluido", Properties.Resources.icons8_reestablecer_las_bases_de_datos_30, tsbRecuperarExcluido_Click);
-            tsbAtualizar = Botao("tsbAtualizar", Properties.Resources.atualizar, (s, e) => cargar(txt_buscar.Text.Trim()));
-            tsbClearUpload = Botao("tsbClearUpload", Properties.Resources.clear_upload, (s, e) => limparDatos());
-            toolStrip1.Items.AddRange(new ToolStripItem[] { tslTotalResultado, tsbSair, tsbAdicinar, tsbAlterar, tsbExcluir, tsbExcluirPerm, tsbRecuperarExcluido, tsbAtualizar, tsbClearUpload });
-            pnl_toolStrip.Controls.Add(toolStrip1);
-
-            pnl_edt = new Panel { Dock = DockStyle.Top, Height = 60, Name = "pnl_edt" };
-            lbl_Identificador = new Label { Name = "lbl_Identificador", Location = new Point(8, 8), AutoSize = true };
-            txt_Id = new TextBox { Name = "txt_Id", Location = new Point(8, 28), Width = 60, ReadOnly = true };
-            lbl_Descripcion = new Label { Name = "lbl_Descripcion", Location = new Point(76, 8), AutoSize = true };
-            txt_Descricao = new TextBox { Name = "txt_Descricao", Location = new Point(76, 28), Width = 220, CharacterCasing = CharacterCasing.Upper };
-            pnl_edt.Controls.AddRange(new Control[] { lbl_Identificador, txt_Id, lbl_Descripcion, txt_Descricao });
-
-            panel1 = new Panel { Dock = DockStyle.Fill, BackColor = SystemColors.Window, Name = "panel1" };
-            lbl_buscar = new Label { Name = "lbl_buscar", Location = new Point(8, 10), AutoSize = true };
-            txt_buscar = new TextBox { Name = "txt_buscar", Location = new Point(80, 6), Width = 300 };
-            txt_buscar.TextChanged += (s, e) => cargar(txt_buscar.Text.Trim());
-            dgvDatos = new DataGridView
-            {
-                Name = "dgvDatos", Location = new Point(8, 34), Size = new Size(560, 300), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right,
-                AllowUserToAddRows = false, AllowUserToDeleteRows = false, ReadOnly = true, RowHeadersVisible = false,
-                SelectionMode = DataGridViewSelectionMode.FullRowSelect, BackgroundColor = SystemColors.Window
-            };
-            Col1 = new DataGridViewTextBoxColumn { Name = "Col1", Width = 60, ReadOnly = true };
-            Col2 = new DataGridViewTextBoxColumn { Name = "Col2", Width = 220, ReadOnly = true };
-            Col3 = new DataGridViewTextBoxColumn { Name = "Col3", Width = 260, ReadOnly = true, Visible = false };
-            dgvDatos.Columns.AddRange(new DataGridViewColumn[] { Col1, Col2, Col3 });
-            dgvDatos.CellClick += dgvDatos_CellClick;
-            dgvDatos.CellDoubleClick += dgvDatos_CellDoubleClick;
-            panel1.Controls.AddRange(new Control[] { lbl_buscar, txt_buscar, dgvDatos });
-
-            ClientSize = new Size(580, 440);
-            Controls.Add(panel1);
-            Controls.Add(pnl_edt);
-            Controls.Add(pnl_toolStrip);
-            Name = "frmTipoDesenho";
-            StartPosition = FormStartPosition.CenterScreen;
-            Load += frmTipoDesenho_Load;
-        }
-
-        private static ToolStripButton Botao(string nome, Image imagem, EventHandler clique)
-        {
-            var botao = new ToolStripButton { Name = nome, Image = imagem, DisplayStyle = ToolStripItemDisplayStyle.Image, Alignment = ToolStripItemAlignment.Right };
-            botao.Click += clique;
-            return botao;
+            ExcluirDeVez("tipo_desenho", "id_tipo_desenho", id, _mapaVinculosInternosTipoDesenho);
         }
     }
 }

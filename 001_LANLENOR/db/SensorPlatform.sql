@@ -345,7 +345,6 @@ CREATE TABLE pais (
 
 -- Localized country names, read only (by culture "pt-BR", then language "pt").
 CREATE TABLE pais_traducao (
-    id_pais_traducao serial PRIMARY KEY,
     ptr_fk_id_pais integer,
     ptr_cultura text,
     ptr_nome text,
@@ -382,7 +381,6 @@ CREATE TABLE unidade (
     uni_nome text,
     uni_ativo integer,
     uni_excluir integer,
-    uni_timestamp timestamp DEFAULT now(),
     uni_fk_id_empresa integer,
     uni_fk_id_login_password integer
 );
@@ -652,7 +650,6 @@ CREATE TRIGGER tg_arquivo_lista_item_empresa BEFORE INSERT ON arquivo_lista_item
     FOR EACH ROW EXECUTE FUNCTION f_empresa_do_usuario('ali_fk_id_company', 'ali_fk_id_usuario');
 
 CREATE TABLE arquivo_grupo_funcional (
-    id_arquivo_grupo_funcional serial PRIMARY KEY,
     agf_fk_id_arquivo integer,
     agf_fk_id_grupo_funcional integer,
     agf_fk_id_usuario integer,
@@ -677,7 +674,6 @@ CREATE TRIGGER tg_arquivo_notificacao_empresa BEFORE INSERT ON arquivo_notificac
 
 -- Technical drawings and parts: no screen writes them; the registries count their links.
 CREATE TABLE desenho_tecnico (
-    id_desenho_tecnico serial PRIMARY KEY,
     desenho_fk_id_cliente integer,
     desenho_fk_id_codigo_produto integer,
     desenho_fk_id_tipo_desenho integer,
@@ -693,7 +689,6 @@ CREATE TABLE desenho_tecnico (
 );
 
 CREATE TABLE produto (
-    id_produto serial PRIMARY KEY,
     pdt_id_cliente integer,
     pdt_id_material_produto_fabricante integer,
     pdt_fk_id_company integer
@@ -702,7 +697,6 @@ CREATE TABLE produto (
 -- A second purchase-order table that the client's link guard and card count (frmCliente, frmMQTT,
 -- complexClass whitelist); nothing writes it.
 CREATE TABLE ordem_compra2 (
-    id_ordem_compra2 serial PRIMARY KEY,
     oc_id_cliente integer,
     oc_id_login_password integer,
     oc_fk_id_empresa integer

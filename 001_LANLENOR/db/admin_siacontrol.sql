@@ -264,14 +264,12 @@ CREATE TABLE sia_controle_publicacao (
 
 -- One support per post, company and user (the vote is an idempotent INSERT ... WHERE NOT EXISTS).
 CREATE TABLE sia_controle_publicacao_voto (
-    id_scv serial PRIMARY KEY,
     scv_fk_id_scp integer,
     scv_id_empresa integer,
     scv_id_login_password integer,
     scv_lp_login text,
     scv_nome_pessoa text,
     scv_sobrenome_pessoa text,
-    scv_criado_em timestamp DEFAULT now(),
     UNIQUE (scv_fk_id_scp, scv_id_empresa, scv_id_login_password)
 );
 

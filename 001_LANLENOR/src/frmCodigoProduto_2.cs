@@ -101,8 +101,8 @@ namespace LANLENOR
             Opcoes(cboFamiliaMaquina, new classTblFamiliaMaquina().consultaPaginada("", 1000, 0).Where(f => f.fmaq_excluir == 0), f => f.id_familia_maquina, f => f.fmaq_nome);
         }
 
-        // Opções de um cadastro relacionado; a primeira (id 0) é "nenhum".
-        private static void Opcoes(ComboBox combo, IEnumerable<GetSetGlobal> itens, Func<GetSetGlobal, int> id, Func<GetSetGlobal, string> nome)
+        // Opções de um cadastro relacionado; a primeira (id 0) é "nenhum" (também em frmAddArquivo).
+        internal static void Opcoes(ComboBox combo, IEnumerable<GetSetGlobal> itens, Func<GetSetGlobal, int> id, Func<GetSetGlobal, string> nome)
         {
             var opcoes = new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(0, "") };
             opcoes.AddRange(itens.Select(i => new KeyValuePair<int, string>(id(i), nome(i))));
@@ -111,7 +111,7 @@ namespace LANLENOR
             combo.DataSource = opcoes;
         }
 
-        private static int Selecionado(ComboBox combo) => combo.SelectedValue is int id ? id : 0;
+        internal static int Selecionado(ComboBox combo) => combo.SelectedValue is int id ? id : 0;
 
         private static ComboBox Combo(string nome, int x) =>
             new ComboBox { Name = nome, Location = new Point(x, 124), Width = 196, DropDownStyle = ComboBoxStyle.DropDownList };

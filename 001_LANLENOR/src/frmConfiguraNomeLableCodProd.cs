@@ -56,7 +56,7 @@ namespace LANLENOR
             GetSetGlobal perm = new complexClass().getVisibilidadeBotoesCRUDSistema(_posicaoMatrizParteSistemaCodigoProduto, 1, 1, gv.GlobalVariables.g_IdAreaAcesso);
             tsbGuardar.Visible = perm.visibilidadeTSBAlterar || perm.visibilidadeTSBbAdicinar;
             List<GetSetGlobal> atual = new complexClass().f_BuscaConfiguraNomeLableCodProd(gv.GlobalVariables.id_empresaUsuarioLogado);
-            if (atual == null || atual.Count == 0) return;
+            if (atual.Count == 0) return;
             _idNomeLabelCodigo = atual[0].id_nome_label_codigo;
             string[] nomes = { atual[0].nlc_nome_1, atual[0].nlc_nome_2, atual[0].nlc_nome_3, atual[0].nlc_nome_4, atual[0].nlc_nome_5, atual[0].nlc_nome_6 };
             for (int i = 0; i < nomes.Length; i++) txtNomes[i].Text = nomes[i] ?? "";

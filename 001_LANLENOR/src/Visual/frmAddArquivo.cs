@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
+using static LANLENOR.frmCodigoProduto_2;
 
 namespace LANLENOR.Visual
 {
@@ -173,18 +174,6 @@ namespace LANLENOR.Visual
                 tslArmazenamento.Text = mclassTblAddArquivo.calculaArmazenamentoFTP();
             cargar();
         }
-
-        // Opções de um cadastro relacionado; a primeira (id 0) é "nenhum".
-        private static void Opcoes(ComboBox combo, IEnumerable<GetSetGlobal> itens, Func<GetSetGlobal, int> id, Func<GetSetGlobal, string> nome)
-        {
-            var opcoes = new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(0, "") };
-            opcoes.AddRange(itens.Select(i => new KeyValuePair<int, string>(id(i), nome(i))));
-            combo.DisplayMember = "Value";
-            combo.ValueMember = "Key";
-            combo.DataSource = opcoes;
-        }
-
-        private static int Selecionado(ComboBox combo) => combo.SelectedValue is int id ? id : 0;
 
         private void cargar()
         {

@@ -59,7 +59,6 @@ namespace LANLENOR.Tests.Infra
             return new NpgsqlConnectionStringBuilder
             {
                 Host = ajustes["DbHost"],
-                Port = int.Parse(ajustes["DbPort"] ?? "5432"),
                 Database = ajustes[chaveBanco],
                 Username = ajustes["DbUser"],
                 Password = ajustes["DbPassword"],

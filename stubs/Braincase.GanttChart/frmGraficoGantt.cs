@@ -33,11 +33,9 @@ namespace Braincase.GanttChart
         private readonly ToolStripButton tsbNovaVersao = new ToolStripButton();
         private readonly ToolStripButton tsbTarefa = new ToolStripButton();
         private readonly ToolStripButton tsbResponsaveis = new ToolStripButton();
-        private readonly ToolStripButton tsbRemoverTarefa = new ToolStripButton();
         private readonly ToolStripButton tsbGravar = new ToolStripButton();
         private readonly ToolStripButton tsbPublicar = new ToolStripButton();
         private readonly ToolStripButton tsbVisibilidade = new ToolStripButton();
-        private readonly ToolStripButton tsbRelacoes = new ToolStripButton { CheckOnClick = true, Checked = true };
         private readonly Label lblParametros = new Label { Dock = DockStyle.Top, Height = 22, TextAlign = ContentAlignment.MiddleLeft };
         private readonly Label lblComentario = new Label { AutoSize = true, Location = new Point(4, 6) };
         private readonly TextBox txtComentario = new TextBox { Location = new Point(110, 3), Width = 600 };
@@ -54,7 +52,7 @@ namespace Braincase.GanttChart
             StartPosition = FormStartPosition.CenterScreen;
 
             tsBarra.Items.AddRange(new ToolStripItem[] { tsbOrdemCompra, tsbProduto, new ToolStripSeparator(), tsbNovaVersao, tsbTarefa,
-                tsbResponsaveis, tsbRemoverTarefa, new ToolStripSeparator(), tsbGravar, tsbPublicar, tsbVisibilidade, new ToolStripSeparator(), tsbRelacoes });
+                tsbResponsaveis, new ToolStripSeparator(), tsbGravar, tsbPublicar, tsbVisibilidade });
             Panel pnlComentario = new Panel { Dock = DockStyle.Top, Height = 28 };
             pnlComentario.Controls.Add(lblComentario);
             pnlComentario.Controls.Add(txtComentario);
@@ -68,12 +66,12 @@ namespace Braincase.GanttChart
             dgvVersoes.ReadOnly = true;
             dgvVersoes.SelectionChanged += (s, e) => Executar(AbrirVersaoSelecionada, "frmGraficoGantt_erro_abrir", "Falha ao abrir a versao do cronograma.");
 
-            dgvTarefas.Columns.Add(new DataGridViewTextBoxColumn { Name = "colTarefa", ReadOnly = true, Width = 220 });
+            dgvTarefas.Columns.Add(new DataGridViewTextBoxColumn { Name = "colTarefa", Width = 220 });
             dgvTarefas.Columns.Add(new DataGridViewTextBoxColumn { Name = "colInicio", Width = 90 });
             dgvTarefas.Columns.Add(new DataGridViewTextBoxColumn { Name = "colDuracao", Width = 70 });
             dgvTarefas.Columns.Add(new DataGridViewTextBoxColumn { Name = "colConcluido", Width = 70 });
-            dgvTarefas.Columns.Add(new DataGridViewTextBoxColumn { Name = "colResponsaveis", ReadOnly = true, Width = 220 });
-            dgvTarefas.CellEndEdit += (s, e) => Executar(() => LerLinhaTarefa(e.RowIndex), "frmGraficoGantt_erro_tarefa", "Valor invalido na tarefa.");
+            dgvTarefas.Columns.Add(new DataGridViewTextBoxColumn { Name = "colResponsaveis", Width = 220 });
+            dgvTarefas.ReadOnly = true;
 
             divisorTarefas.Panel1.Controls.Add(dgvTarefas);
             divisorTarefas.Panel2.Controls.Add(pnlBarras);
@@ -91,11 +89,9 @@ namespace Braincase.GanttChart
             tsbNovaVersao.Click += (s, e) => Executar(NovaVersao, "frmGraficoGantt_erro_nova", "Falha ao iniciar o cronograma.");
             tsbTarefa.Click += (s, e) => Executar(AdicionarTarefa, "frmGraficoGantt_erro_tarefa", "Falha ao incluir a tarefa.");
             tsbResponsaveis.Click += (s, e) => Executar(DefinirResponsaveis, "frmGraficoGantt_erro_responsaveis", "Falha ao escolher os responsaveis.");
-            tsbRemoverTarefa.Click += (s, e) => Executar(RemoverTarefa, "frmGraficoGantt_erro_tarefa", "Falha ao remover a tarefa.");
             tsbGravar.Click += (s, e) => Executar(Gravar, "frmGraficoGantt_erro_gravar", "Falha ao gravar o cronograma.");
             tsbPublicar.Click += (s, e) => Executar(Publicar, "frmGraficoGantt_erro_publicar", "Falha ao publicar a versao.");
             tsbVisibilidade.Click += (s, e) => Executar(AlternarVisibilidade, "frmGraficoGantt_erro_visibilidade", "Falha ao alterar a visibilidade.");
-            tsbRelacoes.Click += (s, e) => pnlBarras.Invalidate();
             pnlBarras.Paint += PnlBarras_Paint;
             pnlBarras.Scroll += (s, e) => pnlBarras.Invalidate();
 
@@ -132,10 +128,8 @@ namespace Braincase.GanttChart
             tsbNovaVersao.Text = T("frmGraficoGantt_tsbNovaVersao", "Novo cronograma");
             tsbTarefa.Text = T("frmGraficoGantt_tsbTarefa", "Incluir tarefa...");
             tsbResponsaveis.Text = T("frmGraficoGantt_tsbResponsaveis", "Responsaveis...");
-            tsbRemoverTarefa.Text = T("frmGraficoGantt_tsbRemoverTarefa", "Remover tarefa");
             tsbGravar.Text = T("frmGraficoGantt_tsbGravar", "Gravar versao");
             tsbPublicar.Text = T("frmGraficoGantt_tsbPublicar", "Publicar");
-            tsbRelacoes.Text = T("frmGraficoGantt_tsbRelacoes", "Relacoes");
             lblComentario.Text = T("frmGraficoGantt_lblComentario", "Comentario:");
             dgvVersoes.Columns["colNumero"].HeaderText = T("frmGraficoGantt_colNumero", "Versao");
             dgvVersoes.Columns["colData"].HeaderText = T("frmGraficoGantt_colData", "Gravada em");
@@ -173,7 +167,7 @@ namespace Braincase.GanttChart
         {
             tsbProduto.Enabled = mOrdem != null;
             tsbNovaVersao.Enabled = mProduto != null;
-            tsbTarefa.Enabled = tsbRemoverTarefa.Enabled = tsbResponsaveis.Enabled = mVersao != null;
+            tsbTarefa.Enabled = tsbResponsaveis.Enabled = mVersao != null;
             tsbGravar.Enabled = mVersao != null && mVersao.Tarefas.Count > 0;
             tsbPublicar.Enabled = VersaoPropriaEmRascunho;
             tsbVisibilidade.Enabled = mResumo != null && mResumo.PodeAlterarVisibilidade;
@@ -263,7 +257,6 @@ namespace Braincase.GanttChart
             if (versao.Visual != null)
             {
                 mPixelsPorDia = versao.Visual.Zoom > 0 ? versao.Visual.Zoom : PIXELS_POR_DIA_PADRAO;
-                tsbRelacoes.Checked = versao.Visual.MostrarRelacoes;
                 foreach (ColunaGridGantt coluna in versao.Visual.Colunas)
                     if (dgvTarefas.Columns.Contains(coluna.Nome) && coluna.Largura > 0)
                         dgvTarefas.Columns[coluna.Nome].Width = coluna.Largura;
@@ -334,17 +327,6 @@ namespace Braincase.GanttChart
             PreencherTarefas();
         }
 
-        private void RemoverTarefa()
-        {
-            TarefaVersaoGantt tarefa = TarefaSelecionada();
-            if (tarefa == null)
-                return;
-            mVersao.Tarefas.Remove(tarefa);
-            mVersao.Recursos.RemoveAll(r => r.IndiceTarefa == tarefa.IndiceLocal);
-            mVersao.Precedentes.RemoveAll(p => p.IndicePrecedente == tarefa.IndiceLocal || p.IndiceDependente == tarefa.IndiceLocal);
-            PreencherTarefas();
-        }
-
         private void PreencherTarefas()
         {
             mPreenchendo = true;
@@ -370,40 +352,6 @@ namespace Braincase.GanttChart
             pnlBarras.Invalidate();
         }
 
-        /// <summary>Reads the edited start, length and progress of a task, then pushes its successors later if needed.</summary>
-        private void LerLinhaTarefa(int linha)
-        {
-            if (mVersao == null || linha < 0 || linha >= mVersao.Tarefas.Count)
-                return;
-            TarefaVersaoGantt tarefa = mVersao.Tarefas[linha];
-            DataGridViewRow row = dgvTarefas.Rows[linha];
-            DateTime inicio = DateTime.Parse(Convert.ToString(row.Cells["colInicio"].Value));
-            double dias = double.Parse(Convert.ToString(row.Cells["colDuracao"].Value));
-            float concluido = float.Parse(Convert.ToString(row.Cells["colConcluido"].Value));
-            if (dias <= 0 || concluido < 0 || concluido > 100)
-                throw new ArgumentOutOfRangeException(nameof(linha));
-            tarefa.InicioTicks = Math.Max(0, (inicio.Date - mVersao.DataInicioProjeto.Date).Ticks);
-            tarefa.DuracaoTicks = (long)(dias * TimeSpan.TicksPerDay);
-            tarefa.FimTicks = tarefa.InicioTicks + tarefa.DuracaoTicks;
-            tarefa.PercentualConcluido = concluido;
-            EmpurrarSucessores(tarefa);
-            PreencherTarefas();
-        }
-
-        private void EmpurrarSucessores(TarefaVersaoGantt tarefa)
-        {
-            foreach (PrecedenteVersaoGantt p in mVersao.Precedentes.Where(p => p.IndicePrecedente == tarefa.IndiceLocal).ToList())
-            {
-                TarefaVersaoGantt seguinte = mVersao.Tarefas.FirstOrDefault(t => t.IndiceLocal == p.IndiceDependente);
-                if (seguinte != null && seguinte.InicioTicks < tarefa.FimTicks)
-                {
-                    seguinte.InicioTicks = tarefa.FimTicks;
-                    seguinte.FimTicks = seguinte.InicioTicks + seguinte.DuracaoTicks;
-                    EmpurrarSucessores(seguinte);
-                }
-            }
-        }
-
         /// <summary>The screen as a version: the host stores it, with the order, product and window layout.</summary>
         private CronogramaVersaoGantt MontarVersao()
         {
@@ -425,7 +373,6 @@ namespace Braincase.GanttChart
                 JanelaEstado = (int)WindowState,
                 DistanciaDivisor = divisor.SplitterDistance,
                 Zoom = mPixelsPorDia,
-                MostrarRelacoes = tsbRelacoes.Checked,
                 Colunas = dgvTarefas.Columns.Cast<DataGridViewColumn>()
                     .Select(c => new ColunaGridGantt { Nome = c.Name, Largura = c.Width, OrdemExibicao = c.DisplayIndex }).ToList()
             };
@@ -510,15 +457,12 @@ namespace Braincase.GanttChart
                     g.DrawRectangle(Pens.SteelBlue, barra.X, barra.Y, barra.Width, barra.Height);
                     g.DrawString(t.Nome, fonte, Brushes.Black, barra.Right + 4, barra.Y);
                 }
-                if (tsbRelacoes.Checked)
+                foreach (PrecedenteVersaoGantt p in mVersao.Precedentes)
                 {
-                    foreach (PrecedenteVersaoGantt p in mVersao.Precedentes)
-                    {
-                        if (!barras.TryGetValue(p.IndicePrecedente, out RectangleF de) || !barras.TryGetValue(p.IndiceDependente, out RectangleF ate))
-                            continue;
-                        float meio = de.Y + de.Height / 2;
-                        g.DrawLines(Pens.DarkOrange, new[] { new PointF(de.Right, meio), new PointF(de.Right + 6, meio), new PointF(de.Right + 6, ate.Y + ate.Height / 2), new PointF(ate.X, ate.Y + ate.Height / 2) });
-                    }
+                    if (!barras.TryGetValue(p.IndicePrecedente, out RectangleF de) || !barras.TryGetValue(p.IndiceDependente, out RectangleF ate))
+                        continue;
+                    float meio = de.Y + de.Height / 2;
+                    g.DrawLines(Pens.DarkOrange, new[] { new PointF(de.Right, meio), new PointF(de.Right + 6, meio), new PointF(de.Right + 6, ate.Y + ate.Height / 2), new PointF(ate.X, ate.Y + ate.Height / 2) });
                 }
             }
             float hoje = (float)((DateTime.Today - mVersao.DataInicioProjeto.Date).TotalDays * mPixelsPorDia);

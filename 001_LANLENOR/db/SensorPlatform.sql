@@ -345,7 +345,6 @@ CREATE TABLE pais (
 
 -- Localized country names, read only (by culture "pt-BR", then language "pt").
 CREATE TABLE pais_traducao (
-    id_pais_traducao serial PRIMARY KEY,
     ptr_fk_id_pais integer,
     ptr_cultura text,
     ptr_nome text,
@@ -382,7 +381,6 @@ CREATE TABLE unidade (
     uni_nome text,
     uni_ativo integer,
     uni_excluir integer,
-    uni_timestamp timestamp DEFAULT now(),
     uni_fk_id_empresa integer,
     uni_fk_id_login_password integer
 );
@@ -485,11 +483,13 @@ CREATE TABLE fornecedor_certificacao (
     fce_fk_id_login_password integer
 );
 
+-- Product families and materials keep their flags as text: they are written as '1'/'0' characters
+-- and compared with '0' literals (classTablesFamiliaProduto, classTablesMatInterno).
 CREATE TABLE familia_produto (
     id_familia_produto serial PRIMARY KEY,
     fprod_nome text,
-    fprod_ativo integer,
-    fprod_excluir integer,
+    fprod_ativo text,
+    fprod_excluir text,
     fprod_id_login_senha integer,
     fprod_fk_id_empresa integer
 );
@@ -498,8 +498,8 @@ CREATE TABLE material_produto_fabricante (
     id_material_produto_fabricante serial PRIMARY KEY,
     mp_nome text,
     mp_comentario text,
-    mp_ativo integer,
-    mp_excluir integer,
+    mp_ativo text,
+    mp_excluir text,
     mp_timestamp timestamp DEFAULT now(),
     mp_id_login_senha integer,
     mp_fk_id_empresa integer
@@ -586,7 +586,7 @@ CREATE TABLE lista_arquivo_item (
 CREATE TRIGGER tg_lista_arquivo_item_empresa BEFORE INSERT ON lista_arquivo_item
     FOR EACH ROW EXECUTE FUNCTION f_empresa_do_usuario('lai_fk_id_company', 'lai_id_usuario');
 
--- Files. arquivo_ativo/arquivo_stop_download are read with GetInt16. The approval columns
+-- Files. arquivo_ativo/arquivo_excluir/arquivo_stop_download are read with GetInt16. The approval columns
 -- (estado, liberacao, obsoleta, hash) are written by the approval flow (P4); a file saved
 -- without an approval process is released as it is saved.
 CREATE TABLE arquivo (
@@ -600,7 +600,7 @@ CREATE TABLE arquivo (
     arquivo_comentario text,
     arquivo_peso_produto_kg real,
     arquivo_ativo smallint,
-    arquivo_excluir integer,
+    arquivo_excluir smallint,
     arquivo_full_path_arquivo text,
     arquivo_nome_arquivo text,
     arquivo_tamanho_arquivo real,
@@ -650,7 +650,6 @@ CREATE TRIGGER tg_arquivo_lista_item_empresa BEFORE INSERT ON arquivo_lista_item
     FOR EACH ROW EXECUTE FUNCTION f_empresa_do_usuario('ali_fk_id_company', 'ali_fk_id_usuario');
 
 CREATE TABLE arquivo_grupo_funcional (
-    id_arquivo_grupo_funcional serial PRIMARY KEY,
     agf_fk_id_arquivo integer,
     agf_fk_id_grupo_funcional integer,
     agf_fk_id_usuario integer,
@@ -675,7 +674,6 @@ CREATE TRIGGER tg_arquivo_notificacao_empresa BEFORE INSERT ON arquivo_notificac
 
 -- Technical drawings and parts: no screen writes them; the registries count their links.
 CREATE TABLE desenho_tecnico (
-    id_desenho_tecnico serial PRIMARY KEY,
     desenho_fk_id_cliente integer,
     desenho_fk_id_codigo_produto integer,
     desenho_fk_id_tipo_desenho integer,
@@ -691,10 +689,17 @@ CREATE TABLE desenho_tecnico (
 );
 
 CREATE TABLE produto (
-    id_produto serial PRIMARY KEY,
     pdt_id_cliente integer,
     pdt_id_material_produto_fabricante integer,
     pdt_fk_id_company integer
+);
+
+-- A second purchase-order table that the client's link guard and card count (frmCliente, frmMQTT,
+-- complexClass whitelist); nothing writes it.
+CREATE TABLE ordem_compra2 (
+    oc_id_cliente integer,
+    oc_id_login_password integer,
+    oc_fk_id_empresa integer
 );
 
 -- == P4 ==
@@ -1154,6 +1159,10 @@ $$;
 CREATE TRIGGER tg_orcamento_item_empresa BEFORE INSERT ON orcamento_item
     FOR EACH ROW EXECUTE FUNCTION f_orcamento_item_empresa();
 
+-- A budget saves its contact and terms as the client's (classTblClienteInfoAuxiliar.gravarOuAtualizar):
+-- the upsert's ON CONFLICT names this key, one live row per client and company.
+CREATE UNIQUE INDEX uq_cliente_info_auxiliar_cliente ON cliente_info_auxiliar (cia_fk_id_client, cia_fk_id_empresa) WHERE cia_excluir = 0;
+
 -- == P6 ==
 -- Device registration, device and probe catalog, device setups.
 
@@ -1326,6 +1335,21 @@ CREATE TABLE setup_dispositivo_item (
 );
 
 -- == P7 ==
+-- Technical values of each probe model (read by the reader screen when a model is picked) and the
+-- values kept with each approved calibration (one per key).
+CREATE TABLE modelo_sonda_valor (
+    msv_fk_id_modelo_sonda integer,
+    msv_chave text,
+    msv_valor numeric
+);
+
+CREATE TABLE calibracao_valor (
+    cv_fk_id_calibracao integer,
+    cv_chave text,
+    cv_papel text,
+    cv_valor numeric,
+    UNIQUE (cv_fk_id_calibracao, cv_chave)
+);
 
 -- == P8 ==
 -- Probe charts, alert profiles, thickness cuts, CAD link.

@@ -169,5 +169,111 @@ namespace LANLENOR.Tests.P7
             }
             System.IO.Directory.Delete(pasta, true);
         }
+
+        private static object Banco(string sql, params object[] valores)
+        {
+            using (var bd = new NpgsqlConnection(SessaoTeste.ConexaoPrincipal))
+            {
+                bd.Open();
+                var comando = new NpgsqlCommand(sql, bd);
+                for (int i = 0; i < valores.Length; i++) comando.Parameters.AddWithValue("p" + i, valores[i]);
+                return comando.ExecuteScalar();
+            }
+        }
+
+        /// <summary>The reader's chip for the company, with probe <paramref name="sonda"/> on input 1 (none when null).</summary>
+        private int Cadastrar(DispositivoSimulado dispositivo, string sonda)
+        {
+            string chip = dispositivo.Reader.ToString();
+            Banco("INSERT INTO dispositivo (id_dispositivo, di_fk_id_company) VALUES (@p0, @p1)", chip, mSessao.IdEmpresa);
+            return sonda == null ? 0 : Convert.ToInt32(Banco(@"INSERT INTO registro_dispositivo (rd_id_dispositivo, rd_numero_entrada, rd_nome_sonda,
+                    rd_espessura_maxima_mm, rd_desgaste_maximo_mm, rd_id_empresa) VALUES (@p0, 1, @p1, 25.4, 5, @p2) RETURNING rd_id_registro_dispositivo",
+                chip, sonda, mSessao.IdEmpresa));
+        }
+
+        /// <summary>In the probe-model picker: searches the model by name and takes it with Enter, as a user would.</summary>
+        private static bool EscolherModelo(Form janela, string nome)
+        {
+            TextBox busca = Tela.Campo<TextBox>(janela, "txt_buscar");
+            DataGridView lista = Tela.Campo<DataGridView>(janela, "dgvDatos");
+            if (busca.Text != nome) { busca.Text = nome; return false; }
+            if (lista.RowCount != 1) return false;
+            lista.CurrentCell = lista.Rows[0].Cells[0];
+            Tela.Chamar(janela, "AoTeclarNaLista", lista, new KeyEventArgs(Keys.Return));
+            return true;
+        }
+
+        [Fact]
+        public void CalibraAEntradaComOModeloEscolhidoEConfirmaAInstalacao()
+        {
+            using (var dispositivo = new DispositivoSimulado())
+            using (var canal = dispositivo.AbrirCanal())
+            {
+                string modeloNome = "Modelo " + Guid.NewGuid().ToString("N").Substring(0, 8);
+                object tipo = Banco("SELECT id_tipo_sonda FROM tipo_sonda WHERE ts_codigo_firmware = 3")
+                    ?? Banco("INSERT INTO tipo_sonda (ts_nome, ts_codigo_firmware) VALUES ('Ultrassom', 3) RETURNING id_tipo_sonda");
+                int modelo = Convert.ToInt32(Banco("INSERT INTO modelo_sonda (ms_nome, ms_fk_id_tipo_sonda) VALUES (@p0, @p1) RETURNING id_modelo_sonda", modeloNome, tipo));
+                Banco("INSERT INTO modelo_sonda_valor (msv_fk_id_modelo_sonda, msv_chave, msv_valor) VALUES (@p0, 'cal_ganho', 1.234), (@p0, 'cal_offset', 0.5)", modelo);
+                mSessao.Aplicar();
+                int registro = Cadastrar(dispositivo, "Sonda parede");
+                int calibracao;
+                using (frmConfiguracaoReader tela = Abrir(dispositivo, canal, 1))
+                {
+                    GridParametros grade = Grade(tela);
+                    DataGridView dgv = Tela.Campo<DataGridView>(tela, "dgvParametros");
+                    DataGridViewRow linhaModelo = grade.LinhaDe("cal_modelo_1");
+                    Tela.Responder((Func<Form, bool>)(janela => EscolherModelo(janela, modeloNome)));
+                    Tela.Chamar(tela, "AoDuploCliqueModelo4X", dgv, new DataGridViewCellEventArgs(dgv.Columns["colNovo"].Index, linhaModelo.Index));
+                    Assert.Equal(EstadoParametro.Alterado, grade.Estado("cal_modelo_1"));
+                    Assert.Equal(EstadoParametro.Alterado, grade.Estado("cal_espessura_1"));
+
+                    grade.LinhaDe("cal_calibrar_1").Cells["colNovo"].Value = true;
+                    Clicar(tela, "tsbSendUpload");
+                    Assert.True(Tela.Esperar(() => grade.Estado("cal_numero_1") == EstadoParametro.Confirmado && Livre(tela), 60000));
+                    calibracao = Convert.ToInt32(grade.ValorLido("cal_numero_1"));
+
+                    grade.LinhaDe("cal_confirmar_1").Cells["colNovo"].Value = true;
+                    Clicar(tela, "tsbSendUpload");
+                    Assert.True(Tela.Esperar(() => (string)Banco("SELECT ca_situacao FROM calibracao WHERE id_calibracao = @p0", calibracao) == "instalada", 60000));
+                }
+                Assert.Equal(registro, Convert.ToInt32(Banco("SELECT ca_fk_id_registro_dispositivo FROM calibracao WHERE id_calibracao = @p0 AND ca_fk_id_modelo_sonda = @p1 AND ca_resultado = 1", calibracao, modelo)));
+                Assert.Equal(1.234m, Convert.ToDecimal(Banco("SELECT cv_valor FROM calibracao_valor WHERE cv_fk_id_calibracao = @p0 AND cv_chave = 'cal_ganho'", calibracao)));
+                Assert.Equal(25.4m, Convert.ToDecimal(Banco("SELECT cv_valor FROM calibracao_valor WHERE cv_fk_id_calibracao = @p0 AND cv_chave = 'cal_espessura'", calibracao)));
+                Assert.Equal((long)calibracao, (long)NoReader(dispositivo, canal, "cal_numero_1"));
+            }
+        }
+
+        [Fact]
+        public void ApelidoDaEntradaSoSeGravaParaUmAparelhoDaEmpresa()
+        {
+            using (var dispositivo = new DispositivoSimulado())
+            using (var canal = dispositivo.AbrirCanal())
+            using (frmConfiguracaoReader tela = Abrir(dispositivo, canal, 1))
+            {
+                Func<string, Func<Form, bool>> digitar = apelido => janela =>
+                {
+                    janela.Controls.OfType<TextBox>().Single().Text = apelido;
+                    janela.AcceptButton.PerformClick();
+                    return true;
+                };
+                Action clicarNaEntrada = () =>
+                {
+                    Control faixa = Tela.Campo<Control>(tela, "mFaixaEntradas4X");
+                    faixa.Refresh();
+                    var area = Tela.Campo<System.Collections.Generic.List<Tuple<System.Drawing.Rectangle, short>>>(tela, "mAreasEntradas4X").Single(a => a.Item2 == 1).Item1;
+                    Tela.Chamar(tela, "AoClicarFaixaEntradas4X", faixa, new MouseEventArgs(MouseButtons.Left, 1, area.X + 2, area.Y + 2, 0));
+                };
+                string chip = dispositivo.Reader.ToString();
+
+                Tela.Responder(digitar("Parede norte"), DialogResult.OK);
+                clicarNaEntrada();
+                Assert.Null(Banco("SELECT de_apelido FROM dispositivo_entrada WHERE de_fk_id_dispositivo = @p0", chip));
+
+                Cadastrar(dispositivo, null);
+                Tela.Responder(digitar("Parede norte"));
+                clicarNaEntrada();
+                Assert.Equal("Parede norte", Banco("SELECT de_apelido FROM dispositivo_entrada WHERE de_fk_id_dispositivo = @p0 AND de_numero_entrada = 1 AND de_fk_id_company = @p1", chip, mSessao.IdEmpresa));
+            }
+        }
     }
 }

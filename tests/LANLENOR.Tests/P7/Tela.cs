@@ -12,7 +12,17 @@ namespace LANLENOR.Tests.P7
 
         public static T Campo<T>(object tela, string nome)
         {
-            return (T)tela.GetType().GetField(nome, Todos).GetValue(tela);
+            Type tipo = tela.GetType();
+            while (tipo.GetField(nome, Todos) == null) tipo = tipo.BaseType;
+            return (T)tipo.GetField(nome, Todos).GetValue(tela);
+        }
+
+        /// <summary>Runs a handler of the screen (a double click, a key) as the control would.</summary>
+        public static void Chamar(object tela, string metodo, params object[] argumentos)
+        {
+            Type tipo = tela.GetType();
+            while (tipo.GetMethod(metodo, Todos) == null) tipo = tipo.BaseType;
+            tipo.GetMethod(metodo, Todos).Invoke(tela, argumentos);
         }
 
         /// <summary>Runs the message loop until the condition holds or the time runs out.</summary>
@@ -31,12 +41,13 @@ namespace LANLENOR.Tests.P7
         private static readonly System.Collections.Generic.Queue<object> sRespostas = new System.Collections.Generic.Queue<object>();
         private static Timer sRelogio;
         private static Form sAtual;
+        private static bool sFeito;
 
         /// <summary>
         /// Answers, in order, the next modal windows the screen's own code opens while a user would be
         /// at it: a DialogResult for a message box, a full path (string) for an open/save file dialog,
-        /// or an action on the window (a picker). One timer, never stopped: Mono loses timers created
-        /// after one was disposed inside its own tick.
+        /// or steps on the window (a picker: a Func that returns true once done, tried on every tick).
+        /// One timer, never stopped: Mono fires a disposed timer once more.
         /// </summary>
         public static void Responder(params object[] respostas)
         {
@@ -54,23 +65,26 @@ namespace LANLENOR.Tests.P7
 
         private static void Responder()
         {
-            if (sAtual != null && sAtual.Visible && !sAtual.IsDisposed) return;
-            if (sAtual != null)
+            if (sAtual == null || !sAtual.Visible || sAtual.IsDisposed)
             {
-                sRespostas.Dequeue();
-                sAtual = null;
+                if (sAtual != null)
+                {
+                    sRespostas.Dequeue();
+                    sAtual = null;
+                }
+                if (sRespostas.Count == 0) return;
+                sAtual = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                sFeito = false;
+                if (sAtual == null) return;
             }
-            if (sRespostas.Count == 0) return;
-            sAtual = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-            if (sAtual == null) return;
+            if (sFeito) return;
             object resposta = sRespostas.Peek();
             if (resposta is DialogResult resultado)
             {
-                // What the box's own buttons do; then a message wakes Mono's dialog loop, which looks
-                // at the closed box only after some message (timer ticks are not messages there).
+                // What the box's own buttons do.
                 sAtual.DialogResult = resultado;
                 sAtual.Close();
-                Application.OpenForms[0].BeginInvoke((Action)(() => { }));
+                sFeito = true;
             }
             else if (resposta is string caminho)
             {
@@ -82,11 +96,14 @@ namespace LANLENOR.Tests.P7
                 Descendentes(sAtual).OfType<ComboBox>()
                     .First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = caminho;
                 sAtual.AcceptButton.PerformClick();
+                sFeito = true;
             }
             else
             {
-                ((Action<Form>)resposta)(sAtual);
+                sFeito = ((Func<Form, bool>)resposta)(sAtual);
             }
+            // Mono's dialog loop looks at a closed window only after some message; timer ticks are none.
+            if (sFeito) Application.OpenForms[0].BeginInvoke((Action)(() => { }));
         }
 
         private static System.Collections.Generic.IEnumerable<Control> Descendentes(Control c)

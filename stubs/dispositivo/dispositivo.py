@@ -1,9 +1,10 @@
 #!/usr/bin/env python3
 """Stand-in for the USB LoRa gateway, with one reader behind it, that the device screens of LANLENOR
-talk to (frmConfiguracaoGateway, frmConfiguracaoReader through ConversaGateway). A device is not
-rebuilt: this plays one on a pseudo-terminal linked at --porta, answers the commands the program
-sends (local text commands, remote JSON commands to the reader) from its own state, and sends the
-reader's telemetry packets every `intervalo_envio` seconds.
+talk to (frmConfiguracaoGateway, frmConfiguracaoReader through ConversaGateway; the registration
+screen's DUMP_CONFIG and receiver packets). A device is not rebuilt: this plays one on a
+pseudo-terminal linked at --porta, answers the commands the program sends (local text commands,
+remote JSON commands to the reader) from its own state, and sends the reader's telemetry packets
+every `intervalo_envio` seconds.
 
     python3 dispositivo.py --porta /tmp/lanlenor-gateway [--gateway 900001] [--reader 1001]
 
@@ -216,6 +217,11 @@ class Gateway:
             self.enviar(item)
         self.enviar(dict(base, item="fim", ok=True))
 
+    def cmd_dump_config(self, _):
+        g = self.gw.valores
+        self.enviar({"cmd": "dump_config", "ident": {"device_id": self.gw.ident, "papel": 1}, "firmware": FW,
+                     "papel": "gateway", "device_id": str(self.gw.ident), "apelido": g["apelido"], "profile": g["profile"]})
+
     def cmd_param_ler(self, _):
         for k, p in self.gw.params.items():
             if self.gw.legivel(p):
@@ -338,7 +344,9 @@ class Gateway:
     def pacote(self):
         v = self.rd.valores
         self.enviados += 1
-        self.ultimo = time.time()
+        agora = time.time()
+        intervalo = int((agora - self.ultimo) * 1000) if self.ultimo else v["intervalo_envio"] * 1000
+        self.ultimo = agora
         grupos = [1, 5] + [9 + e for e in (1, 2) if v["envio_entrada_%d" % e]]
         dados = {"device_id": self.rd.ident, "bateria_v": 3.61, "simulado": bool(v["sim"]),
                  "grupo_1": {"bateria_v": 3.61, "temperatura_c": 24.5, "simulado": v["sim"]},
@@ -353,7 +361,10 @@ class Gateway:
                     "c%d_espessura_mm" % e: round(max(0.0, v["cal_espessura_%d" % e] / 100.0 - desgaste), 2),
                     "c%d_desgaste_mm" % e: desgaste, "c%d_sinal_mv" % e: 812,
                     "c%d_alarme" % e: v["cal_limite_%d" % e] > 0 and desgaste * 100 >= v["cal_limite_%d" % e]}
-        self.enviar({"grupos_envio": grupos, "dados": dados, "analise_recepcao": {"rssi_dbm": -71, "snr_db": 9.5}})
+        sondas = [{"canal": e, "tipo": v["cal_tipo_%d" % e], "estado": "ok" if v["cal_situacao_%d" % e] == 1 else "parada",
+                   "desgaste_mm": v["cal_desgaste_%d" % e] / 10.0} for e in (1, 2)]
+        self.enviar({"grupos_envio": grupos, "dados": dados, "intervalo_desde_envio_anterior_ms": intervalo, "sondas": sondas,
+                     "analise_recepcao": {"rssi_dbm": -71, "snr_db": 9.5}})
 
     def relogio(self):
         while True:

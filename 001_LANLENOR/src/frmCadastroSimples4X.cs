@@ -65,7 +65,9 @@ namespace LANLENOR
         {
             foreach (string coluna in colunas)
                 dgvDatos.Columns.Add(new DataGridViewTextBoxColumn { Name = coluna, Width = 90, ReadOnly = true });
-            dgvDatos.Size = new Size(tamanho.Width - 20, tamanho.Height - pnl_toolStrip.Height - pnlEdicao.Height - 42);
+            // A grade se ancora ao painel já no tamanho final, senão cresce com ele ao entrar na janela.
+            panel1.Size = new Size(tamanho.Width, tamanho.Height - pnl_toolStrip.Height - pnlEdicao.Height);
+            dgvDatos.Size = new Size(panel1.Width - 16, panel1.Height - 42);
             ClientSize = tamanho;
             Controls.Add(panel1);
             Controls.Add(pnlEdicao);

@@ -42,6 +42,7 @@ namespace LANLENOR.Tests.P7
         {
             try { mProcesso.Kill(); } catch (InvalidOperationException) { }
             mProcesso.Dispose();
+            File.Delete(Porta);
         }
 
         /// <summary>The serial channel (ICanalConfiguracaoDispositivo) on the stand-in's port.</summary>

@@ -366,9 +366,11 @@ class Gateway:
         self.enviar({"grupos_envio": grupos, "dados": dados, "intervalo_desde_envio_anterior_ms": intervalo, "sondas": sondas,
                      "analise_recepcao": {"rssi_dbm": -71, "snr_db": 9.5}})
 
-    def relogio(self):
+    def relogio(self, pai):
         while True:
             time.sleep(0.1)
+            if os.getppid() != pai:
+                os._exit(0)  # whoever started the device is gone (a killed test run): unplug
             if not self.gw_reiniciando and time.time() >= max(self.proximo, self.dormindo_ate):
                 self.proximo = time.time() + self.rd.valores["intervalo_envio"]
                 self.pacote()
@@ -380,6 +382,7 @@ def main():
     a.add_argument("--gateway", type=int, default=900001, help="device id of the gateway")
     a.add_argument("--reader", type=int, default=1001, help="device id of the reader behind it")
     args = a.parse_args()
+    pai = os.getppid()
 
     mestre, escravo = os.openpty()
     tty.setraw(escravo)
@@ -388,7 +391,7 @@ def main():
         raise KeyboardInterrupt
     signal.signal(signal.SIGTERM, parar)
     gw = Gateway(mestre, escravo, args.gateway, args.reader)
-    threading.Thread(target=gw.relogio, daemon=True).start()
+    threading.Thread(target=gw.relogio, args=(pai,), daemon=True).start()
     if os.path.lexists(args.porta):
         os.remove(args.porta)
     os.symlink(os.ttyname(escravo), args.porta)

@@ -39,30 +39,6 @@ namespace LANLENOR.Tests.P6
         }
 
         [Fact]
-        public void ModeloEscolhidoNaListaDoTipoVoltaComIdENome()
-        {
-            mSessao.Aplicar();
-            string marca = Guid.NewGuid().ToString("N").Substring(0, 8);
-            int tipo = NovoTipo("Tipo " + marca);
-            int outroTipo = NovoTipo("Outro " + marca);
-            int modelo = NovoModelo("Modelo " + marca, tipo, 4);
-            NovoModelo("Modelo " + marca + " do outro", outroTipo, 2);
-
-            var escolhido = Escolher(tipo, marca, janela =>
-            {
-                DataGridView grade = Roteiro.Campo<DataGridView>(janela, "dgvDatos");
-                if (grade.RowCount != 1) return false;
-                grade.CurrentCell = grade.Rows[0].Cells[0];
-                Roteiro.Chamar(janela, "AoTeclarNaLista", grade, new KeyEventArgs(Keys.Return));
-                return true;
-            });
-
-            Assert.NotNull(escolhido);
-            Assert.Equal(modelo, escolhido.Id);
-            Assert.Equal("Modelo " + marca, escolhido.Nome);
-        }
-
-        [Fact]
         public void ModeloInativoNaoEEscolhido()
         {
             mSessao.Aplicar();

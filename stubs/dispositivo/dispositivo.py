@@ -366,11 +366,11 @@ class Gateway:
         self.enviar({"grupos_envio": grupos, "dados": dados, "intervalo_desde_envio_anterior_ms": intervalo, "sondas": sondas,
                      "analise_recepcao": {"rssi_dbm": -71, "snr_db": 9.5}})
 
-    def relogio(self, pai):
+    def relogio(self, dono):
         while True:
             time.sleep(0.1)
-            if os.getppid() != pai:
-                os._exit(0)  # whoever started the device is gone (a killed test run): unplug
+            if dono and not os.path.exists("/proc/%d" % dono):
+                os._exit(0)  # the process it was plugged into is gone (a killed test run): unplug
             if not self.gw_reiniciando and time.time() >= max(self.proximo, self.dormindo_ate):
                 self.proximo = time.time() + self.rd.valores["intervalo_envio"]
                 self.pacote()
@@ -381,8 +381,8 @@ def main():
     a.add_argument("--porta", required=True, help="path of the serial port to create (a link to the pseudo-terminal)")
     a.add_argument("--gateway", type=int, default=900001, help="device id of the gateway")
     a.add_argument("--reader", type=int, default=1001, help="device id of the reader behind it")
+    a.add_argument("--dono", type=int, default=0, help="exit when the process with this id is gone")
     args = a.parse_args()
-    pai = os.getppid()
 
     mestre, escravo = os.openpty()
     tty.setraw(escravo)
@@ -391,7 +391,7 @@ def main():
         raise KeyboardInterrupt
     signal.signal(signal.SIGTERM, parar)
     gw = Gateway(mestre, escravo, args.gateway, args.reader)
-    threading.Thread(target=gw.relogio, args=(pai,), daemon=True).start()
+    threading.Thread(target=gw.relogio, args=(args.dono,), daemon=True).start()
     if os.path.lexists(args.porta):
         os.remove(args.porta)
     os.symlink(os.ttyname(escravo), args.porta)

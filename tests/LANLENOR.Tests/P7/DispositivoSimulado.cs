@@ -25,7 +25,7 @@ namespace LANLENOR.Tests.P7
             while (!File.Exists(Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py")))
                 raiz = Path.GetDirectoryName(raiz.TrimEnd(Path.DirectorySeparatorChar));
             mProcesso = Process.Start(new ProcessStartInfo("python3",
-                "\"" + Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py") + "\" --porta \"" + Porta + "\" --reader " + Reader)
+                "\"" + Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py") + "\" --porta \"" + Porta + "\" --reader " + Reader + " --dono " + Process.GetCurrentProcess().Id)
             { UseShellExecute = false, RedirectStandardOutput = true });
             for (int i = 0; i < 100 && !File.Exists(Porta); i++) Thread.Sleep(50);
             Stubs.Dispositivo.PortaSerialPty.Permitir();

@@ -20,7 +20,7 @@ namespace LANLENOR.Tests.P6
             while (!File.Exists(Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py")))
                 raiz = Path.GetDirectoryName(raiz.TrimEnd(Path.DirectorySeparatorChar));
             mProcesso = Process.Start(new ProcessStartInfo("python3",
-                "\"" + Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py") + "\" --porta " + Porta)
+                "\"" + Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py") + "\" --porta " + Porta + " --dono " + Process.GetCurrentProcess().Id)
             { UseShellExecute = false, RedirectStandardOutput = true });
             for (int i = 0; i < 100 && !File.Exists(Porta); i++) Thread.Sleep(50);
         }

@@ -278,7 +278,7 @@ namespace LANLENOR
             }
 
             // Starting state: readable parameters show nothing until read; write-only ones show
-            // SomenteEscrita.
+            // SoEscrita.
             DefinirEstado(p.Chave, p.Legivel ? EstadoParametro.Vazio : EstadoParametro.SoEscrita, null);
         }
 
@@ -747,7 +747,7 @@ namespace LANLENOR
                 || vazio && !p.Legivel)
             {
                 // Reverting to neutral gives Lido if a device value is known, otherwise Vazio or
-                // SomenteEscrita, the same rule used when the row is built.
+                // SoEscrita, the same rule used when the row is built.
                 DefinirEstado(p.Chave, comparavel ? EstadoParametro.Lido
                     : (p.Legivel ? EstadoParametro.Vazio : EstadoParametro.SoEscrita), null);
             }

@@ -26,7 +26,7 @@ namespace LANLENOR
 
         public GridRecebendoAgora(DataGridView dgv)
         {
-            _dgv = dgv ?? throw new ArgumentNullException(nameof(dgv));
+            _dgv = dgv;
             _dgv.AutoGenerateColumns = false;
             _dgv.AllowUserToAddRows = false;
             _dgv.AllowUserToDeleteRows = false;

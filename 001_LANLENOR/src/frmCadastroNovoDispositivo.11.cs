@@ -177,7 +177,7 @@ namespace LANLENOR
             }
         }
 
-        private int ObterQuantidadeRegistrosPorArquivoSonda()
+        private int ObterQuantidadeRegistrosPorArquivoSonda(long? idRegistroAtual = null)
         {
             ConexionNpgsqlPostgreSQL conex = null;
             try
@@ -197,9 +197,13 @@ namespace LANLENOR
                                  AND rd_numero_serie IS NOT DISTINCT FROM @rd_numero_serie
                                  AND rd_id_empresa = @rd_id_empresa
                                  AND rd_excluir = false";
+                // Ao alterar, o próprio registro não conta.
+                if (idRegistroAtual.HasValue)
+                    query += " AND rd_id_registro_dispositivo <> @id";
 
                 using (NpgsqlCommand cmd = new NpgsqlCommand(query, conn))
                 {
+                    cmd.Parameters.AddWithValue("@id", idRegistroAtual ?? 0);
                     cmd.Parameters.AddWithValue("@rd_id_arquivo", txtIdArquivo.Text.Trim());
                     cmd.Parameters.AddWithValue("@rd_id_modelo", txtIdModelo.Text.Trim());
                     cmd.Parameters.AddWithValue("@rd_id_sonda", txtIdSonda.Text.Trim());

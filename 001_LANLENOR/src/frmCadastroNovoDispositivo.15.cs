@@ -68,7 +68,7 @@ namespace LANLENOR
             public string NomeSonda;
         }
 
-        private sealed class AparelhoNoCatalogo4X
+        internal sealed class AparelhoNoCatalogo4X
         {
             public bool Existe;
             public int IdTipo;

@@ -461,10 +461,10 @@ namespace LANLENOR
                 if (!GarantirAparelho4X(chip, idTipo, idModelo)) { return; }
             }
 
-            string novo = PedirTexto4X(
+            string novo = PedirTexto4X(this, mEstilo4X,
                 Texto4X("apelidoTitulo"),
                 Texto4X("apelidoTexto", Texto4X("entradaN", entrada.Numero), ApelidoOuChip4X(chip)),
-                entrada.Apelido ?? string.Empty, 40);
+                entrada.Apelido ?? string.Empty, 40, Texto4X("ok"), Texto4X("cancelar"));
             // A null result means the dialog was cancelled; an empty string is passed on to
             // GravarApelido4X as a real value.
             if (novo == null) { return; } // cancelado
@@ -486,7 +486,7 @@ namespace LANLENOR
         /// <summary>
         /// Uma caixa do programa para pedir um texto, com o tamanho e a cara do resto.
         /// </summary>
-        private string PedirTexto4X(string titulo, string pergunta, string valor, int limite)
+        internal static string PedirTexto4X(IWin32Window dono, Estilo4X estilo, string titulo, string pergunta, string valor, int limite, string textoOk, string textoCancelar)
         {
             using (Form janela = new Form())
             using (Label rotulo = new Label())
@@ -501,34 +501,34 @@ namespace LANLENOR
                 janela.ShowInTaskbar = false;
                 janela.StartPosition = FormStartPosition.CenterParent;
                 janela.BackColor = LANLENOR.Class.Tema4X.Fundo;
-                janela.Font = this.mEstilo4X.FonteTexto;
-                janela.ClientSize = new Size(E4X(420), E4X(150));
+                janela.Font = estilo.FonteTexto;
+                janela.ClientSize = new Size(estilo.E(420), estilo.E(150));
                 LANLENOR.Class.Icone4X.Aplicar(janela);
                 rotulo.Text = pergunta;
                 rotulo.ForeColor = LANLENOR.Class.Tema4X.Texto;
-                rotulo.SetBounds(E4X(16), E4X(14), E4X(388), E4X(44));
+                rotulo.SetBounds(estilo.E(16), estilo.E(14), estilo.E(388), estilo.E(44));
                 campo.Text = valor;
                 // The caller's limit is enforced by the TextBox itself, so the returned text is
                 // never longer than the limit.
                 campo.MaxLength = limite;
-                campo.SetBounds(E4X(16), E4X(62), E4X(388), E4X(V4X_ALTURA_CAMPO));
-                confirmar.Text = Texto4X("ok");
+                campo.SetBounds(estilo.E(16), estilo.E(62), estilo.E(388), estilo.E(V4X_ALTURA_CAMPO));
+                confirmar.Text = textoOk;
                 confirmar.DialogResult = DialogResult.OK;
                 confirmar.FlatStyle = FlatStyle.Flat;
                 confirmar.BackColor = LANLENOR.Class.Tema4X.Acento;
                 confirmar.ForeColor = Color.White;
                 confirmar.FlatAppearance.BorderSize = 0;
-                confirmar.SetBounds(E4X(304), E4X(106), E4X(100), E4X(30));
-                cancelar.Text = Texto4X("cancelar");
+                confirmar.SetBounds(estilo.E(304), estilo.E(106), estilo.E(100), estilo.E(30));
+                cancelar.Text = textoCancelar;
                 cancelar.DialogResult = DialogResult.Cancel;
                 cancelar.FlatStyle = FlatStyle.Flat;
-                cancelar.SetBounds(E4X(196), E4X(106), E4X(100), E4X(30));
+                cancelar.SetBounds(estilo.E(196), estilo.E(106), estilo.E(100), estilo.E(30));
                 janela.Controls.AddRange(new Control[] { rotulo, campo, confirmar, cancelar });
                 janela.AcceptButton = confirmar;
                 janela.CancelButton = cancelar;
                 // Only OK returns the typed text; Cancel, Escape or the close box return null. The
                 // using blocks dispose the dialog and its controls after the text has been read.
-                return janela.ShowDialog(this) == DialogResult.OK ? campo.Text : null;
+                return janela.ShowDialog(dono) == DialogResult.OK ? campo.Text : null;
             }
         }
 

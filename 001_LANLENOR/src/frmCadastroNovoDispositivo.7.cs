@@ -335,7 +335,7 @@ namespace LANLENOR
         // Apelido = descrição da sonda na entrada do equipamento material. Resolve
         // id_dispositivo sem caixa para o registro existente; chip fora da empresa não grava
         // nada. Vazio remove o apelido; 2 = violação de unicidade; -1 = falha.
-        private static int GravarApelido4X(string chip, short numero, string apelido)
+        internal static int GravarApelido4X(string chip, short numero, string apelido)
         {
             try
             {
@@ -435,7 +435,7 @@ namespace LANLENOR
         // Aparelho pelo chip, restrito à empresa logada: cada conta lê e grava só
         // o que é seu. Chip de outra empresa vira "cadastro novo", e o gravar
         // barra o mesmo chip na validação antes de tocar o banco.
-        private static AparelhoNoCatalogo4X LerAparelho4X(string chip)
+        internal static AparelhoNoCatalogo4X LerAparelho4X(string chip)
         {
             return Consultar4X<AparelhoNoCatalogo4X>(
                 @"SELECT d.di_fk_id_tipo_dispositivo, td.td_nome, d.di_fk_id_modelo_dispositivo, md.md_nome, md.md_quantidade_entradas

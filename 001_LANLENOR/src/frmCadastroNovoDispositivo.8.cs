@@ -690,7 +690,7 @@ namespace LANLENOR
 
         private bool ValidarCombinacaoUnicaAlteracao(long idRegistroAtual)
         {
-            int quantidade = ObterQuantidadeCombinacaoEmOutroRegistro(idRegistroAtual);
+            int quantidade = ObterQuantidadeRegistrosPorArquivoSonda(idRegistroAtual);
             if (quantidade < 0)
             {
                 return false;

@@ -169,7 +169,6 @@ namespace LANLENOR
         /// <summary>Os nomes que a grade não traz: tipo e modelo do dispositivo, código da ordem e do produto.</summary>
         private void CarregarNomesDoRegistro(GetSetGlobal item)
         {
-            _idRegistroDosNomes = item.rd_id_registro_dispositivo?.ToString() ?? string.Empty;
             AparelhoNoCatalogo4X modelo = item.rd_id_modelo_sensor.HasValue ? LerModelo4X(item.rd_id_modelo_sensor.Value) : null;
             txtTipoDispositivo.Text = modelo != null ? modelo.NomeTipo : string.Empty;
             txtModeloDispositivo.Text = modelo != null ? modelo.NomeModelo : string.Empty;
@@ -209,43 +208,10 @@ namespace LANLENOR
             {
                 _atualizandoDesgaste = desgasteAnterior;
             }
-            _idRegistroDosNomes = null;
             _idPerfilAlerta = null;
             _tituloPerfilAlerta = string.Empty;
             MostrarPerfilAlerta4X();
             PreencherCamposExternos();
-        }
-
-        /// <summary>
-        /// Outros registros (não excluídos) da empresa com a mesma combinação de arquivo, volume, sonda,
-        /// ordem, produto, versão e série; -1 quando a consulta falha.
-        /// </summary>
-        private int ObterQuantidadeCombinacaoEmOutroRegistro(long idRegistroAtual)
-        {
-            return Consultar4X(@"SELECT COUNT(*) FROM registro_dispositivo
-                                  WHERE rd_id_arquivo = @rd_id_arquivo
-                                    AND rd_id_modelo = @rd_id_modelo
-                                    AND rd_id_sonda = @rd_id_sonda
-                                    AND rd_id_ordem_compra IS NOT DISTINCT FROM @rd_id_ordem_compra
-                                    AND rd_id_codigo_produto IS NOT DISTINCT FROM @rd_id_codigo_produto
-                                    AND rd_versao_produto IS NOT DISTINCT FROM @rd_versao_produto
-                                    AND rd_numero_serie IS NOT DISTINCT FROM @rd_numero_serie
-                                    AND rd_id_empresa = @rd_id_empresa
-                                    AND rd_excluir = false
-                                    AND rd_id_registro_dispositivo <> @id",
-                cmd =>
-                {
-                    cmd.Parameters.AddWithValue("@rd_id_arquivo", txtIdArquivo.Text.Trim());
-                    cmd.Parameters.AddWithValue("@rd_id_modelo", txtIdModelo.Text.Trim());
-                    cmd.Parameters.AddWithValue("@rd_id_sonda", txtIdSonda.Text.Trim());
-                    cmd.Parameters.AddWithValue("@rd_id_ordem_compra", ObterValorInteiroOuNull(txtIdOrdemCompra.Text));
-                    cmd.Parameters.AddWithValue("@rd_id_codigo_produto", ObterValorInteiroOuNull(txtIdProduto.Text));
-                    cmd.Parameters.AddWithValue("@rd_versao_produto", txtVersionProducto.Text.Trim());
-                    cmd.Parameters.AddWithValue("@rd_numero_serie", txtNumeroSerie.Text.Trim());
-                    cmd.Parameters.AddWithValue("@rd_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado);
-                    cmd.Parameters.AddWithValue("@id", (int)idRegistroAtual);
-                },
-                r => r.Read() ? Convert.ToInt32(r.GetValue(0), CultureInfo.InvariantCulture) : 0, -1);
         }
 
         #endregion

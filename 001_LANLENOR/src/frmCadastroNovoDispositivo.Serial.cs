@@ -52,8 +52,7 @@ namespace LANLENOR
 
         public void EncerrarSessaoConfiguracao()
         {
-            if (Interlocked.Decrement(ref _sessoesConfiguracaoAbertas) < 0)
-                Interlocked.Exchange(ref _sessoesConfiguracaoAbertas, 0);
+            Interlocked.Decrement(ref _sessoesConfiguracaoAbertas);
         }
 
         private void NotificarLinhaConfiguracao(string linha)
@@ -274,7 +273,6 @@ namespace LANLENOR
                 {
                     portas = new List<SerialPort>(_portasCOMCandidatas);
                     portas.AddRange(_portasCOMObservadas);
-                    if (_portaCOMAtiva != null && !portas.Contains(_portaCOMAtiva)) portas.Add(_portaCOMAtiva);
                 }
                 foreach (SerialPort porta in portas)
                 {

@@ -1,7 +1,6 @@
 // Stand-in for AvalonEdit (ICSharpCode's WPF text editor; not served here). Only what
 // frmDispositivoDisponivel sets up: an editor holding its text and options, and the syntax
-// definition loaded from XSHD (kept as the parsed XML; nothing is highlighted). WPF does not run
-// under Mono.
+// definition read from XSHD (nothing is highlighted). WPF does not run under Mono.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -82,7 +81,6 @@ namespace ICSharpCode.AvalonEdit.Highlighting
 {
     public interface IHighlightingDefinition
     {
-        string Name { get; }
     }
 
     public interface IHighlightingDefinitionReferenceResolver
@@ -99,18 +97,15 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
 {
     public static class HighlightingLoader
     {
-        /// <summary>Reads the XSHD document; the definition carries its name.</summary>
+        /// <summary>Reads the XSHD document (malformed XML throws).</summary>
         public static IHighlightingDefinition Load(XmlReader reader, IHighlightingDefinitionReferenceResolver resolver)
         {
-            XElement raiz = XElement.Load(reader);
-            return new Definicao((string)raiz.Attribute("name") ?? string.Empty);
+            XElement.Load(reader);
+            return new Definicao();
         }
 
         private sealed class Definicao : IHighlightingDefinition
         {
-            public Definicao(string nome) { Name = nome; }
-
-            public string Name { get; }
         }
     }
 }

@@ -220,7 +220,7 @@ class Gateway:
     def cmd_dump_config(self, _):
         g = self.gw.valores
         self.enviar({"cmd": "dump_config", "ident": {"device_id": self.gw.ident, "papel": 1}, "firmware": FW,
-                     "papel": "gateway", "device_id": str(self.gw.ident), "apelido": g["apelido"], "profile": g["profile"]})
+                     "papel": "gateway", "device_id": str(self.gw.ident), "apelido": g["apelido"]})
 
     def cmd_param_ler(self, _):
         for k, p in self.gw.params.items():

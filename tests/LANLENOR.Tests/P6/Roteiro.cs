@@ -19,8 +19,6 @@ namespace LANLENOR.Tests.P6
         /// <summary>Dialogs that found no queued answer (closed with their first button).</summary>
         public static int SemResposta;
 
-        public static DateTime Inicio;
-
         /// <summary>Answers for the dialogs the next steps open, in order (a string is typed into an input box; a Func&lt;Form, bool&gt; drives a picker window until it returns true).</summary>
         public static bool Responder(params object[] respostas)
         {
@@ -134,9 +132,6 @@ namespace LANLENOR.Tests.P6
 
         private static IEnumerable<Control> Todos(Control pai)
             => pai.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Todos(c)));
-
-        /// <summary>Waits (without blocking the screen) until the given seconds have passed since Inicio.</summary>
-        public static bool Passou(double segundos) => (DateTime.Now - Inicio).TotalSeconds > segundos;
 
         /// <summary>The open window of type T, or null.</summary>
         public static T Janela<T>() where T : Form

@@ -12,6 +12,9 @@ namespace LANLENOR.Tests.P6
 
         public SerialTests(SessaoTeste sessao) { mSessao = sessao; }
 
+        /// <summary>A port the registration screen lists (/dev/ttyUSB*), one per test process.</summary>
+        private static readonly string Usb = "/dev/ttyUSB" + (9000 + System.Diagnostics.Process.GetCurrentProcess().Id % 1000);
+
         /// <summary>
         /// The registration screen finds the receiver's port by what it sends, lists the reader it
         /// hears with RSSI/SNR, links it to the record (Enter on the row) and sends a typed command.
@@ -20,7 +23,7 @@ namespace LANLENOR.Tests.P6
         public void EncontraOReceptorListaOLeitorVinculaEEnviaComando()
         {
             mSessao.Aplicar();
-            using (var dispositivo = new DispositivoUsb())
+            using (var dispositivo = new P7.DispositivoSimulado(Usb))
             {
                 frmCadastroNovoDispositivo tela = null;
                 DataGridView disponiveis = null;
@@ -30,7 +33,7 @@ namespace LANLENOR.Tests.P6
                     () =>
                     {
                         disponiveis = Roteiro.Campo<DataGridView>(tela, "dgvDispositivosDisponiveis");
-                        linha = disponiveis.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => Equals(r.Cells["device_id"].Value, "1001"));
+                        linha = disponiveis.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => Equals(r.Cells["device_id"].Value, dispositivo.Reader.ToString()));
                         return linha != null;
                     },
                     () =>
@@ -39,7 +42,7 @@ namespace LANLENOR.Tests.P6
                         Assert.Equal("-71", linha.Cells["rssi_dbm"].Value);
                         disponiveis.CurrentCell = linha.Cells["device_id"];
                         Roteiro.Chamar(tela, "DgvDispositivosDisponiveis_KeyDownConecta", disponiveis, new KeyEventArgs(Keys.Return));
-                        Assert.Equal("1001", Roteiro.Campo<TextBox>(tela, "txtIdDispositivo").Text);
+                        Assert.Equal(dispositivo.Reader.ToString(), Roteiro.Campo<TextBox>(tela, "txtIdDispositivo").Text);
                         Roteiro.Campo<TextBox>(tela, "txtComandoSerial").Text = "SENSORES_LISTA";
                         Roteiro.Campo<Button>(tela, "btnEnviaComandoSerial").PerformClick();
                         return true;
@@ -81,7 +84,7 @@ namespace LANLENOR.Tests.P6
             mSessao.Aplicar();
             string nome = "GW " + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
             int previas = 0;
-            using (var dispositivo = new DispositivoUsb())
+            using (var dispositivo = new P7.DispositivoSimulado(Usb))
             {
                 frmCadastroNovoDispositivo tela = null;
                 frmConfiguracaoGateway gateway = null;

@@ -9,17 +9,18 @@ namespace LANLENOR.Tests.P7
 {
     /// <summary>
     /// Starts the serial stand-in device (stubs/dispositivo/dispositivo.py: a USB gateway with a reader
-    /// of its own id behind it) on a pseudo-terminal of its own, and hands the screens a channel on that port the
+    /// of its own id behind it) on a pseudo-terminal of its own (at <paramref name="porta"/>: a /dev/ttyUSB*
+    /// link is one the registration screen finds by itself), and hands the screens a channel on that port the
     /// way the registration screen does: 9600 8N1, UTF-8, DTR/RTS, lines split on '\n'.
     /// </summary>
     public sealed class DispositivoSimulado : IDisposable
     {
         private readonly Process mProcesso;
 
-        public DispositivoSimulado()
+        public DispositivoSimulado(string porta = null)
         {
             Guid marca = Guid.NewGuid();
-            Porta = Path.Combine(Path.GetTempPath(), "lanlenor-dispositivo-" + marca.ToString("N").Substring(0, 8));
+            Porta = porta ?? Path.Combine(Path.GetTempPath(), "lanlenor-dispositivo-" + marca.ToString("N").Substring(0, 8));
             Reader = new Random(marca.GetHashCode()).Next(100000, 999999);
             string raiz = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(raiz, "stubs", "dispositivo", "dispositivo.py")))

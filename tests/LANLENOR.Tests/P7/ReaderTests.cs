@@ -181,11 +181,14 @@ namespace LANLENOR.Tests.P7
             }
         }
 
-        /// <summary>The reader's chip for the company, with probe <paramref name="sonda"/> on input 1 (none when null).</summary>
+        /// <summary>The reader's chip for the company, of a type and model as the registration screen stores it, with probe <paramref name="sonda"/> on input 1 (none when null).</summary>
         private int Cadastrar(DispositivoSimulado dispositivo, string sonda)
         {
             string chip = dispositivo.Reader.ToString();
-            Banco("INSERT INTO dispositivo (id_dispositivo, di_fk_id_company) VALUES (@p0, @p1)", chip, mSessao.IdEmpresa);
+            Banco(@"WITH t AS (INSERT INTO tipo_dispositivo (td_nome) VALUES ('Reader') RETURNING id_tipo_dispositivo),
+                         m AS (INSERT INTO modelo_dispositivo (md_nome, md_fk_id_tipo_dispositivo, md_quantidade_entradas) SELECT 'Reader 2E', id_tipo_dispositivo, 2 FROM t RETURNING *)
+                    INSERT INTO dispositivo (id_dispositivo, di_fk_id_tipo_dispositivo, di_fk_id_modelo_dispositivo, di_fk_id_company)
+                    SELECT @p0, md_fk_id_tipo_dispositivo, id_modelo_dispositivo, @p1 FROM m", chip, mSessao.IdEmpresa);
             return sonda == null ? 0 : Convert.ToInt32(Banco(@"INSERT INTO registro_dispositivo (rd_id_dispositivo, rd_numero_entrada, rd_nome_sonda,
                     rd_espessura_maxima_mm, rd_desgaste_maximo_mm, rd_id_empresa) VALUES (@p0, 1, @p1, 25.4, 5, @p2) RETURNING rd_id_registro_dispositivo",
                 chip, sonda, mSessao.IdEmpresa));

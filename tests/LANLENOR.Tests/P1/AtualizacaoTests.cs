@@ -11,8 +11,14 @@ using Xunit;
 
 namespace LANLENOR.Tests.P1
 {
-    public class AtualizacaoTests
+    public class AtualizacaoTests : IClassFixture<SessaoTeste>, IDisposable
     {
+        private readonly SessaoTeste mSessao;
+
+        public AtualizacaoTests(SessaoTeste sessao) { mSessao = sessao; }
+
+        public void Dispose() => PrincipalTests.FecharPrincipais();
+
         [Fact]
         public void AgendadorBaixaAVersaoAlvoDoFeedEAvisa()
         {
@@ -54,6 +60,16 @@ namespace LANLENOR.Tests.P1
                 Assert.Equal("9.1.0", AtualizacaoAgendador.VersaoPronta);
                 Assert.False(AtualizacaoAgendador.BaixandoAgora);
                 Assert.True(File.Exists(Path.Combine(pacotes, Path.GetFileName(pacote))));
+                // The main window shows the "version ready" card and the restart notice.
+                using (new Dialogos())
+                {
+                    var principal = PrincipalTests.Abrir(mSessao);
+                    Assert.True(PrincipalTests.Campo<System.Windows.Forms.Panel>(principal, "mCartaoAtualizacao4X").Visible);
+                    var avisos = (System.Collections.Generic.List<LinhaPainel4X>)typeof(PainelLista4X)
+                        .GetField("mLinhas", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .GetValue(PrincipalTests.Campo<PainelLista4X>(principal, "mPainelAvisos4X"));
+                    Assert.Contains(avisos, l => (l.Dados as string) == "reiniciar");
+                }
             }
             finally
             {

@@ -117,6 +117,31 @@ namespace LANLENOR.Tests.P1
         }
 
         [Fact]
+        public void ItensOcultosEDeTesteAbremSuasJanelasPelosSeusManipuladores()
+        {
+            // Items the designer hides (or that sit under the hidden test list): their handlers
+            // run as a click would run them.
+            string[] ocultos =
+            {
+                "cotizacionToolStripMenuItem", "clienteToolStripMenuItem", "produtoToolStripMenuItem", "frmClienteToolStripMenuItem",
+                "formTeste1ToolStripMenuItem", "produtoToolStripMenuItem1", "codigoProdutoToolStripMenuItem", "tsmiNivelAcesso",
+                "tsmiPermissaoDoSistema", "introduccionToolStripMenuItem", "tsmiFrmMQTT_teste_1", "tsmiFrmMQTT_teste_2",
+                "tsmiNovoDispositivo", "tsmiOrdemDeCompra2", "versionSoftwareToolStripMenuItem"
+            };
+            MethodInfo clicar = typeof(ToolStripItem).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance);
+            using (new Dialogos())
+            {
+                frmPrincipal principal = Abrir(mSessao);
+                Assert.Empty(ocultos.Where(nome => JanelasAbertasPor(() =>
+                    clicar.Invoke(Campo<ToolStripMenuItem>(principal, nome), new object[] { EventArgs.Empty })).Count == 0));
+
+                // The second quotation item shows the form inside the main window's panel.
+                clicar.Invoke(Campo<ToolStripMenuItem>(principal, "clienteAdd2ToolStripMenuItem"), new object[] { EventArgs.Empty });
+                Assert.IsType<frm_solicitud_cotizacion>(Campo<Panel>(principal, "panel1").Tag);
+            }
+        }
+
+        [Fact]
         public void BuscaCtrlKAchaPeloTextoEPeloApelidoDaEmpresaEAbre()
         {
             string apelido = "apelido" + Guid.NewGuid().ToString("N").Substring(0, 6);

@@ -20,6 +20,9 @@ namespace LANLENOR.Tests.P8
 
         public int DialogosSemResposta { get; private set; }
 
+        /// <summary>Drives the next modal window that is not a message box (then it is cleared).</summary>
+        public Action<Form> Dialogo { get; set; }
+
         /// <summary>The texts of the message boxes shown, in order.</summary>
         public List<string> Textos { get; } = new List<string>();
 
@@ -69,6 +72,14 @@ namespace LANLENOR.Tests.P8
 
         private void Responder(object sender, EventArgs e)
         {
+            Form janela = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name != "MessageBoxForm");
+            if (janela != null && Dialogo != null)
+            {
+                Action<Form> acao = Dialogo;
+                Dialogo = null;
+                acao(janela);
+                return;
+            }
             Form dialogo = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name == "MessageBoxForm");
             if (dialogo == null) return;
             List<Button> botoes = Todos(dialogo).OfType<Button>().ToList();

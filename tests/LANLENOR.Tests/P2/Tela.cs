@@ -18,14 +18,22 @@ namespace LANLENOR.Tests.P2
         private readonly Queue<object> _respostas = new Queue<object>();
         private readonly Timer _timer = new Timer { Interval = 50 };
 
+        /// <summary>Drives a modal screen that the form opens (a picker), once per screen.</summary>
+        public Action<Form> AoAbrirModal { get; set; }
+        private readonly HashSet<Form> _modaisVistos = new HashSet<Form>();
+
         public int DialogosSemResposta { get; private set; }
         public int Dialogos { get; private set; }
 
-        public Tela(Form form)
+        /// <summary>Title bar of each dialog, in order ("SIA" marks ErroHelper's error boxes).</summary>
+        public List<string> Titulos { get; } = new List<string>();
+
+        public Tela(Form form, bool responderDialogos = true)
         {
             _form = form;
             _timer.Tick += Responder;
-            _timer.Start();
+            if (responderDialogos)
+                _timer.Start();
         }
 
         public Tela Mostrar()
@@ -57,6 +65,12 @@ namespace LANLENOR.Tests.P2
         public void SelecionarLinha(object id, string grid = "dgvDatos")
         {
             DataGridView dgv = Campo<DataGridView>(grid);
+            for (int i = 0; i < 100 && !TemLinha(id, grid); i++)
+            {
+                // frmGrupoAcesso loads its pages on a worker and hands them to the grid later.
+                System.Threading.Thread.Sleep(50);
+                Application.DoEvents();
+            }
             DataGridViewRow linha = dgv.Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[0].Value) == Convert.ToString(id));
             dgv.CurrentCell = linha.Cells[0];
             linha.Selected = true;
@@ -73,25 +87,31 @@ namespace LANLENOR.Tests.P2
         {
             foreach (Form dialogo in Application.OpenForms.Cast<Form>().ToList())
             {
-                if (!dialogo.Modal || !(dialogo.GetType() == typeof(Form) || dialogo.GetType().Name == "MessageBoxForm"))
+                if (!dialogo.Modal)
                     continue;
-                Dialogos++;
-                List<Control> controles = Todos(dialogo).ToList();
-                Button botao;
-                if (_respostas.Count == 0)
+                if (!(dialogo.GetType() == typeof(Form) || dialogo.GetType().Name == "MessageBoxForm"))
                 {
+                    if (AoAbrirModal != null && _modaisVistos.Add(dialogo))
+                        AoAbrirModal(dialogo);
+                    continue;
+                }
+                Dialogos++;
+                Titulos.Add(dialogo.Text);
+                List<Control> controles = Todos(dialogo).ToList();
+                Button botao = null;
+                object resposta = _respostas.Count > 0 ? _respostas.Dequeue() : null;
+                if (resposta is string texto && controles.OfType<TextBox>().Any())
+                {
+                    controles.OfType<TextBox>().First().Text = texto;
+                    resposta = DialogResult.OK;
+                }
+                if (resposta is DialogResult esperado)
+                    botao = controles.OfType<Button>().FirstOrDefault(b => b.DialogResult == esperado || b.Text.Replace("&", "") == esperado.ToString());
+                if (botao == null)
+                {
+                    // No answer left, or one that does not fit this dialog: its first button.
                     DialogosSemResposta++;
                     botao = controles.OfType<Button>().First();
-                }
-                else
-                {
-                    object resposta = _respostas.Dequeue();
-                    if (resposta is string texto)
-                    {
-                        controles.OfType<TextBox>().First().Text = texto;
-                        resposta = DialogResult.OK;
-                    }
-                    botao = controles.OfType<Button>().First(b => b.DialogResult == (DialogResult)resposta || b.Text.Replace("&", "") == resposta.ToString());
                 }
                 botao.PerformClick();
                 return;

@@ -1,9 +1,10 @@
 #!/usr/bin/env python3
 """Stand-in for the USB LoRa gateway, with one reader behind it, that the device screens of LANLENOR
-talk to (frmConfiguracaoGateway, frmConfiguracaoReader through ConversaGateway). A device is not
-rebuilt: this plays one on a pseudo-terminal linked at --porta, answers the commands the program
-sends (local text commands, remote JSON commands to the reader) from its own state, and sends the
-reader's telemetry packets every `intervalo_envio` seconds.
+talk to (frmConfiguracaoGateway, frmConfiguracaoReader through ConversaGateway; the registration
+screen's DUMP_CONFIG and receiver packets). A device is not rebuilt: this plays one on a
+pseudo-terminal linked at --porta, answers the commands the program sends (local text commands,
+remote JSON commands to the reader) from its own state, and sends the reader's telemetry packets
+every `intervalo_envio` seconds.
 
     python3 dispositivo.py --porta /tmp/lanlenor-gateway [--gateway 900001] [--reader 1001]
 
@@ -38,6 +39,7 @@ def parametros():
             ops=[(0, "Serial USB"), (1, "Wi-Fi"), (2, "MQTT")]),
         par(8, "intervalo_status", 4, "int", "gateway", "Intervalo de status", "Status interval", 60, local=True, min=10, max=3600, un="s", reinicio=True),
         par(9, "led", 4, "bool", "gateway", "LED", "LED", 1, local=True),
+        par(10, "radio_em_uso", 2, "texto", "gateway", "Rádio em uso", "Radio in use", "", local=True, acesso="ro"),
         par(20, "versao_firmware", 1, "texto", "reader", "Versão do firmware", "Firmware version", FW, remoto=True, acesso="ro"),
         par(21, "sim", 1, "bool", "reader", "Leitura simulada", "Simulated reading", 0, remoto=True),
         par(22, "intervalo_envio", 5, "int", "reader", "Intervalo de envio", "Send interval", 3, remoto=True, min=1, max=3600, un="s"),
@@ -146,13 +148,14 @@ class Gateway:
         cat = parametros()
         self.catalogo = cat
         self.gw = Aparelho("gateway", gateway_id, cat)
+        self.aplicar_radio()
         self.rd = Aparelho("reader", reader_id, cat)
         self.fila = []
         self.enviados = 0
         self.ultimo = None
         self.dormindo_ate = 0.0
         self.gw_reiniciando = False
-        self.proximo = None  # the reader's packets start once the program talks to the gateway
+        self.proximo = time.time() + 0.5
 
     # ---- output -------------------------------------------------------------------------------
     def enviar(self, obj):
@@ -163,14 +166,13 @@ class Gateway:
                 try:
                     dados = dados[os.write(self.fd, dados):]
                 except BlockingIOError:
-                    # Nobody reads the port: what waits on the line is dropped, as on a serial line.
-                    termios.tcflush(self.escravo, termios.TCIFLUSH)
+                    # A line full for two seconds is one nobody reads: what waits on it is dropped.
+                    if not select.select([], [self.fd], [], 2)[1]:
+                        termios.tcflush(self.escravo, termios.TCIFLUSH)
 
     # ---- input --------------------------------------------------------------------------------
     def linha(self, texto):
         texto = texto.strip()
-        if self.proximo is None:
-            self.proximo = time.time() + 1
         if not texto or self.gw_reiniciando:
             return
         if texto.startswith("{"):
@@ -215,6 +217,11 @@ class Gateway:
             self.enviar(item)
         self.enviar(dict(base, item="fim", ok=True))
 
+    def cmd_dump_config(self, _):
+        g = self.gw.valores
+        self.enviar({"cmd": "dump_config", "ident": {"device_id": self.gw.ident, "papel": 1}, "firmware": FW,
+                     "papel": "gateway", "device_id": str(self.gw.ident), "apelido": g["apelido"], "profile": g["profile"]})
+
     def cmd_param_ler(self, _):
         for k, p in self.gw.params.items():
             if self.gw.legivel(p):
@@ -238,7 +245,12 @@ class Gateway:
         self.gw.gravados = dict(self.gw.valores)
         self.enviar({"cmd": "save_all", "ok": True})
 
+    def aplicar_radio(self):
+        v = self.gw.valores
+        v["radio_em_uso"] = "SF%d %d dBm perfil %d" % (v["lora_sf"], v["lora_potencia"], v["profile"])
+
     def cmd_apply_lora(self, _):
+        self.aplicar_radio()
         self.enviar({"cmd": "apply_lora", "acao": "apply_lora", "ok": True})
 
     def cmd_sensores_lista(self, _):
@@ -265,6 +277,7 @@ class Gateway:
         def voltar():
             time.sleep(1.5)
             self.gw.valores = dict(self.gw.gravados)
+            self.aplicar_radio()
             self.gw_reiniciando = False
             self.enviar({"cmd": "boot", "boot": True, "fw": FW, "device_id": self.gw.ident})
         threading.Thread(target=voltar, daemon=True).start()
@@ -331,7 +344,9 @@ class Gateway:
     def pacote(self):
         v = self.rd.valores
         self.enviados += 1
-        self.ultimo = time.time()
+        agora = time.time()
+        intervalo = int((agora - self.ultimo) * 1000) if self.ultimo else v["intervalo_envio"] * 1000
+        self.ultimo = agora
         grupos = [1, 5] + [9 + e for e in (1, 2) if v["envio_entrada_%d" % e]]
         dados = {"device_id": self.rd.ident, "bateria_v": 3.61, "simulado": bool(v["sim"]),
                  "grupo_1": {"bateria_v": 3.61, "temperatura_c": 24.5, "simulado": v["sim"]},
@@ -346,12 +361,17 @@ class Gateway:
                     "c%d_espessura_mm" % e: round(max(0.0, v["cal_espessura_%d" % e] / 100.0 - desgaste), 2),
                     "c%d_desgaste_mm" % e: desgaste, "c%d_sinal_mv" % e: 812,
                     "c%d_alarme" % e: v["cal_limite_%d" % e] > 0 and desgaste * 100 >= v["cal_limite_%d" % e]}
-        self.enviar({"grupos_envio": grupos, "dados": dados, "analise_recepcao": {"rssi_dbm": -71, "snr_db": 9.5}})
+        sondas = [{"canal": e, "tipo": v["cal_tipo_%d" % e], "estado": "ok" if v["cal_situacao_%d" % e] == 1 else "parada",
+                   "desgaste_mm": v["cal_desgaste_%d" % e] / 10.0} for e in (1, 2)]
+        self.enviar({"grupos_envio": grupos, "dados": dados, "intervalo_desde_envio_anterior_ms": intervalo, "sondas": sondas,
+                     "analise_recepcao": {"rssi_dbm": -71, "snr_db": 9.5}})
 
-    def relogio(self):
+    def relogio(self, dono):
         while True:
             time.sleep(0.1)
-            if self.proximo is not None and not self.gw_reiniciando and time.time() >= max(self.proximo, self.dormindo_ate):
+            if dono and not os.path.exists("/proc/%d" % dono):
+                os._exit(0)  # the process it was plugged into is gone (a killed test run): unplug
+            if not self.gw_reiniciando and time.time() >= max(self.proximo, self.dormindo_ate):
                 self.proximo = time.time() + self.rd.valores["intervalo_envio"]
                 self.pacote()
 
@@ -361,6 +381,7 @@ def main():
     a.add_argument("--porta", required=True, help="path of the serial port to create (a link to the pseudo-terminal)")
     a.add_argument("--gateway", type=int, default=900001, help="device id of the gateway")
     a.add_argument("--reader", type=int, default=1001, help="device id of the reader behind it")
+    a.add_argument("--dono", type=int, default=0, help="exit when the process with this id is gone")
     args = a.parse_args()
 
     mestre, escravo = os.openpty()
@@ -370,7 +391,7 @@ def main():
         raise KeyboardInterrupt
     signal.signal(signal.SIGTERM, parar)
     gw = Gateway(mestre, escravo, args.gateway, args.reader)
-    threading.Thread(target=gw.relogio, daemon=True).start()
+    threading.Thread(target=gw.relogio, args=(args.dono,), daemon=True).start()
     if os.path.lexists(args.porta):
         os.remove(args.porta)
     os.symlink(os.ttyname(escravo), args.porta)

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using LANLENOR.Class;
 using LANLENOR.GetSetManagement;
+using static LANLENOR.frmCodigoProduto_2;
 
 namespace LANLENOR.Visual
 {
@@ -174,18 +175,6 @@ namespace LANLENOR.Visual
             cargar();
         }
 
-        // Opções de um cadastro relacionado; a primeira (id 0) é "nenhum".
-        private static void Opcoes(ComboBox combo, IEnumerable<GetSetGlobal> itens, Func<GetSetGlobal, int> id, Func<GetSetGlobal, string> nome)
-        {
-            var opcoes = new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(0, "") };
-            opcoes.AddRange(itens.Select(i => new KeyValuePair<int, string>(id(i), nome(i))));
-            combo.DisplayMember = "Value";
-            combo.ValueMember = "Key";
-            combo.DataSource = opcoes;
-        }
-
-        private static int Selecionado(ComboBox combo) => combo.SelectedValue is int id ? id : 0;
-
         private void cargar()
         {
             dgvDatos.Rows.Clear();
@@ -317,16 +306,6 @@ namespace LANLENOR.Visual
                 return BitConverter.ToString(sha.ComputeHash(arquivo)).Replace("-", "").ToLowerInvariant();
         }
 
-        // Nome único do arquivo no servidor: hash da hora do servidor e do usuário (g_getCurrentServerTimeCryptography).
-        private static string NovoCrypto()
-        {
-            using (SHA256 sha = SHA256.Create())
-            {
-                byte[] semente = System.Text.Encoding.UTF8.GetBytes(DateTime.Now.Ticks + "|" + gv.GlobalVariables.idUsuarioLogado + "|" + Guid.NewGuid());
-                return BitConverter.ToString(sha.ComputeHash(semente)).Replace("-", "").Substring(0, 32).ToLowerInvariant();
-            }
-        }
-
         private static bool EnviarFtp(string caminhoLocal, string nomeRemoto)
         {
             try
@@ -414,16 +393,19 @@ namespace LANLENOR.Visual
                 NomeArquivo = i.NomeArquivo,
                 CaminhoLocal = i.CaminhoLocal,
                 TamanhoMb = i.TamanhoMb,
-                UploadCrypto = NovoCrypto(),
+                UploadCrypto = getServerTime.GetCurrentServerTimeCryptography(),
                 HashSha256 = HashSha256(i.CaminhoLocal)
             }).ToList();
         }
 
-        // O arquivo principal e os da lista vão ao FTP com o nome único + extensão.
+        // Nome no servidor: o código único da gravação (g_getCurrentServerTimeCryptography) + "_" + nome do arquivo.
+        private static string NomeRemoto(string crypto, string nomeArquivo) => crypto + "_" + nomeArquivo;
+
+        // O arquivo principal e os da lista vão ao FTP, cada um com o seu código único.
         private static bool EnviarArquivos(string caminho, string crypto, List<ItemArquivoParaGravar> itens)
         {
-            if (caminho != "" && !EnviarFtp(caminho, crypto + Path.GetExtension(caminho))) return false;
-            return itens.All(i => EnviarFtp(i.CaminhoLocal, i.UploadCrypto + Path.GetExtension(i.CaminhoLocal)));
+            if (caminho != "" && !EnviarFtp(caminho, NomeRemoto(crypto, Path.GetFileName(caminho)))) return false;
+            return itens.All(i => EnviarFtp(i.CaminhoLocal, NomeRemoto(i.UploadCrypto, i.NomeArquivo)));
         }
 
         // A cota contratada só vale para o servidor FTP do software; com o FTP próprio da empresa não há cota.
@@ -453,7 +435,7 @@ namespace LANLENOR.Visual
             if (!CabeNoArmazenamento(arquivo, itens)) return;
             if (MessageBox.Show(LanguageManager.T("mb_19dbfdaab8"), gv.GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
                 return;
-            string crypto = NovoCrypto();
+            string crypto = getServerTime.GetCurrentServerTimeCryptography();
             gv.GlobalVariables.g_getCurrentServerTimeCryptography = crypto;
             if (EmAprovacao)
             {
@@ -503,7 +485,7 @@ namespace LANLENOR.Visual
                 MessageBox.Show(LanguageManager.T(ChaveTraducao.Comum.ErroAplicarAlteracoes), gv.GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
-            string nomeRemoto = crypto + Path.GetExtension(caminho);
+            string nomeRemoto = NomeRemoto(crypto, Path.GetFileName(caminho));
             AprovacaoPreparacaoResultado confirmacao = EnviarArquivos(caminho, crypto, itens)
                 ? new AprovacaoServicoNpgsql().ConfirmarArmazenamento(gravacao.IdCiclo, idUsuario, nomeRemoto, hash) : null;
             if (confirmacao == null || !confirmacao.Sucesso)
@@ -574,7 +556,7 @@ namespace LANLENOR.Visual
             if (!CabeNoArmazenamento(arquivo, itens)) return;
             if (MessageBox.Show(LanguageManager.T("mb_6682612c56"), gv.GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
                 return;
-            string crypto = NovoCrypto();
+            string crypto = getServerTime.GetCurrentServerTimeCryptography();
             gv.GlobalVariables.g_getCurrentServerTimeCryptography = crypto;
             if (!EnviarArquivos(caminho, crypto, itens))
             {
@@ -622,7 +604,7 @@ namespace LANLENOR.Visual
             string destino = Path.Combine(gv.GlobalVariables.g_FTPLocalDownload ?? Path.GetTempPath(), atual.arquivo_nome_arquivo);
             try
             {
-                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(gv.GlobalVariables.g_FTPHost + atual.arquivo_upload_crypto + Path.GetExtension(atual.arquivo_nome_arquivo));
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(gv.GlobalVariables.g_FTPHost + NomeRemoto(atual.arquivo_upload_crypto, atual.arquivo_nome_arquivo));
                 request.Method = WebRequestMethods.Ftp.DownloadFile;
                 request.Credentials = new NetworkCredential(gv.GlobalVariables.g_FTPUsuario, gv.GlobalVariables.g_FTPSenha);
                 request.UseBinary = true;

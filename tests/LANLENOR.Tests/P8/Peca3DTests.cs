@@ -17,7 +17,7 @@ namespace LANLENOR.Tests.P8
         };
         private static readonly int[] Faces = { 0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 1, 2, 6, 1, 6, 5, 2, 3, 7, 2, 7, 6, 3, 0, 4, 3, 4, 7 };
 
-        private static string Texto()
+        internal static string Texto()
         {
             var stl = new StringBuilder("solid placa\n");
             for (int i = 0; i < Faces.Length; i += 3)

@@ -1,0 +1,210 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Linq;
+using LANLENOR.Tests.Infra;
+using LANLENOR.Visual.graficoSonda;
+using Xunit;
+
+namespace LANLENOR.Tests.P8
+{
+    public class GraficoSondaTests : IClassFixture<SessaoTeste>
+    {
+        private readonly SessaoTeste _sessao;
+
+        public GraficoSondaTests(SessaoTeste sessao)
+        {
+            _sessao = sessao;
+        }
+
+        // A registered probe of the session's company, as the registration screen leaves it.
+        private int Registrar(string sonda, decimal limite)
+        {
+            return Convert.ToInt32(Tela.Valor(
+                "INSERT INTO registro_dispositivo (rd_id_arquivo, rd_id_sonda, rd_nome_sonda, rd_desgaste_maximo_mm, rd_id_empresa) " +
+                "VALUES ('arquivo-p8', @s, @s, @l, @e) RETURNING rd_id_registro_dispositivo",
+                ("s", sonda), ("l", limite), ("e", _sessao.IdEmpresa)));
+        }
+
+        // A packet the gateway writes, with the probe's reading.
+        private long Ler(int registro, DateTime quando, double valor)
+        {
+            long pid = Convert.ToInt64(Tela.Valor(
+                "INSERT INTO \"pacoteInfoDesgaste\" (pid_timestamp_utc, pid_id_empresa, pid_status) VALUES (@t, @e, 'OK') RETURNING pid_id",
+                ("t", quando), ("e", _sessao.IdEmpresa)));
+            Tela.Valor("INSERT INTO leitura_sonda (ls_fk_pid_id, ls_fk_id_registro_dispositivo, ls_id_empresa, ls_timestamp_utc, ls_valor) " +
+                "VALUES (@p, @r, @e, @t, @v)", ("p", pid), ("r", registro), ("e", _sessao.IdEmpresa), ("t", quando), ("v", (decimal)valor));
+            return pid;
+        }
+
+        // The chart as the registration screen's "Resultados" and the CAD's "dispositivo.resultados"
+        // open it, for one probe with a few readings, once its data is in.
+        private Tela Abrir(string sonda, out graficoSonda grafico)
+        {
+            grafico = new graficoSonda(new List<string> { sonda }, _sessao.IdEmpresa);
+            var tela = new Tela(grafico);
+            grafico.Show();
+            tela.Esperar(() => tela.Campo<bool>("mDadosCarregados4X") && tela.Campo<IList>("mLinhas4X").Count == 1, "carga");
+            return tela;
+        }
+
+        private string SondaComLeituras(int quantas, out int registro)
+        {
+            string sonda = "S" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            registro = Registrar(sonda, 10m);
+            DateTime inicio = DateTime.UtcNow.AddHours(-quantas);
+            for (int i = 0; i < quantas; i++) Ler(registro, inicio.AddHours(i), 1 + i);
+            return sonda;
+        }
+
+        // Under Mono this is also the order that once broke it: the registration screen's thickness
+        // board loads first, then the chart class (both hold 002's WPF viewer in a field).
+        [Fact]
+        public void ResultadosDoCadastroAbreOGraficoDaSondaEscolhida()
+        {
+            _sessao.Aplicar();
+            string sonda = SondaComLeituras(3, out int registro);
+            Tela.Valor("UPDATE registro_dispositivo SET rd_id_login = @u, rd_id_area_acesso = @a, rd_id_posto_acesso = @p, rd_id_grupo_acesso = @g " +
+                "WHERE rd_id_registro_dispositivo = @r", ("u", _sessao.IdLoginPassword), ("a", _sessao.IdAreaAcesso), ("p", _sessao.IdPostoAcesso),
+                ("g", _sessao.IdGrupoAcesso), ("r", registro));
+            frmCadastroNovoDispositivo cadastro = null;
+            int? leituras = null;
+            P6.Roteiro.Rodar(() => P6.CadastroDispositivoTests.Abrir(() => new frmCadastroNovoDispositivo()),
+                () => (cadastro = P6.Roteiro.Janela<frmCadastroNovoDispositivo>()) != null && cadastro.Visible,
+                () =>
+                {
+                    var cache = P6.Roteiro.Campo<IList>(cadastro, "_cacheVirtualMode");
+                    DataGridView grade = P6.Roteiro.Campo<DataGridView>(cadastro, "dgvDatos");
+                    int linha = Enumerable.Range(0, Math.Min(cache.Count, grade.RowCount))
+                        .Where(i => Convert.ToInt32(Tela.Membro(cache[i], "rd_id_registro_dispositivo")) == registro).DefaultIfEmpty(-1).First();
+                    if (linha < 0) return false;
+                    grade.ClearSelection();
+                    grade.Rows[linha].Selected = true;
+                    // The chart opens modal; it is read once its data is in, then closed.
+                    P6.Roteiro.Responder((Func<Form, bool>)(janela =>
+                    {
+                        var grafico = janela as graficoSonda;
+                        IList linhas = grafico == null ? null : (IList)Tela.Membro(grafico, "mLinhas4X");
+                        if (linhas == null || !(bool)Tela.Membro(grafico, "mDadosCarregados4X") || linhas.Count != 1) return false;
+                        leituras = (int)Tela.Membro(linhas[0], "Leituras");
+                        grafico.Close();
+                        return true;
+                    }));
+                    P6.Roteiro.Campo<ToolStripButton>(cadastro, "tsbResultados").PerformClick();
+                    return true;
+                },
+                () => { cadastro.Close(); return true; });
+            Assert.Equal(3, leituras);
+        }
+
+        [Fact]
+        public void MostraODesgasteDaSondaEAcrescentaAsLeiturasQueChegam()
+        {
+            _sessao.Aplicar();
+            string sonda = SondaComLeituras(5, out int registro);
+            using (Tela tela = Abrir(sonda, out graficoSonda grafico))
+            {
+                object linha = tela.Campo<IList>("mLinhas4X")[0];
+                Assert.Equal(5.0, (double?)Tela.Membro(linha, "UltimoValor"));
+                Assert.Equal(50.0, (double?)Tela.Membro(linha, "Percentual"));
+
+                Ler(registro, DateTime.UtcNow, 7);
+                tela.Esperar(() => tela.Campo<IList>("_aoVivoPendentesGrid").Count == 1, "ao vivo");
+                tela.Esperar(() => Equals(Tela.Membro(tela.Campo<IList>("mLinhas4X")[0], "UltimoValor"), 7.0), "linha");
+                int antes = tela.Campo<DataGridView>("dgvDatosDesgasteTempo").RowCount;
+                tela.Campo<ToolStripItem>("_tslLeiturasNovas").PerformClick();
+                Assert.Equal(antes + 1, tela.Campo<DataGridView>("dgvDatosDesgasteTempo").RowCount);
+                Assert.Equal(0, tela.DialogosSemResposta);
+            }
+        }
+    
+
+        [Fact]
+        public void RegraDeVaziosGravaUmaLinhaGeralPorUsuarioEAtualizaNaSegunda()
+        {
+            _sessao.Aplicar();
+            string sonda = SondaComLeituras(3, out int registro);
+            using (Tela tela = Abrir(sonda, out graficoSonda grafico))
+            {
+                foreach (string minutos in new[] { "7", "8" })
+                {
+                    tela.Dialogo = janela =>
+                    {
+                        ((TextBox)Tela.Membro(janela, "mMinutos")).Text = minutos;
+                        ((TextBox)Tela.Membro(janela, "mSegundos")).Text = "30";
+                        Assert.True(((dlgVaziosGrafico4X)janela).Salvar());
+                    };
+                    tela.Clicar("mVazios4X");
+                    int esperado = int.Parse(minutos) * 60 + 30;
+                    tela.Esperar(() => Equals(Tela.Valor("SELECT max(grv_limite_segundos) FROM grafico_regra_vazio WHERE grv_id_empresa = @e AND grv_id_usuario = @u",
+                        ("e", _sessao.IdEmpresa), ("u", _sessao.IdLoginPassword)), esperado), "regra " + minutos);
+                }
+                Assert.Equal(1L, Tela.Valor("SELECT count(*) FROM grafico_regra_vazio WHERE grv_id_empresa = @e AND grv_id_usuario = @u AND grv_id_sonda IS NULL",
+                    ("e", _sessao.IdEmpresa), ("u", _sessao.IdLoginPassword)));
+            }
+        }
+
+        [Fact]
+        public void ApagarDadosDaSondaTiraAsLeiturasDelaEAsDasOutrasFicam()
+        {
+            _sessao.Aplicar();
+            string sonda = SondaComLeituras(3, out int registro);
+            SondaComLeituras(2, out int outra);
+            using (Tela tela = Abrir(sonda, out graficoSonda grafico))
+            {
+                tela.Esperar(() => tela.Campo<ToolStripItem>("_tsbApagarDadosSonda").Visible, "permissao");
+                tela.Clicar("_tsbApagarDadosSonda", DialogResult.Yes);
+                Assert.Equal(0L, Tela.Valor("SELECT count(*) FROM leitura_sonda WHERE ls_fk_id_registro_dispositivo = @r", ("r", registro)));
+                Assert.Equal(2L, Tela.Valor("SELECT count(*) FROM leitura_sonda WHERE ls_fk_id_registro_dispositivo = @r", ("r", outra)));
+                tela.Esperar(() => (int)Tela.Membro(tela.Campo<IList>("mLinhas4X")[0], "Leituras") == 0, "recarga");
+            }
+        }
+    
+
+        [Fact]
+        public void MaximizarOQuadroDaPecaEscondeOsOutrosCartoesEEscRestaura()
+        {
+            _sessao.Aplicar();
+            string sonda = SondaComLeituras(2, out int registro);
+            using (Tela tela = Abrir(sonda, out graficoSonda grafico))
+            {
+                var maximizar = tela.Campo<AcaoCartao4X>("mAcaoMaximizar4X");
+                maximizar.Clique(maximizar, EventArgs.Empty);
+                Assert.False(tela.Campo<Control>("mCartaoDesgaste4X").Visible);
+                Assert.Same(tela.Campo<object>("mIconeRestaurar4X"), maximizar.Icone);
+
+                tela.Invocar("ProcessCmdKey", new Message(), Keys.Escape);
+                Assert.True(tela.Campo<Control>("mCartaoDesgaste4X").Visible);
+                Assert.Same(tela.Campo<object>("mIconeMaximizar4X"), maximizar.Icone);
+            }
+        }
+    
+
+        [Fact]
+        public void FiltroDeDatasDeixaNoGraficoENoGridSoAsLeiturasDoPeriodo()
+        {
+            _sessao.Aplicar();
+            string sonda = "S" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int registro = Registrar(sonda, 10m);
+            DateTime dia = DateTime.UtcNow.Date.AddDays(-10);
+            for (int d = 0; d < 3; d++)
+                for (int h = 10; h < 13 + d; h++) Ler(registro, dia.AddDays(d).AddHours(h), d + h / 100.0);
+            using (Tela tela = Abrir(sonda, out graficoSonda grafico))
+            {
+                tela.Dialogo = janela =>
+                {
+                    ((DateTimePicker)Tela.Membro(janela, "dtpDataInicio")).Value = dia.AddDays(1);
+                    ((DateTimePicker)Tela.Membro(janela, "dtpDataFim")).Value = dia.AddDays(1);
+                    ((MaskedTextBox)Tela.Membro(janela, "txtHoraInicio")).Text = "00:00:00";
+                    ((MaskedTextBox)Tela.Membro(janela, "txtHoraFim")).Text = "23:59:59";
+                    janela.GetType().GetMethod("tsbFiltro_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(janela, new object[] { null, EventArgs.Empty });
+                };
+                tela.Clicar("tsbFiltro");
+                tela.Esperar(() => (int)Tela.Membro(tela.Campo<IList>("mLinhas4X")[0], "Leituras") == 4
+                    && tela.Campo<DataGridView>("dgvDatosDesgasteTempo").RowCount == 4, "filtro");
+            }
+        }
+    }
+}

@@ -32,6 +32,27 @@ namespace LANLENOR.Tests.P1
         }
 
         [Fact]
+        public void InicioDoProgramaMostraOLogin()
+        {
+            string titulo = null;
+            using (var fechar = new Timer { Interval = 100 })
+            {
+                fechar.Tick += (s, e) =>
+                {
+                    foreach (FormLogin4 login in Application.OpenForms.OfType<FormLogin4>().Where(f => f.Visible).ToList())
+                    {
+                        titulo = login.Text;
+                        login.Close();
+                    }
+                };
+                fechar.Start();
+                // Program.Main, as the exe runs it: it returns once the login window closes.
+                typeof(FormLogin4).Assembly.EntryPoint.Invoke(null, null);
+            }
+            Assert.Equal("FormLogin4_V4X_janela", titulo);
+        }
+
+        [Fact]
         public void LoginCertoCarregaASessaoEParaNaContagemDeLicencas()
         {
             gv.GlobalVariables.g_IdLoginPassword = 0;

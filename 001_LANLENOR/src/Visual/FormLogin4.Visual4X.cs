@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using LANLENOR.Class;
@@ -133,7 +132,15 @@ namespace LANLENOR.Visual
                 mTimerProgresso4X = new Timer { Interval = 50 };
                 mMenuIdioma4X = CriarMenuIdioma4X();
 
-                lblIp.Text = EnderecoIpLocal4X();
+                // The same lookup as the main window's IP finder (it throws when the name does not resolve).
+                try
+                {
+                    lblIp.Text = frmPrincipal.ObterEnderecoIPLocal();
+                }
+                catch (SocketException ex)
+                {
+                    ErroHelper.Registrar(ex, "FormLogin4.AplicarVisual4X");
+                }
                 gv.GlobalVariables.g_IpLogado = lblIp.Text;
             }
             catch (Exception ex)
@@ -158,23 +165,6 @@ namespace LANLENOR.Visual
                     item.Checked = string.Equals((string)item.Tag, LanguageManager.IdiomaAtual, StringComparison.OrdinalIgnoreCase);
             };
             return menu;
-        }
-
-        private static string EnderecoIpLocal4X()
-        {
-            try
-            {
-                foreach (IPAddress ip in Dns.GetHostEntry(Dns.GetHostName()).AddressList)
-                {
-                    if (ip.AddressFamily == AddressFamily.InterNetwork)
-                        return ip.ToString();
-                }
-            }
-            catch (SocketException ex)
-            {
-                ErroHelper.Registrar(ex, "FormLogin4.EnderecoIpLocal4X");
-            }
-            return "ip...";
         }
 
         private void lblIdiomaLogin_Click(object sender, EventArgs e)

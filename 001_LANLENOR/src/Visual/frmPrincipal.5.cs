@@ -528,7 +528,7 @@ namespace LANLENOR.Visual
         /// entries are skipped, and the order of the list decides which address wins on machines
         /// with several adapters.
         /// </summary>
-        private string ObterEnderecoIPLocal()
+        internal static string ObterEnderecoIPLocal()
         {
             // GetHostEntry performs a name lookup and can throw if resolution fails; nothing in
             // this method catches it.

@@ -11,14 +11,7 @@ namespace _4XCAD
 
         public event EventHandler Encerrado;
 
-        public bool EmExecucao
-        {
-            get
-            {
-                try { return _processo != null && !_processo.HasExited; }
-                catch (InvalidOperationException) { return false; }
-            }
-        }
+        public bool EmExecucao { get { return _processo != null && !_processo.HasExited; } }
 
         public void Iniciar(XCadLocalizador local, string pipe, IDictionary<string, string> ambiente, string arquivo)
         {

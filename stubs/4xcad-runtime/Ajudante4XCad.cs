@@ -22,13 +22,7 @@ namespace Ajudante4XCad
 
         private static int Main(string[] argumentos)
         {
-            int posicao = Array.IndexOf(argumentos, "--pipe");
-            if (posicao < 0 || posicao + 1 >= argumentos.Length)
-            {
-                Console.Error.WriteLine("uso: 4XCAD --pipe <nome> [arquivo]");
-                return 2;
-            }
-            using (var pipe = new NamedPipeClientStream(".", argumentos[posicao + 1], PipeDirection.InOut))
+            using (var pipe = new NamedPipeClientStream(".", argumentos[Array.IndexOf(argumentos, "--pipe") + 1], PipeDirection.InOut))
             {
                 pipe.Connect(10000);
                 var utf8 = new UTF8Encoding(false);

@@ -45,11 +45,6 @@ namespace HelixToolkit.Wpf
         public InputGesture PanGesture2 { get; set; }
         public InputGesture ZoomGesture { get; set; }
         public InputGesture ResetCameraGesture { get; set; }
-
-        protected void OnCameraChanged()
-        {
-            CameraChanged?.Invoke(this, new RoutedEventArgs());
-        }
     }
 
     public class CameraController

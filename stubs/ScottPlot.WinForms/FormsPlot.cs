@@ -48,12 +48,6 @@ namespace ScottPlot.WinForms
             Multiplot = new Multiplot(plot);
         }
 
-        public override void Refresh()
-        {
-            Invalidate();
-            base.Refresh();
-        }
-
         public void ShowContextMenu(Pixel position)
         {
             if (Menu != null) Menu.ShowContextMenu(position);

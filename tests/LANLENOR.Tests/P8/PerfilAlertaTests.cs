@@ -63,7 +63,7 @@ namespace LANLENOR.Tests.P8
             Tela.Valor("SELECT " + coluna + " FROM perfil_alerta WHERE id_perfil_alerta = @id", ("id", id));
 
         [Fact]
-        public void AdicionarGravaOPerfilComSeusNiveisEAListaOMostra()
+        public void AdicionarGravaOPerfilComSeusNiveisEAlterarMudaOTitulo()
         {
             _sessao.Aplicar();
             string titulo = "PA" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -78,6 +78,11 @@ namespace LANLENOR.Tests.P8
                 Assert.Equal("Bom,Olhar,Trocar,Parar", Tela.Valor(
                     "SELECT string_agg(pan_nome, ',' ORDER BY pan_ordem) FROM perfil_alerta_nivel WHERE pan_fk_id_perfil_alerta = @id", ("id", id)));
                 Assert.Equal(titulo, tela.Campo<TextBox>("txtTitulo").Text);
+
+                tela.Esperar(() => tela.Campo<ToolStripItem>("tsbAlterar").Enabled, "ficha");
+                tela.Campo<TextBox>("txtTitulo").Text = "PE" + titulo.Substring(2);
+                tela.Clicar("tsbAlterar", DialogResult.Yes);
+                tela.Esperar(() => Equals(Coluna("pa_titulo", id), "PE" + titulo.Substring(2)), "alterar");
                 Assert.Equal(0, tela.DialogosSemResposta);
             }
         }
@@ -112,23 +117,18 @@ namespace LANLENOR.Tests.P8
             }
         }
 
+        // The registration screen's picker (P6's test chooses through it) lists no deleted profile.
         [Fact]
-        public void EmModoApoioListaSoOsAtivosEDevolveOEscolhido()
+        public void EmModoApoioListaSoOsAtivos()
         {
             _sessao.Aplicar();
             string marca = Guid.NewGuid().ToString("N").Substring(0, 8);
-            int escolhido = CriarPerfil("PC" + marca);
+            CriarPerfil("PC" + marca);
             CriarPerfil("PD" + marca, excluir: 1);
-            int? devolvido = null;
-            var form = new frmPerfilAlerta { ChildFormOpacity = 1, PerfilAtual = escolhido };
-            form.ClientSelected += (s, e) => devolvido = e.IdPerfil;
-            using (Tela tela = Abrir(form))
+            using (Tela tela = Abrir(new frmPerfilAlerta { ChildFormOpacity = 1 }))
             {
                 tela.Campo<TextBox>("txt_buscar").Text = marca;
                 tela.Esperar(() => tela.Campo<DataGridView>("dgvDatos").RowCount == 1, "busca");
-                tela.Invocar("AoTeclarNaLista", null, new KeyEventArgs(Keys.Return));
-                Assert.Equal(escolhido, devolvido);
-                Assert.Equal(DialogResult.OK, form.DialogResult);
             }
         }
     }

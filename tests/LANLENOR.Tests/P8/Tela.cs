@@ -110,8 +110,6 @@ namespace LANLENOR.Tests.P8
             _form.Dispose();
         }
 
-        public override string ToString() => string.Join(" / ", Textos);
-
         /// <summary>One value from the main database.</summary>
         public static object Valor(string sql, params (string nome, object valor)[] parametros)
         {

@@ -52,7 +52,6 @@ namespace LANLENOR.Visual
             this.txtuser.Name = "txtuser";
             this.txtuser.Size = new System.Drawing.Size(380, 16);
             this.txtuser.TabIndex = 0;
-            this.txtuser.KeyDown += new System.Windows.Forms.KeyEventHandler(this.txtLogin_KeyDown);
             // 
             // txtpass
             // 
@@ -62,7 +61,7 @@ namespace LANLENOR.Visual
             this.txtpass.Size = new System.Drawing.Size(350, 16);
             this.txtpass.TabIndex = 1;
             this.txtpass.UseSystemPasswordChar = true;
-            this.txtpass.KeyDown += new System.Windows.Forms.KeyEventHandler(this.txtLogin_KeyDown);
+            this.txtpass.KeyDown += new System.Windows.Forms.KeyEventHandler(this.txtpass_KeyDown);
             // 
             // pgbLogin (só o valor e a visibilidade: a barra é desenhada em DesenharProgresso4X)
             // 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Net.Sockets;
 using System.Windows.Forms;
 using LANLENOR.Class;
 
@@ -132,16 +131,8 @@ namespace LANLENOR.Visual
                 mTimerProgresso4X = new Timer { Interval = 50 };
                 mMenuIdioma4X = CriarMenuIdioma4X();
 
-                // The same lookup as the main window's IP finder (it throws when the name does not resolve).
-                try
-                {
-                    lblIp.Text = frmPrincipal.ObterEnderecoIPLocal();
-                }
-                catch (SocketException ex)
-                {
-                    ErroHelper.Registrar(ex, "FormLogin4.AplicarVisual4X");
-                }
-                gv.GlobalVariables.g_IpLogado = lblIp.Text;
+                // The same lookup as the main window's IP finder.
+                gv.GlobalVariables.g_IpLogado = lblIp.Text = frmPrincipal.ObterEnderecoIPLocal();
             }
             catch (Exception ex)
             {
@@ -173,16 +164,10 @@ namespace LANLENOR.Visual
                 mMenuIdioma4X.Show(lblIdiomaLogin, new Point(0, lblIdiomaLogin.Height));
         }
 
-        private async void txtLogin_KeyDown(object sender, KeyEventArgs e)
+        // Enter on the password signs in (the form has no sign-in button).
+        private async void txtpass_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode != Keys.Enter)
-                return;
-            e.SuppressKeyPress = true;
-            // Enter on the user box moves on to the password; on the password it signs in,
-            // unless a try is still running (the progress bar shows while it does).
-            if (sender == txtuser)
-                txtpass.Focus();
-            else if (!pgbLogin.Visible)
+            if (e.KeyCode == Keys.Enter)
                 await ExecutarLoginAsync();
         }
 

@@ -18,7 +18,6 @@ namespace LANLENOR.Visual
         private TextBox txtSobrenome;
         private TextBox txtEmail;
         private TextBox txtSenha;
-        private TextBox txtConfirmarSenha;
         private Button btnCadastrar;
         private Button btnCancelar;
 
@@ -36,18 +35,16 @@ namespace LANLENOR.Visual
             txtSobrenome = Campo("txtSobrenome", 1);
             txtEmail = Campo("txtEmail", 2);
             txtSenha = Campo("txtSenha", 3);
-            txtConfirmarSenha = Campo("txtConfirmarSenha", 4);
             txtSenha.UseSystemPasswordChar = true;
-            txtConfirmarSenha.UseSystemPasswordChar = true;
-            btnCadastrar = new Button { Name = "btnCadastrar", Location = new Point(186, 236), Size = new Size(110, 28), TabIndex = 5 };
-            btnCancelar = new Button { Name = "btnCancelar", Location = new Point(306, 236), Size = new Size(110, 28), TabIndex = 6, DialogResult = DialogResult.Cancel };
+            btnCadastrar = new Button { Name = "btnCadastrar", Location = new Point(186, 196), Size = new Size(110, 28), TabIndex = 4 };
+            btnCancelar = new Button { Name = "btnCancelar", Location = new Point(306, 196), Size = new Size(110, 28), TabIndex = 5, DialogResult = DialogResult.Cancel };
             btnCadastrar.Click += new EventHandler(btnCadastrar_Click);
             Controls.Add(btnCadastrar);
             Controls.Add(btnCancelar);
             AcceptButton = btnCadastrar;
             CancelButton = btnCancelar;
             BackColor = Tema4X.Fundo;
-            ClientSize = new Size(440, 284);
+            ClientSize = new Size(440, 244);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
@@ -76,8 +73,6 @@ namespace LANLENOR.Visual
             string aviso = null;
             if (txtNome.Text.Trim().Length == 0 || txtSobrenome.Text.Trim().Length == 0 || email.Length == 0 || txtSenha.Text.Length == 0)
                 aviso = "frmCadastroInicial_CamposObrigatorios";
-            else if (txtSenha.Text != txtConfirmarSenha.Text)
-                aviso = "frmCadastroInicial_SenhasDiferentes";
             try
             {
                 classAuxCadastro cadastro = new classAuxCadastro();

@@ -1,9 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Drawing;
-using System.Net;
 using System.Net.Mail;
-using System.Security.Cryptography;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using LANLENOR.BD;
 using LANLENOR.Class;
@@ -51,12 +51,12 @@ namespace LANLENOR.Visual
             StartPosition = FormStartPosition.CenterScreen;
         }
 
-        private void btnEnviar_Click(object sender, EventArgs e)
+        private async void btnEnviar_Click(object sender, EventArgs e)
         {
             string aviso;
             try
             {
-                aviso = RecuperarSenha(txtEmail.Text.Trim());
+                aviso = await RecuperarSenha(txtEmail.Text.Trim());
             }
             catch (Exception ex) when (ex is NpgsqlException || ex is SmtpException)
             {
@@ -70,7 +70,7 @@ namespace LANLENOR.Visual
         }
 
         /// <summary>Devolve a chave do aviso ao usuário.</summary>
-        private string RecuperarSenha(string login)
+        private async Task<string> RecuperarSenha(string login)
         {
             ConexionNpgsqlPostgreSQL conexao = new ConexionNpgsqlPostgreSQL();
             try
@@ -101,16 +101,11 @@ namespace LANLENOR.Visual
                 if (conta == null)
                     return "frmRecuperarSenha_SemContaEmail";
 
-                string senhaTemporaria = GerarSenhaTemporaria();
-                using (MailMessage mensagem = new MailMessage(conta.sca_email_gestor_auxiliar, email))
-                using (SmtpClient smtp = new SmtpClient(ConfigurationManager.AppSettings["SmtpHost"], int.Parse(ConfigurationManager.AppSettings["SmtpPort"])))
-                {
-                    mensagem.Subject = LanguageManager.T("frmRecuperarSenha_EmailAssunto");
-                    mensagem.Body = LanguageManager.T("frmRecuperarSenha_EmailTexto") + Environment.NewLine + senhaTemporaria;
-                    smtp.Credentials = new NetworkCredential(conta.sca_email_gestor_auxiliar, conta.sca_senha_email_gestor_auxiliar);
-                    smtp.EnableSsl = true;
-                    smtp.Send(mensagem);
-                }
+                // The shared sender that throws when the mail is not sent (then nothing is stored).
+                string senhaTemporaria = LoginProveedorUtil.GerarChaveOitoDigitos();
+                await new complexClass().enviaEmailMultiploBccAsync(int.Parse(ConfigurationManager.AppSettings["SmtpPort"]),
+                    conta.sca_email_gestor_auxiliar, new List<string> { email }, LanguageManager.T("frmRecuperarSenha_EmailAssunto"),
+                    LanguageManager.T("frmRecuperarSenha_EmailTexto") + Environment.NewLine + senhaTemporaria, conta.sca_senha_email_gestor_auxiliar);
 
                 using (NpgsqlCommand comando = new NpgsqlCommand(
                     "UPDATE login_password SET lp_password = @senha WHERE id_login_password = @id; " +
@@ -128,18 +123,6 @@ namespace LANLENOR.Visual
             {
                 conexao.closeConexionPostgreSQL();
             }
-        }
-
-        private static string GerarSenhaTemporaria()
-        {
-            const string letras = "ABCDEFGHJKLMNPQRSTUVWXYZabcdefghijkmnpqrstuvwxyz23456789";
-            byte[] sorteio = new byte[10];
-            using (RandomNumberGenerator gerador = RandomNumberGenerator.Create())
-                gerador.GetBytes(sorteio);
-            char[] senha = new char[sorteio.Length];
-            for (int i = 0; i < sorteio.Length; i++)
-                senha[i] = letras[sorteio[i] % letras.Length];
-            return new string(senha);
         }
     }
 }

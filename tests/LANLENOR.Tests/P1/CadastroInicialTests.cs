@@ -9,7 +9,7 @@ namespace LANLENOR.Tests.P1
 {
     public class CadastroInicialTests
     {
-        private static Form Preencher(string email, string senha, string confirmacao)
+        private static Form Preencher(string email, string senha)
         {
             // As the login's "fazer cadastro" link opens it (modal there; shown here so the test drives it).
             var tela = new frmCadastroInicial();
@@ -18,7 +18,6 @@ namespace LANLENOR.Tests.P1
             tela.Controls.Find("txtSobrenome", true)[0].Text = "Pessoa";
             tela.Controls.Find("txtEmail", true)[0].Text = email;
             tela.Controls.Find("txtSenha", true)[0].Text = senha;
-            tela.Controls.Find("txtConfirmarSenha", true)[0].Text = confirmacao;
             return tela;
         }
 
@@ -41,7 +40,7 @@ namespace LANLENOR.Tests.P1
             string email = "cadastro." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@lanlenor.local";
             using (var dialogos = new Dialogos())
             {
-                using (Form tela = Preencher(email, "segredo", "segredo"))
+                using (Form tela = Preencher(email, "segredo"))
                 {
                     ((Button)tela.Controls.Find("btnCadastrar", true)[0]).PerformClick();
                     Assert.Equal(DialogResult.OK, tela.DialogResult);
@@ -50,7 +49,7 @@ namespace LANLENOR.Tests.P1
                     "JOIN login_empresa le ON le.logemp_fk_id_login_password = lp.id_login_password " +
                     "WHERE lp.lp_login = @email AND lp.lp_password = 'segredo' AND p.pessoa_email = @email AND p.pessoa_nome = 'Nova'", email));
 
-                using (Form tela = Preencher(email.ToUpperInvariant(), "outra", "outra"))
+                using (Form tela = Preencher(email.ToUpperInvariant(), "outra"))
                 {
                     ((Button)tela.Controls.Find("btnCadastrar", true)[0]).PerformClick();
                     Assert.NotEqual(DialogResult.OK, tela.DialogResult);
@@ -58,19 +57,6 @@ namespace LANLENOR.Tests.P1
                 Assert.Equal("frmCadastroInicial_EmailExistente", dialogos.Textos[dialogos.Textos.Count - 1]);
                 Assert.Equal(1, Contar("SELECT COUNT(*) FROM login_password WHERE lower(lp_login) = lower(@email)", email));
             }
-        }
-
-        [Fact]
-        public void CadastroComSenhasDiferentesNaoGrava()
-        {
-            string email = "cadastro." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@lanlenor.local";
-            using (var dialogos = new Dialogos())
-            using (Form tela = Preencher(email, "segredo", "segredo2"))
-            {
-                ((Button)tela.Controls.Find("btnCadastrar", true)[0]).PerformClick();
-                Assert.Equal(new[] { "frmCadastroInicial_SenhasDiferentes" }, dialogos.Textos);
-            }
-            Assert.Equal(0, Contar("SELECT COUNT(*) FROM login_password WHERE lp_login = @email", email));
         }
     }
 }

@@ -47,8 +47,6 @@ namespace LANLENOR.Visual.videoAtualizacao
 
         private void lnkVideo_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(lnkVideo.Text))
-                return;
             try
             {
                 Process.Start(lnkVideo.Text);

@@ -204,12 +204,14 @@ namespace LANLENOR.Tests.Infra
             gv.GlobalVariables.paisIso2EmpresaUsuarioLogado = "";
             gv.GlobalVariables.g_TextoGeralMensagem = "LANLENOR";
 
-            gv.GlobalVariables.g_MatrizRole = LerMatrizRole();
-            gv.GlobalVariables.g_MatrizRolePermissaoPosto = LerMatrizPermissaoPosto();
+            // The matrices and the FTP record come from the login's own readers.
+            var login = new LANLENOR.Visual.FormLogin4.classAuxLogin();
+            gv.GlobalVariables.g_MatrizRole = login.getRolePermissaoSistema(IdEmpresa, IdGrupoAcesso);
+            gv.GlobalVariables.g_MatrizRolePermissaoPosto = login.getRolePermissaoPosto(IdEmpresa, IdPostoAcesso);
             gv.GlobalVariables.g_SoftwareAtivado = true;
             gv.GlobalVariables.g_UsuarioAdministrador = true;
 
-            string[,] ftp = LerMatrizFtp();
+            string[,] ftp = login.FTPLoginPassword(IdEmpresa);
             gv.GlobalVariables.g_MatrizFTP = ftp;
             gv.GlobalVariables.g_FTPHost = ftp[0, 3];
             gv.GlobalVariables.g_FTPPorta = Convert.ToInt32(ftp[0, 4]);
@@ -227,10 +229,10 @@ namespace LANLENOR.Tests.Infra
         }
 
         /// <summary>
-        /// g_MatrizRole as classAuxLogin.getRolePermissaoSistema builds it: one row per active system part
-        /// of the company in sps_sequencia order, columns acessar, somente_leitura, agregar, alterar,
-        /// excluir, excluir_permanente, recuperar. The resource locks it then applies come from control
-        /// tables that ship empty.
+        /// The g_MatrizRole the login tests expect, read here without the login's code: one row per active
+        /// system part of the company in sps_sequencia order, columns acessar, somente_leitura, agregar,
+        /// alterar, excluir, excluir_permanente, recuperar. The resource locks the login then applies come
+        /// from control tables that ship empty.
         /// </summary>
         public int[,] LerMatrizRole()
         {
@@ -255,35 +257,6 @@ namespace LANLENOR.Tests.Infra
                 "ORDER BY id_role_permissao_sistema", IdGrupoAcesso);
         }
 
-        /// <summary>
-        /// g_MatrizRolePermissaoPosto as classAuxLogin.getRolePermissaoPosto builds it: one row per active
-        /// area of the company in id order, for the user's station; columns acessar, somente_leitura,
-        /// agregar, alterar, excluir, excluir_permanente, acessar_arq_nao_ativo,
-        /// somente_leitura_arq_nao_ativo, recuperar.
-        /// </summary>
-        public int[,] LerMatrizPermissaoPosto()
-        {
-            var areas = new List<int>();
-            using (var principal = new NpgsqlConnection(ConexaoPrincipal))
-            {
-                principal.Open();
-                using (var comando = Comando(principal,
-                    "SELECT id_area_acesso FROM area_acesso WHERE CAST(aa_ativo AS INTEGER) = 1 " +
-                    "AND CAST(aa_excluir AS INTEGER) = 0 AND aa_fk_id_company = @empresa ORDER BY id_area_acesso",
-                    P("empresa", IdEmpresa)))
-                using (var leitor = comando.ExecuteReader())
-                {
-                    while (leitor.Read())
-                        areas.Add(leitor.GetInt32(0));
-                }
-            }
-            return LerMatriz(areas, 9,
-                "SELECT rpp_acessar, rpp_somente_leitura, rpp_agregar, rpp_alterar, rpp_excluir, rpp_excluir_permanente, " +
-                "rpp_acessar_arq_nao_ativo, rpp_somente_leitura_arq_nao_ativo, rpp_recuperar FROM role_permissao_posto " +
-                "WHERE rpp_id_company = @empresa AND rpp_id_area_acesso = @linha AND rpp_id_posto_acesso = @filtro " +
-                "AND rpp_ativar_role = 1 AND rpp_excluir_role = 0 ORDER BY id_role_permissao_posto", IdPostoAcesso);
-        }
-
         private int[,] LerMatriz(List<int> linhas, int colunas, string sql, int filtro)
         {
             var matriz = new int[linhas.Count, colunas];
@@ -299,28 +272,6 @@ namespace LANLENOR.Tests.Infra
                             for (int coluna = 0; coluna < colunas; coluna++)
                                 matriz[linha, coluna] = leitor.GetInt32(coluna);
                     }
-                }
-            }
-            return matriz;
-        }
-
-        /// <summary>g_MatrizFTP as classAuxLogin.FTPLoginPassword reads it from setup_ftp.</summary>
-        private string[,] LerMatrizFtp()
-        {
-            var matriz = new string[21, 12];
-            using (var principal = new NpgsqlConnection(ConexaoPrincipal))
-            {
-                principal.Open();
-                using (var comando = Comando(principal,
-                    "SELECT id_setup_ftp, sftp_nome_conexao, sftp_categoria_ambiente, sftp_host, sftp_porta, sftp_usuario, sftp_senha, " +
-                    "sftp_modo_transferencia, sftp_local_download, sftp_comentario, sftp_ativar, sftp_excluir FROM setup_ftp " +
-                    "WHERE sftp_fk_id_company = @empresa AND sftp_ativar = 1 AND sftp_excluir = 0 ORDER BY id_setup_ftp",
-                    P("empresa", IdEmpresa)))
-                using (var leitor = comando.ExecuteReader())
-                {
-                    for (int linha = 0; linha < 2 && leitor.Read(); linha++)
-                        for (int coluna = 0; coluna < 12; coluna++)
-                            matriz[linha, coluna] = Convert.ToString(leitor.GetValue(coluna));
                 }
             }
             return matriz;

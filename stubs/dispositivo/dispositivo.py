@@ -155,7 +155,10 @@ class Gateway:
         self.ultimo = None
         self.dormindo_ate = 0.0
         self.gw_reiniciando = False
-        self.proximo = time.time() + 0.5
+        # The reader is heard once before the port appears, as by a gateway already at work: a
+        # screen that lists the readers on opening finds it however fast it opens.
+        self.proximo = time.time() + self.rd.valores["intervalo_envio"]
+        self.pacote()
 
     # ---- output -------------------------------------------------------------------------------
     def enviar(self, obj):

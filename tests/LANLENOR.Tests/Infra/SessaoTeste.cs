@@ -34,6 +34,10 @@ namespace LANLENOR.Tests.Infra
 
         public SessaoTeste()
         {
+            // Mono binds set_signal on the first serial port the process opens, and any screen test may
+            // open the ports (the registration screen opens all it finds): the pseudo-terminal mapping of
+            // the serial stand-in goes in before that.
+            Stubs.Dispositivo.PortaSerialPty.Permitir();
             string marca = Guid.NewGuid().ToString("N").Substring(0, 8);
             Login = "teste." + marca + "@lanlenor.local";
             Senha = "senha-" + marca;

@@ -64,7 +64,14 @@ namespace LANLENOR.Tests.P3
                 string trecho = (string)Controle("SELECT scf_log_trecho FROM sia_controle_feedback WHERE scf_assunto = @a AND scf_id_login_password = @u",
                     ("@a", assunto), ("@u", mSessao.IdLoginPassword));
                 string pasta = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "SIA", "logs");
-                string log = System.IO.File.ReadAllText(System.IO.Directory.GetFiles(pasta, "erros-*.log").OrderBy(f => f).Last());
+                string log;
+                // Only the end of the day's log, as the screen reads it (the log grows large).
+                using (var fluxo = new System.IO.FileStream(System.IO.Directory.GetFiles(pasta, "erros-*.log").OrderBy(f => f).Last(),
+                    System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                {
+                    fluxo.Seek(System.Math.Max(0, fluxo.Length - (1 << 20)), System.IO.SeekOrigin.Begin);
+                    log = new System.IO.StreamReader(fluxo).ReadToEnd();
+                }
                 Assert.False(string.IsNullOrWhiteSpace(trecho));
                 Assert.Contains(trecho.Trim().Split('\n').Last().Trim(), log);
             }

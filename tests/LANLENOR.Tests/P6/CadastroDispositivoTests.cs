@@ -16,9 +16,6 @@ namespace LANLENOR.Tests.P6
         /// <summary>The registration window as the main menu opens it (JanelasDispositivo.AbrirRegistro).</summary>
         internal static void Abrir(Func<frmCadastroNovoDispositivo> criar)
         {
-            // The screen opens every serial port it finds; Mono binds set_signal on the first open,
-            // so the mapping for the stand-in's pseudo-terminal must come before any screen opens.
-            Stubs.Dispositivo.PortaSerialPty.Permitir();
             Roteiro.Estatico("LANLENOR.Class.JanelasDispositivo", "AbrirRegistro", string.Empty, criar);
         }
 

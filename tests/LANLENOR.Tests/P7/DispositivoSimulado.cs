@@ -31,14 +31,6 @@ namespace LANLENOR.Tests.P7
             for (int i = 0; i < 100 && !File.Exists(Porta); i++) Thread.Sleep(50);
         }
 
-        /// <summary>
-        /// Mono binds set_signal on the first serial port opened in the process, and any test that opens
-        /// the registration screen (which opens every port it finds, e.g. from the main menu) may come
-        /// first: the stand-in's mapping is put in when the test assembly loads, before any test runs.
-        /// </summary>
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void PermitirPty() => Stubs.Dispositivo.PortaSerialPty.Permitir();
-
         public string Porta { get; }
 
         /// <summary>Device id of the reader behind the gateway (unique per test, so its database rows are too).</summary>
@@ -116,11 +108,4 @@ namespace LANLENOR.Tests.P7
             }
         }
     }
-}
-
-namespace System.Runtime.CompilerServices
-{
-    /// <summary>What C# needs to emit a module initializer; .NET Framework 4.8 does not have it.</summary>
-    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
-    internal sealed class ModuleInitializerAttribute : Attribute { }
 }

@@ -1122,7 +1122,7 @@ namespace LANLENOR
             {
                 DataGridViewRow row = this.dgvDatos.Rows[e.RowIndex];
                 txtIdTarefaCronograma.Text = Convert.ToString(row.Cells["Id"].Value);
-                txtSequenciaTarefa.Text = Convert.ToString(row.Cells["Sequencia"].Value);
+                txtSequenciaTarefa.Text = int.TryParse(Convert.ToString(row.Cells["Sequencia"].Value), out int sequenciaLinha) && sequenciaLinha > 0 ? sequenciaLinha.ToString() : "";
                 txtTarefa.Text = Convert.ToString(row.Cells["Tarefa"].Value);
                 txtEtapa.Text = Convert.ToString(row.Cells["Etapa"].Value);
                 txtComentario.Text = Convert.ToString(row.Cells["Comentario"].Value);

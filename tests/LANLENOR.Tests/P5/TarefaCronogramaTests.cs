@@ -45,13 +45,14 @@ namespace LANLENOR.Tests.P5
                 Responder(() => Campo<ToolStripButton>(form, "tsbAdicinar").PerformClick(), DialogResult.Yes);
                 int id = IdDa(tarefa);
                 Assert.Equal("FABRICACAO", Escalar("SELECT tcr_etapa FROM tarefa_cronograma WHERE id_tarefa_cronograma = @id", ("@id", id)));
-                Esperar(() => Campo<DataGridView>(form, "dgvDatos").RowCount > 0);
 
-                Preencher(form, id.ToString(), tarefa + " FINA", "ACABAMENTO");
+                // Sequence left empty (stored as 0): clicking the row must not bring back a "0" the save refuses.
+                ClicarLinha(form, "dgvDatos", "Id", id);
+                Campo<TextBox>(form, "txtEtapa").Text = "ACABAMENTO";
                 Responder(() => Campo<ToolStripButton>(form, "tsbAlterar").PerformClick(), DialogResult.Yes);
                 Assert.Equal("ACABAMENTO", Escalar("SELECT tcr_etapa FROM tarefa_cronograma WHERE id_tarefa_cronograma = @id", ("@id", id)));
 
-                Preencher(form, id.ToString(), tarefa + " FINA", "ACABAMENTO");
+                ClicarLinha(form, "dgvDatos", "Id", id);
                 Responder(() => Campo<ToolStripButton>(form, "tsbExcluir").PerformClick(), DialogResult.Yes);
                 Assert.Equal(1, Escalar("SELECT tcr_excluir FROM tarefa_cronograma WHERE id_tarefa_cronograma = @id", ("@id", id)));
 

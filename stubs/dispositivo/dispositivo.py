@@ -169,8 +169,8 @@ class Gateway:
                 try:
                     dados = dados[os.write(self.fd, dados):]
                 except BlockingIOError:
-                    # A line full for two seconds is one nobody reads: what waits on it is dropped.
-                    if not select.select([], [self.fd], [], 2)[1]:
+                    # A line full for a minute is taken as one nobody reads: what waits on it is dropped.
+                    if not select.select([], [self.fd], [], 60)[1]:
                         termios.tcflush(self.escravo, termios.TCIFLUSH)
 
     # ---- input --------------------------------------------------------------------------------

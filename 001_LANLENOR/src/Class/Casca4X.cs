@@ -29,6 +29,8 @@ namespace LANLENOR.Class
         private Rectangle mLimites;
         private FormBorderStyle mBorda;
         private Size mMinimo;
+        private bool mMaximizar;
+        private FormWindowState mEstado;
         private bool mJanelaAjustada;
 
         public Casca4X(Form form, Estilo4X estilo, string contexto)
@@ -40,11 +42,13 @@ namespace LANLENOR.Class
 
         public void AjustarJanela(int largura, int altura, int larguraMinima, int alturaMinima)
         {
-            // The original bounds, border style and minimum size are captured before anything
-            // changes, so Desfazer can restore them.
+            // The original bounds, border style, maximize box, window state and minimum size are
+            // captured before anything changes, so Desfazer can restore them.
             mLimites = mForm.Bounds;
             mBorda = mForm.FormBorderStyle;
             mMinimo = mForm.MinimumSize;
+            mMaximizar = mForm.MaximizeBox;
+            mEstado = mForm.WindowState;
             mJanelaAjustada = true;
 
             // Before the handle exists the form has no screen yet, so the screen under the cursor
@@ -127,7 +131,10 @@ namespace LANLENOR.Class
             {
                 mForm.MinimumSize = mMinimo;
                 mForm.FormBorderStyle = mBorda;
+                mForm.MaximizeBox = mMaximizar;
+                mForm.WindowState = FormWindowState.Normal;
                 mForm.Bounds = mLimites;
+                mForm.WindowState = mEstado;
                 mJanelaAjustada = false;
             }
         }

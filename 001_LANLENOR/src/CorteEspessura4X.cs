@@ -832,7 +832,7 @@ namespace LANLENOR
             // outline and muted text.
             bool estimada = mDados.Real == null;
             string prefixo = T("real") + " ";
-            string valor = frmCadastroNovoDispositivo.FormatarMm(mDados.Vale);
+            string valor = frmCadastroNovoDispositivo.FormatarMm(estimada ? mDados.Vale : mDados.Real);
             int altura = E(19);
 
             int larguraPrefixo = LANLENOR.Class.Estilo4X.Medir(g, prefixo, mEstilo.FontePequena).Width;

@@ -93,9 +93,9 @@ namespace LANLENOR
 
                 case "lista":
                     if (celula == null) { erroChave = "ConfigDispositivo_Erro_ValorInvalido"; return false; }
-                    // Convert.ToInt64 throws for text that is not a number instead of returning
-                    // false.
-                    n = Convert.ToInt64(celula, CultureInfo.InvariantCulture);
+                    try { n = Convert.ToInt64(celula, CultureInfo.InvariantCulture); }
+                    catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+                    { erroChave = "ConfigDispositivo_Erro_ValorInvalido"; return false; }
                     if (!ExisteOpcao(p, n)) { erroChave = "ConfigDispositivo_Erro_ValorInvalido"; return false; }
                     valor = n;
                     return true;

@@ -152,6 +152,14 @@ namespace LANLENOR.Tests.P7
         }
 
         [Fact]
+        public void ListaSemOpcoesRecusaTextoQueNaoENumero()
+        {
+            var lista = new ParametroCatalogo { Chave = "uplink_modo", Tipo = "lista" };
+            Assert.False(FormatoValorCatalogo.Converter(lista, "rede", 0, out JToken valor, out string erro));
+            Assert.Equal("ConfigDispositivo_Erro_ValorInvalido", erro);
+        }
+
+        [Fact]
         public void ReiniciaEReleOQueFicouGravado()
         {
             using (var dispositivo = new DispositivoSimulado())

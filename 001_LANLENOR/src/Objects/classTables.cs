@@ -23,9 +23,10 @@ namespace LANLENOR.Objects
             return true;
         }
         /// <summary>
-        /// Each call appends to the same list field, so earlier results stay in the returned list.
+        /// Each call starts a new list in the field, so earlier results do not carry over.
         /// </summary>
         public List<Clientes> consultaClientes(string filtro){
+            mClientes = new List<Clientes>();
             string query = "SELECT * FROM client";
             NpgsqlDataReader reader = null;
             try
@@ -34,7 +35,7 @@ namespace LANLENOR.Objects
                 // WHERE clause.
                 if(filtro != "")
                 {
-                    query = query + " WHERE cli_id_client LIKE @filtro OR cli_nome LIKE @filtro;";
+                    query = query + " WHERE CAST(cli_id_client AS TEXT) LIKE @filtro OR cli_nome LIKE @filtro;";
                 }
 
                 NpgsqlCommand cmd = new NpgsqlCommand(query, mConexion.getConexionPostgreSQL());

@@ -64,6 +64,7 @@ namespace LANLENOR
 
             // Adicione a barra de progresso ao formulário (não ao pictureBox)
             this.Controls.Add(progressBar);
+            progressBar.BringToFront();
         }
 
         /// <summary>

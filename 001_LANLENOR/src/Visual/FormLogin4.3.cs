@@ -246,7 +246,8 @@ namespace LANLENOR.Visual
                              "setup_banco_dados.sbd_comentario, setup_banco_dados.sbd_ativar, setup_banco_dados.sbd_excluir, " +
                              "setup_banco_dados.sbd_fk_id_company " +
                              "FROM setup_banco_dados " +
-                             "WHERE setup_banco_dados.sbd_fk_id_company = 1 ORDER BY setup_banco_dados.id_setup_banco_dados";
+                             "WHERE setup_banco_dados.sbd_fk_id_company = @idEmpresa AND setup_banco_dados.sbd_ativar = @ativar " +
+                             "AND setup_banco_dados.sbd_excluir = @excluir ORDER BY setup_banco_dados.id_setup_banco_dados";
 
                 NpgsqlCommand cmd = new NpgsqlCommand(sql, mConexion.getConexionPostgreSQL());
 

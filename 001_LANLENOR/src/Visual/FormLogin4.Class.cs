@@ -653,26 +653,26 @@ namespace LANLENOR.Visual
                     {
                         GetSetGlobal gsGlobal = new GetSetGlobal();
 
-                        // Only scv_data_lancamento is checked for null. The other columns are read
-                        // directly with GetInt32 and GetString.
+                        // The release date, video URL, notes and descriptions are checked for null.
+                        // The other columns are read directly with GetInt32 and GetString.
                         gsGlobal.id_sia_controle_versao = registro.GetInt32(registro.GetOrdinal("id_sia_controle_versao"));
                         gsGlobal.scv_atualizacao_obrigatoria = registro.GetInt32(registro.GetOrdinal("scv_atualizacao_obrigatoria"));
                         gsGlobal.scv_ativar_atualizacao = registro.GetInt32(registro.GetOrdinal("scv_ativar_atualizacao"));
                         gsGlobal.scv_ativar_video = registro.GetInt32(registro.GetOrdinal("scv_ativar_video"));
-                        gsGlobal.scv_url_video = registro.GetString(registro.GetOrdinal("scv_url_video"));
+                        gsGlobal.scv_url_video = registro.IsDBNull(registro.GetOrdinal("scv_url_video")) ? "" : registro.GetString(registro.GetOrdinal("scv_url_video"));
                         gsGlobal.scv_versao_principal = registro.GetInt32(registro.GetOrdinal("scv_versao_principal"));
                         gsGlobal.scv_versao_menor = registro.GetInt32(registro.GetOrdinal("scv_versao_menor"));
                         gsGlobal.scv_versao_parche = registro.GetInt32(registro.GetOrdinal("scv_versao_parche"));
                         gsGlobal.scv_versao_build = registro.GetInt32(registro.GetOrdinal("scv_versao_build"));
                         gsGlobal.scv_versao_revisao = registro.GetInt32(registro.GetOrdinal("scv_versao_revisao"));
-                        gsGlobal.scv_nota_abertura = registro.GetString(registro.GetOrdinal("scv_nota_abertura"));
+                        gsGlobal.scv_nota_abertura = registro.IsDBNull(registro.GetOrdinal("scv_nota_abertura")) ? "" : registro.GetString(registro.GetOrdinal("scv_nota_abertura"));
                         int ordinalData = registro.GetOrdinal("scv_data_lancamento");
                         // The release date is stored as "yyyy-MM-dd" text, for example 2024-03-05
                         // for the fifth of March. It is null when the column is null.
                         gsGlobal.scv_data_lancamento = registro.IsDBNull(ordinalData) ? null : registro.GetDateTime(ordinalData).ToString("yyyy-MM-dd");
-                        gsGlobal.scv_descricao_atualizacao = registro.GetString(registro.GetOrdinal("scv_descricao_atualizacao"));
+                        gsGlobal.scv_descricao_atualizacao = registro.IsDBNull(registro.GetOrdinal("scv_descricao_atualizacao")) ? "" : registro.GetString(registro.GetOrdinal("scv_descricao_atualizacao"));
                         gsGlobal.scv_descricao_reduzida_atualizacao =
-                            registro.GetString(registro.GetOrdinal("scv_descricao_reduzida_atualizacao"));
+                            registro.IsDBNull(registro.GetOrdinal("scv_descricao_reduzida_atualizacao")) ? "" : registro.GetString(registro.GetOrdinal("scv_descricao_reduzida_atualizacao"));
                         gsGlobal.scv_estado_desenvolvimento =
                             registro.GetString(registro.GetOrdinal("scv_estado_desenvolvimento"));
                         vGetSetG.Add(gsGlobal);

@@ -105,6 +105,40 @@ namespace LANLENOR.Tests.P1
             }
         }
 
+        [Fact]
+        public void VersaoSemVideoNemNotasLidaComTextosVazios()
+        {
+            int idVersao;
+            using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
+            {
+                controle.Open();
+                using (var comando = new NpgsqlCommand(
+                    "INSERT INTO sia_controle_versao (scv_atualizacao_obrigatoria, scv_ativar_atualizacao, scv_ativar_video, scv_versao_principal, " +
+                    "scv_versao_menor, scv_versao_parche, scv_versao_build, scv_versao_revisao, scv_estado_desenvolvimento) " +
+                    "VALUES (0, 0, 0, 0, 0, 0, 0, 0, 'Beta') RETURNING id_sia_controle_versao", controle))
+                    idVersao = Convert.ToInt32(comando.ExecuteScalar());
+            }
+            try
+            {
+                var versao = new LANLENOR.Visual.FormLogin4.classAuxLogin().sc_ControleVersao();
+                Assert.Equal(idVersao, versao[0].id_sia_controle_versao);
+                Assert.Equal("", versao[0].scv_url_video);
+                Assert.Equal("", versao[0].scv_descricao_reduzida_atualizacao);
+            }
+            finally
+            {
+                using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
+                {
+                    controle.Open();
+                    using (var comando = new NpgsqlCommand("DELETE FROM sia_controle_versao WHERE id_sia_controle_versao = @id", controle))
+                    {
+                        comando.Parameters.AddWithValue("id", idVersao);
+                        comando.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
         private static void DefinirInstalacao(Velopack.Locators.IVelopackLocator instalacao)
         {
             const BindingFlags estatico = BindingFlags.NonPublic | BindingFlags.Static;

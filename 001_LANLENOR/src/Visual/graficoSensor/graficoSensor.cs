@@ -56,6 +56,7 @@ namespace LANLENOR.Visual.graficoSensor
         private readonly HashSet<int> _paginasCarregadas = new HashSet<int>();
         private readonly HashSet<int> _paginasEmCarregamento = new HashSet<int>();
         private readonly object _lockPaginas = new object();
+        private int _geracaoGrid = 0;
 
         /// <summary>
         /// Per-sensor x (OADate) and y arrays, ascending in x. They are rebuilt after each query
@@ -502,7 +503,8 @@ namespace LANLENOR.Visual.graficoSensor
 
         /// <summary>
         /// Signal needs a fixed sample rate. It is derived from the mean spacing. Example: 10001
-        /// points over 10000 s gives 1 s per point, so 1 Hz. Irregular gaps are flattened, so x
+        /// points over 10000 s gives 1 s per point, so a spacing of 1/86400 day on the OADate
+        /// axis. Equal timestamps fall back to a scatter. Irregular gaps are flattened, so x
         /// positions are approximate. Two points are required so that the divisor (Count - 1) is
         /// non-zero.
         /// </summary>
@@ -516,7 +518,12 @@ namespace LANLENOR.Visual.graficoSensor
             DateTime primeiroTimestamp = _listaTimestamps[0];
             TimeSpan intervaloTotal = _listaTimestamps[_listaTimestamps.Count - 1] - primeiroTimestamp;
             double segundosMedio = intervaloTotal.TotalSeconds / (_listaTimestamps.Count - 1);
-            double sampleRateHz = 1.0 / segundosMedio;
+            if (segundosMedio <= 0)
+            {
+                PlotarComoScatter(ConverterDateTimeParaDoubleArray(_listaTimestamps), valoresY);
+                return;
+            }
+            double sampleRateHz = segundosMedio / 86400.0;
             
             var signal = gspDesgasteTempo.Plot.Add.Signal(valoresY, sampleRateHz);
             // XOffset is set to the first timestamp in OADate days, so the series starts at the
@@ -801,6 +808,7 @@ namespace LANLENOR.Visual.graficoSensor
             }
             else
             {
+                _cachePorSensor.Clear();
                 AtualizarCachesAposPlotarDados();
             }
             AplicarDestaquePorLinhaSelecionada();
@@ -1058,7 +1066,7 @@ namespace LANLENOR.Visual.graficoSensor
 
         /// <summary>
         /// Resets all paging state. Pages that are still in flight can still land afterwards.
-        /// AplicarPaginaNoCache writes them only within the current cache length.
+        /// They are discarded because their grid generation no longer matches.
         /// </summary>
         private void ResetarEstadoIncremental()
         {
@@ -1067,6 +1075,7 @@ namespace LANLENOR.Visual.graficoSensor
                 _paginasCarregadas.Clear();
                 _paginasEmCarregamento.Clear();
             }
+            _geracaoGrid++;
             _cacheGridDesgaste.Clear();
             _totalRowCountDesgaste = 0;
             if (dgvDatosDesgasteTempo.RowCount != 0)
@@ -1224,12 +1233,27 @@ namespace LANLENOR.Visual.graficoSensor
                 }
                 _paginasEmCarregamento.Add(paginaIndex);
             }
+            int geracao = _geracaoGrid;
+            System.Threading.SynchronizationContext contextoUi = System.Threading.SynchronizationContext.Current;
             Task.Run(() =>
             {
                 try
                 {
                     List<string[]> linhas = ConsultarPaginaGridBanco(offset, _pageSize);
-                    AplicarPaginaNoCache(paginaIndex, offset, linhas);
+                    if (contextoUi != null)
+                    {
+                        contextoUi.Post(delegate
+                        {
+                            if (geracao == _geracaoGrid)
+                            {
+                                AplicarPaginaNoCache(paginaIndex, offset, linhas);
+                            }
+                        }, null);
+                    }
+                    else
+                    {
+                        AplicarPaginaNoCache(paginaIndex, offset, linhas);
+                    }
                 }
                 catch (Exception)
                 {
@@ -1365,9 +1389,9 @@ namespace LANLENOR.Visual.graficoSensor
         }
 
         /// <summary>
-        /// Writes a fetched page into the cache. It is called from the worker task, so the work is
-        /// marshalled to the UI thread with BeginInvoke. The cache list and the grid are only
-        /// modified on that thread.
+        /// Writes a fetched page into the cache. It is normally called on the UI thread through the
+        /// context captured by CarregarPaginaGrid; otherwise the work is marshalled to the UI
+        /// thread with BeginInvoke. The cache list and the grid are only modified on that thread.
         /// </summary>
         private void AplicarPaginaNoCache(int paginaIndex, int offset, List<string[]> linhas)
         {
@@ -1384,9 +1408,7 @@ namespace LANLENOR.Visual.graficoSensor
                         for (int i = 0; i < linhas.Count; i++)
                         {
                             int indice = offset + i;
-                            // The bounds check drops rows that fall outside the cache. This
-                            // happens when the grid was reset or refiltered while this page was in
-                            // flight, and the late page then fills rows of the new result.
+                            // The bounds check drops rows that fall outside the cache.
                             if (indice >= 0 && indice < _cacheGridDesgaste.Count)
                             {
                                 _cacheGridDesgaste[indice] = linhas[i];

@@ -206,5 +206,30 @@ namespace LANLENOR.Tests.P8
                     && tela.Campo<DataGridView>("dgvDatosDesgasteTempo").RowCount == 4, "filtro");
             }
         }
+
+        // Moving the list's own scrollbar (drag or arrows) carries the open probe's region bar along with its rows.
+        [Fact]
+        public void BarraDaRegiaoAbertaAcompanhaARolagemDaLista()
+        {
+            using (var estilo = new LANLENOR.Class.Estilo4X(1f))
+            using (var janela = new Form { ClientSize = new System.Drawing.Size(600, 300) })
+            {
+                var lista = new ListaLeituras4X(estilo) { Dock = DockStyle.Fill };
+                janela.Controls.Add(lista);
+                janela.Show();
+                for (int i = 0; i < 10; i++)
+                {
+                    var leituras = new SondaLeituras4X { Id = "S" + i, Nome = "S" + i, Total = 10, Fim = true };
+                    for (int j = 0; j < 10; j++) leituras.Leituras.Add(new LeituraLista4X { Horario = DateTime.Today.AddHours(j), Celulas = new string[8] });
+                    lista.Sondas.Add(leituras);
+                }
+                lista.Aberto = "S0";
+                ScrollBar barra = (ScrollBar)Tela.Membro(lista, "mBarra"), regiao = (ScrollBar)Tela.Membro(lista, "mBarraRegiao");
+                Assert.True(barra.Visible && regiao.Visible);
+                int topo = regiao.Top;
+                barra.Value = 100;
+                Assert.Equal(topo - 100, regiao.Top);
+            }
+        }
     }
 }

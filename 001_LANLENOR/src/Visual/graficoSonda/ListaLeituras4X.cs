@@ -74,7 +74,7 @@ namespace LANLENOR.Visual.graficoSonda
             mBarra = new VScrollBar { Name = "vsbLeituras4X", Visible = false, SmallChange = E(ALTURA_LEITURA) };
             mBarraRegiao = new VScrollBar { Name = "vsbRegiao4X", Visible = false, SmallChange = E(ALTURA_LEITURA) };
             mBarraH = new HScrollBar { Name = "hsbLeituras4X", Visible = false, SmallChange = E(24) };
-            mBarra.ValueChanged += (s, e) => { Invalidate(); };
+            mBarra.ValueChanged += (s, e) => { Invalidate(); DisporBarraRegiao(); };
             mBarraRegiao.ValueChanged += (s, e) => { Invalidate(); VerSePrecisaPagina(); };
             mBarraH.ValueChanged += (s, e) => { Invalidate(); };
             Controls.Add(mBarra);
@@ -341,7 +341,7 @@ namespace LANLENOR.Visual.graficoSonda
             // overlap.
             var esquerda = mBarra.Visible ? Width - mBarra.Width : Width;
             // The region scrollbar is placed in window coordinates, so it has to follow the main
-            // scroll; that is why wheel scrolling on the main bar calls this method again.
+            // scroll; that is why every change of the main bar's value calls this method again.
             var y = E(ALTURA_TITULOS) + mRegiao.Y - mBarra.Value;
             mBarraRegiao.SetBounds(esquerda - largura, y, largura, mRegiao.Altura);
             mBarraRegiao.Maximum = Math.Max(0, total - 1);

@@ -324,6 +324,7 @@ namespace LANLENOR.Visual.graficoSonda
 
             _cacheGridDesgaste.Clear();
             _totalRowCountDesgaste = 0;
+            _geracaoPaginasGrid++;
 
             // RowCount is assigned only when it is not already zero, which avoids an unneeded grid
             // reset.
@@ -504,12 +505,17 @@ namespace LANLENOR.Visual.graficoSonda
                 _paginasEmCarregamento.Add(paginaIndex);
             }
 
+            int geracao = _geracaoPaginasGrid;
+            SynchronizationContext contextoUi = SynchronizationContext.Current;
             Task.Run(() =>
             {
                 try
                 {
                     var linhas = ConsultarPaginaGridBanco(offset, 200);
-                    AplicarPaginaNoCache(paginaIndex, offset, linhas);
+                    if (contextoUi != null)
+                        contextoUi.Post(_ => AplicarPaginaNoCacheSeAtual(geracao, paginaIndex, offset, linhas), null);
+                    else
+                        AplicarPaginaNoCacheSeAtual(geracao, paginaIndex, offset, linhas);
                 }
                 catch (Exception)
                 {
@@ -756,6 +762,44 @@ namespace LANLENOR.Visual.graficoSonda
             }
         }
 
+        private int _geracaoPaginasGrid;
+
+        /// <summary>
+        /// Applies a page on the UI thread only if no reset happened since it was requested.
+        /// </summary>
+        private void AplicarPaginaNoCacheSeAtual(int geracao, int paginaIndex, int offset, List<string[]> linhas)
+        {
+            if (dgvDatosDesgasteTempo.IsDisposed)
+            {
+                return;
+            }
+
+            Action aplicar = () =>
+            {
+                if (geracao != _geracaoPaginasGrid)
+                {
+                    return;
+                }
+
+                AplicarPaginaNoCache(paginaIndex, offset, linhas);
+            };
+
+            if (dgvDatosDesgasteTempo.InvokeRequired)
+            {
+                try
+                {
+                    dgvDatosDesgasteTempo.BeginInvoke(aplicar);
+                }
+                catch (InvalidOperationException)
+                {
+                }
+            }
+            else
+            {
+                aplicar();
+            }
+        }
+
         private void GarantirPaginaParaLinha(int rowIndex)
         {
             if (rowIndex < 0)
@@ -817,11 +861,12 @@ namespace LANLENOR.Visual.graficoSonda
 
             for (int i = 0; i < amostras; i++)
             {
-                DateTime refTimestamp = _listaTimestamps[i];
-                double refY = _listaDesgaste[i];
+                DateTime refTimestamp = _listaTimestamps[_listaTimestamps.Count - 1 - i];
+                double refY = _listaDesgaste[_listaDesgaste.Count - 1 - i];
 
                 // Index 0 of the chart list is the oldest point (ascending order), while row 0 of
-                // the grid is the newest, because it is sorted descending.
+                // the grid is the newest, because it is sorted descending. The chart list is
+                // therefore read from its end.
                 string gridDate = _cacheGridDesgaste[i][0];
                 string gridDesgaste = _cacheGridDesgaste[i][2];
 

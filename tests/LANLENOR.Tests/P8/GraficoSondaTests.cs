@@ -207,6 +207,35 @@ namespace LANLENOR.Tests.P8
             }
         }
 
+        // The column picker opens with a list long enough to scroll; its footer link "show all" does what it says.
+        [Fact]
+        public void RodapeDoSeletorDeColunasMostraTodasComAListaRolavel()
+        {
+            _sessao.Aplicar();
+            string sonda = SondaComLeituras(2, out int registro);
+            using (Tela tela = Abrir(sonda, out graficoSonda grafico))
+            {
+                string chave = (string)tela.Invocar("ChaveColunas4X");
+                string guardada = LANLENOR.Class.Interruptor4X.Ler(chave, string.Empty);
+                try
+                {
+                    tela.Invocar("AbrirMenuColunas4X");
+                    Control painel = ((ToolStripControlHost)tela.Campo<ToolStripDropDown>("mMenuColunas4X").Items[0]).Control;
+                    const System.Reflection.BindingFlags protegido = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                    using (var imagem = new System.Drawing.Bitmap(painel.Width, painel.Height))
+                    using (var g = System.Drawing.Graphics.FromImage(imagem))
+                        painel.GetType().GetMethod("OnPaint", protegido).Invoke(painel, new object[] { new PaintEventArgs(g, painel.ClientRectangle) });
+                    painel.GetType().GetMethod("OnMouseUp", protegido).Invoke(painel,
+                        new object[] { new MouseEventArgs(MouseButtons.Left, 1, painel.Width - 20, painel.Height - 20, 0) });
+                    Assert.Equal(Enumerable.Range(0, 50), tela.Campo<List<int>>("mColunas4X").OrderBy(c => c));
+                }
+                finally
+                {
+                    LANLENOR.Class.Interruptor4X.Gravar(chave, guardada);
+                }
+            }
+        }
+
         // Moving the list's own scrollbar (drag or arrows) carries the open probe's region bar along with its rows.
         [Fact]
         public void BarraDaRegiaoAbertaAcompanhaARolagemDaLista()

@@ -548,7 +548,8 @@ namespace LANLENOR.Visual.graficoSonda
                 Region clipAnterior = g.Clip;
                 // Rows are clipped to the list area so that rows scrolled partly out of view never
                 // draw over the footer.
-                g.SetClip(new Rectangle(1, 1, largura, topoRodape - 1));
+                Rectangle areaLista = new Rectangle(1, 1, largura, topoRodape - 1);
+                g.SetClip(areaLista);
 
                 int y = E(4) - mBarra.Value;
                 for (int grupo = 0; grupo < GRUPOS.Length; grupo++)
@@ -577,7 +578,7 @@ namespace LANLENOR.Visual.graficoSonda
                             TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine |
                             TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping |
                             TextFormatFlags.NoPadding);
-                        mAreas.Add(Tuple.Create(areaGrupo, 0, grupo));
+                        mAreas.Add(Tuple.Create(Rectangle.Intersect(areaGrupo, areaLista), 0, grupo));
                     }
                     y += E(ALTURA_LINHA);
 
@@ -607,7 +608,7 @@ namespace LANLENOR.Visual.graficoSonda
                             }
                             else
                             {
-                                mAreas.Add(Tuple.Create(areaColuna, 1, coluna));
+                                mAreas.Add(Tuple.Create(Rectangle.Intersect(areaColuna, areaLista), 1, coluna));
                             }
                             y += E(ALTURA_LINHA);
                         }

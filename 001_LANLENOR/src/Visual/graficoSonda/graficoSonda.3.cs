@@ -113,11 +113,11 @@ namespace LANLENOR.Visual.graficoSonda
                             Perfil = r.FieldCount > 5 ? PerfilDoRegistro4X(r) : null,
                             // O esquema de entrada/calibracao acrescenta as colunas
                             // seguintes; as consultas mais antigas nao as trazem.
-                            Entrada = r.FieldCount > 11 && !r.IsDBNull(V4X_ESPACO)
-                                ? Convert.ToInt16(r.GetValue(V4X_ESPACO), CultureInfo.InvariantCulture)
+                            Entrada = r.FieldCount > 11 && !r.IsDBNull(10)
+                                ? Convert.ToInt16(r.GetValue(10), CultureInfo.InvariantCulture)
                                 : (short?)null,
                             Calibracao = r.FieldCount > 11 && !r.IsDBNull(11) ? r.GetString(11) : null,
-                            IdDispositivo = r.FieldCount > V4X_MARGEM_REGUA && !r.IsDBNull(V4X_MARGEM_REGUA) ? r.GetString(V4X_MARGEM_REGUA) : null,
+                            IdDispositivo = r.FieldCount > 12 && !r.IsDBNull(12) ? r.GetString(12) : null,
                             ApelidoEntrada = r.FieldCount > 13 && !r.IsDBNull(13) ? r.GetString(13) : null
                         });
                     }

@@ -87,15 +87,15 @@ namespace LANLENOR
 
             // A match on any one of the five codes counts as a duplicate, but only within the
             // given company. The same code may exist under another company. An empty string
-            // parameter matches existing rows whose code is stored as an empty string.
+            // parameter matches no existing row, so blank codes never count as duplicates.
             string sqlCount = @"SELECT COUNT(cp_id_codigo_produto) 
                             FROM codigo_produto 
                             WHERE cp_fk_id_company = @idEmpresa AND (
-                                cp_codigo_produto_1 = @cp_codigo_produto_1 OR 
-                                cp_codigo_produto_3 = @cp_codigo_produto_3 OR
-                                cp_codigo_produto_4 = @cp_codigo_produto_4 OR
-                                cp_codigo_produto_5 = @cp_codigo_produto_5 OR
-                                cp_codigo_produto_2 = @cp_codigo_produto_2)";
+                                cp_codigo_produto_1 = NULLIF(@cp_codigo_produto_1, '') OR 
+                                cp_codigo_produto_3 = NULLIF(@cp_codigo_produto_3, '') OR
+                                cp_codigo_produto_4 = NULLIF(@cp_codigo_produto_4, '') OR
+                                cp_codigo_produto_5 = NULLIF(@cp_codigo_produto_5, '') OR
+                                cp_codigo_produto_2 = NULLIF(@cp_codigo_produto_2, ''))";
 
             try
             {

@@ -116,6 +116,37 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void PlanilhasComCodigosOpcionaisEmBrancoEntramUmaAposAOutra()
+        {
+            string prefixo = Tela.Unico("XB").Replace(" ", "");
+            string Planilha(string codigo)
+            {
+                string caminho = Path.Combine(Path.GetTempPath(), Tela.Unico("codigos").Replace(" ", "_") + ".xlsx");
+                using (var pacote = new ExcelPackage(new FileInfo(caminho)))
+                {
+                    ExcelWorksheet folha = pacote.Workbook.Worksheets.Add("codigos");
+                    string[] colunas = { "codigo_produto_fabricante", "codigo_produto_fab_secundario", "codigo_produto_sap", "codigo_produto_antigo",
+                        "codigo_produto_cliente", "nome_produto", "qnt_produto_maquina", "vida_util_hora", "comentario",
+                        "id_cliente", "id_familia_produto", "id_tipo_maquina", "id_familia_maquina" };
+                    // SAP, antigo e cliente em branco.
+                    string[] valores = { codigo, codigo + "S", "", "", "", "PECA", "1", "100", "", "0", "0", "0", "0" };
+                    for (int c = 0; c < colunas.Length; c++) { folha.Cells[1, c + 1].Value = colunas[c]; folha.Cells[2, c + 1].Value = valores[c]; }
+                    pacote.Save();
+                }
+                return caminho;
+            }
+            using (var tela = new Tela())
+            {
+                var form = new frmCodigoProduto_2();
+                form.Show();
+                Tela.Processar();
+                Tela.Chamar(form, "ImportarPlanilha", Planilha(prefixo + "1"));
+                Tela.Chamar(form, "ImportarPlanilha", Planilha(prefixo + "2"));
+                Assert.Equal(2L, Tela.Escalar("SELECT COUNT(*) FROM codigo_produto WHERE cp_codigo_produto_1 LIKE @p AND cp_fk_id_company = @e", ("@p", prefixo + "%"), ("@e", mSessao.IdEmpresa)));
+            }
+        }
+
+        [Fact]
         public void CodigoDoCadastroAntigoEhGravadoNoMySqlComAEmpresaDoUsuario()
         {
             string codigo = Tela.Unico("MY");

@@ -24,7 +24,7 @@ namespace LANLENOR
         /// keeps the bank row.
         /// </summary>
         private const string SELECT_MOEDA_CODIGO = " COALESCE((SELECT mb.mo_codigo FROM moeda mb WHERE mb.id_moeda = fornecedor_banco.fba_fk_id_moeda), '') AS fba_moeda_codigo ";
-        private const string SELECT_PAIS_BANCO_NOME = " COALESCE((SELECT COALESCE(   (SELECT t1.ptr_nome FROM pais_traducao t1 WHERE t1.ptr_fk_id_pais = pb.id_pais AND t1.ptr_cultura = @cultura AND t1.ptr_excluir = 0 AND (t1.ptr_fk_id_empresa = @idEmpresaDerivados OR t1.ptr_fk_id_empresa = 0)),   (SELECT t2.ptr_nome FROM pais_traducao t2 WHERE t2.ptr_fk_id_pais = pb.id_pais AND t2.ptr_cultura = @idioma  AND t2.ptr_excluir = 0 AND (t2.ptr_fk_id_empresa = @idEmpresaDerivados OR t2.ptr_fk_id_empresa = 0)),   pb.pai_nome)  FROM pais pb WHERE pb.id_pais = fornecedor_banco.fba_fk_id_pais_banco AND (pb.pai_fk_id_empresa = @idEmpresaDerivados OR pb.pai_fk_id_empresa = 0)), '') AS fba_pais_nome ";
+        private const string SELECT_PAIS_BANCO_NOME = " COALESCE((SELECT COALESCE(   (SELECT t1.ptr_nome FROM pais_traducao t1 WHERE t1.ptr_fk_id_pais = pb.id_pais AND t1.ptr_cultura = @cultura AND t1.ptr_excluir = 0 AND (t1.ptr_fk_id_empresa = @idEmpresaDerivados OR t1.ptr_fk_id_empresa = 0) ORDER BY t1.ptr_fk_id_empresa DESC LIMIT 1),   (SELECT t2.ptr_nome FROM pais_traducao t2 WHERE t2.ptr_fk_id_pais = pb.id_pais AND t2.ptr_cultura = @idioma  AND t2.ptr_excluir = 0 AND (t2.ptr_fk_id_empresa = @idEmpresaDerivados OR t2.ptr_fk_id_empresa = 0) ORDER BY t2.ptr_fk_id_empresa DESC LIMIT 1),   pb.pai_nome)  FROM pais pb WHERE pb.id_pais = fornecedor_banco.fba_fk_id_pais_banco AND (pb.pai_fk_id_empresa = @idEmpresaDerivados OR pb.pai_fk_id_empresa = 0)), '') AS fba_pais_nome ";
 
         public classTblFornecedorBancoCad()
         {
@@ -268,6 +268,7 @@ namespace LANLENOR
             finally
             {
                 if (mTransaction != null) { try { mTransaction.Rollback(); } catch { } mTransaction.Dispose(); }
+                mConexion.closeConexionPostgreSQL();
             }
         }
 
@@ -290,7 +291,8 @@ namespace LANLENOR
                 }
             };
             mCommand.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-            return mCommand.ExecuteNonQuery() > 0;
+            try { return mCommand.ExecuteNonQuery() > 0; }
+            finally { mConexion.closeConexionPostgreSQL(); }
         }
 
         // ---------------------------------------------------------------

@@ -86,5 +86,25 @@ namespace LANLENOR.Tests.P3
                     ("@f", idFornecedor)));
             }
         }
+
+        [Fact]
+        public void ContaBancariaMostraATraducaoDaEmpresaQuandoOPaisTemTambemATraducaoGlobal()
+        {
+            string cultura = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
+            if (string.IsNullOrEmpty(cultura)) cultura = "en-US";
+            int idPais = (int)Tela.Escalar("INSERT INTO pais (pai_nome, pai_iso2, pai_ativo, pai_excluir, pai_fk_id_empresa) VALUES ('PAIS BASE', 'ZZ', 1, 0, @e) RETURNING id_pais",
+                ("@e", mSessao.IdEmpresa));
+            Tela.Escalar("INSERT INTO pais_traducao (ptr_fk_id_pais, ptr_cultura, ptr_nome, ptr_excluir, ptr_fk_id_empresa) VALUES (@p, @c, 'GLOBAL', 0, 0), (@p, @c, 'DA EMPRESA', 0, @e)",
+                ("@p", idPais), ("@c", cultura), ("@e", mSessao.IdEmpresa));
+            int idConta = (int)Tela.Escalar("INSERT INTO fornecedor_banco (fba_fk_id_fornecedor, fba_banco_nome, fba_fk_id_pais_banco, fba_fk_id_moeda, fba_principal, fba_ativo, fba_excluir, fba_fk_id_empresa) " +
+                "VALUES (0, 'BANCO', @p, 0, 0, 1, 0, @e) RETURNING id_fornecedor_banco", ("@p", idPais), ("@e", mSessao.IdEmpresa));
+            using (new Tela())
+            {
+                var conta = new classTblFornecedorBancoCad().consultarFornecedorBancoPorId(idConta);
+                Assert.Equal("DA EMPRESA", conta?.fba_pais_nome);
+                // Mesma subconsulta no cadastro de países.
+                Assert.Contains(new classTblPaisCad().consultaGetSetGlobalPaginado("ZZ", 100, 0), p => p.id_pais == idPais && p.pai_nome_exibicao == "DA EMPRESA");
+            }
+        }
     }
 }

@@ -43,8 +43,8 @@ namespace LANLENOR
         /// </summary>
         private const string SELECT_PAIS_NOME =
             " COALESCE((SELECT COALESCE(" +
-            "   (SELECT t1.ptr_nome FROM pais_traducao t1 WHERE t1.ptr_fk_id_pais = pe.id_pais AND t1.ptr_cultura = @cultura AND t1.ptr_excluir = 0 AND (t1.ptr_fk_id_empresa = @idEmpresaDerivados OR t1.ptr_fk_id_empresa = 0))," +
-            "   (SELECT t2.ptr_nome FROM pais_traducao t2 WHERE t2.ptr_fk_id_pais = pe.id_pais AND t2.ptr_cultura = @idioma  AND t2.ptr_excluir = 0 AND (t2.ptr_fk_id_empresa = @idEmpresaDerivados OR t2.ptr_fk_id_empresa = 0))," +
+            "   (SELECT t1.ptr_nome FROM pais_traducao t1 WHERE t1.ptr_fk_id_pais = pe.id_pais AND t1.ptr_cultura = @cultura AND t1.ptr_excluir = 0 AND (t1.ptr_fk_id_empresa = @idEmpresaDerivados OR t1.ptr_fk_id_empresa = 0) ORDER BY t1.ptr_fk_id_empresa DESC LIMIT 1)," +
+            "   (SELECT t2.ptr_nome FROM pais_traducao t2 WHERE t2.ptr_fk_id_pais = pe.id_pais AND t2.ptr_cultura = @idioma  AND t2.ptr_excluir = 0 AND (t2.ptr_fk_id_empresa = @idEmpresaDerivados OR t2.ptr_fk_id_empresa = 0) ORDER BY t2.ptr_fk_id_empresa DESC LIMIT 1)," +
             "   pe.pai_nome) " +
             " FROM pais pe WHERE pe.id_pais = fornecedor_endereco.fen_fk_id_pais AND (pe.pai_fk_id_empresa = @idEmpresaDerivados OR pe.pai_fk_id_empresa = 0)), '') AS fen_pais_nome ";
 
@@ -290,6 +290,7 @@ namespace LANLENOR
                                 FROM fornecedor_endereco
                                 WHERE f_norm_texto(fornecedor_endereco.fen_endereco) = f_norm_texto(@nome)
                                   AND fornecedor_endereco.fen_fk_id_empresa = @idEmpresa
+                                  AND fornecedor_endereco.fen_fk_id_fornecedor = @idFornecedorDono
                                   AND fornecedor_endereco.fen_excluir = 0";
 
             // A positive id means an edit: that record is left out so it does not count as its own
@@ -435,6 +436,7 @@ namespace LANLENOR
 
             try
             {
+                mGetSetGlobal = new List<GetSetGlobal>();
                 if (filtro != "")
                 {
                     strRegGetSetG += @" WHERE fornecedor_endereco.fen_fk_id_empresa = @idEmpresa
@@ -980,7 +982,7 @@ namespace LANLENOR
         {
             string meuResultado = normalizarDado(nomeFornecedorEndereco);
 
-            string strRegGetSetG = @"SELECT fen_endereco FROM fornecedor_endereco WHERE fen_fk_id_empresa = @idEmpresa";
+            string strRegGetSetG = @"SELECT fen_cidade FROM fornecedor_endereco WHERE fen_fk_id_empresa = @idEmpresa";
 
 
             try
@@ -993,7 +995,7 @@ namespace LANLENOR
                 // iterar pela tabela para comparar os ítens da coluna em questão
                 while (mDataReader.Read())
                 {
-                    string valorDp = mDataReader.GetString(mDataReader.GetOrdinal("fen_endereco"));
+                    string valorDp = Txt(mDataReader, "fen_cidade");
                     var valorDpNormalizado = normalizarDado(valorDp);
 
                     if (valoresSimilares(meuResultado, valorDpNormalizado))

@@ -106,5 +106,15 @@ namespace LANLENOR.Tests.P3
                 Assert.Contains(new classTblPaisCad().consultaGetSetGlobalPaginado("ZZ", 100, 0), p => p.id_pais == idPais && p.pai_nome_exibicao == "DA EMPRESA");
             }
         }
+
+        [Fact]
+        public void EnderecoIgualAoDeOutroFornecedorNaoEhDuplicado()
+        {
+            string endereco = Tela.Unico("RUA");
+            Tela.Escalar("INSERT INTO fornecedor_endereco (fen_fk_id_fornecedor, fen_endereco, fen_ativo, fen_excluir, fen_fk_id_empresa) VALUES (1, @n, 1, 0, @e)",
+                ("@n", endereco), ("@e", mSessao.IdEmpresa));
+            Assert.True(new classTblFornecedorEnderecoCad { _idFornecedorDono = 1 }.fa_VerificaDuplicadoFornecedorEnderecoAtivo(0, endereco));
+            Assert.False(new classTblFornecedorEnderecoCad { _idFornecedorDono = 2 }.fa_VerificaDuplicadoFornecedorEnderecoAtivo(0, endereco));
+        }
     }
 }

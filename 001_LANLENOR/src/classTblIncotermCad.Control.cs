@@ -273,6 +273,7 @@ namespace LANLENOR
 
         public List<GetSetManagement.GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
+            mGetSetGlobal = new List<GetSetManagement.GetSetGlobal>();
             int excluirIncoterm = 0;
             string query = @"SELECT
                                   COALESCE(login_password.id_login_password, 0) AS id_login_password,
@@ -796,7 +797,7 @@ namespace LANLENOR
         public bool fa_IncotermExisteUnidadeTesteLevenshtein(string nomeIncoterm)
         {
             string nome_normalizado = normalizarDado(nomeIncoterm);
-            string query = "SELECT inc_sigla FROM incoterm WHERE inc_fk_id_empresa = @idEmpresa";
+            string query = "SELECT inc_nome FROM incoterm WHERE inc_fk_id_empresa = @idEmpresa";
 
             try
             {
@@ -805,7 +806,7 @@ namespace LANLENOR
                 NpgsqlDataReader reader = command.ExecuteReader(CommandBehavior.Default);
                 while (reader.Read())
                 {
-                    string nome_bd_normalizado = normalizarDado(reader.GetString(reader.GetOrdinal("inc_sigla")));
+                    string nome_bd_normalizado = normalizarDado(reader.IsDBNull(reader.GetOrdinal("inc_nome")) ? "" : reader.GetString(reader.GetOrdinal("inc_nome")));
                     if (valoresSimilares(nome_normalizado, nome_bd_normalizado))
                     {
                         mConexion.closeConexionPostgreSQL();
@@ -898,7 +899,7 @@ namespace LANLENOR
             bool sucesso = false;
             NpgsqlConnection conn = null;
 
-            string query = @"DELETE FROM incoterm WHERE id_incoterm = @id_incoterm";
+            string query = @"DELETE FROM incoterm WHERE id_incoterm = @id_incoterm AND inc_fk_id_empresa = @idEmpresaLogada";
 
             try
             {
@@ -907,6 +908,7 @@ namespace LANLENOR
                 using (NpgsqlCommand command = new NpgsqlCommand(query, conn))
                 {
                     command.Parameters.Add(new NpgsqlParameter("@id_incoterm", id));
+                    command.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
                     sucesso = command.ExecuteNonQuery() > 0;
                 }

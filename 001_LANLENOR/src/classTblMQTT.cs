@@ -23,8 +23,7 @@ namespace LANLENOR
     {
         ConexionNpgsqlPostgreSQL mConexion;
         /// <summary>
-        /// Only consultaGetSetGlobal fills this list, and it is never cleared, so calling it again
-        /// on the same instance appends duplicate rows.
+        /// Only consultaGetSetGlobal fills this list, starting from an empty list on each call.
         /// </summary>
         List<GetSetGlobal> mGetSetGlobal;
         public classTblMQTT()
@@ -261,6 +260,7 @@ namespace LANLENOR
         }
         public List<GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
+            mGetSetGlobal = new List<GetSetGlobal>();
             int excluirCliente = 0;
             // This first query is overwritten immediately and never runs.
             string query = "SELECT client.cli_id_client, client.cli_nome, client.cli_timestamp, login_empresa.logemp_fk_id_empresa, client.cli_unidade, client.cli_ativo, client.cli_excluir, login_password.lp_fk_id_area_acesso, login_password.lp_fk_id_posto_acesso, login_password.lp_fk_id_grupo_acesso, login_password.id_login_password FROM login_empresa INNER JOIN login_password ON login_empresa.id_login_empresa = login_password.lp_fk_id_company INNER JOIN client ON login_password.id_login_password = client.cli_fk_id_login_password";
@@ -547,14 +547,13 @@ namespace LANLENOR
             return count > 0;
         }
         /// <summary>
-        /// Despite the name, this compares against cli_nome, exactly like
-        /// fa_ClienteExisteTesteLevenshtein.
+        /// Compares against cli_unidade of the company's clients.
         /// </summary>
         public bool fa_ClienteExisteUnidadeTesteLevenshtein(string nomeCliente)
         {
             string entradaNormalizada = normalizarDado(nomeCliente); // Normaliza a entrada do usuário
 
-            string query = "SELECT cli_nome FROM client WHERE cli_fk_empresa = @idEmpresa";
+            string query = "SELECT cli_unidade FROM client WHERE cli_fk_empresa = @idEmpresa";
             try
             {
                 NpgsqlCommand cmd = new NpgsqlCommand(query, mConexion.getConexionPostgreSQL());
@@ -563,7 +562,7 @@ namespace LANLENOR
                 NpgsqlDataReader reader = cmd.ExecuteReader(CommandBehavior.Default);
                 while (reader.Read())
                 {
-                    string userFromDb = normalizarDado(reader.GetString(reader.GetOrdinal("cli_nome")));
+                    string userFromDb = normalizarDado(reader.GetString(reader.GetOrdinal("cli_unidade")));
                     if (valoresSimilares(entradaNormalizada, userFromDb))
                     {
                         mConexion.closeConexionPostgreSQL();
@@ -644,14 +643,13 @@ namespace LANLENOR
 
         }
         /// <summary>
-        /// A hard delete with no company filter, so any id is removed regardless of which company
-        /// owns it.
+        /// A hard delete, limited to clients of the current company.
         /// </summary>
         public bool excluirPermanente(int id)
         {
             bool isDeleted = false;
             NpgsqlConnection conn = null;
-            string query = "DELETE FROM client WHERE cli_id_client = @cli_id_client";
+            string query = "DELETE FROM client WHERE cli_id_client = @cli_id_client AND cli_fk_empresa = @idEmpresaLogada";
 
             try
             {
@@ -659,6 +657,7 @@ namespace LANLENOR
                 using (NpgsqlCommand comm = new NpgsqlCommand(query, conn))
                 {
                     comm.Parameters.Add(new NpgsqlParameter("@cli_id_client", id));
+                    comm.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
                     isDeleted = comm.ExecuteNonQuery() > 0;
                 }

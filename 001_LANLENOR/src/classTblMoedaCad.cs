@@ -962,13 +962,14 @@ namespace LANLENOR
         {
             bool sucesso = false;
             NpgsqlConnection conn = null;
-            string query = "DELETE FROM moeda WHERE id_moeda = @id_moeda";
+            string query = "DELETE FROM moeda WHERE id_moeda = @id_moeda AND mo_fk_id_empresa = @idEmpresaLogada";
             try
             {
                 conn = mConexion.getConexionPostgreSQL();
                 using (NpgsqlCommand cmd = new NpgsqlCommand(query, conn))
                 {
                     cmd.Parameters.Add(new NpgsqlParameter("@id_moeda", id));
+                    cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                     sucesso = cmd.ExecuteNonQuery() > 0;
                 }
             }

@@ -100,7 +100,7 @@ namespace LANLENOR
 
 
         /// <summary>
-        /// Altera a tabela (tabela - role) com os dados da tela caso o ID esteja igual
+        /// Altera a tabela (tabela - role_permissao_sistema) com os dados da tela caso o ID esteja igual
         /// </summary>  
         /// <param name="elementList">passar o Objeto colentList do tipo GetSetGlobal com os valores a serem gravados no banco</param>     
         /// <returns>Retorna "true" para sucesso, ao contrário retorna "false"</returns>  
@@ -108,9 +108,9 @@ namespace LANLENOR
         {
             // The connection returned here is not closed by this method; closing it is left to the
             // connection class or to a later call.
-            NpgsqlCommand cmd = new NpgsqlCommand("UPDATE role " +
+            NpgsqlCommand cmd = new NpgsqlCommand("UPDATE role_permissao_sistema " +
                 "SET rps_ponto_acesso = @rps_ponto_acesso, rps_tipo = @rps_tipo, rps_acessar = @rps_acessar, rps_somente_leitura = @rps_somente_leitura, rps_agregar = @rps_agregar, " +
-                "rps_alterar = @rps_alterar, rps_excluir = @rps_excluir, rps_excluir_permanente = @rps_excluir_permanente WHERE id_role = @id_role_permissao_sistema", mConexion.getConexionPostgreSQL());
+                "rps_alterar = @rps_alterar, rps_excluir = @rps_excluir, rps_excluir_permanente = @rps_excluir_permanente WHERE id_role_permissao_sistema = @id_role_permissao_sistema", mConexion.getConexionPostgreSQL());
             cmd.Parameters.AddWithValue("@rps_ponto_acesso", elementList.rps_ponto_acesso);
             cmd.Parameters.AddWithValue("@rps_tipo", elementList.rps_tipo);
             cmd.Parameters.AddWithValue("@rps_acessar", elementList.rps_acessar);
@@ -126,8 +126,8 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// Exclui a linha (tabela - familia_maquina) com os dados da tela caso o ID esteja igual
-        /// (tabela - familia_maquina) campo exclui recebe (1) para excluido
+        /// Exclui a linha (tabela - role_permissao_sistema) com os dados da tela caso o ID esteja igual
+        /// (tabela - role_permissao_sistema) campo rps_excluir_role recebe (1) para excluido
         /// </summary>   
         /// <param name="elementList">passar o Objeto colentList do tipo GetSetGlobal com os valores a serem gravados no banco</param>        
         /// <returns>Retorna "true" para sucesso, ao contrário retorna "false"</returns>         
@@ -138,13 +138,13 @@ namespace LANLENOR
             // The message is shown before the update runs, so it appears even if the update then
             // affects no row.
             MessageBox.Show(Class.LanguageManager.T("mb_79194a921a"));
-            NpgsqlCommand cmd = new NpgsqlCommand(" UPDATE familia_maquina " +
-                "SET fmaq_excluir = @excluir WHERE id_familia_maquina = @id_familia_maquina", mConexion.getConexionPostgreSQL())
+            NpgsqlCommand cmd = new NpgsqlCommand(" UPDATE role_permissao_sistema " +
+                "SET rps_excluir_role = @excluir WHERE id_role_permissao_sistema = @id_role_permissao_sistema", mConexion.getConexionPostgreSQL())
             {
                 Parameters =
                         {
                             new NpgsqlParameter("@excluir", excluir),
-                            new NpgsqlParameter("@id_familia_maquina", elementList.id_familia_maquina),
+                            new NpgsqlParameter("@id_role_permissao_sistema", elementList.id_role_permissao_sistema),
                         }
             };
             // True only when a row with that id was found and flagged.
@@ -158,7 +158,7 @@ namespace LANLENOR
         public bool ExcluirLinhasPorIdGrupoAcesso(int idGrupoAcesso)
         {
             // Comando SQL DELETE para excluir as linhas cuja coluna "rps_id_grupo_acesso" seja igual ao grupo informado
-            NpgsqlCommand cmd = new NpgsqlCommand("DELETE FROM role WHERE rps_id_grupo_acesso = @idGrupoAcesso", mConexion.getConexionPostgreSQL())
+            NpgsqlCommand cmd = new NpgsqlCommand("DELETE FROM role_permissao_sistema WHERE rps_id_grupo_acesso = @idGrupoAcesso", mConexion.getConexionPostgreSQL())
             {
                 Parameters =
                 {
@@ -177,7 +177,7 @@ namespace LANLENOR
             bool duplicado = false; // Inicializando como falso
             // Counts rows for the group in every company, since there is no company condition
             // here.
-            NpgsqlCommand cmd = new NpgsqlCommand("SELECT COUNT(*) FROM role WHERE rps_id_grupo_acesso = @valor", mConexion.getConexionPostgreSQL());
+            NpgsqlCommand cmd = new NpgsqlCommand("SELECT COUNT(*) FROM role_permissao_sistema WHERE rps_id_grupo_acesso = @valor", mConexion.getConexionPostgreSQL());
             cmd.Parameters.Add(new NpgsqlParameter("@valor", valor));
 
             try
@@ -255,7 +255,7 @@ namespace LANLENOR
                 else
                 {
                     // Adiciona ao select o filtro
-                    select += " WHERE  role_permissao_sistema.rps_id_grupo_acesso = @filtro AND " +
+                    select += " WHERE  " +
                                   "role_permissao_sistema.rps_ativar_role = @ativar AND role_permissao_sistema.rps_excluir_role = @excluir " +
                                     "AND role_permissao_sistema.rps_id_company = @idCompany";
 

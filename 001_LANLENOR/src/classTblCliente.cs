@@ -694,7 +694,7 @@ namespace LANLENOR
         {
             string nomeStandard = normalizarDado(nomeCliente);
 
-            string queryCommand = "SELECT cli_nome FROM client WHERE cli_fk_empresa = @idEmpresaLogada";
+            string queryCommand = "SELECT cli_unidade FROM client WHERE cli_fk_empresa = @idEmpresaLogada";
 
             try
             {
@@ -704,7 +704,7 @@ namespace LANLENOR
 
                 while (dr.Read())
                 {
-                    string nomeBancoStandard = normalizarDado(dr.GetString(dr.GetOrdinal("cli_nome")));
+                    string nomeBancoStandard = normalizarDado(dr.GetString(dr.GetOrdinal("cli_unidade")));
                     if (valoresSimilares(nomeStandard, nomeBancoStandard))
                     {
                         mConexion.closeConexionPostgreSQL();
@@ -823,8 +823,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// Despite the name, this compares nomeCliente against cli_nome, not cli_unidade, across
-        /// all clients of the current company.
+        /// Compares nomeCliente against cli_unidade across all clients of the current company.
         /// </summary>
         public bool fa_ClienteExisteUnidadeTesteLevenshtein(string nomeCliente)
         {

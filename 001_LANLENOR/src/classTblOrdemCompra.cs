@@ -79,7 +79,14 @@ namespace LANLENOR
                             new NpgsqlParameter("@cli_fk_id_login_password", GlobalVariables.idUsuarioLogado)
                         }
             };
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         // UPDATE: Atualizar um cliente existente no banco de dados
@@ -96,7 +103,14 @@ namespace LANLENOR
                     new NpgsqlParameter("@cli_id_client", elementList.cli_id_client)
                 }
             };
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool excluirCliente(GetSetGlobal elementList)
@@ -112,7 +126,14 @@ namespace LANLENOR
                     new NpgsqlParameter("@cli_id_client", elementList.cli_id_client)
                 }
             };
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         //Metodo:
@@ -211,6 +232,8 @@ namespace LANLENOR
             // Cria a lista de objetos GetSetGlobal
             List<GetSetGlobal> GetSetGlobalList = new List<GetSetGlobal>();
 
+            try
+            {
             using (NpgsqlCommand cmd = new NpgsqlCommand(query, mConexion.getConexionPostgreSQL()))
             {
                 cmd.Parameters.AddWithValue("@filtro", "%" + filtro + "%");
@@ -264,6 +287,12 @@ namespace LANLENOR
                         GetSetGlobalList.Add(GetSetGlobalItem);
                     }
                 }
+            }
+
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
 
             return GetSetGlobalList;
@@ -560,7 +589,7 @@ namespace LANLENOR
             string nomeClienteNormalizado = normalizarDado(nomeCliente);
 
             // Monta a query SQL
-            string sql = "SELECT cli_nome FROM client WHERE cli_fk_empresa = @idEmpresa";
+            string sql = "SELECT cli_unidade FROM client WHERE cli_fk_empresa = @idEmpresa";
 
             // Executa o comando SQL
             try
@@ -575,7 +604,7 @@ namespace LANLENOR
                 while (reader.Read())
                 {
                     // Obtém o valor atual da coluna
-                    string valorAtual = normalizarDado(reader.GetString(reader.GetOrdinal("cli_nome")));
+                    string valorAtual = normalizarDado(reader.GetString(reader.GetOrdinal("cli_unidade")));
 
                     // Compara o valor do banco com o valor original
                     if (valoresSimilares(nomeClienteNormalizado, valorAtual))

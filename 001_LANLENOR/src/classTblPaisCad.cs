@@ -320,6 +320,7 @@ namespace LANLENOR
         public List<GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
             int var_excluir = 0;
+            mGetSetGlobal = new List<GetSetGlobal>();
             string str = @"SELECT
                                   COALESCE(login_password.id_login_password, 0) AS id_login_password,
                                   pais.id_pais,

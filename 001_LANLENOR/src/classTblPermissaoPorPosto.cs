@@ -88,29 +88,36 @@ namespace LANLENOR
                     string vSQL = "INSERT INTO role_permissao_posto ( rpp_r_area_acesso, rpp_r_posto_acesso, rpp_acessar, rpp_somente_leitura, rpp_agregar, rpp_alterar, rpp_excluir, rpp_excluir_permanente, rpp_recuperar, rpp_acessar_arq_nao_ativo, rpp_somente_leitura_arq_nao_ativo, rpp_ativar_role, rpp_excluir_role, rpp_id_area_acesso, rpp_id_posto_acesso, rpp_id_login_password, rpp_id_company ) values (@rpp_r_area_acesso, @rpp_r_posto_acesso, @rpp_acessar, @rpp_somente_leitura, @rpp_agregar, @rpp_alterar, @rpp_excluir, @rpp_excluir_permanente, @rpp_recuperar, @rpp_acessar_arq_nao_ativo, @rpp_somente_leitura_arq_nao_ativo, @rpp_ativar_role, @rpp_excluir_role, @rpp_id_area_acesso, @rpp_id_posto_acesso, @rpp_id_login_password, @rpp_id_company)";
 
                     NpgsqlConnection connection = mConexion.getConexionPostgreSQL();
-                    using (NpgsqlCommand command = new NpgsqlCommand(vSQL, connection))
+                    try
                     {
-                        command.Parameters.AddWithValue("@rpp_r_area_acesso", _rpp_r_area_acesso);
-                        command.Parameters.AddWithValue("@rpp_r_posto_acesso", _rpp_r_posto_acesso);
-                        command.Parameters.AddWithValue("@rpp_acessar", _rpp_acessar);
-                        command.Parameters.AddWithValue("@rpp_somente_leitura", _rpp_somente_leitura);
-                        command.Parameters.AddWithValue("@rpp_agregar", _rpp_agregar);
-                        command.Parameters.AddWithValue("@rpp_alterar", _rpp_alterar);
-                        command.Parameters.AddWithValue("@rpp_excluir", _rpp_excluir);
-                        command.Parameters.AddWithValue("@rpp_excluir_permanente", _rpp_excluir_permanente);
-                        command.Parameters.AddWithValue("@rpp_recuperar", _rpp_recuperar);
-                        command.Parameters.AddWithValue("@rpp_acessar_arq_nao_ativo", _rpp_acessar_arq_nao_ativo);
-                        command.Parameters.AddWithValue("@rpp_somente_leitura_arq_nao_ativo", _rpp_somente_leitura_arq_nao_ativo);
-                        command.Parameters.AddWithValue("@rpp_ativar_role", _rpp_ativar_role);
-                        command.Parameters.AddWithValue("@rpp_excluir_role", _rpp_excluir_role);
-                        command.Parameters.AddWithValue("@rpp_id_area_acesso", _id_area_acesso);
-                        command.Parameters.AddWithValue("@rpp_id_posto_acesso", _id_posto_acesso);
-                        command.Parameters.AddWithValue("@rpp_id_login_password", GlobalVariables.idUsuarioLogado);
-                        command.Parameters.AddWithValue("@rpp_id_company", GlobalVariables.id_empresaUsuarioLogado);
-                        // Only the last row's outcome is kept: if every insert works but the last
-                        // grid row is the placeholder, the value is still from the row before it.
-                        // With no data rows the method returns false.
-                        rowCreated = command.ExecuteNonQuery() > 0;
+                        using (NpgsqlCommand command = new NpgsqlCommand(vSQL, connection))
+                        {
+                            command.Parameters.AddWithValue("@rpp_r_area_acesso", _rpp_r_area_acesso);
+                            command.Parameters.AddWithValue("@rpp_r_posto_acesso", _rpp_r_posto_acesso);
+                            command.Parameters.AddWithValue("@rpp_acessar", _rpp_acessar);
+                            command.Parameters.AddWithValue("@rpp_somente_leitura", _rpp_somente_leitura);
+                            command.Parameters.AddWithValue("@rpp_agregar", _rpp_agregar);
+                            command.Parameters.AddWithValue("@rpp_alterar", _rpp_alterar);
+                            command.Parameters.AddWithValue("@rpp_excluir", _rpp_excluir);
+                            command.Parameters.AddWithValue("@rpp_excluir_permanente", _rpp_excluir_permanente);
+                            command.Parameters.AddWithValue("@rpp_recuperar", _rpp_recuperar);
+                            command.Parameters.AddWithValue("@rpp_acessar_arq_nao_ativo", _rpp_acessar_arq_nao_ativo);
+                            command.Parameters.AddWithValue("@rpp_somente_leitura_arq_nao_ativo", _rpp_somente_leitura_arq_nao_ativo);
+                            command.Parameters.AddWithValue("@rpp_ativar_role", _rpp_ativar_role);
+                            command.Parameters.AddWithValue("@rpp_excluir_role", _rpp_excluir_role);
+                            command.Parameters.AddWithValue("@rpp_id_area_acesso", _id_area_acesso);
+                            command.Parameters.AddWithValue("@rpp_id_posto_acesso", _id_posto_acesso);
+                            command.Parameters.AddWithValue("@rpp_id_login_password", GlobalVariables.idUsuarioLogado);
+                            command.Parameters.AddWithValue("@rpp_id_company", GlobalVariables.id_empresaUsuarioLogado);
+                            // Only the last row's outcome is kept: if every insert works but the last
+                            // grid row is the placeholder, the value is still from the row before it.
+                            // With no data rows the method returns false.
+                            rowCreated = command.ExecuteNonQuery() > 0;
+                        }
+                    }
+                    finally
+                    {
+                        connection.Close();
                     }
                 }
 
@@ -556,8 +563,8 @@ namespace LANLENOR
 
             try
             {
-                // Both branches add the same condition, so an empty filter matches only rows where
-                // the server can equate an empty value with the station id.
+                // An empty filter leaves out the station condition, so the company's rows for every
+                // station are listed.
                 if (filtro != "")
                 {
                     query += " WHERE  role_permissao_posto.rpp_id_posto_acesso = @filtro"
@@ -566,8 +573,7 @@ namespace LANLENOR
                 }
                 else
                 {
-                    query += " WHERE  role_permissao_posto.rpp_id_posto_acesso = @filtro"
-                        + " AND role_permissao_posto.rpp_ativar_role = @ativar AND role_permissao_posto.rpp_excluir_role = @excluir "
+                    query += " WHERE  role_permissao_posto.rpp_ativar_role = @ativar AND role_permissao_posto.rpp_excluir_role = @excluir "
                         + " " + "AND role_permissao_posto.rpp_id_company = @empresa" + " ";
                 }
                 // A space is needed before ORDER BY; the condition ends with a trailing space for
@@ -717,7 +723,7 @@ namespace LANLENOR
 
         /// <summary>
         /// Creates one row for an area at a station with every permission off, unless the pair
-        /// already exists. The connection is not closed here, unlike in the other write methods.
+        /// already exists. The connection is closed when the insert ends.
         /// </summary>
         public bool fa_InserirNovoPostoAcessoAux(int postoAcessoId, string postoAcesso, int _id_area_acesso, string _rpp_r_area_acesso)
         {
@@ -767,6 +773,10 @@ namespace LANLENOR
             catch (NpgsqlException e)
             {
                 ErroHelper.Mostrar(e, "Erro ao verificar valor no banco de dados (6)");
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
 
             return rowCreated;

@@ -134,12 +134,12 @@ namespace LANLENOR
 
             int z = 1;
 
-            NpgsqlCommand comando_sql = new NpgsqlCommand(" UPDATE familia_maquina SET fmaq_excluir = @excluir WHERE id_familia_maquina = @id_familia_maquina", mConexion.getConexionPostgreSQL())
+            NpgsqlCommand comando_sql = new NpgsqlCommand(" UPDATE role_permissao_sistema SET rps_excluir_role = @excluir WHERE id_role_permissao_sistema = @id_role_permissao_sistema", mConexion.getConexionPostgreSQL())
             {
                 Parameters =
                 {
                     new NpgsqlParameter("@excluir", z),
-                    new NpgsqlParameter("@id_familia_maquina", elementList.id_familia_maquina)
+                    new NpgsqlParameter("@id_role_permissao_sistema", elementList.id_role_permissao_sistema)
                 }
             };
 
@@ -542,7 +542,7 @@ namespace LANLENOR
                 }
                 else
                 {
-                    cs = cs + " WHERE  role_permissao_sistema.rps_id_grupo_acesso = @filtro AND role_permissao_sistema.rps_ativar_role = @ativar AND role_permissao_sistema.rps_excluir_role = @excluir AND role_permissao_sistema.rps_id_company = '" + gv.GlobalVariables.id_empresaUsuarioLogado.ToString() + "'";
+                    cs = cs + " WHERE  role_permissao_sistema.rps_ativar_role = @ativar AND role_permissao_sistema.rps_excluir_role = @excluir AND role_permissao_sistema.rps_id_company = '" + gv.GlobalVariables.id_empresaUsuarioLogado.ToString() + "'";
                 }
 
                 cs += " ORDER BY role_permissao_sistema.id_role_permissao_sistema ASC";

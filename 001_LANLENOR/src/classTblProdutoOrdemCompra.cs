@@ -68,6 +68,8 @@ namespace LANLENOR
         {
             string inserirCliente = "INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, cli_fk_id_login_password) values (@cli_nome, @cli_unidade, @cli_ativo, @cli_excluir, @cli_fk_empresa, @cli_fk_id_login_password);";
 
+            try
+            {
             return new NpgsqlCommand(inserirCliente, mConexion.getConexionPostgreSQL())
             {
                 Parameters =
@@ -80,6 +82,11 @@ namespace LANLENOR
                     new NpgsqlParameter("@cli_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
                 }
             }.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
 
         }
 
@@ -90,6 +97,8 @@ namespace LANLENOR
         public bool alteraCliente(GetSetManagement.GetSetGlobal elementList)
         {
             string alterar = " UPDATE client SET cli_nome = @cli_nome, cli_unidade = @cli_unidade WHERE cli_id_client = @cli_id_client";
+            try
+            {
             return new NpgsqlCommand(alterar, mConexion.getConexionPostgreSQL())
             {
                 Parameters =
@@ -99,6 +108,11 @@ namespace LANLENOR
                     new NpgsqlParameter("@cli_id_client", elementList.cli_id_client)
                 }
             }.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -109,6 +123,8 @@ namespace LANLENOR
         {
             int excluir = 1;
             string alterar = " UPDATE client SET cli_excluir = @excluirCliente WHERE cli_id_client = @cli_id_client";
+            try
+            {
             return new NpgsqlCommand(alterar, mConexion.getConexionPostgreSQL())
             {
                 Parameters =
@@ -117,6 +133,11 @@ namespace LANLENOR
                     new NpgsqlParameter("@cli_id_client", elementList.cli_id_client)
                 }
             }.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
 
         }
   
@@ -279,6 +300,8 @@ namespace LANLENOR
 
             var lista = new List<GetSetManagement.GetSetGlobal>();
 
+            try
+            {
             using (var command = new NpgsqlCommand(sql, mConexion.getConexionPostgreSQL()))
             {
                 command.Parameters.AddWithValue("@idEmpresaUsuarioLogado", vIDEmpresaUsuarioLogado);
@@ -374,6 +397,11 @@ namespace LANLENOR
                         lista.Add(vGetSetGItem);
                     }
                 }
+            }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
 
             return lista;
@@ -803,13 +831,13 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// Same fuzzy check over client names as fa_ClienteExisteTesteLevenshtein. It selects
-        /// cli_nome of the logged-in company.
+        /// Same fuzzy check as fa_ClienteExisteTesteLevenshtein, over client units. It selects
+        /// cli_unidade of the logged-in company.
         /// </summary>
         public bool fa_ClienteExisteUnidadeTesteLevenshtein(string nomeCliente)
         {
             string nomeClienteNormalizado = normalizarDado(nomeCliente);
-            string sql = "SELECT cli_nome FROM client WHERE cli_fk_empresa = @cli_fk_empresa";
+            string sql = "SELECT cli_unidade FROM client WHERE cli_fk_empresa = @cli_fk_empresa";
 
             try
             {
@@ -819,7 +847,7 @@ namespace LANLENOR
 
                 while (reader.Read())
                 {
-                    string clienteExistenteNormalizado = normalizarDado(reader.GetString(reader.GetOrdinal("cli_nome")));
+                    string clienteExistenteNormalizado = normalizarDado(reader.GetString(reader.GetOrdinal("cli_unidade")));
                     if (valoresSimilares(nomeClienteNormalizado, clienteExistenteNormalizado))
                     {
                         mConexion.closeConexionPostgreSQL();

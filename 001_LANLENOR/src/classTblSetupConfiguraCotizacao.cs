@@ -67,6 +67,8 @@ namespace LANLENOR
             string vSQLINSERT = "INSERT INTO client (cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, cli_fk_id_login_password) " +
                 "values (@cli_nome, @cli_unidade, @cli_ativo, @cli_excluir, @cli_fk_empresa, @cli_fk_id_login_password);";
 
+            try
+            {
             return new NpgsqlCommand(vSQLINSERT, mConexion.getConexionPostgreSQL())
             {
                 Parameters =
@@ -79,6 +81,11 @@ namespace LANLENOR
                 new NpgsqlParameter("@cli_fk_id_login_password", GlobalVariables.idUsuarioLogado)
             }
             }.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -86,6 +93,8 @@ namespace LANLENOR
         /// </summary>
         public bool alteraCliente(GetSetGlobal elementList)
         {
+            try
+            {
             return new NpgsqlCommand(" UPDATE client SET cli_nome = @cli_nome, cli_unidade = @cli_unidade WHERE cli_id_client = @cli_id_client", mConexion.getConexionPostgreSQL())
             {
                 Parameters =
@@ -94,6 +103,11 @@ namespace LANLENOR
                 new NpgsqlParameter("@cli_unidade", elementList.cli_unidade),
                 new NpgsqlParameter("@cli_id_client", elementList.cli_id_client)}
             }.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -102,6 +116,8 @@ namespace LANLENOR
         public bool excluirCliente(GetSetGlobal elementList)
         {
             int excluirCliente = 1;
+            try
+            {
             return new NpgsqlCommand(" UPDATE client SET cli_excluir = @excluirCliente WHERE cli_id_client = @cli_id_client", mConexion.getConexionPostgreSQL())
             {
                 Parameters =
@@ -110,6 +126,11 @@ namespace LANLENOR
                 new NpgsqlParameter("@cli_id_client", elementList.cli_id_client)
             }
             }.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
 
@@ -272,6 +293,8 @@ namespace LANLENOR
 
             List<GetSetGlobal> getSetGlobalList = new List<GetSetGlobal>();
 
+            try
+            {
             using (var command = new NpgsqlCommand(sql, mConexion.getConexionPostgreSQL()))
             {
                 command.Parameters.AddWithValue("@idEmpresaUsuarioLogado", idEmpresaUsuarioLogado);
@@ -377,6 +400,11 @@ namespace LANLENOR
                         getSetGlobalList.Add(getSetGlobal);
                     }
                 }
+            }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
             return getSetGlobalList;
         }
@@ -798,14 +826,14 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// This compares the given text against cli_nome of the company's clients, with the same
+        /// This compares the given text against cli_unidade of the company's clients, with the same
         /// threshold as fa_ClienteExisteTesteLevenshtein.
         /// </summary>
         public bool fa_ClienteExisteUnidadeTesteLevenshtein(string nomeCliente)
         {
             string nomeBuscadoNormalizado = normalizarDado(nomeCliente);
 
-            string selectSQL = "SELECT cli_nome FROM client WHERE cli_fk_empresa = @cli_fk_empresa";
+            string selectSQL = "SELECT cli_unidade FROM client WHERE cli_fk_empresa = @cli_fk_empresa";
 
             try
             {
@@ -814,7 +842,7 @@ namespace LANLENOR
                 NpgsqlDataReader reader = command.ExecuteReader(CommandBehavior.Default);
                 while (reader.Read())
                 {
-                    string nomeClienteExistenteNormalizado = normalizarDado(reader.GetString(reader.GetOrdinal("cli_nome")));
+                    string nomeClienteExistenteNormalizado = normalizarDado(reader.GetString(reader.GetOrdinal("cli_unidade")));
                     if (valoresSimilares(nomeBuscadoNormalizado, nomeClienteExistenteNormalizado))
                     {
                         mConexion.closeConexionPostgreSQL();

@@ -102,5 +102,14 @@ namespace LANLENOR.Tests.P5
                 Assert.Null(Coluna("poc_exluir_produto", produto));
             }
         }
+
+        [Fact]
+        public void CarregarAsLinhasDaOrdemMuitasVezesNaoEsgotaAsConexoes()
+        {
+            int ordem = Ordem(mSessao, Cliente(mSessao));
+            int produto = Produto(mSessao, ordem, "FLANGE");
+            for (int i = 0; i < 110; i++)
+                Assert.Equal(produto, new classTblProdutoOrdemCompra().consultaGetSetGlobal("", 5, 0, ordem)[0].id_produto_ordem_compra);
+        }
     }
 }

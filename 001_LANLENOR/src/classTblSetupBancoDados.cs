@@ -16,7 +16,7 @@ namespace LANLENOR
         ///
         LANLENOR.BD.ConexionNpgsqlPostgreSQL mConexion;
         /// <summary>
-        /// Result list that consulta fills. It is created once per instance, not once per call.
+        /// Result list that consulta fills. consulta replaces it with a new list on every call.
         /// </summary>
         List<LANLENOR.GetSetManagement.GetSetGlobal> vGetSetG;
         /// <summary>
@@ -440,9 +440,11 @@ namespace LANLENOR
             {
                 // The WHERE clause depends on the filter. The filter text itself only ever reaches
                 // the SQL as the bound @filtro parameter.
-                cmd = cmd + MontarWhereConsultaSetupBancoDados(filtro);
+                cmd = cmd + MontarWhereConsultaSetupBancoDados(filtro) + " AND setup_banco_dados.sbd_excluir = @excluir ";
 
                 cmd = cmd + " ORDER BY setup_banco_dados.id_setup_banco_dados DESC ";
+
+                vGetSetG = new List<LANLENOR.GetSetManagement.GetSetGlobal>();
 
                 Npgsql.NpgsqlCommand consulta = new Npgsql.NpgsqlCommand(cmd)
                 {

@@ -294,8 +294,10 @@ namespace LANLENOR
 
             try
             {
-                sql += MontarWhereConsultaSetupFTP(filtro);
+                sql += MontarWhereConsultaSetupFTP(filtro) + " AND setup_ftp.sftp_excluir = @excluir ";
                 sql += " ORDER BY setup_ftp.id_setup_ftp DESC ";
+
+                vGetSetG = new List<GetSetGlobal>();
 
                 NpgsqlCommand myCommand = new NpgsqlCommand(sql);
                 myCommand.Connection = mConexion.getConexionPostgreSQL();

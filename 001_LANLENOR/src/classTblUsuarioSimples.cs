@@ -974,6 +974,13 @@ namespace LANLENOR
             bool resultado = false;
             NpgsqlConnection conexao = null;
 
+            // BLOQUEO defensa profunda: nadie puede hacer exclusión definitiva sobre un administrador.
+            if (f_EhUsuarioAdministrador(id))
+            {
+                MessageBox.Show(LanguageManager.T("mb_ff53eacd8c"), "SIA", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+
             // Somente usuarios da empresa logada.
             if (consultarUsuarioPorId(id) == null)
             {
@@ -1128,6 +1135,7 @@ namespace LANLENOR
         //Function Consultar
         public List<GetSetManagement.GetSetGlobal> consulta(string filtro)
         {
+            vGetSetG = new List<GetSetManagement.GetSetGlobal>();
             // Use constants for active/removed flags
             int lp_excluir = 0; // not removed
             int lp_ativar = 1; // active

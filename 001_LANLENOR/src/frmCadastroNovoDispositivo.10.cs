@@ -407,7 +407,7 @@ namespace LANLENOR
                 paginaAtual = 0;
                 isLastPage = false;
                 cargar(_filtroAtual);
-                toolStripProgressBar.Value = MARGEM_TIMER_ELEICAO_MS;
+                toolStripProgressBar.Value = 100;
                 toolStripLabel.Text = "100%";
                 return;
             }

@@ -241,7 +241,7 @@ namespace LANLENOR {
          if (!ModoApoio || setup == null) return;
          // Hands back at once only when the items are cached and loaded; otherwise waits for
          // SelecionarAsync.
-         if (mItensPorSetup.ContainsKey(setup.Id) && setup.Itens.Count > 0) Devolver(setup);
+         if (mItensPorSetup.TryGetValue(setup.Id, out var itens) && setup.Itens.Count == itens.Count) Devolver(setup);
          else mEscolhaPendente = setup;
       }
       private void Devolver(SetupDispositivo setup) {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using LANLENOR.Tests.Infra;
@@ -15,14 +16,14 @@ namespace LANLENOR.Tests.P6
         private const string Definicao =
             "{{\"id\":{0},\"p\":\"{1}\",\"cat\":5,\"nome\":\"{1}\",\"tipo\":\"int\",\"acesso\":\"rw\",\"papel\":\"reader\",\"remoto\":true}}";
 
-        /// <summary>A setup as the reader screen's "Guardar setup" leaves it: header and two parameters.</summary>
-        private int NovoSetup(string nome)
+        /// <summary>A setup as the reader screen's "Guardar setup" leaves it: header and (two unless told) parameters.</summary>
+        private int NovoSetup(string nome, int parametros = 2)
         {
             int id = Convert.ToInt32(Roteiro.Valor(
                 "INSERT INTO setup_dispositivo (sd_tipo, sd_nome, sd_device_id, sd_apelido, sd_firmware, sd_perfil, sd_idioma, sd_fk_id_company, sd_id_usuario) " +
                 "VALUES (0, @p0, 1001, 'Leitor', '4X 2.3.0', 'reader', 'pt', @p1, @p2) RETURNING id_setup_dispositivo",
                 nome, mSessao.IdEmpresa, mSessao.IdLoginPassword));
-            for (int i = 1; i <= 2; i++)
+            for (int i = 1; i <= parametros; i++)
                 Roteiro.Valor("INSERT INTO setup_dispositivo_item (sdi_fk_id_setup_dispositivo, sdi_sequencia, sdi_chave, sdi_valor, sdi_texto, sdi_id_categoria, sdi_categoria, sdi_definicao) " +
                     "VALUES (@p0, @p1, @p2, '3', '3', 5, 'Envio', @p3)", id, i, "param_" + i, string.Format(Definicao, i, "param_" + i));
             return id;
@@ -69,6 +70,26 @@ namespace LANLENOR.Tests.P6
                 () => { tela.Close(); return true; });
             Assert.Equal(0L, Roteiro.Valor("SELECT COUNT(*) FROM setup_dispositivo_item WHERE sdi_fk_id_setup_dispositivo = @p0", id));
             Assert.Equal(0, Roteiro.SemResposta);
+        }
+
+        [Fact]
+        public void ApoioDevolveSetupSemParametrosJaCarregado()
+        {
+            mSessao.Aplicar();
+            int id = NovoSetup("Setup " + Guid.NewGuid().ToString("N").Substring(0, 8), 0);
+            SetupDispositivo escolhido = null;
+            using (var tela = new frmSetupDispositivo { ChildFormOpacity = 1.0, FiltroTipo = 0 })
+            {
+                tela.ClientSelected += (s, e) => escolhido = e.Setup;
+                DataGridView lista = Roteiro.Campo<DataGridView>(tela, "dgvDatos");
+                Roteiro.Rodar(() => tela.ShowDialog(),
+                    () => Selecionar(tela, id),
+                    () => Roteiro.Campo<Dictionary<int, List<ItemSetupDispositivo>>>(tela, "mItensPorSetup").ContainsKey(id),
+                    () => true,
+                    () => { Roteiro.Chamar(tela, "AoTeclarNaLista", lista, new KeyEventArgs(Keys.Return)); return true; },
+                    () => !tela.Visible);
+            }
+            Assert.Equal(id, escolhido?.Id);
         }
     }
 }

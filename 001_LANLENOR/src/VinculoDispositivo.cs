@@ -20,13 +20,13 @@ namespace LANLENOR
         /// the device or product is missing; type, model and product code then come back null.
         /// </summary>
         private const string Sql = @"
-            SELECT d.di_fk_id_tipo_dispositivo AS rd_id_tipo_sensor, d.di_fk_id_modelo_dispositivo AS rd_id_modelo_sensor,   -- [SONDAS-N 2026-11-29]
+            SELECT d.di_fk_id_tipo_dispositivo AS rd_id_tipo_sensor, d.di_fk_id_modelo_dispositivo AS rd_id_modelo_sensor,
                    rd.rd_versao_produto, rd.rd_numero_serie,
                    rd.rd_espessura_maxima_mm, rd.rd_desgaste_maximo_mm, rd.rd_desgaste_maximo_percentual,
                    cp.cp_codigo_produto_1
               FROM registro_dispositivo rd
               LEFT JOIN dispositivo d ON LOWER(d.id_dispositivo) = LOWER(BTRIM(rd.rd_id_dispositivo))
-                                     AND d.di_fk_id_company = rd.rd_id_empresa   -- [ID-EMPRESA 2026-12-01]
+                                     AND d.di_fk_id_company = rd.rd_id_empresa
               LEFT JOIN produto_ordem_compra poc ON poc.id_produto_ordem_compra = rd.rd_id_codigo_produto
               LEFT JOIN codigo_produto cp ON cp.cp_id_codigo_produto = poc.poc_fk_id_codigo_produto
              WHERE LOWER(TRIM(rd.rd_id_dispositivo)) = LOWER(@rd_id_dispositivo)

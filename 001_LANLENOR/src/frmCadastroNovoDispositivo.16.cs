@@ -52,7 +52,7 @@ namespace LANLENOR
                     conTmp = new ConexionNpgsqlPostgreSQL();
                     NpgsqlConnection conGlobal = conTmp.getConexionPostgreSQL();
 
-                    // [SONDAS-N Passo 2.1] As duas colunas (rd_id_tipo_sensor, rd_id_modelo_sensor) não
+                    // As duas colunas (rd_id_tipo_sensor, rd_id_modelo_sensor) não
                     // existem mais em registro_dispositivo. O tipo de sensor e o modelo passam a vir de
                     // dispositivo.di_fk_id_tipo_dispositivo / di_fk_id_modelo_dispositivo cruzando pela
                     // coluna já existente rd_id_dispositivo — os aliases de saída são os que a grade usa.
@@ -62,8 +62,8 @@ namespace LANLENOR
                             rd_id_modelo,
                             rd_id_sonda,
                             rd_nome_sonda,
-                            -- [SONDAS-N 2026-11-29] Etapa 8: tipo e modelo vem da tabela dispositivo (mesmos nomes para a grade)
-                            -- [ID-EMPRESA 2026-12-01] o tipo e o modelo so do dispositivo da mesma empresa do registro
+                            -- tipo e modelo vem da tabela dispositivo (mesmos nomes para a grade)
+                            -- o tipo e o modelo so do dispositivo da mesma empresa do registro
                             (SELECT d.di_fk_id_tipo_dispositivo FROM dispositivo d WHERE LOWER(d.id_dispositivo) = LOWER(BTRIM(registro_dispositivo.rd_id_dispositivo))
                                 AND d.di_fk_id_company = registro_dispositivo.rd_id_empresa) AS rd_id_tipo_sensor,
                             (SELECT d.di_fk_id_modelo_dispositivo FROM dispositivo d WHERE LOWER(d.id_dispositivo) = LOWER(BTRIM(registro_dispositivo.rd_id_dispositivo))

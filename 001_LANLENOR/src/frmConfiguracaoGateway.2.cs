@@ -778,7 +778,7 @@ namespace LANLENOR
                       FROM (SELECT generate_series(1, COALESCE((SELECT md.md_quantidade_entradas FROM dispositivo d
                                                                   JOIN modelo_dispositivo md ON md.id_modelo_dispositivo = d.di_fk_id_modelo_dispositivo
                                                                  WHERE LOWER(d.id_dispositivo) = LOWER(@chip)
-                                                                   AND d.di_fk_id_company = @empresa), 0)) AS n   -- [ID-EMPRESA 2026-12-01]
+                                                                   AND d.di_fk_id_company = @empresa), 0)) AS n
                             UNION
                             SELECT de_numero_entrada FROM dispositivo_entrada WHERE LOWER(de_fk_id_dispositivo) = LOWER(@chip)
                                AND de_fk_id_company = @empresa

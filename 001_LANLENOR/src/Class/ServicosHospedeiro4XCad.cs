@@ -36,16 +36,16 @@ namespace LANLENOR.Class
                AND rd.rd_excluir = false
              ORDER BY rd.rd_id_sonda";
 
-        // Etapa 8: a entrada da sonda e a ligacao sonda -> entrada (rd_numero_entrada em registro_dispositivo)
+        // a entrada da sonda e a ligacao sonda -> entrada (rd_numero_entrada em registro_dispositivo)
         // e o dado atual da sonda sai do ultimo pacote que carregou prova dela (leitura_sonda)
         private const string SqlSituacaoDispositivosPorEntrada = @"
             SELECT rd.rd_id_sonda, rd.rd_nome_sonda, rd.rd_id_dispositivo, rd.rd_numero_serie,
                    rd.rd_espessura_maxima_mm, rd.rd_espessura_minima_mm,
                    rd.rd_desgaste_maximo_mm, rd.rd_desgaste_maximo_percentual,
-                   -- Etapa 8: a maior das entradas (pid_dado_atual) saiu do pacote; o valor e so o da entrada da sonda
+                   -- a maior das entradas (pid_dado_atual) saiu do pacote; o valor e so o da entrada da sonda
                    uls.ls_valor AS pid_dado_atual,
                    COALESCE(uls.pid_timestamp_utc, ult.pid_timestamp_utc) AS pid_timestamp_utc,
-                   -- Etapa 9: o estado do pacote e do aparelho inteiro; com leitura por sonda o alerta de desgaste
+                   -- o estado do pacote e do aparelho inteiro; com leitura por sonda o alerta de desgaste
                    -- vem da porcentagem de cada sonda e do pacote fica so o aviso de bateria
                    CASE WHEN uls.pid_timestamp_utc IS NOT NULL
                         THEN CASE WHEN uls.pid_status ILIKE '%BATERIA%' THEN 'BATERIA' END
@@ -55,13 +55,13 @@ namespace LANLENOR.Class
               FROM registro_dispositivo rd
               LEFT JOIN dispositivo_entrada de
                      ON LOWER(de.de_fk_id_dispositivo) = LOWER(BTRIM(rd.rd_id_dispositivo)) AND de.de_numero_entrada = rd.rd_numero_entrada
-                    AND de.de_fk_id_company = rd.rd_id_empresa   -- [ID-EMPRESA 2026-12-01]
+                    AND de.de_fk_id_company = rd.rd_id_empresa
               LEFT JOIN LATERAL (
                    SELECT ls.ls_valor, p.pid_timestamp_utc, p.pid_status, p.pid_vida_bateria
                      FROM leitura_sonda ls
                      JOIN ""pacoteInfoDesgaste"" p ON p.pid_id = ls.ls_fk_pid_id
                     WHERE ls.ls_fk_id_registro_dispositivo = rd.rd_id_registro_dispositivo
-                      AND ls.ls_id_empresa = rd.rd_id_empresa   -- [ID-EMPRESA 2026-12-01]
+                      AND ls.ls_id_empresa = rd.rd_id_empresa
                     ORDER BY p.pid_timestamp_utc DESC, p.pid_id DESC
                     LIMIT 1) uls ON TRUE
               LEFT JOIN LATERAL (

@@ -238,7 +238,7 @@ namespace LANLENOR.Visual.graficoSonda
                    BTRIM(rd.rd_id_dispositivo),
                    (SELECT de.de_apelido FROM dispositivo_entrada de
                      WHERE LOWER(de.de_fk_id_dispositivo) = LOWER(BTRIM(rd.rd_id_dispositivo)) AND de.de_numero_entrada = rd.rd_numero_entrada
-                       AND de.de_fk_id_company = rd.rd_id_empresa)   -- [ID-EMPRESA 2026-12-01]
+                       AND de.de_fk_id_company = rd.rd_id_empresa)
               FROM registro_dispositivo rd
               LEFT JOIN perfil_alerta pa ON pa.id_perfil_alerta = rd.rd_id_perfil_alerta
               LEFT JOIN LATERAL (
@@ -510,7 +510,7 @@ namespace LANLENOR.Visual.graficoSonda
         private DateTime _ultimoFiltroDataInicio = DateTime.MinValue;
         private DateTime _ultimoFiltroDataFim = DateTime.MinValue;
 
-        // --- Fase 2: cache pré-computado para pan/zoom -------------------------
+        // --- cache pré-computado para pan/zoom -------------------------
         // A cache armazena xs e ys completos.
         private double[] _cacheXGeral;
         private double[] _cacheYGeral;

@@ -1,4 +1,4 @@
-// Compile stand-in for HelixToolkit.Wpf (not served here): only the members VisualizadorPeca3D (002_Peca3D)
+// Compile stand-in for HelixToolkit.Wpf (not served here): only the members VisualizadorPeca3D (Peca3D)
 // names. WPF does not run under Mono, so nothing here draws or computes; the 3D viewer that uses it is
 // created inside try/catch by its screens, which open and do their other jobs without it.
 using System;

@@ -1,6 +1,6 @@
 // Run-time stand-in, under Mono only, for WPF's PresentationCore (Mono ships no WPF). The program is
 // compiled against the real reference assemblies; this one only lets Mono load the program's classes
-// that hold WPF types in their fields or derive from them (002's VisualizadorPeca3D, the
+// that hold WPF types in their fields or derive from them (Peca3D's VisualizadorPeca3D, the
 // HelixToolkit.Wpf stand-in). Without it Mono marks such a class as broken the first time code
 // touches it, and then every class with a field of that type (the probe chart, the registration's
 // thickness board) fails to load. WPF does not run: code that uses WPF members still fails where it

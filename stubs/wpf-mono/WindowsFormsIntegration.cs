@@ -1,5 +1,5 @@
 // Run-time stand-in, under Mono only, for WPF's WindowsFormsIntegration: the ElementHost type that
-// 002's VisualizadorPeca3D holds in a field, so that it loads (see PresentationCore.cs).
+// Peca3D's VisualizadorPeca3D holds in a field, so that it loads (see PresentationCore.cs).
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace System.Windows.Forms.Integration

@@ -59,7 +59,7 @@ namespace LANLENOR.Tests.P8
         }
 
         // Under Mono this is also the order that once broke it: the registration screen's thickness
-        // board loads first, then the chart class (both hold 002's WPF viewer in a field).
+        // board loads first, then the chart class (both hold Peca3D's WPF viewer in a field).
         [Fact]
         public void ResultadosDoCadastroAbreOGraficoDaSondaEscolhida()
         {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LANLENOR.Tests.P8
 {
-    // 002_Peca3D's maths on a plate of 100 x 50 x 20 that the test writes as STL.
+    // Peca3D's maths on a plate of 100 x 50 x 20 that the test writes as STL.
     public class Peca3DTests
     {
         private static readonly double[][] Cantos =

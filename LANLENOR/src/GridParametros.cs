@@ -12,7 +12,7 @@ namespace LANLENOR
     /// Dono do <see cref="DataGridView"/> de uma aba de Configurar Dispositivo.
     /// Encapsula a montagem dinâmica a partir do <c>parametros.json</c>, a coluna
     /// "valor no dispositivo" separada da coluna <em>editável</em> "novos valores"
-    /// (feedback 01.06.26-002 §1.4), o filtrar e o coletar das alterações para envio.
+    ///, o filtrar e o coletar das alterações para envio.
     /// </summary>
     public sealed class GridParametros
     {
@@ -44,7 +44,7 @@ namespace LANLENOR
         /// <summary>
         /// Cria o gerador atrelado a um <see cref="DataGridView"/> já existente no
         /// designer. <paramref name="remoto"/> limita os campos textuais ao tamanho que
-        /// cabe por mensagens SMS/MQTT (feedback 01.06.26-002 §3.3).
+        /// cabe por mensagens SMS/MQTT.
         /// </summary>
         public GridParametros(DataGridView dgv, bool remoto)
         {
@@ -93,7 +93,7 @@ namespace LANLENOR
             return chave != null && _linhas.TryGetValue(chave, out DataGridViewRow r) ? r : null;
         }
 
-        /// <summary>Última leitura válida vinda do dispositivo (feedback 01.06.26-002 §1.5).</summary>
+        /// <summary>Última leitura válida vinda do dispositivo.</summary>
         public DateTime? UltimaLeitura { get; private set; }
 
         /// <summary>Valor mais recente lido do dispositivo para a chave, se houver.</summary>
@@ -158,7 +158,7 @@ namespace LANLENOR
             return coluna;
         }
 
-        /// <summary>Reaplica o cabeçalho no idioma corrente (tst.3.4.02.07.2026.001 §6.1).</summary>
+        /// <summary>Reaplica o cabeçalho no idioma corrente.</summary>
         public void AplicarTitulos()
         {
             _dgv.Columns[ColCatId].HeaderText = Class.LanguageManager.T("ConfigDispositivo_Col_CatId");
@@ -570,7 +570,7 @@ namespace LANLENOR
         }
 
         /// <summary>Linhas da aba (visíveis e ocultas) com estado e colunas de texto,
-        /// para a conferência da exportação (feedback 01.07.26-001 §1.6).</summary>
+        /// para a conferência da exportação.</summary>
         public List<LinhaExportacaoParametro> LinhasParaExportar()
         {
             List<LinhaExportacaoParametro> linhas = new List<LinhaExportacaoParametro>();
@@ -779,7 +779,7 @@ namespace LANLENOR
         private void Dgv_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
             // Senha: o campo em edição mostra bolinhas mas não perde o caractere hexa
-            // ("combo box mostrando o caractere em modo bolinha", feedback §1.3).
+            // ("combo box mostrando o caractere em modo bolinha").
             if (!(e.Control is TextBox caixa) || _dgv.CurrentCell == null)
             {
                 return;

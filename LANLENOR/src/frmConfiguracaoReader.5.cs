@@ -9,7 +9,7 @@ using System.Windows.Forms;
 namespace LANLENOR
 {
     /// <summary>
-    /// Torre de controle (§4 do plano): le o catalogo do reader remoto,
+    /// Torre de controle: le o catalogo do reader remoto,
     /// mostra os parametros com categoria/faixa/unidade do manifesto,
     /// manda para o gateway, que repassa para o reader.
     /// </summary>
@@ -465,7 +465,7 @@ namespace LANLENOR
         }
 
         // ---------------------------------------------------------------
-        // Exportacao de arquivos (plano §9)
+        // Exportacao de arquivos
         // ---------------------------------------------------------------
 
         private void ConfigurarExportacao()
@@ -847,7 +847,7 @@ namespace LANLENOR
         }
 
         // ---------------------------------------------------------------
-        // Painel de controle (plano §10.2)
+        // Painel de controle
         // ---------------------------------------------------------------
 
         private void ConfigurarReinicio()

@@ -920,15 +920,15 @@ namespace LANLENOR
             );
         }
         /// <summary>
-        /// Removes the row for good, so it cannot be restored afterwards. Unlike the other
-        /// statements here, it filters by id only.
+        /// Removes the row for good, so it cannot be restored afterwards. Like the other
+        /// statements here, it is limited to the current company.
         /// </summary>
         public bool excluirPermanente(int id)
         {
             bool result = false;
             NpgsqlConnection conn = null;
             string queryCommand =
-                @"DELETE FROM client WHERE cli_id_client = @cli_id_client";
+                @"DELETE FROM client WHERE cli_id_client = @cli_id_client AND cli_fk_empresa = @idEmpresaLogada";
 
             try
             {
@@ -936,6 +936,7 @@ namespace LANLENOR
                 using (NpgsqlCommand cmd = new NpgsqlCommand(queryCommand, conn))
                 {
                     cmd.Parameters.Add(new NpgsqlParameter("@cli_id_client", id));
+                    cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                     result = cmd.ExecuteNonQuery() > 0;
                 }
             }

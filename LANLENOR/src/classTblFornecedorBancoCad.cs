@@ -1135,7 +1135,7 @@ namespace LANLENOR
             bool resultado = false;
             NpgsqlConnection cn = null;
 
-            string delete = "DELETE FROM fornecedor_banco WHERE id_fornecedor_banco = @id_fornecedor_banco";
+            string delete = "DELETE FROM fornecedor_banco WHERE id_fornecedor_banco = @id_fornecedor_banco AND fba_fk_id_empresa = @idEmpresaLogada";
 
             try
             {
@@ -1143,6 +1143,7 @@ namespace LANLENOR
                 using (NpgsqlCommand comando = new NpgsqlCommand(delete, cn))
                 {
                     comando.Parameters.Add(new NpgsqlParameter("@id_fornecedor_banco", id));
+                    comando.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                     resultado = comando.ExecuteNonQuery() > 0;
                 }
             }

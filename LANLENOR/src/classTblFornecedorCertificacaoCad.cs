@@ -1228,9 +1228,8 @@ namespace LANLENOR
         {
             bool result = false;
             NpgsqlConnection mConexao = null; // Inicializa a variável de conexão como null
-            // Unlike the soft delete and restore, this removes the row by id alone, without a
-            // company filter.
-            string query = "DELETE FROM fornecedor_certificacao WHERE id_fornecedor_certificacao = @id_fornecedor_certificacao";
+            // Like the soft delete and restore, this is limited to the current company.
+            string query = "DELETE FROM fornecedor_certificacao WHERE id_fornecedor_certificacao = @id_fornecedor_certificacao AND fce_fk_id_empresa = @idEmpresaLogada";
 
             try
             {
@@ -1239,6 +1238,7 @@ namespace LANLENOR
                 using (NpgsqlCommand mCommand = new NpgsqlCommand(query, mConexao))
                 {
                     mCommand.Parameters.Add(new NpgsqlParameter("@id_fornecedor_certificacao", id));
+                    mCommand.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                     result = mCommand.ExecuteNonQuery() > 0;
                 }
             }

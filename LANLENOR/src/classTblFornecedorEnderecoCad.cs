@@ -1089,7 +1089,7 @@ namespace LANLENOR
             bool sucesso = false;
             NpgsqlConnection mConexaoDB = null;
 
-            string strRegEnt = "DELETE FROM fornecedor_endereco WHERE id_fornecedor_endereco = @id_fornecedor_endereco";
+            string strRegEnt = "DELETE FROM fornecedor_endereco WHERE id_fornecedor_endereco = @id_fornecedor_endereco AND fen_fk_id_empresa = @idEmpresaLogada";
             try
             {
                 mConexaoDB = mConexion.getConexionPostgreSQL();
@@ -1097,6 +1097,7 @@ namespace LANLENOR
                 using (NpgsqlCommand mCommand = new NpgsqlCommand(strRegEnt, mConexaoDB))
                 {
                     mCommand.Parameters.Add(new NpgsqlParameter("@id_fornecedor_endereco", id));
+                    mCommand.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
                     // Executa o comando para exclusão
                     sucesso = mCommand.ExecuteNonQuery() > 0;

@@ -702,7 +702,7 @@ namespace LANLENOR
             bool sucesso = false;
             NpgsqlConnection cnn = null;
 
-            string sql = "DELETE FROM client WHERE cli_id_client = @cli_id_client";
+            string sql = "DELETE FROM client WHERE cli_id_client = @cli_id_client AND cli_fk_empresa = @idEmpresaLogada";
 
             try
             {
@@ -711,6 +711,7 @@ namespace LANLENOR
                 using (var cmd = new NpgsqlCommand(sql, cnn))
                 {
                     cmd.Parameters.Add(new NpgsqlParameter("@cli_id_client", id));
+                    cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                     sucesso = cmd.ExecuteNonQuery() > 0;
                 }
             }

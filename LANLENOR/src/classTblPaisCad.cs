@@ -922,13 +922,14 @@ namespace LANLENOR
         {
             bool isDeleted = false;
             NpgsqlConnection connection = null;
-            string query = "DELETE FROM pais WHERE id_pais = @id_pais";
+            string query = "DELETE FROM pais WHERE id_pais = @id_pais AND pai_fk_id_empresa = @idEmpresaLogada";
             try
             {
                 connection = mConexion.getConexionPostgreSQL();
                 using (var command = new NpgsqlCommand(query, connection))
                 {
                     command.Parameters.Add(new NpgsqlParameter("@id_pais", id));
+                    command.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                     isDeleted = command.ExecuteNonQuery() > 0;
                 }
             }

@@ -1008,7 +1008,7 @@ namespace LANLENOR
         {
             bool result = false;
             NpgsqlConnection conn = null;
-            string deleteSQL = "DELETE FROM client WHERE cli_id_client = @cli_id_client";
+            string deleteSQL = "DELETE FROM client WHERE cli_id_client = @cli_id_client AND cli_fk_empresa = @idEmpresaLogada";
 
             try
             {
@@ -1016,6 +1016,7 @@ namespace LANLENOR
                 using (var cmd = new NpgsqlCommand(deleteSQL, conn))
                 {
                     cmd.Parameters.Add(new NpgsqlParameter("@cli_id_client", id));
+                    cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                     result = cmd.ExecuteNonQuery() > 0;
                 }
             }

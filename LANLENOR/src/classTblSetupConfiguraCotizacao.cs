@@ -991,7 +991,7 @@ namespace LANLENOR
             bool exito = false;
             NpgsqlConnection conn = null;
 
-            string excluir = "DELETE FROM client WHERE cli_id_client = @cli_id_client";
+            string excluir = "DELETE FROM client WHERE cli_id_client = @cli_id_client AND cli_fk_empresa = @idEmpresaLogada";
 
             try
             {
@@ -1000,6 +1000,7 @@ namespace LANLENOR
                 {
 
                     comandoSQL.Parameters.Add(new NpgsqlParameter("@cli_id_client", id));
+                    comandoSQL.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
                     exito = comandoSQL.ExecuteNonQuery() > 0;
                 }

@@ -728,9 +728,9 @@ namespace LANLENOR.Visual.formFiltroGenericoBD
             foreach (int x in colunas)
             {
                 Estilo4X.Escrever(g, T4X("data"), mEstilo4X.FontePequena, Tema4X.Texto2,
-                    x, E(Y_DATA4X) - E(ESPACO_COLUNAS4X), mMolduraDataInicio4X.Width, E(16));
+                    x, E(Y_DATA4X) - E(18), mMolduraDataInicio4X.Width, E(16));
                 Estilo4X.Escrever(g, T4X("hora"), mEstilo4X.FontePequena, Tema4X.Texto2,
-                    x, E(Y_HORA4X) - E(ESPACO_COLUNAS4X), mMolduraDataInicio4X.Width, E(16));
+                    x, E(Y_HORA4X) - E(18), mMolduraDataInicio4X.Width, E(16));
             }
 
             DesenharMoldura4X(g, mMolduraDataInicio4X, dtpDataInicio.ContainsFocus, mIconeDia4X);
@@ -770,16 +770,16 @@ namespace LANLENOR.Visual.formFiltroGenericoBD
                 bool marcado = atalho.Chave == mAtalhoEscolhido4X;
                 Font fonte = marcado ? mEstilo4X.FontePequenaNegrito : mEstilo4X.FontePequena;
                 string texto = T4X(atalho.Chave);
-                int pitulaLargura = Estilo4X.Medir(g, texto, fonte).Width + E(20);
+                int pilulaLargura = Estilo4X.Medir(g, texto, fonte).Width + E(20);
                 // The break also hides every shortcut after this one, so the order in
                 // AcrescentarAtalhos4X decides which ones survive on a narrow card.
-                if (ate + pitulaLargura > largura - E(RECUO4X))
+                if (ate + pilulaLargura > largura - E(RECUO4X))
                 {
                     // Se não cabe, não desenha parcialmente: um atalho pela metade aperta errado.
                     break;
                 }
 
-                Rectangle area = new Rectangle(ate, y, pitulaLargura, altura);
+                Rectangle area = new Rectangle(ate, y, pilulaLargura, altura);
                 atalho.Area = area;
                 Color fundo = marcado ? Estilo4X.AcentoClaro
                     : ReferenceEquals(atalho, mAtalhoSob4X) ? Tema4X.BotaoJanelaSobMouse : Tema4X.Fundo;

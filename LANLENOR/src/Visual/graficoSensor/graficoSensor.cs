@@ -523,9 +523,9 @@ namespace LANLENOR.Visual.graficoSensor
                 PlotarComoScatter(ConverterDateTimeParaDoubleArray(_listaTimestamps), valoresY);
                 return;
             }
-            double sampleRateHz = segundosMedio / 86400.0;
+            double periodoDias = segundosMedio / 86400.0;
             
-            var signal = gspDesgasteTempo.Plot.Add.Signal(valoresY, sampleRateHz);
+            var signal = gspDesgasteTempo.Plot.Add.Signal(valoresY, periodoDias);
             // XOffset is set to the first timestamp in OADate days, so the series starts at the
             // right date on the DateTime axis.
             signal.Data.XOffset = primeiroTimestamp.ToOADate();

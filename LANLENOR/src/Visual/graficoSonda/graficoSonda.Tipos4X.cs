@@ -359,9 +359,9 @@ namespace LANLENOR.Visual.graficoSonda
                 }
 
                 Estilo4X.Escrever(g, Texto4X("vaziosTitulo", new object[] { mLinha.Nome }), estilo.FonteNegrito,
-                    Tema4X.Texto, E(V4X_COLUNA_NOME_SONDA), 0, Width - E(28), E(44));
+                    Tema4X.Texto, E(14), 0, Width - E(28), E(44));
 
-                mAreaGeral = new Rectangle(1, E(V4X_CACHE_DETALHE), Width - 2, E(36));
+                mAreaGeral = new Rectangle(1, E(48), Width - 2, E(36));
                 mAreaPropria = new Rectangle(1, E(86), Width - 2, E(36));
                 mAreaEliminar = new Rectangle(1, E(124), Width - 2, E(36));
                 mAreaTodos = new Rectangle(1, E(166), Width - 2, E(38));
@@ -376,19 +376,19 @@ namespace LANLENOR.Visual.graficoSonda
                 Opcao(g, mAreaPropria, mRegra.UsaPropria, Texto4X("regraPropria"));
 
                 int lado = E(16);
-                estilo.Caixa(g, new Rectangle(E(V4X_COLUNA_NOME_SONDA),
+                estilo.Caixa(g, new Rectangle(E(14),
                     mAreaEliminar.Top + (mAreaEliminar.Height - lado) / 2, lado - 1, lado - 1), mRegra.Eliminar);
                 Estilo4X.Escrever(g, Texto4X("eliminarNeste"), estilo.FonteTexto, Tema4X.Texto,
-                    E(V4X_FOLGA_TELA), mAreaEliminar.Top, Width - E(54), mAreaEliminar.Height);
+                    E(40), mAreaEliminar.Top, Width - E(54), mAreaEliminar.Height);
 
                 Estilo4X.Escrever(g, Texto4X("regrasTodos"), estilo.FonteTexto, Tema4X.Acento,
-                    E(V4X_COLUNA_NOME_SONDA), mAreaTodos.Top, Width - E(28), mAreaTodos.Height);
+                    E(14), mAreaTodos.Top, Width - E(28), mAreaTodos.Height);
             }
 
             private void Opcao(Graphics g, Rectangle area, bool escolhida, string texto)
             {
                 int lado = E(16);
-                Rectangle circulo = new Rectangle(E(V4X_COLUNA_NOME_SONDA), area.Top + (area.Height - lado) / 2,
+                Rectangle circulo = new Rectangle(E(14), area.Top + (area.Height - lado) / 2,
                     lado - 1, lado - 1);
                 GraphicsState estado = g.Save();
                 g.SmoothingMode = SmoothingMode.AntiAlias;
@@ -410,7 +410,7 @@ namespace LANLENOR.Visual.graficoSonda
                 }
                 g.Restore(estado);
                 Estilo4X.Escrever(g, texto, mTela.mEstilo4X.FonteTexto, Tema4X.Texto,
-                    E(V4X_FOLGA_TELA), area.Top, area.Width - E(150), area.Height);
+                    E(40), area.Top, area.Width - E(150), area.Height);
             }
 
             protected override void OnMouseMove(MouseEventArgs e)
@@ -506,7 +506,7 @@ namespace LANLENOR.Visual.graficoSonda
                     linhas += 1 + (mGruposAbertos.Contains(grupo) ? GRUPOS[grupo].Length : 0);
 
                 mAlturaConteudo = linhas * E(ALTURA_LINHA) + E(8);
-                int alturaRodape = E(V4X_FOLGA_TELA);
+                int alturaRodape = E(40);
                 // The panel grows with its content up to ALTURA_MAXIMA; beyond that, the list
                 // scrolls and the footer stays fixed below it.
                 int altura = Math.Min(E(ALTURA_MAXIMA), mAlturaConteudo + alturaRodape);
@@ -542,7 +542,7 @@ namespace LANLENOR.Visual.graficoSonda
                 // layout and scroll position.
                 mAreas.Clear();
 
-                int alturaRodape = E(V4X_FOLGA_TELA);
+                int alturaRodape = E(40);
                 int topoRodape = Height - alturaRodape;
                 int largura = mBarra.Visible ? Width - mBarra.Width - 2 : Width - 2;
                 Region clipAnterior = g.Clip;
@@ -559,21 +559,21 @@ namespace LANLENOR.Visual.graficoSonda
                     {
                         EscreverRecortado4X(g,
                             Texto4X(TITULOS_GRUPOS[grupo]).ToUpper(CultureInfo.CurrentCulture),
-                            estilo.FontePequenaNegrito, Tema4X.Texto3, E(V4X_COLUNA_NOME_SONDA), areaGrupo.Top,
+                            estilo.FontePequenaNegrito, Tema4X.Texto3, E(14), areaGrupo.Top,
                             largura - E(28), areaGrupo.Height);
                     }
                     else
                     {
                         bool aberto = mGruposAbertos.Contains(grupo);
                         estilo.Seta(g, new Rectangle(E(V4X_ESPACO),
-                                areaGrupo.Top + (areaGrupo.Height - E(V4X_COLUNA_NOME_SONDA)) / 2,
-                                E(V4X_COLUNA_NOME_SONDA), E(V4X_COLUNA_NOME_SONDA)),
+                                areaGrupo.Top + (areaGrupo.Height - E(14)) / 2,
+                                E(14), E(14)),
                             aberto ? SentidoSeta4X.Baixo : SentidoSeta4X.Direita, Tema4X.Texto3);
                         EscreverRecortado4X(g, Texto4X(TITULOS_GRUPOS[grupo]), estilo.FonteTexto, Tema4X.Texto2,
                             E(28), areaGrupo.Top, largura - E(70), areaGrupo.Height);
                         int quantidade = GRUPOS[grupo].Length;
                         TextRenderer.DrawText(g, quantidade.ToString(CultureInfo.CurrentCulture), estilo.FontePequena,
-                            new Rectangle(largura - E(V4X_FOLGA_TELA), areaGrupo.Top, E(28), areaGrupo.Height),
+                            new Rectangle(largura - E(40), areaGrupo.Top, E(28), areaGrupo.Height),
                             Tema4X.Texto3,
                             TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine |
                             TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping |
@@ -591,11 +591,11 @@ namespace LANLENOR.Visual.graficoSonda
                             // so it cannot be unticked from here.
                             bool marcada = mTela.mColunas4X.Contains(coluna);
                             int lado = E(16);
-                            estilo.Caixa(g, new Rectangle(E(V4X_COLUNA_NOME_SONDA),
+                            estilo.Caixa(g, new Rectangle(E(14),
                                     areaColuna.Top + (areaColuna.Height - lado) / 2, lado - 1, lado - 1),
                                 marcada || coluna == 0);
                             EscreverRecortado4X(g, mTela.RotuloNoMenu4X(coluna), estilo.FonteTexto,
-                                coluna == 0 ? Tema4X.Texto3 : Tema4X.Texto, E(V4X_FOLGA_TELA), areaColuna.Top,
+                                coluna == 0 ? Tema4X.Texto3 : Tema4X.Texto, E(40), areaColuna.Top,
                                 largura - E(100), areaColuna.Height);
                             if (coluna == 0)
                             {
@@ -628,10 +628,10 @@ namespace LANLENOR.Visual.graficoSonda
 
                 string textoRestaurar = Texto4X("restaurarPadrao");
                 string textoTodas = Texto4X("mostrarTodas");
-                Rectangle areaRestaurar = new Rectangle(E(V4X_COLUNA_NOME_SONDA), topoRodape,
+                Rectangle areaRestaurar = new Rectangle(E(14), topoRodape,
                     Estilo4X.Medir(g, textoRestaurar, estilo.FonteTexto).Width + E(4), alturaRodape);
                 int larguraTodas = Estilo4X.Medir(g, textoTodas, estilo.FonteTexto).Width + E(4);
-                Rectangle areaTodas = new Rectangle(Width - E(V4X_COLUNA_NOME_SONDA) - larguraTodas, topoRodape,
+                Rectangle areaTodas = new Rectangle(Width - E(14) - larguraTodas, topoRodape,
                     larguraTodas, alturaRodape);
                 EscreverRecortado4X(g, textoRestaurar, estilo.FonteTexto, Tema4X.Acento,
                     areaRestaurar.Left, areaRestaurar.Top, areaRestaurar.Width, areaRestaurar.Height);

@@ -658,7 +658,7 @@ namespace LANLENOR.Visual.graficoSonda
             rotulo.LabelBackgroundColor = Cor4X(Tema4X.Fundo);
             rotulo.LabelBorderColor = Cor4X(Tema4X.DicaBorda);
             rotulo.LabelBorderWidth = 1;
-            rotulo.LabelBorderRadius = V4X_GRAFICO_DIREITA;
+            rotulo.LabelBorderRadius = 10;
             rotulo.LabelPadding = 4;
             rotulo.LabelOffsetX = 6;
             rotulo.LabelOffsetY = 2;

@@ -320,7 +320,7 @@ public partial class graficoSonda : Form, IFormularioTraduzivel
     private void DesenharDivisoria4X(object sender, PaintEventArgs e)
     {
         Control faixa = (Control)sender;
-        int largura = E4X(LANLENOR.Visual.graficoSonda.graficoSonda.V4X_FOLGA_TELA);
+        int largura = E4X(40);
         // The grip mark is centred in the divider, with a fixed scaled thickness of 4.
         Rectangle marca = new Rectangle((faixa.Width - largura) / 2, (faixa.Height - E4X(4)) / 2, largura, E4X(4));
         Estilo4X.Preencher(e.Graphics, marca, E4X(2), Tema4X.BordaCampo);
@@ -384,7 +384,7 @@ public partial class graficoSonda : Form, IFormularioTraduzivel
     /// </summary>
     private static int OrdemDaColuna4X(int coluna)
     {
-        int posicao = Array.IndexOf(new[] { 0, 2, 1, 3, LANLENOR.Visual.graficoSonda.graficoSonda.V4X_ESPACO, 11, 4, 5, 6, 7, 8, 9 }, coluna);
+        int posicao = Array.IndexOf(new[] { 0, 2, 1, 3, 10, 11, 4, 5, 6, 7, 8, 9 }, coluna);
         // Columns not in the fixed order go after all known ones, in numeric order. For example,
         // 20 gets 120 and 15 gets 115, so 15 comes first.
         return posicao < 0 ? 100 + coluna : posicao;
@@ -404,8 +404,8 @@ public partial class graficoSonda : Form, IFormularioTraduzivel
                 continue;
 
             c.Width = E4X(coluna == LANLENOR.Visual.graficoSonda.graficoSonda.V4X_COLUNA_NOME_SONDA ? 94
-                : coluna == 24 ? LANLENOR.Visual.graficoSonda.graficoSonda.V4X_ESPERA_DETALHE_MS
-                : coluna == 0 ? LANLENOR.Visual.graficoSonda.graficoSonda.V4X_LARGURA_VALOR
+                : coluna == 24 ? 220
+                : coluna == 0 ? 118
                 : coluna == 2 || coluna == 4 || coluna == 6 ? 56 : 96);
         }
 
@@ -533,7 +533,7 @@ public partial class graficoSonda : Form, IFormularioTraduzivel
         // highlight.
         Color cor = (e.State & DataGridViewElementStates.Selected) != 0 ? dgvDatosDesgasteTempo.DefaultCellStyle.SelectionForeColor : Tema4X.Texto;
         TextRenderer.DrawText(e.Graphics, Convert.ToString(e.FormattedValue, CultureInfo.CurrentCulture), mEstilo4X.FonteNegrito,
-            new Rectangle(e.CellBounds.Left + E4X(LANLENOR.Visual.graficoSonda.graficoSonda.V4X_COLUNA_SONDA_GRADE), e.CellBounds.Top, e.CellBounds.Width - E4X(20), e.CellBounds.Height),
+            new Rectangle(e.CellBounds.Left + E4X(18), e.CellBounds.Top, e.CellBounds.Width - E4X(20), e.CellBounds.Height),
             cor, TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine
             | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
         e.Handled = true;

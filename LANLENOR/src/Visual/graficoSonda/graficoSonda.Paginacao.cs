@@ -901,7 +901,7 @@ namespace LANLENOR.Visual.graficoSonda
 
         private void tsbSendUpload_Click(object sender, EventArgs e)
         {
-            VerificarConsistenciaGridGrafico(V4X_ESPACO);
+            VerificarConsistenciaGridGrafico(10);
         }
 
         private void InicializarDownsampleAdaptativo()

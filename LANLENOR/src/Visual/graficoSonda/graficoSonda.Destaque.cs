@@ -363,14 +363,14 @@ namespace LANLENOR.Visual.graficoSonda {
             if (string.IsNullOrWhiteSpace(texto)) return false;
             // Text without a zone is taken as UTC and kept in UTC, matching the OADate used in the
             // series.
-            const DateTimeStyles ETIQUETA_UTC_ESIGNA =
+            const DateTimeStyles ESTILO_UTC =
                 DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal;
             bool parseOk = DateTime.TryParseExact(
                 texto, _formatosTimestampUtc, CultureInfo.InvariantCulture,
-                ETIQUETA_UTC_ESIGNA, out tsUtc);
+                ESTILO_UTC, out tsUtc);
             if (parseOk) return true;
             // The free-form parse is a fallback for text outside the expected formats.
-            return DateTime.TryParse(texto, CultureInfo.InvariantCulture, ETIQUETA_UTC_ESIGNA, out tsUtc);
+            return DateTime.TryParse(texto, CultureInfo.InvariantCulture, ESTILO_UTC, out tsUtc);
         }
 
         private bool TryLerDoubleInvariant(string texto, out double valor) {

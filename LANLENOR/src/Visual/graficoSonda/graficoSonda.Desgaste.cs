@@ -15,7 +15,7 @@ namespace LANLENOR.Visual.graficoSonda {
     public partial class graficoSonda : Form, IFormularioTraduzivel {
         private void DesenharDivisoriaColuna4X(object sender, PaintEventArgs e) {
             Control painel = (Control)sender;
-            int altura = E4X(V4X_FOLGA_TELA);
+            int altura = E4X(40);
             System.Drawing.Rectangle bounds = new
                 System.Drawing.Rectangle((painel.Width - E4X(4)) / 2, (painel.Height - altura) / 2,
                 E4X(4), altura);
@@ -111,7 +111,7 @@ namespace LANLENOR.Visual.graficoSonda {
             OcultarAbasDesabilitadas();
             if (carregarSemFiltro) {
                 IniciarProgresso();
-                AtualizarProgresso(V4X_ESPACO, LanguageManager.T("Carregando dados..."));
+                AtualizarProgresso(10, LanguageManager.T("Carregando dados..."));
                 CarregarGraficoDesgaste();
                 AtualizarProgresso(50, LanguageManager.T("Carregando grid..."));
                 CarregarGridDesgaste();
@@ -139,9 +139,9 @@ namespace LANLENOR.Visual.graficoSonda {
             _filtroIdSondas = idSondas ?? new List<string>();
             _filtroIdEmpresa = idEmpresa;
 
-            bool supabaseOk = false;
-            AgendarCargaComFiltro4X(ref supabaseOk);
-            if (!supabaseOk) {
+            bool cargaAdiada = false;
+            AgendarCargaComFiltro4X(ref cargaAdiada);
+            if (!cargaAdiada) {
                 CarregarComFiltro();
             }
         }
@@ -149,14 +149,14 @@ namespace LANLENOR.Visual.graficoSonda {
         private void CarregarComFiltro() {
             if (_filtroIdSondas.Count > 0) {
                 IniciarProgresso();
-                AtualizarProgresso(V4X_ESPACO, LanguageManager.T("Carregando dados..."));
+                AtualizarProgresso(10, LanguageManager.T("Carregando dados..."));
 
                 _listaTimestamps.Clear();
                 _listaDesgaste.Clear();
                 _dadosPorSonda.Clear();
 
                 ConsultarDadosDesgaste();
-                AtualizarProgresso(V4X_FOLGA_TELA, LanguageManager.T("Plotando..."));
+                AtualizarProgresso(40, LanguageManager.T("Plotando..."));
 
                 gspDesgasteTempo.Plot.Clear();
                 ConfigurarGrafico();
@@ -167,7 +167,7 @@ namespace LANLENOR.Visual.graficoSonda {
                 }
                 gspDesgasteTempo.Refresh();
 
-                AtualizarProgresso(V4X_SINCRONIA_MS, LanguageManager.T("Carregando grid..."));
+                AtualizarProgresso(60, LanguageManager.T("Carregando grid..."));
                 ResetarEstadoIncremental();
                 CarregarGridIncrementalInicial();
                 FinalizarProgresso();
@@ -600,10 +600,10 @@ namespace LANLENOR.Visual.graficoSonda {
 
         private void AplicarFiltro(DateTime dataInicio, DateTime dataFim) {
             IniciarProgresso();
-            AtualizarProgresso(V4X_ESPACO, LanguageManager.T("Carregando dados..."));
+            AtualizarProgresso(10, LanguageManager.T("Carregando dados..."));
 
             ConsultarDadosDesgasteFiltrado(dataInicio, dataFim);
-            AtualizarProgresso(V4X_FOLGA_TELA, LanguageManager.T("Plotando..."));
+            AtualizarProgresso(40, LanguageManager.T("Plotando..."));
 
             gspDesgasteTempo.Plot.Clear();
             LimparDestaquesEReferencias();
@@ -615,7 +615,7 @@ namespace LANLENOR.Visual.graficoSonda {
             }
             gspDesgasteTempo.Refresh();
 
-            AtualizarProgresso(V4X_SINCRONIA_MS, LanguageManager.T("Carregando grid..."));
+            AtualizarProgresso(60, LanguageManager.T("Carregando grid..."));
             _modoFiltroData = true;
             _ultimoFiltroDataInicio = dataInicio;
             _ultimoFiltroDataFim = dataFim;

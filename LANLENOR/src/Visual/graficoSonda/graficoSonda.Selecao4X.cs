@@ -247,14 +247,14 @@ namespace LANLENOR.Visual.graficoSonda
                 using (SolidBrush brush = new SolidBrush(Tema4X.Acento)) g.FillRectangle(brush, 0, 0, E4X(3), painel.Height);
             }
 
-            int informacaoX = E4X(V4X_COLUNA_SONDA_GRADE);
+            int informacaoX = E4X(18);
             int informacaoLargura = E4X(V4X_LARGURA_INFO) - informacaoX - E4X(8);
             Color cor = linha.Nivel != null ? linha.Nivel.Cor : Tema4X.Texto3;
-            Estilo4X.Ponto(g, informacaoX + E4X(5), E4X(24), E4X(V4X_ESPACO), cor);
-            Estilo4X.Escrever(g, linha.Nome, mEstilo4X.FonteNegrito, Tema4X.Texto, informacaoX + E4X(16), E4X(V4X_COLUNA_NOME_SONDA), informacaoLargura - E4X(16), E4X(20));
+            Estilo4X.Ponto(g, informacaoX + E4X(5), E4X(24), E4X(10), cor);
+            Estilo4X.Escrever(g, linha.Nome, mEstilo4X.FonteNegrito, Tema4X.Texto, informacaoX + E4X(16), E4X(14), informacaoLargura - E4X(16), E4X(20));
             int larguraNome = System.Math.Min(Estilo4X.Medir(g, linha.Nome ?? string.Empty, mEstilo4X.FonteNegrito).Width, informacaoLargura - E4X(16));
             DesenharSeloCalibracao4X(g, linha, informacaoX + E4X(16) + larguraNome + E4X(8), E4X(24), informacaoX + informacaoLargura);
-            Estilo4X.Escrever(g, LinhaDeBaixo4X(linha), mEstilo4X.FontePequena, Tema4X.Texto3, informacaoX, E4X(38), informacaoLargura, E4X(V4X_COLUNA_SONDA_GRADE));
+            Estilo4X.Escrever(g, LinhaDeBaixo4X(linha), mEstilo4X.FontePequena, Tema4X.Texto3, informacaoX, E4X(38), informacaoLargura, E4X(18));
             if (mDadosCarregados4X)
             {
                 string texto;
@@ -266,9 +266,9 @@ namespace LANLENOR.Visual.graficoSonda
                 // when data is not loaded it is emptied so clicks there select the probe.
                 linha.AreaRelogio = DesenharRelogioDaLinha4X(g, linha, informacaoX - E4X(2) + larguraSelo + E4X(6), E4X(70));
                 string regra = TextoRegraDaLinha4X(linha.IdSonda);
-                if (!string.IsNullOrEmpty(regra)) Estilo4X.Escrever(g, regra, mEstilo4X.FontePequena, Tema4X.Acento, informacaoX, E4X(88), informacaoLargura, E4X(V4X_COLUNA_SONDA_GRADE));
+                if (!string.IsNullOrEmpty(regra)) Estilo4X.Escrever(g, regra, mEstilo4X.FontePequena, Tema4X.Acento, informacaoX, E4X(88), informacaoLargura, E4X(18));
                 if (linha.Perfil != null && !linha.Perfil.EhStandard)
-                    Estilo4X.Escrever(g, Texto4X("perfilDaSonda", linha.Perfil.Titulo), mEstilo4X.FontePequena, Tema4X.Acento, informacaoX, E4X(string.IsNullOrEmpty(regra) ? 88 : 106), informacaoLargura, E4X(V4X_COLUNA_SONDA_GRADE));
+                    Estilo4X.Escrever(g, Texto4X("perfilDaSonda", linha.Perfil.Titulo), mEstilo4X.FontePequena, Tema4X.Acento, informacaoX, E4X(string.IsNullOrEmpty(regra) ? 88 : 106), informacaoLargura, E4X(18));
             }
             else linha.AreaRelogio = Rectangle.Empty;
 
@@ -276,12 +276,12 @@ namespace LANLENOR.Visual.graficoSonda
             int valorLargura = E4X(V4X_LARGURA_VALOR) - E4X(20);
             string numero = linha.UltimoValor.HasValue ? Texto4X("valorMm", Numero4X(linha.UltimoValor.Value)) : Texto4X("valorVazio");
             Color corNumero = linha.UltimoValor.HasValue ? Tema4X.Texto : Tema4X.Texto3;
-            TextRenderer.DrawText(g, numero, mFonteValor4X, new Rectangle(valorFim - valorLargura, E4X(V4X_MARGEM_REGUA), valorLargura, E4X(28)), corNumero, TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
+            TextRenderer.DrawText(g, numero, mFonteValor4X, new Rectangle(valorFim - valorLargura, E4X(12), valorLargura, E4X(28)), corNumero, TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
             if (linha.LimiteMm.HasValue)
-                TextRenderer.DrawText(g, Texto4X("deLimite", Numero4X(linha.LimiteMm.Value)), mEstilo4X.FontePequena, new Rectangle(valorFim - valorLargura, E4X(42), valorLargura, E4X(V4X_COLUNA_SONDA_GRADE)), Tema4X.Texto3, TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
+                TextRenderer.DrawText(g, Texto4X("deLimite", Numero4X(linha.LimiteMm.Value)), mEstilo4X.FontePequena, new Rectangle(valorFim - valorLargura, E4X(42), valorLargura, E4X(18)), Tema4X.Texto3, TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
             else
                 TextRenderer.DrawText(g, Texto4X("semLimite"), mEstilo4X.FontePequena, new Rectangle(valorFim - valorLargura, E4X(42), valorLargura, E4X(34)), Tema4X.Texto3, TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.WordBreak);
-            if (linha.Percentual.HasValue) TextRenderer.DrawText(g, Texto4X("percentual", linha.Percentual.Value.ToString("0", System.Globalization.CultureInfo.CurrentCulture)), mEstilo4X.FontePequena, new Rectangle(valorFim - valorLargura, E4X(V4X_SINCRONIA_MS), valorLargura, E4X(V4X_COLUNA_SONDA_GRADE)), Tema4X.Texto3, TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
+            if (linha.Percentual.HasValue) TextRenderer.DrawText(g, Texto4X("percentual", linha.Percentual.Value.ToString("0", System.Globalization.CultureInfo.CurrentCulture)), mEstilo4X.FontePequena, new Rectangle(valorFim - valorLargura, E4X(60), valorLargura, E4X(18)), Tema4X.Texto3, TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
         }
 
         private string LinhaDeBaixo4X(LinhaSonda4X linha)
@@ -337,7 +337,7 @@ namespace LANLENOR.Visual.graficoSonda
             int x = (painel.Width - medida.Width - iconeLargura) / 2;
             int y = painel.Height / 2;
             if (mIconeInfo4X != null) e.Graphics.DrawImage(mIconeInfo4X, x, y - mIconeInfo4X.Height / 2);
-            TextRenderer.DrawText(e.Graphics, texto, mEstilo4X.FonteTexto, new Rectangle(x + iconeLargura, y - E4X(V4X_MARGEM_REGUA), medida.Width + E4X(8), E4X(24)), Tema4X.Texto2, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
+            TextRenderer.DrawText(e.Graphics, texto, mEstilo4X.FonteTexto, new Rectangle(x + iconeLargura, y - E4X(12), medida.Width + E4X(8), E4X(24)), Tema4X.Texto2, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
         }
 
         private void DesenharListaVazia4X(object sender, PaintEventArgs e)
@@ -361,7 +361,7 @@ namespace LANLENOR.Visual.graficoSonda
             direita = Estilo4X.Escrever(e.Graphics, dicas, mEstilo4X.FontePequena, Tema4X.Texto2, E4X(16), 0, disponivel, rodape.Height);
             if (aviso.Length > 0)
             {
-                int avisoMaximo = System.Math.Max(0, rodape.Width - E4X(V4X_CACHE_DETALHE) - direita);
+                int avisoMaximo = System.Math.Max(0, rodape.Width - E4X(48) - direita);
                 TextRenderer.DrawText(e.Graphics, aviso, mEstilo4X.FontePequena, new Rectangle(rodape.Width - E4X(16) - avisoMaximo, 0, avisoMaximo, rodape.Height), Tema4X.Texto2, TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
             }
         }
@@ -466,7 +466,7 @@ namespace LANLENOR.Visual.graficoSonda
             }
             // An empty or flat data set still gets a positive height, so the step calculation and
             // the ceiling below never see a zero range.
-            if (alturaMaxima <= alturaMinima) alturaMaxima = alturaMinima + V4X_MAIOR_ALTURA_VEZES;
+            if (alturaMaxima <= alturaMinima) alturaMaxima = alturaMinima + 10d;
             // The range is grown by 5% and halved, so the chosen step gives about two divisions;
             // for example 0..9.5 gives 4.9875, which becomes the next listed step at or above it.
             double passo = PassoBonito4X((alturaMaxima - alturaMinima) * 1.05 / 2d);
@@ -478,7 +478,7 @@ namespace LANLENOR.Visual.graficoSonda
             mYMin4X = alturaMinima < 0 ? System.Math.Floor(alturaMinima * 1.05 / passo) * passo : 0;
             if (xMinimo < xMaximo)
             {
-                double folga = (xMaximo - xMinimo) * V4X_MENOR_ALTURA_FRACAO;
+                double folga = (xMaximo - xMinimo) * 0.01d;
                 mXMin4X = xMinimo - folga;
                 mXMax4X = xMaximo + folga;
             }
@@ -508,13 +508,13 @@ namespace LANLENOR.Visual.graficoSonda
             // Zero, negative, NaN and infinite inputs return 1 so the callers never divide by zero
             // or produce a NaN axis.
             if (minimo <= 0 || double.IsNaN(minimo) || double.IsInfinity(minimo)) return 1;
-            // The decade is the power of V4X_MAIOR_ALTURA_VEZES at or below the minimum; the first
+            // The decade is the power of 10 at or below the minimum; the first
             // entry of V4X_PASSOS_BONITOS that reaches the minimum is then scaled by it, and the
             // return after the loop falls back to one step past the last entry.
-            double dezena = System.Math.Pow(V4X_MAIOR_ALTURA_VEZES, System.Math.Floor(System.Math.Log10(minimo)));
+            double dezena = System.Math.Pow(10d, System.Math.Floor(System.Math.Log10(minimo)));
             for (int i = 0; i < V4X_PASSOS_BONITOS.Length; i++)
                 if (V4X_PASSOS_BONITOS[i] * dezena >= minimo - 1e-9) return V4X_PASSOS_BONITOS[i] * dezena;
-            return V4X_MAIOR_ALTURA_VEZES * dezena;
+            return 10d * dezena;
         }
 
         private static bool PassoEhBonito4X(double passo)
@@ -523,13 +523,13 @@ namespace LANLENOR.Visual.graficoSonda
             // The 1e-9 inside the floor stops Log10 of an exact power, slightly under its integer
             // result, from dropping one decade and giving a ratio near the top multiplier instead
             // of the base one.
-            double dezena = System.Math.Pow(V4X_MAIOR_ALTURA_VEZES, System.Math.Floor(System.Math.Log10(passo) + 1e-9));
+            double dezena = System.Math.Pow(10d, System.Math.Floor(System.Math.Log10(passo) + 1e-9));
             double correcao = passo / dezena;
             for (int i = 0; i < V4X_PASSOS_BONITOS.Length; i++)
-                if (System.Math.Abs(correcao - V4X_PASSOS_BONITOS[i]) < TOLERANCIA_Y_RELATIVA) return true;
+                if (System.Math.Abs(correcao - V4X_PASSOS_BONITOS[i]) < 0.000001d) return true;
             // A ratio equal to the top multiplier is also accepted, matching the fallback value
             // that PassoBonito4X can return.
-            return System.Math.Abs(correcao - V4X_MAIOR_ALTURA_VEZES) < TOLERANCIA_Y_RELATIVA;
+            return System.Math.Abs(correcao - 10d) < 0.000001d;
         }
 
         private void EstilizarPlot4X(ScottPlot.Plot plot, Color fundo, double alturaPx)

@@ -244,7 +244,7 @@ namespace LANLENOR.Visual.graficoSonda
             int empresa = _filtroIdEmpresa;
             long limite = LimiteLeiturasCruas4X;
             IniciarProgresso();
-            AtualizarProgresso(V4X_ESPACO, LanguageManager.T(""));
+            AtualizarProgresso(10, LanguageManager.T(""));
 
             CargaLeituras4X carga = null;
             try
@@ -331,12 +331,12 @@ namespace LANLENOR.Visual.graficoSonda
             mCacheDetalhe4X.Clear();
             mOrdemCacheDetalhe4X.Clear();
             mMsUltimaCarga4X = carga.Milissegundos;
-            AtualizarProgresso(V4X_FOLGA_TELA, LanguageManager.T(""));
+            AtualizarProgresso(40, LanguageManager.T(""));
             gspDesgasteTempo.Plot.Clear();
             ConfigurarGrafico();
             if (_dadosPorSonda.Count > 0) PlotarDadosPorSonda(); else PlotarDados();
             gspDesgasteTempo.Refresh();
-            AtualizarProgresso(V4X_SINCRONIA_MS, LanguageManager.T(""));
+            AtualizarProgresso(60, LanguageManager.T(""));
             ResetarEstadoIncremental();
             IniciarGradeEmSegundoPlano4X();
             FinalizarProgresso4X();
@@ -505,7 +505,7 @@ namespace LANLENOR.Visual.graficoSonda
         private static NpgsqlCommand Comando4X(NpgsqlConnection conn, string sql, string[] sondas, int empresa, CancellationToken cancela)
         {
             NpgsqlCommand cmd = new NpgsqlCommand(sql, conn);
-            cmd.CommandTimeout = DEBOUNCE_ZOOM_MS;
+            cmd.CommandTimeout = 120;
             for (int i = 0; i < sondas.Length; i++)
             {
                 cmd.Parameters.AddWithValue("@filtroSonda" + i.ToString(CultureInfo.InvariantCulture), sondas[i]);

@@ -51,7 +51,7 @@ namespace LANLENOR.Visual.graficoSonda
 
             // Removes the axis and label space from the control width, with a 50 px floor so
             // unidadesPorPx never divides by zero or a negative width.
-            larguraPx = Math.Max(50d, larguraPx - 52d - V4X_MAIOR_ALTURA_VEZES);
+            larguraPx = Math.Max(50d, larguraPx - 52d - 10d);
             double unidadesPorPx = (xMax - xMin) / larguraPx;
             double limiteDiasRegra = RegraVazioSegundos4X(linha.IdSonda) / 86400d;
 
@@ -289,9 +289,9 @@ namespace LANLENOR.Visual.graficoSonda
             linhaH.EnableAutoscale = false;
             linhaH.ExcludeFromLegend = true;
             string mmTexto = mm.ToString("0.##", System.Globalization.CultureInfo.CurrentCulture);
-            // On tall plots the longer label with "mm" is used. Below V4X_PX_POR_DOBRO_TEMPO px
+            // On tall plots the longer label with "mm" is used. Below 220 px
             // the short one is used.
-            string texto = alturaPx >= V4X_PX_POR_DOBRO_TEMPO
+            string texto = alturaPx >= 220d
                 ? Texto4X("limiteGraficoMm", new object[] { mmTexto })
                 : Texto4X("limiteGrafico", new object[] { mmTexto });
             var rotulo = plot.Add.Text(texto, xMin, mm);
@@ -332,7 +332,7 @@ namespace LANLENOR.Visual.graficoSonda
 
             // The label is placed partway up the current y range, lower on tall plots than on
             // short ones.
-            double y = mYMin4X + (mYMax4X - mYMin4X) * (alturaPx >= V4X_PX_POR_DOBRO_TEMPO ? 0.45 : 0.55);
+            double y = mYMin4X + (mYMax4X - mYMin4X) * (alturaPx >= 220d ? 0.45 : 0.55);
             var rotulo = plot.Add.Text(texto, (largura[0] + largura[1]) / 2d, y);
             rotulo.LabelAlignment = Alignment.MiddleCenter;
             rotulo.LabelFontName = FonteDoTexto4X(texto);
@@ -341,7 +341,7 @@ namespace LANLENOR.Visual.graficoSonda
             rotulo.LabelBackgroundColor = Cor4X(Tema4X.Fundo);
             rotulo.LabelBorderColor = Cor4X(Tema4X.Borda);
             rotulo.LabelBorderWidth = 1f;
-            rotulo.LabelBorderRadius = V4X_GRAFICO_DIREITA;
+            rotulo.LabelBorderRadius = 10f;
             rotulo.LabelPadding = 5f;
         }
 
@@ -418,8 +418,7 @@ namespace LANLENOR.Visual.graficoSonda
         // Sem regra geral, o limite e de 20 minutos.
         private int LimiteGeralSegundos4X()
         {
-            // V4X_SINCRONIA_MS is used here as seconds per minute.
-            return mRegraGeral4X != null ? mRegraGeral4X.LimiteSegundos : 20 * V4X_SINCRONIA_MS;
+            return mRegraGeral4X != null ? mRegraGeral4X.LimiteSegundos : V4X_REGRA_VAZIO_PADRAO_SEGUNDOS;
         }
         private RegraVazio4X RegraDaSonda4X(string idSonda)
         {
@@ -463,8 +462,8 @@ namespace LANLENOR.Visual.graficoSonda
         internal static string MinutosSegundos4X(int segundos)
         {
             // Formats as m:ss. For example, 125 gives "2:05".
-            return (segundos / V4X_SINCRONIA_MS).ToString(CultureInfo.InvariantCulture)
-                + ":" + (segundos % V4X_SINCRONIA_MS).ToString("00", CultureInfo.InvariantCulture);
+            return (segundos / 60).ToString(CultureInfo.InvariantCulture)
+                + ":" + (segundos % 60).ToString("00", CultureInfo.InvariantCulture);
         }
         internal static bool LerMinutosSegundos4X(string texto, out int segundos)
         {
@@ -494,7 +493,7 @@ namespace LANLENOR.Visual.graficoSonda
                 resto *= 10;
             }
 
-            segundos = minutos * V4X_SINCRONIA_MS + resto;
+            segundos = minutos * 60 + resto;
             return segundos > 0 && segundos <= V4X_SEGUNDOS_MAXIMO;
         }
         private static int EmpresaRegras4X()

@@ -83,7 +83,7 @@ namespace LANLENOR.Visual.graficoSonda
                 // probe id is used when there is no name.
                 ScottPlot.Plottables.Text etiqueta = plot.Add.Text(companheira.Nome != null ? companheira.Nome : companheira.IdSonda, ultimoX, ultimoY);
                 etiqueta.LabelFontColor = Cor4X(V4X_COR_COMPANHEIRA);
-                etiqueta.LabelFontSize = V4X_GRAFICO_DIREITA;
+                etiqueta.LabelFontSize = 10;
                 etiqueta.LabelAlignment = ScottPlot.Alignment.LowerRight;
             }
         }
@@ -752,7 +752,7 @@ namespace LANLENOR.Visual.graficoSonda
                 return false;
             }
             double folga = periodo * V4X_FOLGA_PERIODO;
-            double tolerancia = periodo * TOLERANCIA_Y_RELATIVA;
+            double tolerancia = periodo * 0.000001d;
             // The view counts as the whole period when each edge lies within a tolerance of the
             // period plus its margin.
             return Math.Abs(xMin - (inicio - folga)) <= tolerancia && Math.Abs(xMax - (fim + folga)) <= tolerancia;

@@ -462,9 +462,9 @@ namespace LANLENOR.Visual.graficoSonda
                 g.DrawLine(borda, 0, faixa.Height - 1, faixa.Width, faixa.Height - 1);
             string mensagem = _tslLeiturasNovas == null ? string.Empty : _tslLeiturasNovas.Text;
             int fim = Estilo4X.Escrever(g, mensagem, mEstilo4X.FonteNegrito, Tema4X.Acento,
-                E4X(V4X_COLUNA_NOME_SONDA), 0, faixa.Width - E4X(V4X_SINCRONIA_MS), faixa.Height);
+                E4X(14), 0, faixa.Width - E4X(60), faixa.Height);
             // The clickable "see new" area ends where the drawn text ends, plus a small margin.
-            mAreaVerNovas4X = new Rectangle(E4X(V4X_COLUNA_NOME_SONDA), 0, fim + E4X(4), faixa.Height);
+            mAreaVerNovas4X = new Rectangle(E4X(14), 0, fim + E4X(4), faixa.Height);
             int ladoFechar = E4X(22);
             // The close button is a 22-unit square, vertically centred near the right edge. Clicks
             // are tested against this rectangle.

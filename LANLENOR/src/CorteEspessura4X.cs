@@ -486,7 +486,7 @@ namespace LANLENOR
             float linhaDoLimite = TelaX(0);
             // The label is skipped if it would reach the probe axis or run past the bottom of the
             // drawing.
-            if (x + largura > linhaDoLimite - E(ALTURA_TITULO) || y + E(17) > AreaDoDesenho.Bottom)
+            if (x + largura > linhaDoLimite - E(26) || y + E(17) > AreaDoDesenho.Bottom)
                 return;
 
             LANLENOR.Class.Estilo4X.Preencher(g, new Rectangle(x, y, largura, E(17)), E(3), Color.FromArgb(225, 255, 255, 255));
@@ -509,7 +509,7 @@ namespace LANLENOR
             PosicoesDasCotas(xs, out d1, out d2);
 
             using (Pen linha = new Pen(LANLENOR.Class.Tema4X.Acento, 1f) { DashPattern = new[] { 10f, 3f, 2f, 3f } })
-                g.DrawLine(linha, xs, y0 - E(ALTURA_TITULO), xs, y1 + E(ALTURA_ETIQUETA));
+                g.DrawLine(linha, xs, y0 - E(26), xs, y1 + E(18));
 
             DesenharMarcas(g, xs, vale);
 
@@ -760,7 +760,7 @@ namespace LANLENOR
             // to the left edge.
             int x = (int)Math.Max(E(10), topo[0].X + E(6));
             int y = (int)topo[0].Y;
-            Rectangle caixa = new Rectangle(Math.Max(E(4), x - E(6)), y - E(ALTURA_TITULO), largura, E(17));
+            Rectangle caixa = new Rectangle(Math.Max(E(4), x - E(6)), y - E(26), largura, E(17));
 
             using (Pen guia = new Pen(Color.FromArgb(170, cor), 1f) { DashPattern = new[] { 2f, 2f } })
                 g.DrawLine(guia, x, caixa.Bottom, x, limite[0].Y);

@@ -823,7 +823,7 @@ namespace LANLENOR
             // Up to six marks keep a fixed 10px width. Above that they share about 64px. For
             // example, at scale 1 with 10 marks: (64 − 3·9) / 10 = 3, and the width never drops
             // below 3.
-            int largura = n <= 6 ? E(ESPACO) : Math.Max(E(3), (E(64) - gap * (n - 1)) / n);
+            int largura = n <= 6 ? E(10) : Math.Max(E(3), (E(64) - gap * (n - 1)) / n);
             int altura = E(26);
             // The block is right-aligned at `direita`: total width is n widths plus n − 1 gaps,
             // and the return value is its left edge.

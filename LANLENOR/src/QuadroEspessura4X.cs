@@ -439,7 +439,7 @@ namespace LANLENOR
             var area = Rectangle.Inflate(mCorpo.ClientRectangle, -E(24), 0);
             var centro = area.Height / 2;
             TextRenderer.DrawText(e.Graphics, mTituloAviso, mEstilo.FonteTitulo,
-                new Rectangle(area.Left, centro - E(ALTURA_TITULO_3D), area.Width, E(24)),
+                new Rectangle(area.Left, centro - E(26), area.Width, E(24)),
                 Tema4X.Texto, TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter
                     | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter
                     | TextFormatFlags.NoPadding);

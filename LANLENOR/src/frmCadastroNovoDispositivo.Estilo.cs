@@ -455,14 +455,14 @@ namespace LANLENOR
             }
 
             int restante = sobra;
-            bool fiquei = true;
+            bool fixou = true;
             // Any fluid field whose share would fall below its minimum is pinned at that minimum,
             // one at a time, and the weights are summed again after each. With 250 left, weights
             // 1.0 and 3.0 and a minimum of 120 for the first, its share of 62 is too small, so it
             // gets 120 and the other gets 130. The last remaining fluid field is never pinned.
-            while (fiquei && fluidas.Count > 1)
+            while (fixou && fluidas.Count > 1)
             {
-                fiquei = false;
+                fixou = false;
                 double peso = 0;
                 foreach (int i in fluidas)
                 {
@@ -478,7 +478,7 @@ namespace LANLENOR
                         larguras[i] = minimo;
                         restante -= minimo;
                         fluidas.Remove(i);
-                        fiquei = true;
+                        fixou = true;
                         // The break leaves the foreach right after Remove, since the list cannot
                         // change while it is being enumerated.
                         break;
@@ -696,7 +696,7 @@ namespace LANLENOR
             {
                 return Texto4X("realIgual");
             }
-            return Texto4X("realDiferenca", (dif.Value * (decimal)MARGEM_TIMER_ELEICAO_MS).ToString("0.##", System.Globalization.CultureInfo.CurrentCulture));
+            return Texto4X("realDiferenca", (dif.Value * 100).ToString("0.##", System.Globalization.CultureInfo.CurrentCulture));
         }
 
         private string DicaDaNominal4X()

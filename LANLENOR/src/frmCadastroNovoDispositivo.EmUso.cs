@@ -46,7 +46,7 @@ namespace LANLENOR
                 mEstilo4X.BarrasDeSinal(
                     e.Graphics, x + E4X(19), e.CellBounds.Top + e.CellBounds.Height / 2, barras, 4, cor);
 
-                x += E4X(V4X_ALTURA_CAMPO);
+                x += E4X(26);
             }
 
             TextRenderer.DrawText(

@@ -253,7 +253,7 @@ namespace LANLENOR
 
         private void tsbResultados_Click(object sender, EventArgs e)
         {
-            var arrayAllDataPoints = new List<string>();
+            var idsSondas = new List<string>();
 
             if (dgvDatos.SelectedRows.Count == 0)
             {
@@ -274,19 +274,19 @@ namespace LANLENOR
                 if (rdAtivo && !rdExcluido)
                 {
                     string sondaId = item.rd_id_sonda ?? "";
-                    if (!string.IsNullOrWhiteSpace(sondaId) && !arrayAllDataPoints.Contains(sondaId))
-                        arrayAllDataPoints.Add(sondaId);
+                    if (!string.IsNullOrWhiteSpace(sondaId) && !idsSondas.Contains(sondaId))
+                        idsSondas.Add(sondaId);
                 }
             }
 
-            if (arrayAllDataPoints.Count == 0)
+            if (idsSondas.Count == 0)
             {
                 MessageBox.Show(LANLENOR.Class.LanguageManager.T("mb_753744d6ad"), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
 
             int empresaId = GlobalVariables.id_empresaUsuarioLogado;
-            graficoSonda chartForm = new graficoSonda(arrayAllDataPoints, empresaId)
+            graficoSonda chartForm = new graficoSonda(idsSondas, empresaId)
             {
                 ArquivoPeca4X = ArquivoDaPecaParaResultados4X()
             };

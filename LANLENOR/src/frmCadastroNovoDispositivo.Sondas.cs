@@ -463,7 +463,7 @@ namespace LANLENOR
             mGradeEmUso4X.AllowUserToResizeRows = false;
             mGradeEmUso4X.MultiSelect = false;
             mGradeEmUso4X.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
-            mEstilo4X.EstilizarGrade(mGradeEmUso4X, V4X_ALTURA_CAMPO, V4X_ALTURA_CAMPO);
+            mEstilo4X.EstilizarGrade(mGradeEmUso4X, 26, 26);
             mGradeEmUso4X.Font = mEstilo4X.FonteTexto;
             mGradeEmUso4X.DefaultCellStyle.SelectionBackColor = Estilo4X.AcentoClaro;
             mGradeEmUso4X.DefaultCellStyle.SelectionForeColor = Tema4X.Texto;
@@ -473,7 +473,7 @@ namespace LANLENOR
             AcrescentarColunaEmUso4X("entrada", 120, 0, false);
             AcrescentarColunaEmUso4X(ColunaDeviceIdConectaIdDevice, 106, 0, true);
             AcrescentarColunaEmUso4X("usadoPor", 150, 60, false);
-            AcrescentarColunaEmUso4X("peca", 150, MARGEM_TIMER_ELEICAO_MS, false);
+            AcrescentarColunaEmUso4X("peca", 150, 100, false);
             AcrescentarColunaEmUso4X("rssi_dbm", 84, 0, true);
             AcrescentarColunaEmUso4X("visto", 76, 0, false);
             AcrescentarColunaEmUso4X("acoes", 152, 0, false);
@@ -525,7 +525,7 @@ namespace LANLENOR
             // by name below.
             ConfigurarColunasDispDispSeNecessario();
 
-            mEstilo4X.EstilizarGrade(grade, V4X_ALTURA_CAMPO, V4X_ALTURA_CAMPO);
+            mEstilo4X.EstilizarGrade(grade, 26, 26);
             grade.Tag = "keep-font";
             grade.Font = mEstilo4X.FonteTexto;
             grade.ScrollBars = ScrollBars.Vertical;
@@ -598,7 +598,7 @@ namespace LANLENOR
         {
             LarguraDisponivel4X("apelido", 118, 0);
             LarguraDisponivel4X(ColunaDeviceIdConectaIdDevice, 118, 0);
-            LarguraDisponivel4X(COLUNA_RECEPTOR_DISP_DISP, 130, MARGEM_TIMER_ELEICAO_MS);
+            LarguraDisponivel4X(COLUNA_RECEPTOR_DISP_DISP, 130, 100);
             LarguraDisponivel4X("porta_serial", 64, 0);
             LarguraDisponivel4X("rssi_dbm", 92, 0);
             LarguraDisponivel4X("snr_db", 72, 0);
@@ -648,13 +648,13 @@ namespace LANLENOR
             mGradeEmUso4X.Columns["rssi_dbm"].HeaderText = Texto4X("col_sinal");
             mGradeEmUso4X.Columns["visto"].HeaderText = Texto4X("col_visto");
             mGradeEmUso4X.Columns["acoes"].HeaderText = string.Empty;
-            Rectangle diminuir;
-            Rectangle ganhar;
+            Rectangle ver;
+            Rectangle liberar;
             // The action areas are measured on a probe rectangle; the column is widened when the
             // buttons start further left than the scaled 152 px default allows, with 6 px of
             // margin.
-            AreasDasAcoes4X(new Rectangle(0, 0, LIMITE_INATIVIDADE_COM_MS, 10), out diminuir, out ganhar);
-            mGradeEmUso4X.Columns["acoes"].Width = Math.Max(E4X(152), LIMITE_INATIVIDADE_COM_MS - diminuir.Left + E4X(6));
+            AreasDasAcoes4X(new Rectangle(0, 0, 10000, 10), out ver, out liberar);
+            mGradeEmUso4X.Columns["acoes"].Width = Math.Max(E4X(152), 10000 - ver.Left + E4X(6));
             mGradeEmUso4X.Invalidate();
         }
 

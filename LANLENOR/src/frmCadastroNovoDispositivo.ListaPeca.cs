@@ -160,8 +160,8 @@ namespace LANLENOR
 
         private void EstilizarRegistros4X()
         {
-            mEstilo4X.EstilizarGrade(dgvDatos, V4X_ALTURA_CAMPO, 28);
-            dgvDatos.RowTemplate.Height = E4X(V4X_ALTURA_CAMPO);
+            mEstilo4X.EstilizarGrade(dgvDatos, 26, 28);
+            dgvDatos.RowTemplate.Height = E4X(26);
             dgvDatos.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.None;
             mMolduraBusca4X = mEstilo4X.Guardar(new MolduraCampos4X(mHostBusca4X, mEstilo4X.Escala));
             mMolduraBusca4X.Registrar(txt_frmCadastroNovoDispositivo_buscar, mEstilo4X.Icone("pesquisar", 16, Tema4X.Texto2, Tema4X.Fundo), "Ctrl+F");

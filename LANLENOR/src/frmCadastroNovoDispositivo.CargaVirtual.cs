@@ -261,7 +261,7 @@ namespace LANLENOR
         private void cargarBotao()
         {
             complexClass complexclass = new complexClass();
-            int menuOpcao = V4X_ALTURA_CAMPO;
+            int menuOpcao = 26;
             int visualiza = 1;
             int permissao = 1;
             int idAreaAcesso = gv.GlobalVariables.g_IdAreaAcesso;
@@ -523,7 +523,7 @@ namespace LANLENOR
             }
             while (pagina.Count >= 200);
 
-            AtualizarProgressoCargaVirtual(MARGEM_TIMER_ELEICAO_MS, geracao);
+            AtualizarProgressoCargaVirtual(100, geracao);
         }
 
         // Marshalia para thread principal e anexa a página ao cache da grade virtual.
@@ -560,7 +560,7 @@ namespace LANLENOR
             // The value is clamped before it reaches the progress bar, which throws when a value
             // is outside its range.
             if (percentual < 0) percentual = 0;
-            if (percentual > MARGEM_TIMER_ELEICAO_MS) percentual = MARGEM_TIMER_ELEICAO_MS;
+            if (percentual > 100) percentual = 100;
 
             // The same handle and disposal rule as for the grid applies to the form itself.
             if (!this.IsHandleCreated || this.IsDisposed) return;

@@ -14,7 +14,7 @@ namespace LANLENOR
     public partial class frmCadastroNovoDispositivo : Form, LANLENOR.Class.IFormularioTraduzivel, ICanalConfiguracaoDispositivo
     {
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] OnLayout como rede passiva de seguranca.
+        /// OnLayout como rede passiva de seguranca.
         /// Garante que os hooks de diagnostico estejam registrados mesmo se OnShown nao for chamado antes.
         /// </summary>
         protected override void OnLayout(LayoutEventArgs levent)
@@ -38,7 +38,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Registra hooks do dgvDispositivosDisponiveis SOMENTE uma vez.
+        /// Registra hooks do dgvDispositivosDisponiveis SOMENTE uma vez.
         /// Pattern obrigatorio do projeto: flag _diagDispDispHooksRegistrados + try/catch silencioso
         /// (mesmo padrao de txtRecebeInfoCOM_TextChanged_DispDisp).
         /// </summary>
@@ -66,7 +66,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Timer de snapshot - registra via LogDiag as device_ids atuais do grid.
+        /// Timer de snapshot - registra via LogDiag as device_ids atuais do grid.
         /// Usado pra confirmar se a linha fisica sumiu ou se e so a remocao logica que mudou.
         /// </summary>
         private void IniciarTimerSnapshotDiagnosticoDispDisp()
@@ -82,7 +82,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Tick do snapshot - compara grid atual com _diagDispDispDeviceIdsVisiveis
+        /// Tick do snapshot - compara grid atual com _diagDispDispDeviceIdsVisiveis
         /// e registra adicoes/remocoes. So registra diferenca - mas com resumo periodico caso nao aconteca nada
         /// (a cada 5s) pra confirmar que o timer esta vivo.
         /// </summary>
@@ -144,7 +144,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Coleta a lista de device_id ATUAIS do dgvDispositivosDisponiveis.
+        /// Coleta a lista de device_id ATUAIS do dgvDispositivosDisponiveis.
         /// </summary>
         private HashSet<string> ColetarDeviceIdsAtuaisDiagDispDisp()
         {
@@ -191,7 +191,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Evento RowsAdded - registra start, count e os device_ids adicionados.
+        /// Evento RowsAdded - registra start, count e os device_ids adicionados.
         /// </summary>
         private void DiagDispDisp_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
         {
@@ -234,7 +234,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Evento RowsRemoved - registra start, count e total atual.
+        /// Evento RowsRemoved - registra start, count e total atual.
         /// Quando isso coincide com a remocao do device_id, aponta o momento exato da remocao.
         /// </summary>
         private void DiagDispDisp_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
@@ -249,7 +249,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Monta uma linha de diagnostico com timestamp HH:mm:ss.fff.
+        /// Monta uma linha de diagnostico com timestamp HH:mm:ss.fff.
         /// </summary>
         private void LogDiag(string mensagem)
         {
@@ -263,7 +263,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 20-21] OnShown: ultima oportunidade pra registrar hooks/timers
+        /// OnShown: ultima oportunidade pra registrar hooks/timers
         /// antes do form aparecer. A expiracao por tempo e feita pelo timer do form, fora do evento RowsRemoved.
         /// </summary>
         protected override void OnShown(EventArgs e)
@@ -285,7 +285,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 20-21] Para o timer do form no fechamento - evita timer rodando em form ja disposed.
+        /// Para o timer do form no fechamento - evita timer rodando em form ja disposed.
         /// </summary>
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
@@ -301,7 +301,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 20-21] Cria e inicia o timer que verifica a expiracao por presenca de
+        /// Cria e inicia o timer que verifica a expiracao por presenca de
         /// cada device_id do JSON.
         /// </summary>
         private void IniciarTimerExpiracaoDispDisp()
@@ -317,7 +317,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 20-21] Para e libera o timer de expiracao por presenca.
+        /// Para e libera o timer de expiracao por presenca.
         /// </summary>
         private void PararTimerExpiracaoDispDisp()
         {
@@ -342,7 +342,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 20-21] Tick - remove linhas dos device_ids que pararam de chegar pelo tempo
+        /// Tick - remove linhas dos device_ids que pararam de chegar pelo tempo
         /// combinado entre a frequencia medida por eles e o instante desde o ultimo JSON recebido.
         /// </summary>
         private void TimerExpiracaoDispDisp_Tick(object sender, EventArgs e)
@@ -396,7 +396,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 20-21] Remove a linha do dgvDispositivosDisponiveis cujo device_id coincide.
+        /// Remove a linha do dgvDispositivosDisponiveis cujo device_id coincide.
         /// Usa BeginInvoke se chamado fora da UI thread.
         /// </summary>
         private void RemoverLinhaDispDispPorDeviceId(string deviceId)
@@ -435,7 +435,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Registra hooks do txtRecebeInfoCOM (parse JSON + monitor COM) SOMENTE uma vez.
+        /// Registra hooks do txtRecebeInfoCOM (parse JSON + monitor COM) SOMENTE uma vez.
         /// Pattern obrigatorio do projeto.
         /// </summary>
         private void GarantirHooksDispositivosDisponiveis()
@@ -463,7 +463,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [MONITOR COM - 29-39] Handler dedicado: atualiza _ultimoDadoCOMUtc sempre que chegar dado na porta.
+        /// Handler dedicado: atualiza _ultimoDadoCOMUtc sempre que chegar dado na porta.
         /// Independe do parse do grid - usa pra detectar cabo desconectado/inativo.
         /// </summary>
         private void TxtRecebeInfoCOM_TextChanged_MonitorCOM(object sender, EventArgs e)
@@ -472,7 +472,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [MONITOR COM - 29-39] Timer que verifica saude da porta COM a cada 2s.
+        /// Timer que verifica saude da porta COM a cada 2s.
         /// Quando detecta cabo desconectado (porta sem leitura ha mais que LIMITE_INATIVIDADE_COM_MS)
         /// OU porta fechada de sistema, dispara redeteccao automatica.
         /// </summary>
@@ -490,7 +490,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [MONITOR COM - 29-39] Para o timer de monitoramento ao fechar o form.
+        /// Para o timer de monitoramento ao fechar o form.
         /// </summary>
         private void PararTimerMonitorCOM()
         {
@@ -515,7 +515,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [MONITOR COM - 29-39] Tick - verifica se a porta ativa (ou, sem ela, alguma candidata) esta saudavel.
+        /// Tick - verifica se a porta ativa (ou, sem ela, alguma candidata) esta saudavel.
         /// Se nao estiver (sem porta, porta fechada OU inatividade alem do limite), dispara IniciarDeteccaoPortaCOM().
         /// Caso contrario, verifica portas ligadas/desligadas.
         /// </summary>
@@ -535,7 +535,7 @@ namespace LANLENOR
                 bool precisaRedetectar = false;
                 string motivo = string.Empty;
 
-                // [FRENTE 2C - 24-10] Sem porta ativa, falha SOMENTE se TODAS as candidatas estiverem fechadas.
+                // Sem porta ativa, falha SOMENTE se TODAS as candidatas estiverem fechadas.
                 lock (_lockPortaCOM)
                 {
                     if (_portaCOMAtiva == null)
@@ -618,7 +618,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Garante que colunas do grid estejam criadas (device_id, apelido, porta_serial,
+        /// Garante que colunas do grid estejam criadas (device_id, apelido, porta_serial,
         /// rssi_dbm, snr_db). Chamado do OnShown, de TxtRecebeInfoCOM_TextChanged_DispDisp e de
         /// AdicionarOuAtualizarLinhaDispDisp pra ser resiliente.
         /// </summary>
@@ -660,7 +660,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Helper local pra adicionar coluna somente leitura ao grid.
+        /// Helper local pra adicionar coluna somente leitura ao grid.
         /// </summary>
         private void AdicionarColunaDispDisp(string nome, string cabecalho)
         {
@@ -672,7 +672,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Ajusta larguras das colunas do grid.
+        /// Ajusta larguras das colunas do grid.
         /// </summary>
         private void AjustarLargurasColunasDispDisp()
         {
@@ -684,7 +684,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Multiplica a largura da coluna pelo fator informado.
+        /// Multiplica a largura da coluna pelo fator informado.
         /// </summary>
         private void AumentarLarguraColunaDispDisp(string nomeColuna, double fator)
         {
@@ -697,7 +697,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Handler TextChanged do txtRecebeInfoCOM.
+        /// Handler TextChanged do txtRecebeInfoCOM.
         /// Concatena o fragmento novo no buffer interno e tenta extrair JSONs completos com contagem
         /// de chaves balanceadas (pra nao depender de '}' vir na mesma chamada TextChanged).
         /// </summary>
@@ -741,7 +741,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [DEV - 07-10-2026 NAO TESTADO HARDWARE] Processa fragmento recebido da COM extraindo JSONs.
+        /// Processa fragmento recebido da COM extraindo JSONs.
         /// Acumula no buffer (pode chegar fragmentado entre varias chamadas TextChanged).
         /// Cada JSON completo tambem passa por GuardarLeiturasDasEntradas4X.
         /// </summary>
@@ -779,7 +779,7 @@ namespace LANLENOR
                 {
                     DispositivoDisponivelInfo info = ExtrairCamposJsonDispositivoDispDisp(jsonCompleto);
                     GuardarLeiturasDasEntradas4X(jsonCompleto);
-                    // [ALARME DISP-DISP - 17-18] So entra no grid JSON com device_id e pulso completo
+                    // So entra no grid JSON com device_id e pulso completo
                     // (device_id + rssi_dbm + snr_db) - JSONs de aviso/erro nao contaminam o grid.
                     if (info != null && !string.IsNullOrWhiteSpace(info.DeviceId) && EhJsonCompletoDispDisp(info))
                     {
@@ -796,7 +796,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [DEV - 07-10-2026 NAO TESTADO HARDWARE] Extrai em fatias balanceadas todos os JSONs completos do buffer
+        /// Extrai em fatias balanceadas todos os JSONs completos do buffer
         /// (pode acumular varios pendurados). Objetos nao fechados ficam no buffer pra proxima chamada.
         /// </summary>
         private void ExtrairJsonsBalanceadosDispDisp(StringBuilder buffer, List<string> jsonsCompletos)
@@ -881,9 +881,9 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [DEV - 07-10-2026 NAO TESTADO HARDWARE] Extrai os campos de interesse do JSON via regex.
+        /// Extrai os campos de interesse do JSON via regex.
         /// Campos opcionais: suportam valor num ou string.
-        /// [GATEWAY CONTROLA GRID - 06-10-2026] Intervalo de envio e controlado pelo gateway.
+        /// Intervalo de envio e controlado pelo gateway.
         /// Se o JSON trouxer o campo intervalo_desde_envio_anterior_ms, ele e a verdade da cadencia visual/expiracao.
         /// </summary>
         private DispositivoDisponivelInfo ExtrairCamposJsonDispositivoDispDisp(string json)
@@ -944,7 +944,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 21] Le um campo de milissegundos enviado pelo dispositivo/gateway.
+        /// Le um campo de milissegundos enviado pelo dispositivo/gateway.
         /// Aceita valor numerico e texto com ponto ou virgula decimal.
         /// </summary>
         private long? LerIntervaloJsonDispDisp(string json, string nomeCampo)
@@ -971,7 +971,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [DEV - 07-10-2026 NAO TESTADO HARDWARE] Le valor do campo via regex
+        /// Le valor do campo via regex
         /// ("device_id" isolado). Captura tanto string quoted quanto numero
         /// simples, retornando o texto bruto (sem aspas).
         /// </summary>
@@ -999,7 +999,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [DEV - 07-10-2026 NAO TESTADO HARDWARE] Insere nova linha ou atualiza existente
+        /// Insere nova linha ou atualiza existente
         /// no dgvDispositivosDisponiveis - chave primaria = device_id em string
         /// (irrelevante se numerico ou alfanumerico).
         /// </summary>
@@ -1026,9 +1026,9 @@ namespace LANLENOR
                     return;
                 }
 
-                // [ALARME DISP-DISP - 17-18] Garante colunas mesmo se o caminho de entrada foi outro.
+                // Garante colunas mesmo se o caminho de entrada foi outro.
                 ConfigurarColunasDispDispSeNecessario();
-                // [ALARME DISP-DISP - 19-20-21] Atualiza estado de presenca antes de mexer no grid -
+                // Atualiza estado de presenca antes de mexer no grid -
                 // se JSON chegou, device esta vivo.
                 AtualizarEstadoPresencaDispDisp(info);
 
@@ -1061,7 +1061,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 21] Atualiza o estado de presenca do device_id - chamado quando JSON chega.
+        /// Atualiza o estado de presenca do device_id - chamado quando JSON chega.
         /// Usa o intervalo enviado pelo emissor; sem ele, usa o intervalo observado entre chegadas.
         /// </summary>
         private void AtualizarEstadoPresencaDispDisp(DispositivoDisponivelInfo info)
@@ -1110,7 +1110,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [ALARME DISP-DISP - 17-18] Localiza linha do grid pelo device_id (string - sem cast numerico).
+        /// Localiza linha do grid pelo device_id (string - sem cast numerico).
         /// Retorna -1 se nao existir (caller decide adicionar ou ignorar).
         /// </summary>
         private int LocalizarLinhaPorDeviceIdDispDisp(string deviceId)
@@ -1145,7 +1145,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// [DISP DISP - 06-10-2026] Porta serial no formato "COM " + digitos extraidos do nome da porta.
+        /// Porta serial no formato "COM " + digitos extraidos do nome da porta.
         /// Ex.: porta "COM3" vira "COM 3" (com espaco). Retorna "" se nao houver porta ativa.
         /// </summary>
         private string ObterPortaSerialAtivaFormatadaDispDisp()

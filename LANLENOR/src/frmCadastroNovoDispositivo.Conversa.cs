@@ -550,7 +550,7 @@ namespace LANLENOR
         private void PintarTira4X(object sender, PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Rectangle botao = new Rectangle((mTira4X.Width - E4X(V4X_ALTURA_CAMPO)) / 2, E4X(9), E4X(V4X_ALTURA_CAMPO), E4X(V4X_ALTURA_CAMPO));
+            Rectangle botao = new Rectangle((mTira4X.Width - E4X(26)) / 2, E4X(9), E4X(26), E4X(26));
             Estilo4X.Preencher(g, botao, E4X(6), Estilo4X.AcentoClaro);
             mEstilo4X.Seta(g, botao, SentidoSeta4X.Esquerda, Tema4X.Acento);
 

@@ -526,7 +526,7 @@ namespace LANLENOR
             if (dgvReaders.Rows.Count > 0)
             {
                 mEstilo4X.Selo(g, TextoContagem4X("ouvindoUm", "ouvindoVarios", dgvReaders.Rows.Count),
-                    esquerda + noNome + E4X(V4X_ESPACO), meio - E4X(V4X_ESPACO), limite,
+                    esquerda + noNome + E4X(V4X_ESPACO), meio - E4X(10), limite,
                     Estilo4X.FundoOk, Estilo4X.Ok);
             }
             Estilo4X.Escrever(g, Subtitulo4X(), mEstilo4X.FontePequena,

@@ -340,7 +340,7 @@ namespace LANLENOR
             // clipped.
             if (x + largura > limite) return;
 
-            int pilula = E4X(V4X_VINCULO_ENTRE_COLUNAS);
+            int pilula = E4X(24);
             Rectangle area = new Rectangle(x, (altura - pilula) / 2, largura, pilula);
             PreencherArredondado4X(g, area, pilula / 2, Color.FromArgb(255, 241, 204));
             DesenharPonto4X(g, area.Left + E4X(13), area.Top + pilula / 2, E4X(7), V4X_TEXTO_AVISO);
@@ -379,7 +379,7 @@ namespace LANLENOR
             bool temUnidade = unidade.Length > 0 && texto != "–";
 
             // Com as barras de sinal, o valor é escrito depois delas.
-            int reserva = barras ? E4X(V4X_VINCULO_ENTRE_COLUNAS) : 0;
+            int reserva = barras ? E4X(24) : 0;
 
             // A column is as wide as the wider of its value line (value, unit, bar space) and its
             // label, and never narrower than 46 scaled pixels. That keeps columns from jumping
@@ -472,7 +472,7 @@ namespace LANLENOR
                 // height and the painted text disagree. It never drops below 100 scaled pixels, so
                 // a very narrow window still gets a usable height.
                 int larguraTexto = Math.Max(E4X(100), mRaiz4X.ClientSize.Width - mRaiz4X.Padding.Horizontal
-                    - E4X(V4X_FOLGA_TELA) - mFecharAviso4X.ReservaDireita);
+                    - E4X(40) - mFecharAviso4X.ReservaDireita);
                 int alturaLinha = TextRenderer.MeasureText("Ag", mFonteTexto4X).Height;
                 int altura = TextRenderer.MeasureText(aviso, mFonteTexto4X,
                         new Size(larguraTexto, 0), TextFormatFlags.NoPrefix | TextFormatFlags.WordBreak).Height;
@@ -514,7 +514,7 @@ namespace LANLENOR
                 g.DrawImage(mIconeAlerta4X, E4X(14), area.Top + E4X(6), mIconeAlerta4X.Width, mIconeAlerta4X.Height);
 
                 Rectangle areaTexto = new Rectangle(E4X(38), area.Top + E4X(5),
-                    mFaixaAviso4X.Width - E4X(V4X_FOLGA_TELA) - mFecharAviso4X.ReservaDireita,
+                    mFaixaAviso4X.Width - E4X(40) - mFecharAviso4X.ReservaDireita,
                     area.Height - E4X(8));
 
                 TextRenderer.DrawText(g, lblAviso.Text.Trim(), mFonteTexto4X, areaTexto, V4X_TEXTO_AVISO,

@@ -679,8 +679,8 @@ namespace LANLENOR
             var area = Screen.FromPoint(Cursor.Position).WorkingArea;
             // The window leaves E(40) of margin inside the working area, and the minimum size
             // never exceeds the size itself on small screens.
-            int largura = Math.Min(E(1240), area.Width - E(ALTURA_LINHA_NIVEL));
-            int altura = Math.Min(E(820), area.Height - E(ALTURA_LINHA_NIVEL));
+            int largura = Math.Min(E(1240), area.Width - E(40));
+            int altura = Math.Min(E(820), area.Height - E(40));
             MinimumSize = new Size(Math.Min(E(960), largura), Math.Min(E(600), altura));
             Size = new Size(largura, altura);
         }
@@ -1148,7 +1148,7 @@ namespace LANLENOR
 
                 var area = mMolduraFicha.AreaDe(txtTitulo);
                 Estilo4X.Escrever(g, TextosPerfil.T("tituloAlerta"), mEstilo.FontePequena,
-                    Tema4X.Texto2, area.Left, area.Top - E(MARGEM_FICHA), area.Width, E(17));
+                    Tema4X.Texto2, area.Left, area.Top - E(20), area.Width, E(17));
                 string contadorTitulo = ContadorDe(txtTitulo);
                 int larguraContador = Estilo4X.Medir(g, contadorTitulo, mEstilo.FontePequena).Width;
                 Estilo4X.Escrever(g, contadorTitulo, mEstilo.FontePequena, Tema4X.Texto3,
@@ -1186,7 +1186,7 @@ namespace LANLENOR
         private string SubtituloDaFicha()
         {
             if (mAtual == null)
-                return TextosPerfil.Formatar("subtituloNovo", MARGEM_FICHA, 15);
+                return TextosPerfil.Formatar("subtituloNovo", 20, 15);
             if (mAtual.EhStandard) return TextosPerfil.T("subtituloStandard");
             var sondas = mAtual.Gravado.Sondas;
             var situacao = sondas == 0 ? TextosPerfil.T("nenhumaSonda")

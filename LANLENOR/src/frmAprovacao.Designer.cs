@@ -181,7 +181,7 @@ namespace LANLENOR
             // toolStripLabel
             // 
             this.toolStripLabel.Name = "toolStripLabel";
-            this.toolStripLabel.Size = new System.Drawing.Size(COLF_CODIGO_ARQUIVO, 26);
+            this.toolStripLabel.Size = new System.Drawing.Size(17, 26);
             this.toolStripLabel.Text = "%";
             // 
             // tssTotalResultado
@@ -332,7 +332,7 @@ namespace LANLENOR
             this.chkFiltroPeriodo.AutoSize = true;
             this.chkFiltroPeriodo.Location = new System.Drawing.Point(1130, 28);
             this.chkFiltroPeriodo.Name = "chkFiltroPeriodo";
-            this.chkFiltroPeriodo.Size = new System.Drawing.Size(98, COLF_CODIGO_ARQUIVO);
+            this.chkFiltroPeriodo.Size = new System.Drawing.Size(98, 17);
             this.chkFiltroPeriodo.TabIndex = 6;
             this.chkFiltroPeriodo.Text = "Aplicar período";
             this.chkFiltroPeriodo.UseVisualStyleBackColor = true;
@@ -472,7 +472,7 @@ namespace LANLENOR
             // 
             this.btnEnviarCorreccion.Location = new System.Drawing.Point(280, 8);
             this.btnEnviarCorreccion.Name = "btnEnviarCorreccion";
-            this.btnEnviarCorreccion.Size = new System.Drawing.Size(_splitterZonasAlturaMinimaBase, 25);
+            this.btnEnviarCorreccion.Size = new System.Drawing.Size(150, 25);
             this.btnEnviarCorreccion.TabIndex = 5;
             this.btnEnviarCorreccion.Text = "Enviar para revisión";
             this.btnEnviarCorreccion.UseVisualStyleBackColor = true;
@@ -502,7 +502,7 @@ namespace LANLENOR
             // 
             this.btnRecuperarPreparacion.Location = new System.Drawing.Point(718, 8);
             this.btnRecuperarPreparacion.Name = "btnRecuperarPreparacion";
-            this.btnRecuperarPreparacion.Size = new System.Drawing.Size(_splitterZonasAlturaMinimaBase, 25);
+            this.btnRecuperarPreparacion.Size = new System.Drawing.Size(150, 25);
             this.btnRecuperarPreparacion.TabIndex = 8;
             this.btnRecuperarPreparacion.Text = "Recuperar preparación";
             this.btnRecuperarPreparacion.UseVisualStyleBackColor = true;
@@ -732,7 +732,7 @@ namespace LANLENOR
             this.txtDetHistorial.ReadOnly = true;
             this.txtDetHistorial.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             this.txtDetHistorial.Size = new System.Drawing.Size(1192, 201);
-            this.txtDetHistorial.TabIndex = COLUNAS_CACHE_FLUXO;
+            this.txtDetHistorial.TabIndex = 19;
             this.txtDetHistorial.Visible = false;
             // 
             // tabPagObservaciones
@@ -791,7 +791,7 @@ namespace LANLENOR
             this.txtDetObservaciones.ReadOnly = true;
             this.txtDetObservaciones.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             this.txtDetObservaciones.Size = new System.Drawing.Size(1192, 201);
-            this.txtDetObservaciones.TabIndex = COLF_CODIGO_ARQUIVO;
+            this.txtDetObservaciones.TabIndex = 17;
             this.txtDetObservaciones.Visible = false;
             // 
             // tabRespuestas
@@ -953,7 +953,7 @@ namespace LANLENOR
             this.colGrupo.HeaderText = "Grupo responsable";
             this.colGrupo.Name = "colGrupo";
             this.colGrupo.ReadOnly = true;
-            this.colGrupo.Width = _splitterZonasAlturaMinimaBase;
+            this.colGrupo.Width = 150;
             // 
             // colNivel
             // 
@@ -967,14 +967,14 @@ namespace LANLENOR
             this.colSolicitante.HeaderText = "Solicitante";
             this.colSolicitante.Name = "colSolicitante";
             this.colSolicitante.ReadOnly = true;
-            this.colSolicitante.Width = _splitterZonasAlturaMinimaBase;
+            this.colSolicitante.Width = 150;
             // 
             // colFechaSolicitud
             // 
             this.colFechaSolicitud.HeaderText = "Fecha de solicitud";
             this.colFechaSolicitud.Name = "colFechaSolicitud";
             this.colFechaSolicitud.ReadOnly = true;
-            this.colFechaSolicitud.Width = TAMANHO_PAGINA_FLUXO;
+            this.colFechaSolicitud.Width = 200;
             // 
             // colPlazo
             // 
@@ -1018,7 +1018,7 @@ namespace LANLENOR
             this.colEmailSolicitante.Name = "colEmailSolicitante";
             this.colEmailSolicitante.ReadOnly = true;
             this.colEmailSolicitante.Visible = false;
-            this.colEmailSolicitante.Width = TAMANHO_PAGINA_FLUXO;
+            this.colEmailSolicitante.Width = 200;
             // 
             // colDescripcionRevision
             // 
@@ -1034,7 +1034,7 @@ namespace LANLENOR
             this.colDataRevision.Name = "colDataRevision";
             this.colDataRevision.ReadOnly = true;
             this.colDataRevision.Visible = false;
-            this.colDataRevision.Width = TAMANHO_PAGINA_FLUXO;
+            this.colDataRevision.Width = 200;
             // 
             // colCodigoArchivo
             // 
@@ -1210,7 +1210,7 @@ namespace LANLENOR
             this.chkTodosLosProcesos.AutoSize = true;
             this.chkTodosLosProcesos.Location = new System.Drawing.Point(1011, 6);
             this.chkTodosLosProcesos.Name = "chkTodosLosProcesos";
-            this.chkTodosLosProcesos.Size = new System.Drawing.Size(110, COLF_CODIGO_ARQUIVO);
+            this.chkTodosLosProcesos.Size = new System.Drawing.Size(110, 17);
             this.chkTodosLosProcesos.TabIndex = 14;
             this.chkTodosLosProcesos.Text = "Todos los procesos";
             this.chkTodosLosProcesos.UseVisualStyleBackColor = true;

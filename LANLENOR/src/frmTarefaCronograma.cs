@@ -551,7 +551,7 @@ namespace LANLENOR
             if (leituraPermissaoSistema != 0)
             {
                 int leituraPerfil = 0;
-                for (int posicaoColunaUsuario = _posicaoMatrizParteSistemaCliente; posicaoColunaUsuario < 8; posicaoColunaUsuario++)
+                for (int posicaoColunaUsuario = 2; posicaoColunaUsuario < 8; posicaoColunaUsuario++)
                 {
                     int leituraUsuario = gv.GlobalVariables.g_MatrizRolePermissaoPosto[posicao, posicaoColunaUsuario];
                     if (posicaoColunaUsuario < 6)

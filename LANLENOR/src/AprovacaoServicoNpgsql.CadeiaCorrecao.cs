@@ -83,7 +83,7 @@ namespace LANLENOR
         {
             if (valores == null) return;
             for (int i = 0; i < valores.Count; i++)
-                comando.Parameters.Add(new NpgsqlParameter(prefixo + i.ToString(), (object)valores[i]));
+                comando.Parameters.Add(new NpgsqlParameter(prefixo + i.ToString(), valores[i]));
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using LANLENOR.Class;
 namespace LANLENOR
 {
     // ------------------------------------------------------------------
-    // R1 - Recuperacao e composicao do ciclo.
+    // Recuperacao e composicao do ciclo.
     // ------------------------------------------------------------------
     internal partial class AprovacaoServicoNpgsql : IAprovacaoServicoFluxo, IAprovacaoServico
     {

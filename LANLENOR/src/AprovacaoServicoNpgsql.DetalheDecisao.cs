@@ -7,7 +7,7 @@ using LANLENOR.BD;
 using LANLENOR.Class;
 namespace LANLENOR
 {
-    // AprovacaoServicoNpgsql.cs
+    // AprovacaoServicoNpgsql.DetalheDecisao.cs
     // Implementacao do aplication service de aprovacao de arquivos. Orquestra as transacoes de aprovacao,
     // observacao, despacho, substituicao e cancelamento, e o resumo do dashboard, formulario principal e
     // tela de detalhe.

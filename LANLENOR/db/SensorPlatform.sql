@@ -93,7 +93,7 @@ $$;
 CREATE TRIGGER tg_login_empresa_id_zero BEFORE INSERT ON login_empresa
     FOR EACH ROW EXECUTE FUNCTION f_login_empresa_id_zero();
 
--- Read on this connection by the login (FormLogin4.4.cs consultaKeyControleAcessoUsuario) and by
+-- Read on this connection by the login (FormLogin4.ControleAcesso.cs consultaKeyControleAcessoUsuario) and by
 -- the user link guard (complexClass whitelist). No rows are shipped.
 CREATE TABLE sia_controle_acesso_usuario (
     id_sia_controle_acesso_usuario serial PRIMARY KEY,
@@ -1166,7 +1166,7 @@ CREATE UNIQUE INDEX uq_cliente_info_auxiliar_cliente ON cliente_info_auxiliar (c
 -- == P6 ==
 -- Device registration, device and probe catalog, device setups.
 
--- Catalog (read-only pickers: CatalogoDados4X; models and inputs: frmCadastroNovoDispositivo.7.cs).
+-- Catalog (read-only pickers: CatalogoDados4X; models and inputs: frmCadastroNovoDispositivo.Aparelhos.cs).
 CREATE TABLE tipo_dispositivo (
     id_tipo_dispositivo serial PRIMARY KEY,
     td_nome text,
@@ -1195,7 +1195,7 @@ CREATE TABLE modelo_dispositivo_entrada (
     mde_fk_id_grandeza integer
 );
 
--- ts_codigo_firmware: the probe type code the reader reports (frmConfiguracaoReader.3.cs).
+-- ts_codigo_firmware: the probe type code the reader reports (frmConfiguracaoReader.SessaoBanco.cs).
 CREATE TABLE tipo_sonda (
     id_tipo_sonda serial PRIMARY KEY,
     ts_nome text,
@@ -1283,7 +1283,7 @@ CREATE TABLE historico_vinculo (
     hv_id_usuario_fim integer
 );
 
--- Probe calibration: written by the reader screen (frmConfiguracaoReader.3.cs), closed by the registration.
+-- Probe calibration: written by the reader screen (frmConfiguracaoReader.SessaoBanco.cs), closed by the registration.
 CREATE TABLE calibracao (
     id_calibracao serial PRIMARY KEY,
     ca_fk_id_registro_dispositivo integer,

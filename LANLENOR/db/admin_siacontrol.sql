@@ -129,9 +129,9 @@ SELECT id_sia_parte_sistema AS id_lanlenor_parte_sistema, sps_sequencia, sps_nom
 FROM sia_parte_sistema;
 
 -- Company 1 holds the catalogue that activation copies: one row per row index of g_MatrizRole
--- that the code reads (frmPrincipal.4.cs f_AplicarPermissoesMenu, the screens' _posicaoMatriz*
+-- that the code reads (frmPrincipal.Menus.cs f_AplicarPermissoesMenu, the screens' _posicaoMatriz*
 -- constants, PermissaoSetup/PermissaoPerfilAlerta/PermissaoDadosTecnicos4X). sps_sequencia is
--- the row index + 1 (the activation part is sequence 29, FormLogin4.2.cs). No code reads row 44.
+-- the row index + 1 (the activation part is sequence 29, FormLogin4.Pintura.cs). No code reads row 44.
 INSERT INTO sia_parte_sistema (sps_sequencia, sps_nome, sps_comentario, sps_ativo, sps_excluir, sps_fk_id_company)
 SELECT ordem, nome, '', true, 0, 1
 FROM unnest(ARRAY[

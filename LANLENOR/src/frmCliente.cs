@@ -1693,7 +1693,7 @@ namespace LANLENOR
 
             // Só revela o apoio quando o cartão é largo e o nome deixou espaço livre.
             int x2 = titulo.Right + E4X(V4X_ESPACO);
-            if (mFonteSub4X != null && largura - x2 > E4X(V4X_FOLGA_TELA))
+            if (mFonteSub4X != null && largura - x2 > E4X(40))
             {
                 Rectangle suporte = new Rectangle(x2, 0, largura - x2, cabecalho.Height);
                 TextRenderer.DrawText(g, Texto4X("nenhumSelecionado"), mFonteSub4X, suporte, Tema4X.Texto3,
@@ -2135,18 +2135,18 @@ namespace LANLENOR
             {
                 int margem = E4X(V4X_MARGEM_FICHA);
                 int alturaRotulo = E4X(V4X_ALTURA_ROTULO);
-                int espago = E4X(V4X_ESPACO_ROTULO);
+                int espacoRotulo = E4X(V4X_ESPACO_ROTULO);
                 int alturaCampo = E4X(V4X_ALTURA_CAMPO);
                 int largura = Math.Max(E4X(160), pnl_frmCliente_edt.ClientSize.Width - 2 * margem);
 
                 int y = E4X(V4X_TOPO_FICHA);
                 PosicionarRotuloFicha4X(lbl_frmCliente_Descripcion, margem, y);
-                mMolduraFicha4X.DefinirArea(txtDescricao, new Rectangle(margem, y + alturaRotulo + espago, largura, alturaCampo));
-                y += alturaRotulo + espago + alturaCampo + E4X(V4X_ENTRE_LINHAS);
+                mMolduraFicha4X.DefinirArea(txtDescricao, new Rectangle(margem, y + alturaRotulo + espacoRotulo, largura, alturaCampo));
+                y += alturaRotulo + espacoRotulo + alturaCampo + E4X(V4X_ENTRE_LINHAS);
                 PosicionarRotuloFicha4X(label1, margem, y);
-                mMolduraFicha4X.DefinirArea(txtUnidade, new Rectangle(margem, y + alturaRotulo + espago, largura, alturaCampo));
+                mMolduraFicha4X.DefinirArea(txtUnidade, new Rectangle(margem, y + alturaRotulo + espacoRotulo, largura, alturaCampo));
 
-                int altura = y + alturaRotulo + espago + alturaCampo + E4X(V4X_MARGEM_FICHA);
+                int altura = y + alturaRotulo + espacoRotulo + alturaCampo + E4X(V4X_MARGEM_FICHA);
                 AjustarAlturaFicha4X(altura);
                 pnl_frmCliente_edt.Invalidate();
             }
@@ -2216,7 +2216,7 @@ namespace LANLENOR
             // Só revela o que veio depois de `Unidade` quando há espaço real.
             string unidade = txtUnidade.Text.Trim();
             int inicioUnidade = areaNome.Right + E4X(V4X_ESPACO);
-            if (unidade.Length > 0 && fim - inicioUnidade > E4X(V4X_FOLGA_TELA))
+            if (unidade.Length > 0 && fim - inicioUnidade > E4X(40))
             {
                 Rectangle areaUnidade = new Rectangle(inicioUnidade, 0, fim - inicioUnidade, alturaLinha);
                 TextRenderer.DrawText(g, unidade, mFonteSub4X, areaUnidade, Tema4X.Texto2,
@@ -2516,7 +2516,7 @@ namespace LANLENOR
 
             string instrucao = mModoSeletor4X && ExecuteCellDoubleClick ? Texto4X("dicaDuploCliqueSeletor") : Texto4X("dicaCliqueFicha");
             int inicio = E4X(V4X_MARGEM_FICHA);
-            if (direita - inicio > E4X(V4X_FOLGA_TELA))
+            if (direita - inicio > E4X(40))
                 TextRenderer.DrawText(g, instrucao, mFonteRodape4X, new Rectangle(inicio, topo, direita - inicio, rodape),
                     Tema4X.Texto2, TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine
                     | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
@@ -3313,7 +3313,7 @@ namespace LANLENOR
                 TextRenderer.DrawText(g, data, fonteData,
                     new Rectangle(xDireita - tamanhoData.Width, linha.Top, tamanhoData.Width + 1, linha.Height),
                     Tema4X.Texto3, TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
-                xDireita -= tamanhoData.Width + E4X(V4X_TOPO_FICHA);
+                xDireita -= tamanhoData.Width + E4X(12);
             }
 
             Font fonteTitulo = mFonteSub4X ?? Font;

@@ -286,11 +286,11 @@ namespace LANLENOR.Class
             var lista = new List<KeyValuePair<int, Rectangle>>();
             // When expanded, the items start below the 34 px header. When collapsed there is no
             // header, and the first item starts at E(10).
-            var y = mExpandida ? E( ALTURA_CABECALHO ) : E( ESPACO_ITEM * 5 );
+            var y = mExpandida ? E( ALTURA_CABECALHO ) : E( 10 );
             var margem = E( MARGEM );
             // Each item is the control width minus one margin on each side, with a minimum of 10.
             // At scale 1 this gives 210 when open and 40 when collapsed.
-            var largura = Math.Max( ESPACO_ITEM * 5, Width - E( MARGEM ) * 2 );
+            var largura = Math.Max( 10, Width - E( MARGEM ) * 2 );
 
             for ( var i = 0; i < mItens.Count; i++ )
             {
@@ -329,9 +329,9 @@ namespace LANLENOR.Class
             // The button is anchored to the bottom and does not depend on the item list. At scale
             // 1 its top is Height - 46 + 7 and its height is 32.
             return new Rectangle( E( MARGEM ),
-                                  Height - E( ALTURA_RODAPE ) + E( MARGEM - 1 ),
-                                  Math.Max( ESPACO_ITEM * 5, Width - E( MARGEM ) * 2 ),
-                                  E( ALTURA_ITEM - ESPACO_ITEM * 2 ) );
+                                  Height - E( ALTURA_RODAPE ) + E( 7 ),
+                                  Math.Max( 10, Width - E( MARGEM ) * 2 ),
+                                  E( 32 ) );
         }
 
         private int IndiceEm( Point ponto )
@@ -430,9 +430,9 @@ namespace LANLENOR.Class
                     // and 18 px tall. Its minimum height is 4 px.
                     g.FillRectangle( pincel,
                                      0,
-                                     area.Top + E( ESPACO_ITEM * 4 + 1 ),
+                                     area.Top + E( 9 ),
                                      E( 3 ),
-                                     Math.Max( ESPACO_ITEM * 2, area.Height - E( ESPACO_ITEM * 9 ) ) );
+                                     Math.Max( 4, area.Height - E( 18 ) ) );
                 }
             }
 
@@ -472,14 +472,14 @@ namespace LANLENOR.Class
             if ( icone != null )
             {
                 g.DrawImage( icone,
-                             area.Left + E( ESPACO_ITEM * 5 ),
+                             area.Left + E( 10 ),
                              area.Top + ( area.Height - tamanhoIcone ) / 2,
                              tamanhoIcone,
                              tamanhoIcone );
             }
 
             // The text starts 36 px into the item, clear of the icon, which spans 10 to 30.
-            var textoX = area.Left + E( ALTURA_ITEM );
+            var textoX = area.Left + E( 36 );
             // This limit moves left as the count is drawn, so the text ends before it.
             var direita = area.Right - E( MARGEM );
 
@@ -491,8 +491,8 @@ namespace LANLENOR.Class
                     direita = DesenharSelo( g,
                                             contagemTexto,
                                             direita,
-                                            area.Top + ( area.Height - E( TAMANHO_ICONE_ALTERNAR ) ) / 2,
-                                            false ) - E( ESPACO_ITEM * 3 );
+                                            area.Top + ( area.Height - E( 16 ) ) / 2,
+                                            false ) - E( 6 );
                 }
                 else
                 {
@@ -511,7 +511,7 @@ namespace LANLENOR.Class
                                            Tema4X.Texto3,
                                            TextFormatFlags.Right | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding );
 
-                    direita -= tamanhoTexto.Width + E( ESPACO_ITEM * 3 );
+                    direita -= tamanhoTexto.Width + E( 6 );
                 }
             }
 
@@ -540,10 +540,10 @@ namespace LANLENOR.Class
                                                     Size.Empty,
                                                     TextFormatFlags.SingleLine | TextFormatFlags.NoPadding );
 
-            var altura = E( TAMANHO_ICONE_ALTERNAR );
+            var altura = E( 16 );
             // The width is never less than the height, so short text gives a circle. At scale 1,
             // with height 16 and 7 px of text, the width is max(16, 7 + 10) = 17.
-            var largura = Math.Max( altura, tamanho.Width + E( ESPACO_ITEM * 5 ) );
+            var largura = Math.Max( altura, tamanho.Width + E( 10 ) );
 
             // When xEsquerdo is true, x is the left edge. Otherwise x is the right edge and the
             // capsule grows to the left.
@@ -597,7 +597,7 @@ namespace LANLENOR.Class
             }
 
             g.DrawImage( icone,
-                         area.Left + E( ESPACO_ITEM * 5 ),
+                         area.Left + E( 10 ),
                          area.Top + ( area.Height - tamanho ) / 2,
                          tamanho,
                          tamanho );

@@ -111,7 +111,7 @@ namespace LANLENOR.Visual
             }
         }
 
-        #region ── Visual 4X (fase 5) ────────────────────────────────────────
+        #region ── Visual 4X ────────────────────────────────────────────────
 
         // Índice de busca só é reconstruído quando os menus se renovam.
         private System.Collections.Generic.List<ItemBuscaSistema> mIndice4X
@@ -142,10 +142,10 @@ namespace LANLENOR.Visual
                 tslbPercetPrincipal.Visible = false;
                 this.mConexionSIAControle = new ConexionNpgsqlPostgreControle();
                 string brokerIpServerMQTT = System.Configuration.ConfigurationManager.AppSettings["MqttBrokerIp"];
-                string idClienteMQTT = string.Format("{0}", (object)gv.GlobalVariables.g_IdLoginPassword);
+                string idClienteMQTT = string.Format("{0}", gv.GlobalVariables.g_IdLoginPassword);
                 this.mqttService = new complexClass.MqttService();
-                this.Load += (EventHandler)(async (sender, e) => await this.mqttService.Start(brokerIpServerMQTT, idClienteMQTT, (Action<bool>)(status => this.UpdateStatusImage(status))));
-                this.Load += (EventHandler)(async (sender, e) => await this.VerificarConexaoInternetPeriodicamente());
+                this.Load += async (sender, e) => await this.mqttService.Start(brokerIpServerMQTT, idClienteMQTT, status => this.UpdateStatusImage(status));
+                this.Load += async (sender, e) => await this.VerificarConexaoInternetPeriodicamente();
             }
 
             f_AplicarPermissoesMenu();
@@ -157,7 +157,7 @@ namespace LANLENOR.Visual
             // na primeira execução, então roda uma única vez.
             System.Windows.Forms.Application.Idle += this.ReafirmarIconeTaskbarAposCarga;
 
-            // Troca o antigo MenuStrip azul pelo Fluent escuro do 4XCAD (visual 4X — fase 5).
+            // Troca o antigo MenuStrip azul pelo Fluent escuro do 4XCAD (visual 4X).
             PrepararVisual4X();
         }
 
@@ -585,21 +585,21 @@ namespace LANLENOR.Visual
 
         private void materialInternoToolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            int iDidentificador = 3; //1de add
+            int formMode = 3; //1de add
 
             bool isSendCellValues = false;
-            if (iDidentificador == 1)
+            if (formMode == 1)
             {
                 LANLENOR.frmMatInterno cliente = new LANLENOR.frmMatInterno();
                 cliente.Show();
             }
-            if (iDidentificador == 2)
+            if (formMode == 2)
             {
                 LANLENOR.frmMatInterno cliente = new LANLENOR.frmMatInterno();
                 cliente.SendCellValuesToParent = isSendCellValues;
                 cliente.Show();
             }
-            if (iDidentificador == 3)
+            if (formMode == 3)
             {
                 LANLENOR.frmMatInterno cliente = new LANLENOR.frmMatInterno();
                 cliente.ExecuteCellDoubleClick = false;
@@ -609,21 +609,21 @@ namespace LANLENOR.Visual
 
         private void tipoDePlanoToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            int iDidentificador = 3; //1de add
+            int formMode = 3; //1de add
 
             bool isSendCellValues = false;
-            if (iDidentificador == 1)
+            if (formMode == 1)
             {
                 frmTipoDesenho cliente = new frmTipoDesenho();
                 cliente.Show();
             }
-            if (iDidentificador == 2)
+            if (formMode == 2)
             {
                 frmTipoDesenho cliente = new frmTipoDesenho();
                 cliente.SendCellValuesToParent = isSendCellValues;
                 cliente.Show();
             }
-            if (iDidentificador == 3)
+            if (formMode == 3)
             {
                 frmTipoDesenho cliente = new frmTipoDesenho();
                 cliente.ExecuteCellDoubleClick = false;
@@ -643,21 +643,21 @@ namespace LANLENOR.Visual
 
         private void tipoDeMaquinaToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            int iDidentificador = 3; //1de add
+            int formMode = 3; //1de add
 
             bool isSendCellValues = false;
-            if (iDidentificador == 1)
+            if (formMode == 1)
             {
                 frmTipoMaquina cliente = new frmTipoMaquina();
                 cliente.Show();
             }
-            if (iDidentificador == 2)
+            if (formMode == 2)
             {
                 frmTipoMaquina cliente = new frmTipoMaquina();
                 cliente.SendCellValuesToParent = isSendCellValues;
                 cliente.Show();
             }
-            if (iDidentificador == 3)
+            if (formMode == 3)
             {
                 frmTipoMaquina cliente = new frmTipoMaquina();
                 cliente.ExecuteCellDoubleClick = false;
@@ -667,21 +667,21 @@ namespace LANLENOR.Visual
 
         private void tsmiCodigoProducto2_Click(object sender, EventArgs e)
         {
-            int iDidentificador = 3; //1de add
+            int formMode = 3; //1de add
 
             bool isSendCellValues = false;
-            if (iDidentificador == 1)
+            if (formMode == 1)
             {
                 frmCodigoProduto_2 cliente = new frmCodigoProduto_2();
                 cliente.Show();
             }
-            if (iDidentificador == 2)
+            if (formMode == 2)
             {
                 frmCodigoProduto_2 cliente = new frmCodigoProduto_2();
                 cliente.SendCellValuesToParent = isSendCellValues;
                 cliente.Show();
             }
-            if (iDidentificador == 3)
+            if (formMode == 3)
             {
                 frmCodigoProduto_2 cliente = new frmCodigoProduto_2();
                 cliente.ExecuteCellDoubleClick = false;
@@ -721,21 +721,21 @@ namespace LANLENOR.Visual
 
         private void tsmiGrupoAcesso_Click(object sender, EventArgs e)
         {
-            int iDidentificador = 3; //1de add
+            int formMode = 3; //1de add
 
             bool isSendCellValues = false;
-            if (iDidentificador == 1)
+            if (formMode == 1)
             {
                 frmGrupoAcesso childform = new frmGrupoAcesso();
                 childform.Show();
             }
-            if (iDidentificador == 2)
+            if (formMode == 2)
             {
                 frmGrupoAcesso childform = new frmGrupoAcesso();
                 childform.SendCellValuesToParent = isSendCellValues;
                 childform.Show();
             }
-            if (iDidentificador == 3)
+            if (formMode == 3)
             {
                 frmGrupoAcesso childform = new frmGrupoAcesso();
                 childform.ExecuteCellDoubleClick = false;
@@ -745,21 +745,21 @@ namespace LANLENOR.Visual
 
         private void tsmiNivelAcesso_Click(object sender, EventArgs e)
         {
-            int iDidentificador = 3; //1de add
+            int formMode = 3; //1de add
 
             bool isSendCellValues = false;
-            if (iDidentificador == 1)
+            if (formMode == 1)
             {
                 frmNivelAcesso childform = new frmNivelAcesso();
                 childform.Show();
             }
-            if (iDidentificador == 2)
+            if (formMode == 2)
             {
                 frmNivelAcesso childform = new frmNivelAcesso();
                 childform.SendCellValuesToParent = isSendCellValues;
                 childform.Show();
             }
-            if (iDidentificador == 3)
+            if (formMode == 3)
             {
                 frmNivelAcesso childform = new frmNivelAcesso();
                 childform.ExecuteCellDoubleClick = false;
@@ -769,21 +769,21 @@ namespace LANLENOR.Visual
 
         private void tsmiAreaAcesso_Click(object sender, EventArgs e)
         {
-            int iDidentificador = 3; //1de add
+            int formMode = 3; //1de add
 
             bool isSendCellValues = false;
-            if (iDidentificador == 1)
+            if (formMode == 1)
             {
                 frmAreaAcesso childform = new frmAreaAcesso();
                 childform.Show();
             }
-            if (iDidentificador == 2)
+            if (formMode == 2)
             {
                 frmAreaAcesso childform = new frmAreaAcesso();
                 childform.SendCellValuesToParent = isSendCellValues;
                 childform.Show();
             }
-            if (iDidentificador == 3)
+            if (formMode == 3)
             {
                 frmAreaAcesso childform = new frmAreaAcesso();
                 childform.ExecuteCellDoubleClick = false;
@@ -793,21 +793,21 @@ namespace LANLENOR.Visual
 
         private void activarProductoToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            int iDidentificador = 3; //1de add
+            int formMode = 3; //1de add
 
             bool isSendCellValues = false;
-            if (iDidentificador == 1)
+            if (formMode == 1)
             {
                 frmAtivaSoftware childform = new frmAtivaSoftware();
                 childform.Show();
             }
-            if (iDidentificador == 2)
+            if (formMode == 2)
             {
                 frmAtivaSoftware childform = new frmAtivaSoftware();
                 childform.SendCellValuesToParent = isSendCellValues;
                 childform.Show();
             }
-            if (iDidentificador == 3)
+            if (formMode == 3)
             {
                 frmAtivaSoftware childform = new frmAtivaSoftware();
                 childform.ExecuteCellDoubleClick = false;

@@ -215,7 +215,7 @@ namespace LANLENOR.Visual
         private void tsmiPermissaoDoSistema_Click(object sender, EventArgs e)
         {
             int formMode = 3;
-            bool jsonResponse = false;
+            bool isSendCellValues = false;
             frmNivelAcesso formCadastro = new frmNivelAcesso();
 
             switch (formMode)
@@ -225,7 +225,7 @@ namespace LANLENOR.Visual
                     break;
 
                 case 2:
-                    formCadastro.SendCellValuesToParent = jsonResponse;
+                    formCadastro.SendCellValuesToParent = isSendCellValues;
                     formCadastro.Show();
                     break;
 
@@ -239,7 +239,7 @@ namespace LANLENOR.Visual
         private void tsmiPermissaoPorFuncao_Click(object sender, EventArgs e)
         {
             int formMode = 3;
-            bool jsonResponse = false;
+            bool isSendCellValues = false;
             frmPermissaoPorPosto formCadastro = new frmPermissaoPorPosto();
 
             switch (formMode)
@@ -249,7 +249,7 @@ namespace LANLENOR.Visual
                     break;
 
                 case 2:
-                    formCadastro.SendCellValuesToParent = jsonResponse;
+                    formCadastro.SendCellValuesToParent = isSendCellValues;
                     formCadastro.Show();
                     break;
 
@@ -263,7 +263,7 @@ namespace LANLENOR.Visual
         private void tsmiPostoDeAcesso_Click(object sender, EventArgs e)
         {
             int formMode = 3;
-            bool jsonResponse = false;
+            bool isSendCellValues = false;
             frmPostoAcesso formCadastro = new frmPostoAcesso();
 
             switch (formMode)
@@ -273,7 +273,7 @@ namespace LANLENOR.Visual
                     break;
 
                 case 2:
-                    formCadastro.SendCellValuesToParent = jsonResponse;
+                    formCadastro.SendCellValuesToParent = isSendCellValues;
                     formCadastro.Show();
                     break;
 
@@ -315,7 +315,7 @@ namespace LANLENOR.Visual
         private void tsmiPermDoSistema_Click(object sender, EventArgs e)
         {
             int formMode = 3;
-            bool jsonResponse = false;
+            bool isSendCellValues = false;
             frmPermissaoSistema formCadastro = new frmPermissaoSistema();
 
             switch (formMode)
@@ -325,7 +325,7 @@ namespace LANLENOR.Visual
                     break;
 
                 case 2:
-                    formCadastro.SendCellValuesToParent = jsonResponse;
+                    formCadastro.SendCellValuesToParent = isSendCellValues;
                     formCadastro.Show();
                     break;
 
@@ -343,7 +343,7 @@ namespace LANLENOR.Visual
         private void tsmiUsuario_Click(object sender, EventArgs e)
         {
             int formMode = 3;
-            bool jsonResponse = false;
+            bool isSendCellValues = false;
             frmUsuarioSimples formCadastro = new frmUsuarioSimples();
 
             switch (formMode)
@@ -353,7 +353,7 @@ namespace LANLENOR.Visual
                     break;
 
                 case 2:
-                    formCadastro.SendCellValuesToParent = jsonResponse;
+                    formCadastro.SendCellValuesToParent = isSendCellValues;
                     formCadastro.Show();
                     break;
 
@@ -367,7 +367,7 @@ namespace LANLENOR.Visual
         private void tsmiBaseDeDado_Click(object sender, EventArgs e)
         {
             int formMode = 3;
-            bool jsonResponse = false;
+            bool isSendCellValues = false;
             frmSetupBancoDados formCadastro = new frmSetupBancoDados();
 
             switch (formMode)
@@ -377,7 +377,7 @@ namespace LANLENOR.Visual
                     break;
 
                 case 2:
-                    formCadastro.SendCellValuesToParent = jsonResponse;
+                    formCadastro.SendCellValuesToParent = isSendCellValues;
                     formCadastro.Show();
                     break;
 
@@ -391,7 +391,7 @@ namespace LANLENOR.Visual
         private void tsmiFTP_Click(object sender, EventArgs e)
         {
             int formMode = 3;
-            bool jsonResponse = false;
+            bool isSendCellValues = false;
             frmSetupFTP formCadastro = new frmSetupFTP();
 
             switch (formMode)
@@ -401,7 +401,7 @@ namespace LANLENOR.Visual
                     break;
 
                 case 2:
-                    formCadastro.SendCellValuesToParent = jsonResponse;
+                    formCadastro.SendCellValuesToParent = isSendCellValues;
                     formCadastro.Show();
                     break;
 
@@ -415,7 +415,7 @@ namespace LANLENOR.Visual
         private void tsmiNomeCodRef_Click(object sender, EventArgs e)
         {
             int formMode = 3;
-            bool jsonResponse = false;
+            bool isSendCellValues = false;
             frmConfiguraNomeLableCodProd formCadastro = new frmConfiguraNomeLableCodProd();
 
             switch (formMode)
@@ -425,7 +425,7 @@ namespace LANLENOR.Visual
                     break;
 
                 case 2:
-                    formCadastro.SendCellValuesToParent = jsonResponse;
+                    formCadastro.SendCellValuesToParent = isSendCellValues;
                     formCadastro.Show();
                     break;
 

@@ -110,7 +110,7 @@ namespace LANLENOR
             this.tabPage1.Controls.Add(this.lblApelido);
             this.tabPage1.Controls.Add(this.txtDeviceId);
             this.tabPage1.Controls.Add(this.lblDeviceId);
-            this.tabPage1.Location = new System.Drawing.Point(4, V4X_VINCULO_ENTRE_COLUNAS);
+            this.tabPage1.Location = new System.Drawing.Point(4, 24);
             this.tabPage1.Name = "tabPage1";
             this.tabPage1.Padding = new System.Windows.Forms.Padding(3);
             this.tabPage1.Size = new System.Drawing.Size(1242, 116);
@@ -121,9 +121,9 @@ namespace LANLENOR
             // lblAviso
             // 
             this.lblAviso.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(156)))), ((int)(((byte)(28)))), ((int)(((byte)(28)))));
-            this.lblAviso.Location = new System.Drawing.Point(650, V4X_ALTURA_CABECALHO);
+            this.lblAviso.Location = new System.Drawing.Point(650, 60);
             this.lblAviso.Name = "lblAviso";
-            this.lblAviso.Size = new System.Drawing.Size(582, V4X_VALORES_TENDENCIA);
+            this.lblAviso.Size = new System.Drawing.Size(582, 50);
             this.lblAviso.TabIndex = 0x14;
             // 
             // txtPacotes
@@ -196,7 +196,7 @@ namespace LANLENOR
             // 
             // txtOrigem
             // 
-            this.txtOrigem.Location = new System.Drawing.Point(916, V4X_VINCULO_ENTRE_COLUNAS);
+            this.txtOrigem.Location = new System.Drawing.Point(916, 24);
             this.txtOrigem.Name = "txtOrigem";
             this.txtOrigem.ReadOnly = true;
             this.txtOrigem.Size = new System.Drawing.Size(316, 23);
@@ -213,7 +213,7 @@ namespace LANLENOR
             // 
             // txtPerfil
             // 
-            this.txtPerfil.Location = new System.Drawing.Point(650, V4X_VINCULO_ENTRE_COLUNAS);
+            this.txtPerfil.Location = new System.Drawing.Point(650, 24);
             this.txtPerfil.Name = "txtPerfil";
             this.txtPerfil.ReadOnly = true;
             this.txtPerfil.Size = new System.Drawing.Size(260, 23);
@@ -230,7 +230,7 @@ namespace LANLENOR
             // 
             // txtFirmware
             // 
-            this.txtFirmware.Location = new System.Drawing.Point(524, V4X_VINCULO_ENTRE_COLUNAS);
+            this.txtFirmware.Location = new System.Drawing.Point(524, 24);
             this.txtFirmware.Name = "txtFirmware";
             this.txtFirmware.ReadOnly = true;
             this.txtFirmware.Size = new System.Drawing.Size(120, 23);
@@ -247,7 +247,7 @@ namespace LANLENOR
             // 
             // txtPorta
             // 
-            this.txtPorta.Location = new System.Drawing.Point(418, V4X_VINCULO_ENTRE_COLUNAS);
+            this.txtPorta.Location = new System.Drawing.Point(418, 24);
             this.txtPorta.Name = "txtPorta";
             this.txtPorta.ReadOnly = true;
             this.txtPorta.Size = new System.Drawing.Size(100, 23);
@@ -264,7 +264,7 @@ namespace LANLENOR
             // 
             // txtApelido
             // 
-            this.txtApelido.Location = new System.Drawing.Point(172, V4X_VINCULO_ENTRE_COLUNAS);
+            this.txtApelido.Location = new System.Drawing.Point(172, 24);
             this.txtApelido.Name = "txtApelido";
             this.txtApelido.ReadOnly = true;
             this.txtApelido.Size = new System.Drawing.Size(240, 23);
@@ -281,7 +281,7 @@ namespace LANLENOR
             // 
             // txtDeviceId
             // 
-            this.txtDeviceId.Location = new System.Drawing.Point(6, V4X_VINCULO_ENTRE_COLUNAS);
+            this.txtDeviceId.Location = new System.Drawing.Point(6, 24);
             this.txtDeviceId.Name = "txtDeviceId";
             this.txtDeviceId.ReadOnly = true;
             this.txtDeviceId.Size = new System.Drawing.Size(160, 23);
@@ -351,7 +351,7 @@ namespace LANLENOR
             this.dgvParametros.BackgroundColor = System.Drawing.SystemColors.Window;
             this.dgvParametros.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dgvParametros.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.dgvParametros.Location = new System.Drawing.Point(3, V4X_VALORES_TENDENCIA);
+            this.dgvParametros.Location = new System.Drawing.Point(3, 50);
             this.dgvParametros.Name = "dgvParametros";
             this.dgvParametros.RowTemplate.Height = 23;
             this.dgvParametros.Size = new System.Drawing.Size(1236, 584);
@@ -374,7 +374,7 @@ namespace LANLENOR
             this.dgvRecebendo.BackgroundColor = System.Drawing.SystemColors.Window;
             this.dgvRecebendo.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dgvRecebendo.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.dgvRecebendo.Location = new System.Drawing.Point(3, V4X_VALORES_TENDENCIA);
+            this.dgvRecebendo.Location = new System.Drawing.Point(3, 50);
             this.dgvRecebendo.Name = "dgvRecebendo";
             this.dgvRecebendo.RowTemplate.Height = 23;
             this.dgvRecebendo.Size = new System.Drawing.Size(1236, 584);

@@ -115,9 +115,9 @@ namespace LANLENOR.Class
         public static Color EscurecerAteContraste(Color cor, Color fundo, double contrasteMinimo)
         {
             var tentativa = cor;
-            // Capped at NIVEIS_MAXIMO steps, so an unreachable contrast ends with the darkest
+            // Capped at 20 steps, so an unreachable contrast ends with the darkest
             // attempt instead of looping forever. Each step keeps 88% of every channel.
-            for (var passo = 0; passo < NIVEIS_MAXIMO && Contraste(tentativa, fundo) < contrasteMinimo; passo++)
+            for (var passo = 0; passo < 20 && Contraste(tentativa, fundo) < contrasteMinimo; passo++)
             {
                 tentativa = Misturar(tentativa, Color.Black, 0.12);
             }

@@ -34,7 +34,7 @@ namespace LANLENOR.Visual
             // 
             this.panel1.Location = new System.Drawing.Point(1, V4X_ALTURA_TITULO);
             this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(V4X_X_ROTULO - 32, 376 - V4X_ALTURA_TITULO);
+            this.panel1.Size = new System.Drawing.Size(280, 376 - V4X_ALTURA_TITULO);
             // 
             // lblIdiomaLogin
             // 

@@ -429,8 +429,8 @@ namespace LANLENOR.Visual
         private void DesenharBarraStatus4X(Graphics g)
         {
             int topo = 376;
-            // The status bar reuses the title-bar height minus 8 px.
-            Rectangle barra = new Rectangle(0, topo, V4X_LARGURA_JANELA, V4X_ALTURA_TITULO - 8);
+            // The status bar is 24 px tall.
+            Rectangle barra = new Rectangle(0, topo, V4X_LARGURA_JANELA, 24);
             using (SolidBrush pincel = new SolidBrush(Tema4X.Janela))
             using (Pen pen = new Pen(Tema4X.Borda))
             {
@@ -441,7 +441,7 @@ namespace LANLENOR.Visual
             TextFormatFlags formato = TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding;
             string estado = pgbLogin.Visible ? Texto4X("validando") : Texto4X("pronto");
             TextRenderer.DrawText(g, estado, mFonteTexto4X,
-                new Rectangle(10, topo, 400, V4X_ALTURA_TITULO - 8),
+                new Rectangle(10, topo, 400, 24),
                 Tema4X.Texto2, formato);
 
             // The Caps Lock state is read at paint time. It is never stored, which is why key-up
@@ -467,9 +467,9 @@ namespace LANLENOR.Visual
             // line is drawn at the segment's left edge.
             int largura = medida.Width + 20;
             int esquerda = direita - largura;
-            TextRenderer.DrawText(g, texto, mFonteTexto4X, new Rectangle(esquerda + 10, topo, medida.Width + 2, V4X_ALTURA_TITULO - 8), cor, formato);
+            TextRenderer.DrawText(g, texto, mFonteTexto4X, new Rectangle(esquerda + 10, topo, medida.Width + 2, 24), cor, formato);
             using (Pen pen = new Pen(Tema4X.Borda))
-                g.DrawLine(pen, esquerda, topo + 1, esquerda, topo + V4X_ALTURA_TITULO - 8);
+                g.DrawLine(pen, esquerda, topo + 1, esquerda, topo + 24);
             return esquerda;
         }
 
@@ -492,19 +492,19 @@ namespace LANLENOR.Visual
                 // sem este separador a marca 4X se fundia com o resto da tela
                 using (Pen pen = new Pen(Tema4X.Borda))
                     g.DrawLine(pen, largura - 1, 0, largura - 1, panel1.Height);
-                // The panel's text and module rows start at x = V4X_ALTURA_TITULO, so they line up
+                // The panel's text and module rows start at x = 32, so they line up
                 // with the brand mark's left offset.
                 Marca4X.Desenhar(g, 32, 30f, 64, Tema4X.Texto, Tema4X.Acento);
-                TextRenderer.DrawText(g, Texto4X("lema"), mFonteLema4X, new Rectangle(V4X_ALTURA_TITULO, 84, larguraTexto, 24),
+                TextRenderer.DrawText(g, Texto4X("lema"), mFonteLema4X, new Rectangle(32, 84, larguraTexto, 24),
                     Tema4X.Texto, TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPadding);
-                TextRenderer.DrawText(g, Texto4X("frase"), mFonteTexto4X, new Rectangle(V4X_ALTURA_TITULO, 112, larguraTexto, 40),
+                TextRenderer.DrawText(g, Texto4X("frase"), mFonteTexto4X, new Rectangle(32, 112, larguraTexto, 40),
                     Tema4X.Texto2, TextFormatFlags.WordBreak | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPadding);
 
-                DesenharModulo4X(g, mIconeProducao4X, Texto4X("producao"), V4X_ALTURA_TITULO, 166, larguraTexto);
-                DesenharModulo4X(g, mIconeQualidade4X, Texto4X("qualidade"), V4X_ALTURA_TITULO, 196, larguraTexto);
-                DesenharModulo4X(g, mIconeLogistica4X, Texto4X("logistica"), V4X_ALTURA_TITULO, 226, larguraTexto);
+                DesenharModulo4X(g, mIconeProducao4X, Texto4X("producao"), 32, 166, larguraTexto);
+                DesenharModulo4X(g, mIconeQualidade4X, Texto4X("qualidade"), 32, 196, larguraTexto);
+                DesenharModulo4X(g, mIconeLogistica4X, Texto4X("logistica"), 32, 226, larguraTexto);
 
-                TextRenderer.DrawText(g, "© 2026 4X", mFontePequena4X, new Rectangle(V4X_ALTURA_TITULO, panel1.Height - 12 - 24, larguraTexto, 18),
+                TextRenderer.DrawText(g, "© 2026 4X", mFontePequena4X, new Rectangle(32, panel1.Height - 12 - 24, larguraTexto, 18),
                     Tema4X.Texto2, TextFormatFlags.SingleLine | TextFormatFlags.NoPadding);
             }
             catch (Exception ex)

@@ -801,7 +801,7 @@ namespace LANLENOR.Visual
             this.cambiToolStripMenuItem,
             this.tsmiComunidade});
             this.tsmiHelp.Name = "tsmiHelp";
-            this.tsmiHelp.Size = new System.Drawing.Size(V4X_ALTURA_FERRAMENTAS, 24);
+            this.tsmiHelp.Size = new System.Drawing.Size(44, 24);
             this.tsmiHelp.Text = "Help";
             // 
             // aboutToolStripMenuItem

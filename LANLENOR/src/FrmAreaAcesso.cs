@@ -25,7 +25,7 @@ namespace LANLENOR
             new Dictionary<int, int>();
         #endregion
 
-        #region Idioma (fase 8.14)
+        #region Idioma
 
         public void AplicarIdioma()
         {
@@ -311,10 +311,10 @@ namespace LANLENOR
             int iD_area_acesso = this.elementList.id_area_acesso;
             if (!this.mclassTblAreaAcesso.fa_verificaDuplicadoAreaAcesso(iD_area_acesso, g_nome))
             {
-                var resultadoApi = this.mclassTblAreaAcesso.agregar(this.elementList);
-                var resultadoPapel = resultadoApi.resultadoAgregarAreaAcesso;
+                var resultadoAgregar = this.mclassTblAreaAcesso.agregar(this.elementList);
+                var agregou = resultadoAgregar.resultadoAgregarAreaAcesso;
 
-                if (resultadoPapel)
+                if (agregou)
                 {
                     this.mclassTblAreaAcesso.AdicionarAreaAcessoPermissaoPostoRole(this.elementList);
                     this.cargar();

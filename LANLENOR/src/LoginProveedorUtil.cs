@@ -9,10 +9,6 @@ namespace LANLENOR
     /// </summary>
     internal static class LoginProveedorUtil
     {
-        /// <summary>
-        /// Also the minimum length of the part before '@' in a login: one separator character,
-        /// TamanhoChave digits and at least one prefix character (1 + 8 + 1 = 10).
-        /// </summary>
         public const int MaxTentativasChave = 10;
         private const int TamanhoMaximoEmail = 254;
         private const int TamanhoChave = 8;
@@ -118,7 +114,7 @@ namespace LANLENOR
             string dominio = l.Substring(arroba);
             // The prefix must hold at least '-', eight digits and one character of the original
             // local part, which is ten characters.
-            if (comDominioPrefixo.Length < MaxTentativasChave)
+            if (comDominioPrefixo.Length < 10)
                 return "";
             // The character just before the last eight must be the hyphen that
             // MontarLoginProveedor inserts.

@@ -296,8 +296,8 @@ namespace LANLENOR
                 return;
             }
 
-            int form_matz_acsss = 0;
-            int cmp_matz_acsss = 0;
+            int fmaq_excluir = 0;
+            int fmaq_ativo = 0;
             int rowCount = 0;
 
 
@@ -313,10 +313,10 @@ namespace LANLENOR
                 int id_area_acesso = vGetSetG[i].id_area_acesso;
                 int posicaoFKareaAcesso = _complexClass.ObterPosicaoRanking(id_area_acesso);
                 GetSetGlobal item = vGetSetG[i];
-                form_matz_acsss = vGetSetG[i].fmaq_excluir;
-                cmp_matz_acsss = vGetSetG[i].fmaq_ativo;
+                fmaq_excluir = vGetSetG[i].fmaq_excluir;
+                fmaq_ativo = vGetSetG[i].fmaq_ativo;
                 rowCount = dgvDatos.Rows.Count;
-                GetSetGlobal elementLinhaColor = _complexClass.getVisibilidadeLinhaDataGrid(i, posicaoFKareaAcesso, form_matz_acsss, cmp_matz_acsss, rowCount, _posicaoMatrizParteSistemaFamiliaMaquina);
+                GetSetGlobal elementLinhaColor = _complexClass.getVisibilidadeLinhaDataGrid(i, posicaoFKareaAcesso, fmaq_excluir, fmaq_ativo, rowCount, _posicaoMatrizParteSistemaFamiliaMaquina);
                 if (elementLinhaColor.visibilidadeLinhaDataGrid == 1)
                 {
                     mclassTblModelo_1.AdicionarLinhaAoDataGridView(dgvDatos, item);
@@ -948,7 +948,7 @@ namespace LANLENOR
                 System.Text.StringBuilder sb = _sbDiagnosticoVisibilidade;
                 try
                 {
-                    int responseCode = -1;
+                    int simulacaoExibir = -1;
                     string motivo = "";
                     string chaveMotivo = "";
 
@@ -1011,7 +1011,7 @@ namespace LANLENOR
                                         {
                                             if (posto[7] == 1)
                                             {
-                                                responseCode = 1;
+                                                simulacaoExibir = 1;
                                                 motivo = "Excluido + nao ativo, mas o posto tem 'somente leitura de nao ativos' ([j,7]=1). estadoIF=7.";
                                                 chaveMotivo = "exibida (estadoIF=7)";
                                             }
@@ -1023,7 +1023,7 @@ namespace LANLENOR
                                         }
                                         else // excluido + ativo + ExcluirPerm
                                         {
-                                            responseCode = 1;
+                                            simulacaoExibir = 1;
                                             motivo = "Excluido logicamente porem ativo e usuario com 'Excluir Permanente'. estadoIF=9.";
                                             chaveMotivo = "exibida (estadoIF=9)";
                                         }
@@ -1032,7 +1032,7 @@ namespace LANLENOR
                                     {
                                         if (posto[7] == 1)
                                         {
-                                            responseCode = 1;
+                                            simulacaoExibir = 1;
                                             motivo = "NAO ATIVO, mas o posto tem 'somente leitura de nao ativos' ([j,7]=1). estadoIF=12.";
                                             chaveMotivo = "exibida (estadoIF=12)";
                                         }
@@ -1044,7 +1044,7 @@ namespace LANLENOR
                                     }
                                     else
                                     {
-                                        responseCode = 1;
+                                        simulacaoExibir = 1;
                                         motivo = "Registro ativo, nao excluido, com permissao de SISTEMA e de POSTO. estadoIF=14.";
                                         chaveMotivo = "exibida (estadoIF=14)";
                                     }
@@ -1054,8 +1054,8 @@ namespace LANLENOR
                     }
 
                     bool visivelReal = (resultadoReal == 1);
-                    sb.AppendLine("  DECISAO SIMULADA: " + (responseCode == 1 ? "EXIBIR" : "OCULTAR") + " | MOTIVO: " + motivo);
-                    sb.AppendLine("  DECISAO REAL (getVisibilidadeLinhaDataGrid=" + resultadoReal + "): " + (visivelReal ? "EXIBIDA" : "OCULTADA") + (((responseCode == 1) == visivelReal) ? " (coincide com a simulacao)" : " *** INCONSISTENCIA: a simulacao divergiu do metodo real - investigar ***"));
+                    sb.AppendLine("  DECISAO SIMULADA: " + (simulacaoExibir == 1 ? "EXIBIR" : "OCULTAR") + " | MOTIVO: " + motivo);
+                    sb.AppendLine("  DECISAO REAL (getVisibilidadeLinhaDataGrid=" + resultadoReal + "): " + (visivelReal ? "EXIBIDA" : "OCULTADA") + (((simulacaoExibir == 1) == visivelReal) ? " (coincide com a simulacao)" : " *** INCONSISTENCIA: a simulacao divergiu do metodo real - investigar ***"));
 
                     if (visivelReal)
                     {
@@ -1064,7 +1064,7 @@ namespace LANLENOR
                     else
                     {
                         _diagTotalOcultas++;
-                        if ((responseCode == 1) != visivelReal)
+                        if ((simulacaoExibir == 1) != visivelReal)
                             chaveMotivo = "INCONSISTENCIA simulacao x real (ver detalhe no relatorio)";
                         _diagMotivosOcultacao.TryGetValue(chaveMotivo, out int prev);
                         _diagMotivosOcultacao[chaveMotivo] = prev + 1;

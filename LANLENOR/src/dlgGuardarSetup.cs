@@ -143,10 +143,10 @@ namespace LANLENOR
             Ocupar(true);
             try
             {
-                var vault = classTblSetupDispositivo.Criar();
+                var fonte = classTblSetupDispositivo.Criar();
                 // Saving runs off the UI thread; the returned id is written back into the same
                 // setup.
-                int id = await Task.Run(() => vault.Guardar(mSetup));
+                int id = await Task.Run(() => fonte.Guardar(mSetup));
                 mSetup.Id = id;
             }
             catch (ExcecaoNomeDeSetup)

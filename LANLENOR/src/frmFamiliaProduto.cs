@@ -49,23 +49,23 @@ namespace LANLENOR
             vGetSetG = new List<LANLENOR.GetSetManagement.GetSetGlobal>();
         }
 
-        // REFACTOR-DUPLICACAO: caches de permissao CRUD e ranking por id_area_acesso.
+        // Caches de permissao CRUD e ranking por id_area_acesso.
         private Dictionary<int, LANLENOR.GetSetManagement.GetSetGlobal> _cachePermissaoCRUDPorAreaAcesso = new Dictionary<int, LANLENOR.GetSetManagement.GetSetGlobal>();
         private Dictionary<int, int> _cachePosicaoRankingPorAreaAcesso = new Dictionary<int, int>();
 
-        // OTIMIZACAO-VISUAL: virtualizacao de linhas do DataGridView para reduzir custo de renderizacao.
+        // Virtualizacao de linhas do DataGridView para reduzir custo de renderizacao.
         private bool _virtualModoAtivo = true;
         private bool _virtualModoEventosRegistrados;
         private List<object[]> _cacheLinhasGrid = new List<object[]>();
         private List<System.Drawing.Color> _cacheCoresLinhas = new List<System.Drawing.Color>();
 
-        // OPTIMIZACION: debouncing de busca para reducir consultas ao banco durante digitacao.
+        // Debouncing de busca para reducir consultas ao banco durante digitacao.
         // Mantem o valor digitado no indicador imediatamente e executa cargar(...) ao fim do intervalo de inatividade.
         private System.Windows.Forms.Timer _debounceBuscaTimer;
         private string _debounceUltimoTexto = string.Empty;
         private const int DEBOUNCE_BUSCA_INTERVALO_MS = 300;
 
-        // REFACTOR-CONSULTAS: carga paginada virtual para reduzir memoria em bases grandes.
+        // Carga paginada virtual para reduzir memoria em bases grandes.
         private bool _modoPaginado = true;
         private bool _modoAssincrono = true;
         private const int _pageSizeVirtual = 200;
@@ -78,7 +78,7 @@ namespace LANLENOR
         private bool _formEncerradoVirtual;
         private classTablesFamiliaProduto mclassFamiliaProdutoAsync = new classTablesFamiliaProduto();
 
-        // REFACTOR-DUPLICACAO: posicao no matriz usada em ParteSistema ("Familia de Produto").
+        // Posicao no matriz usada em ParteSistema ("Familia de Produto").
         private const int _posicaoMatrizParteSistemaFamiliaProduto = 4;
 
         public double ChildFormOpacity { get; set; }
@@ -91,7 +91,7 @@ namespace LANLENOR
 
         private void frmFamiliaProduto_Load(object sender, EventArgs e)
         {
-            //REFACTOR-CONSULTAS: habilita virtualModo antes da carga inicial para reduzir consumo de memoria.
+            //Habilita virtualModo antes da carga inicial para reduzir consumo de memoria.
             AplicarOtimizacoesVisuaisDgv();
             ConfigurarVirtualModeSeAtivo();
             InicializarDebounceBusca();
@@ -163,7 +163,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// REFACTOR-DUPLICACAO: encapsula a consulta de permissao CRUD por (area de acesso, ParteSistema),
+        /// Encapsula a consulta de permissao CRUD por (area de acesso, ParteSistema),
         /// reaproveitando o dicionario por id_area_acesso em <see cref="_cachePermissaoCRUDPorAreaAcesso"/>.
         /// Evita recalcular <c>getVisibilidadeBotoesCRUDSistema</c>
         /// a cada celula clicada de uma area de acesso repetida e a cada Load do form.
@@ -192,7 +192,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// REFACTOR-DUPLICACAO: preaquecimento do cache de permissao CRUD aproveitando o lote ja carregado em
+        /// Preaquecimento do cache de permissao CRUD aproveitando o lote ja carregado em
         /// <c>vGetSetG</c>. Executado ao final de <c>cargar</c> para amortizar a primeira consulta agrupada por
         /// area de acesso em vez de fazê-la sob demanda no primeiro <c>CellClick</c>.
         /// </summary>
@@ -223,7 +223,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// REFACTOR-DUPLICACAO: encapsula a consulta de ranking por area de acesso (<c>ObterPosicaoRanking</c>,
+        /// Encapsula a consulta de ranking por area de acesso (<c>ObterPosicaoRanking</c>,
         /// usada em cargar), reaproveitando o dicionario por
         /// id_area_acesso para evitar recomputo a cada linha.
         /// </summary>
@@ -245,7 +245,7 @@ namespace LANLENOR
         //INICIO DO MÉTODO DE CONTROLE DE EVENTOS
 
         /// <summary>
-        /// OTIMIZACAO-VISUAL: habilita DoubleBuffered e ajusta configuracoes do DataGridView para paint mais leve.
+        /// Habilita DoubleBuffered e ajusta configuracoes do DataGridView para paint mais leve.
         /// </summary>
         private void AplicarOtimizacoesVisuaisDgv()
         {
@@ -269,7 +269,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// REFACTOR-FORMULARIOS: registra eventos do VirtualMode apenas se o flag estiver ativo.
+        /// Registra eventos do VirtualMode apenas se o flag estiver ativo.
         /// Com o flag desligado, o grid opera exatamente como a versao atual.
         /// </summary>
         private void ConfigurarVirtualModeSeAtivo()
@@ -290,7 +290,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// OTIMIZACAO-VISUAL: zera cache e linhas antes de uma nova carga.
+        /// Zera cache e linhas antes de uma nova carga.
         /// </summary>
         private void PrepararCacheGridFamiliaProdutoSeAtivo()
         {
@@ -308,7 +308,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// OTIMIZACAO-VISUAL: adiciona uma linha ao cache em memoria (chamado pelo fluxo de carga quando filtro passa).
+        /// Adiciona uma linha ao cache em memoria (chamado pelo fluxo de carga quando filtro passa).
         /// </summary>
         private void AdicionarLinhaAoCacheFamiliaProduto(object[] valores, System.Drawing.Color cor)
         {
@@ -317,7 +317,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// OTIMIZACAO-VISUAL: aplica o cache acumulado no grid apos o final do laco de carga.
+        /// Aplica o cache acumulado no grid apos o final do laco de carga.
         /// </summary>
         private void AplicarCacheNoGridSeAtivo()
         {
@@ -331,7 +331,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// OTIMIZACAO-VISUAL: handler de VirtualMode — fornece o valor da celula em <c>(e.RowIndex, e.ColumnIndex)</c>.
+        /// Handler de VirtualMode — fornece o valor da celula em <c>(e.RowIndex, e.ColumnIndex)</c>.
         /// </summary>
         private void DgvDatos_CellValueNeeded(object sender, DataGridViewCellValueEventArgs e)
         {
@@ -355,7 +355,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// OTIMIZACAO-VISUAL: aplica cor de fundo da linha apenas quando difere do valor atual,
+        /// Aplica cor de fundo da linha apenas quando difere do valor atual,
         /// reduzindo invalidacoes desnecessarias durante o scroll.
         /// </summary>
         private void DgvDatos_RowPrePaint(object sender, DataGridViewRowPrePaintEventArgs e)
@@ -378,7 +378,7 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// OPTIMIZACION: inicializa o timer de debounce da busca.
+        /// Inicializa o timer de debounce da busca.
         /// Cada <c>tick</c> do timer dispara <c>cargar(texto)</c> com o ultimo valor observado,
         /// evitando consultas em cada pressionamento de tecla.
         /// </summary>
@@ -469,11 +469,11 @@ namespace LANLENOR
                     rankingPorAreaAcesso[idAreaAcesso] = posicaoRanking;
                 }
 
-                int ativoTabela = item.fprod_excluir;
-                int ativoRigistro = item.fprod_ativo;
+                int excluir = item.fprod_excluir;
+                int ativo = item.fprod_ativo;
                 int rowsCount = _cacheLinhasGrid.Count;
 
-                var data = complexClassInstance.getVisibilidadeLinhaDataGrid(indiceGlobal, posicaoRanking, ativoTabela, ativoRigistro, rowsCount, _posicaoMatrizParteSistemaFamiliaProduto);
+                var data = complexClassInstance.getVisibilidadeLinhaDataGrid(indiceGlobal, posicaoRanking, excluir, ativo, rowsCount, _posicaoMatrizParteSistemaFamiliaProduto);
                 if (data.visibilidadeLinhaDataGrid == 1)
                 {
                     AdicionarLinhaAoCacheFamiliaProduto(MontarLinhaCacheFamiliaProduto(item), data.statusLinhaColor);
@@ -723,17 +723,17 @@ namespace LANLENOR
 
         private void cargar(string filtro = "")
         {
-            // OPTIMIZACION: carga paginada virtual quando habilitado.
+            // Carga paginada virtual quando habilitado.
             if (DeveUsarCargaPaginadaVirtual())
             {
                 cargarVirtualFamiliaProduto(filtro);
                 return;
             }
 
-            int _ativoTabela = 0;
-            int _ativoRigistro = 0;
+            int excluir = 0;
+            int ativo = 0;
 
-            // OTIMIZACAO-VISUAL: prepara cache virtual antes de iniciar a carga.
+            // Prepara cache virtual antes de iniciar a carga.
             if (_virtualModoAtivo)
             {
                 PrepararCacheGridFamiliaProdutoSeAtivo();
@@ -761,20 +761,20 @@ namespace LANLENOR
                 var _dataGetGlobal = vGetSetG[i];
 
                 //Lista de Excluidos na Tabela
-                _ativoTabela = vGetSetG[i].fprod_excluir;
+                excluir = vGetSetG[i].fprod_excluir;
                 //Lista de Excluidos no Registro
-                _ativoRigistro = vGetSetG[i].fprod_ativo;
+                ativo = vGetSetG[i].fprod_ativo;
 
-                // OTIMIZACAO-VISUAL: usa rowsCount do cache quando virtual mode ativo, evitando acesso a dgvDatos.Rows.RowCount por iteracao.
+                // Usa rowsCount do cache quando virtual mode ativo, evitando acesso a dgvDatos.Rows.RowCount por iteracao.
                 int rowsCount = _virtualModoAtivo ? _cacheLinhasGrid.Count : dgvDatos.Rows.Count;
 
                 //Recupera a painel de identificaçao do status pela cor do background da linha do grid
-                var _dataGetSetGlobal = complexClassInstance.getVisibilidadeLinhaDataGrid(i, posicaoRanking, _ativoTabela, _ativoRigistro, rowsCount, _posicaoMatrizParteSistemaFamiliaProduto);
+                var _dataGetSetGlobal = complexClassInstance.getVisibilidadeLinhaDataGrid(i, posicaoRanking, excluir, ativo, rowsCount, _posicaoMatrizParteSistemaFamiliaProduto);
                 if (_dataGetSetGlobal.visibilidadeLinhaDataGrid == 1)
                 {
                     if (_virtualModoAtivo)
                     {
-                        // OTIMIZACAO-VISUAL: armazena em cache em vez de inserir direto no dgvDatos.Rows.
+                        // Armazena em cache em vez de inserir direto no dgvDatos.Rows.
                         object[] valoresLinha = new object[]
                         {
                             _dataGetGlobal.id_familia_produto,
@@ -793,14 +793,14 @@ namespace LANLENOR
                 }
             }
 
-            // OTIMIZACAO-VISUAL: aplica cache virtual ao grid e invalida para repaint unico.
+            // Aplica cache virtual ao grid e invalida para repaint unico.
             AplicarCacheNoGridSeAtivo();
 
-            // REFACTOR-DUPLICACAO: preaquece cache de permissao CRUD a partir do lote ja carregado em vGetSetG.
+            // Preaquece cache de permissao CRUD a partir do lote ja carregado em vGetSetG.
             PreaquecerCachePermissaoCRUD(vGetSetG);
         }
         
-        // OPTIMIZACION: guarda o texto digitado e reinicia o timer de debounce;
+        // Guarda o texto digitado e reinicia o timer de debounce;
         // a carga ocorre ao fim do intervalo de inatividade.
         private void txt_buscar_TextChanged(object sender, EventArgs e)
         {
@@ -831,7 +831,7 @@ namespace LANLENOR
                 DataGridViewRow row = dgvDatos.Rows[e.RowIndex];
                 txt_Id.Text = Convert.ToString(row.Cells["Id"].Value);
                 txt_Descricao.Text = Convert.ToString(row.Cells["familiaProduto"].Value);
-                // OTIMIZACAO-VISUAL: id_area_acesso direto da linha.
+                // id_area_acesso direto da linha.
                 int idAreaAcesso = Convert.ToInt32(row.Cells["id_area_acesso"].Value);
                 _Data = ResolverPermissaoCRUDPorAreaAcesso(posicaoIDFomularioMatrizParteSistema, posicaoColunaLeituraPermissaoSistema, posicaoColunaLeituraPostoAcesso, idAreaAcesso);
 

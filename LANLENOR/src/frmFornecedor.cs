@@ -846,9 +846,8 @@ namespace LANLENOR
                 // Recuperar excluido: coluna 6 do sistema e coluna 8 do posto de acesso.
                 if (GlobalVariables.g_MatrizRole.GetLength(1) > 6 && GlobalVariables.g_MatrizRolePermissaoPosto.GetLength(1) > 8)
                 {
-                    int ca6 = GlobalVariables.g_MatrizRole[posicaoIDFomularioMatrizParteSistema, 6];
-                    bool segurarExpl = (GlobalVariables.g_MatrizRolePermissaoPosto[posicaoRankingArea, 8] != 0) && (ca6 != 0);
-                    visRecuperarExcluido = segurarExpl;
+                    int recuperarSistema = GlobalVariables.g_MatrizRole[posicaoIDFomularioMatrizParteSistema, 6];
+                    visRecuperarExcluido = (GlobalVariables.g_MatrizRolePermissaoPosto[posicaoRankingArea, 8] != 0) && (recuperarSistema != 0);
                 }
             }
 
@@ -1255,7 +1254,7 @@ namespace LANLENOR
                 bool retEntityPermit = complexClassInstance.fa_EntidadeExisteTesteLevenshtein("fornecedor", whereEntityTwo);
 
 
-                bool procedureState1 = complexClassInstance.fa_EntidadeExisteTesteLevenshtein("fornecedor", whereEntityTwo);
+                complexClassInstance.fa_EntidadeExisteTesteLevenshtein("fornecedor", whereEntityTwo);
 
                 if (((!entitystate1) && (elementList.for_razao_social == "")) ||
                     ((!entitystate1) && (elementList.for_razao_social != ""))
@@ -1363,7 +1362,7 @@ namespace LANLENOR
                 bool entityStateTwo = complexClassInstance.fa_EntidadeExiste("fornecedor", whereThree);
 
                 bool retEntityPermit = complexClassInstance.fa_EntidadeExisteTesteLevenshtein("fornecedor", whereThree);
-                bool proceduresStateFour = complexClassInstance.fa_EntidadeExisteTesteLevenshtein("fornecedor", whereThree);
+                complexClassInstance.fa_EntidadeExisteTesteLevenshtein("fornecedor", whereThree);
 
                 if (((!entityStateOne) && (elementList.for_razao_social == "")) ||
                     ((!entityStateOne) && (elementList.for_razao_social != ""))

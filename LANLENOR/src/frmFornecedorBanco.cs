@@ -380,7 +380,7 @@ namespace LANLENOR
 
         private void btnPaisBanco_Click(object sender, EventArgs e)
         {
-            var frmSelecionadorCliente = new frmPais()
+            var seletorPais = new frmPais()
             {
                 ChildFormOpacity = 0.90,
                 PanelEditVisible = false,
@@ -392,14 +392,14 @@ namespace LANLENOR
                 if (int.TryParse(ev.ClientId, out int idPais)) _idPaisBanco = idPais;
                 txtPaisBanco.Text = ev.ClientName;
             };
-            frmSelecionadorCliente.ClientSelected += handler;
-            frmSelecionadorCliente.ShowDialog(this);
-            frmSelecionadorCliente.ClientSelected -= handler;
+            seletorPais.ClientSelected += handler;
+            seletorPais.ShowDialog(this);
+            seletorPais.ClientSelected -= handler;
         }
 
         private void btnMoeda_Click(object sender, EventArgs e)
         {
-            var frmSelecionadorCliente = new frmMoeda()
+            var seletorMoeda = new frmMoeda()
             {
                 ChildFormOpacity = 0.90,
                 PanelEditVisible = false,
@@ -411,9 +411,9 @@ namespace LANLENOR
                 if (int.TryParse(ev.ClientId, out int idMoeda)) _idMoeda = idMoeda;
                 txtMoeda.Text = ev.ClientName;
             };
-            frmSelecionadorCliente.ClientSelected += handler;
-            frmSelecionadorCliente.ShowDialog(this);
-            frmSelecionadorCliente.ClientSelected -= handler;
+            seletorMoeda.ClientSelected += handler;
+            seletorMoeda.ShowDialog(this);
+            seletorMoeda.ClientSelected -= handler;
         }
 
         /// <summary>

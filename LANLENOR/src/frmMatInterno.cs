@@ -100,12 +100,12 @@ namespace LANLENOR
 
         private string _debounceUltimoTexto = string.Empty;
         private bool _paginacaoAtiva = true;
-        private const int PAGE_SIZE_F = 200;       // tamanho de pagina da consulta Etapa F
-        private readonly object _lockCargaF = new object();
-        private int _geracaoCargaF = 0;            // nova carga (entrada/filtro) invalida a anterior
-        private bool _cargaFEmAndamento = false;   // worker reusavel: no maximo 1
-        private string _filtroPendenteF = string.Empty;
-        private bool _formEncerradoF = false;
+        private const int _pageSizeVirtual = 200;       // tamanho de pagina da consulta
+        private readonly object _lockCargaVirtual = new object();
+        private int _geracaoCargaVirtual = 0;            // nova carga (entrada/filtro) invalida a anterior
+        private bool _cargaVirtualEmAndamento = false;   // worker reusavel: no maximo 1
+        private string _filtroPendenteVirtual = string.Empty;
+        private bool _formEncerradoVirtual = false;
 
         private readonly classTablesMatInterno mclassMatInternoAsync = new classTablesMatInterno();
 
@@ -154,7 +154,7 @@ namespace LANLENOR
             AplicarOtimizacoesVisuaisDgv();
             ConfigurarVirtualModeSeAtivo();
             InicializarDebounceBusca();
-            // Etapa F: sinaliza o encerramento do form ao worker assincrono
+            // Sinaliza o encerramento do form ao worker assincrono
             FormClosed += frmMatInterno_FormClosedF;
             cargarBotao();
             cargar("");
@@ -388,7 +388,7 @@ namespace LANLENOR
         }
 
         // ---------------------------------------------------------------
-        // Etapa F - carga "virtual" assincrona do dgvDatos (label/placa)
+        // Carga "virtual" assincrona do dgvDatos (label/placa)
         // ---------------------------------------------------------------
 
         // Dispara a carga assincrona por pagina. Latest-wins por geracao:
@@ -415,18 +415,18 @@ namespace LANLENOR
             tslTotalResultado.Text = LanguageManager.T("comum_total_prefijo") + "0";
 
             bool disparar = false;
-            lock (_lockCargaF)
+            lock (_lockCargaVirtual)
             {
-                if (_formEncerradoF)
+                if (_formEncerradoVirtual)
                 {
                     return;
                 }
 
-                _geracaoCargaF++;
-                _filtroPendenteF = filtro;
-                if (!_cargaFEmAndamento)
+                _geracaoCargaVirtual++;
+                _filtroPendenteVirtual = filtro;
+                if (!_cargaVirtualEmAndamento)
                 {
-                    _cargaFEmAndamento = true;
+                    _cargaVirtualEmAndamento = true;
                     disparar = true;
                 }
                 // Se ja houver worker, ele pega o filtro atualizado na proxima volta.
@@ -447,19 +447,19 @@ namespace LANLENOR
                 {
                     string filtro;
                     int geracao;
-                    lock (_lockCargaF)
+                    lock (_lockCargaVirtual)
                     {
-                        filtro = _filtroPendenteF;
-                        geracao = _geracaoCargaF;
+                        filtro = _filtroPendenteVirtual;
+                        geracao = _geracaoCargaVirtual;
                     }
 
                     ProcessarCargaFCompleta(filtro, geracao);
 
-                    lock (_lockCargaF)
+                    lock (_lockCargaVirtual)
                     {
-                        if (_formEncerradoF || geracao == _geracaoCargaF)
+                        if (_formEncerradoVirtual || geracao == _geracaoCargaVirtual)
                         {
-                            _cargaFEmAndamento = false;
+                            _cargaVirtualEmAndamento = false;
                             return;
                         }
                         // Houve nova geracao durante este processamento: repete com a mais recente.
@@ -469,9 +469,9 @@ namespace LANLENOR
             catch (Exception erro)
             {
                 Console.WriteLine("Falha na carga assincrona (Etapa F) do dgvDatos: " + erro.Message);
-                lock (_lockCargaF)
+                lock (_lockCargaVirtual)
                 {
-                    _cargaFEmAndamento = false;
+                    _cargaVirtualEmAndamento = false;
                 }
             }
         }
@@ -481,9 +481,9 @@ namespace LANLENOR
             Dictionary<int, int> cachePosicaoRankingLocal = new Dictionary<int, int>();
             complexClass mRegras = new complexClass();
 
-            lock (_lockCargaF)
+            lock (_lockCargaVirtual)
             {
-                if (_formEncerradoF || geracao != _geracaoCargaF)
+                if (_formEncerradoVirtual || geracao != _geracaoCargaVirtual)
                 {
                     return;
                 }
@@ -497,15 +497,15 @@ namespace LANLENOR
 
             while (offset < totalRegistros)
             {
-                lock (_lockCargaF)
+                lock (_lockCargaVirtual)
                 {
-                    if (_formEncerradoF || geracao != _geracaoCargaF)
+                    if (_formEncerradoVirtual || geracao != _geracaoCargaVirtual)
                     {
                         return;
                     }
                 }
 
-                List<GetSetGlobal> paginaLocal = mclassMatInternoAsync.consultaPaginada(filtro, PAGE_SIZE_F, offset);
+                List<GetSetGlobal> paginaLocal = mclassMatInternoAsync.consultaPaginada(filtro, _pageSizeVirtual, offset);
                 if (paginaLocal == null || paginaLocal.Count == 0)
                 {
                     break;
@@ -580,9 +580,9 @@ namespace LANLENOR
             {
                 dgvDatos.BeginInvoke((Action)(() =>
                 {
-                    lock (_lockCargaF)
+                    lock (_lockCargaVirtual)
                     {
-                        if (_formEncerradoF || geracao != _geracaoCargaF)
+                        if (_formEncerradoVirtual || geracao != _geracaoCargaVirtual)
                         {
                             return; // pagina obsoleta: carga mais recente vence
                         }
@@ -640,7 +640,7 @@ namespace LANLENOR
 
             while (offset < totalRegistros)
             {
-                List<GetSetGlobal> paginaLocal = mclassTblMatInterno.consultaPaginada(filtro, PAGE_SIZE_F, offset);
+                List<GetSetGlobal> paginaLocal = mclassTblMatInterno.consultaPaginada(filtro, _pageSizeVirtual, offset);
                 if (paginaLocal == null || paginaLocal.Count == 0)
                 {
                     break;
@@ -663,7 +663,7 @@ namespace LANLENOR
                     int ativo = mElemento.fprod_ativo;
                     int visibilidadeIndexAtual = visibilidadeIndex;
 
-                    // #5: regra de visibilidade herdada - mesma logica/parametros do caminho legado
+                    // Regra de visibilidade herdada - mesma logica/parametros do caminho legado
                     GetSetGlobal statusLinha = mRegras.getVisibilidadeLinhaDataGrid(
                         indexEstilo, posicaoRanking, excluir, ativo, visibilidadeIndexAtual, _posicaoMatrizParteSistemaMatInterno);
 
@@ -720,9 +720,9 @@ namespace LANLENOR
             {
                 this.BeginInvoke((Action)(() =>
                 {
-                    lock (_lockCargaF)
+                    lock (_lockCargaVirtual)
                     {
-                        if (_formEncerradoF || geracao != _geracaoCargaF)
+                        if (_formEncerradoVirtual || geracao != _geracaoCargaVirtual)
                         {
                             return;
                         }
@@ -746,9 +746,9 @@ namespace LANLENOR
 
         private void frmMatInterno_FormClosedF(object sender, FormClosedEventArgs e)
         {
-            lock (_lockCargaF)
+            lock (_lockCargaVirtual)
             {
-                _formEncerradoF = true; // worker em andamento aborta e nao agenda trabalho
+                _formEncerradoVirtual = true; // worker em andamento aborta e nao agenda trabalho
             }
         }
 

@@ -1187,20 +1187,20 @@ namespace LANLENOR
                     new Tuple<string, string, string>("tcr_comentario", "=", elementList.tcr_comentario),
                     new Tuple<string, string, string>("tcr_fk_id_empresa", "=", gv.GlobalVariables.id_empresaUsuarioLogado.ToString())
                 };
-                bool LevenshteinTarefa = ObjComplexo.fa_EntidadeExiste("tarefa_cronograma", colunaTabelaNome);
-                bool LevenshteinComentario = ObjComplexo.fa_EntidadeExiste("tarefa_cronograma", colunaTabelaComentario);
+                bool existeTarefa = ObjComplexo.fa_EntidadeExiste("tarefa_cronograma", colunaTabelaNome);
+                bool existeComentario = ObjComplexo.fa_EntidadeExiste("tarefa_cronograma", colunaTabelaComentario);
                 ObjComplexo.fa_EntidadeExisteTesteLevenshtein("tarefa_cronograma", colunaTabelaNome);
                 ObjComplexo.fa_EntidadeExisteTesteLevenshtein("tarefa_cronograma", colunaTabelaComentario);
 
                 // Inserir se:
-                // Arquivo Tarefa nao levenshtein E e sem comentario
-                // OU Tarefa nao levenshtein E e com comentario 
-                // OU Tarefa levenshtein E comentario nao levenshtein E e com comentario
-                // OU Tarefa nao levenshtein E comentario levenshtein
-                if (!LevenshteinTarefa && elementList.tcr_comentario == "" ||
-                    !LevenshteinTarefa && elementList.tcr_comentario != "" ||
-                    LevenshteinTarefa && !LevenshteinComentario && elementList.tcr_comentario != "" ||
-                    !LevenshteinTarefa && LevenshteinComentario)
+                // Arquivo Tarefa nao existe E e sem comentario
+                // OU Tarefa nao existe E e com comentario 
+                // OU Tarefa existe E comentario nao existe E e com comentario
+                // OU Tarefa nao existe E comentario existe
+                if (!existeTarefa && elementList.tcr_comentario == "" ||
+                    !existeTarefa && elementList.tcr_comentario != "" ||
+                    existeTarefa && !existeComentario && elementList.tcr_comentario != "" ||
+                    !existeTarefa && existeComentario)
                 {
                     if (mclassTblTarefaCronograma.agregarTarefaCronograma(elementList))
                     {
@@ -1314,20 +1314,20 @@ namespace LANLENOR
                     Tuple.Create<string, string, string>("id_tarefa_cronograma", "!=", elementList.id_tarefa_cronograma.ToString()),
                     Tuple.Create<string, string, string>("tcr_fk_id_empresa", "=", gv.GlobalVariables.id_empresaUsuarioLogado.ToString())
                 };
-                bool LevenshteinTarefa = ObjComplexo.fa_EntidadeExiste("tarefa_cronograma", colunaTabelaNome);
-                bool LevenshteinComentario = ObjComplexo.fa_EntidadeExiste("tarefa_cronograma", colunaTabelaComentario);
+                bool existeTarefa = ObjComplexo.fa_EntidadeExiste("tarefa_cronograma", colunaTabelaNome);
+                bool existeComentario = ObjComplexo.fa_EntidadeExiste("tarefa_cronograma", colunaTabelaComentario);
                 ObjComplexo.fa_EntidadeExisteTesteLevenshtein("tarefa_cronograma", colunaTabelaNome);
                 ObjComplexo.fa_EntidadeExisteTesteLevenshtein("tarefa_cronograma", colunaTabelaComentario);
 
                 // Alterar se:
-                // Arquivo Tarefa nao levenshtein E e sem comentario
-                // OU Tarefa nao levenshtein E e com comentario 
-                // OU Tarefa levenshtein E comentario nao levenshtein E e com comentario
-                // OU Tarefa nao levenshtein E comentario levenshtein
-                if (!LevenshteinTarefa && elementList.tcr_comentario == "" ||
-                    !LevenshteinTarefa && elementList.tcr_comentario != "" ||
-                    LevenshteinTarefa && !LevenshteinComentario && elementList.tcr_comentario != "" ||
-                    !LevenshteinTarefa && LevenshteinComentario)
+                // Arquivo Tarefa nao existe E e sem comentario
+                // OU Tarefa nao existe E e com comentario 
+                // OU Tarefa existe E comentario nao existe E e com comentario
+                // OU Tarefa nao existe E comentario existe
+                if (!existeTarefa && elementList.tcr_comentario == "" ||
+                    !existeTarefa && elementList.tcr_comentario != "" ||
+                    existeTarefa && !existeComentario && elementList.tcr_comentario != "" ||
+                    !existeTarefa && existeComentario)
                 {
                     if (mclassTblTarefaCronograma.alteraTarefaCronograma(elementList))
                     {

@@ -35,7 +35,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new MySqlParameter("@cp_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado));
             cmd.Parameters.Add(new MySqlParameter("@cp_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado));
 
-            return cmd.ExecuteNonQuery() > 0 ? true : false;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0 ? true : false;
+            }
+            finally
+            {
+                mConexion.closeConexionSIAControle();
+            }
         }
 
         public bool alteraCodigoProduto(CodigoProduto mcodigoProduto)
@@ -46,7 +53,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new MySqlParameter("@cp_codigo_produto", mcodigoProduto.cp_codigo_produto));
             cmd.Parameters.Add(new MySqlParameter("@cp_id_codigo_produto", mcodigoProduto.cp_id_codigo_produto));
 
-            return cmd.ExecuteNonQuery() > 0 ? true : false;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0 ? true : false;
+            }
+            finally
+            {
+                mConexion.closeConexionSIAControle();
+            }
         }
         public bool excluirCodigoProduto(CodigoProduto mcodigoProduto)
         {
@@ -58,11 +72,19 @@ namespace LANLENOR
             cmd.Parameters.Add(new MySqlParameter("@excluirValor", excluirValor));
             cmd.Parameters.Add(new MySqlParameter("@cp_id_codigo_produto", mcodigoProduto.cp_id_codigo_produto));
 
-            return cmd.ExecuteNonQuery() > 0 ? true : false;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0 ? true : false;
+            }
+            finally
+            {
+                mConexion.closeConexionSIAControle();
+            }
 
         }
         public List<CodigoProduto> consultaCodigoProduto(string filtro)
         {
+            mcodigoProdutos = new List<CodigoProduto>();
             string sExcluir = "0";
             string sAtivar = "1";
             string mySqlSelect = "SELECT codigo_produto.cp_id_codigo_produto, codigo_produto.cp_codigo_produto " +

@@ -48,7 +48,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@fprod_id_login_senha", gv.GlobalVariables.idUsuarioLogado));
             cmd.Parameters.Add(new NpgsqlParameter("@fprod_fk_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado));
 
-            return cmd.ExecuteNonQuery() > 0 ? true : false;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0 ? true : false;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool alterar(GetSetGlobal elementList)
@@ -65,7 +72,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@id_familia_produto", elementList.id_familia_produto));
             cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
 
@@ -85,7 +99,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@id_familia_produto", elementList.id_familia_produto));
             cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
 
@@ -244,6 +265,7 @@ namespace LANLENOR
 
         public List<GetSetGlobal> consulta(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
             string sExcluir = "0";
             string sAtivar = "1";
             string sql =
@@ -458,6 +480,7 @@ namespace LANLENOR
 
         public List<GetSetGlobal> consulta___(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
             string sExcluir = "0";
             string sAtivar = "1";
             string sql = "SELECT familia_produto.id_familia_produto, familia_produto.fprod_nome, familia_produto.fprod_fk_id_empresa, " +

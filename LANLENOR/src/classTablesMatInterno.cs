@@ -42,7 +42,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@mp_id_login_senha", GlobalVariables.idUsuarioLogado));
             cmd.Parameters.Add(new NpgsqlParameter("@mp_fk_id_empresa", GlobalVariables.id_empresaUsuarioLogado));
 
-            vFlag = cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                vFlag = cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
             return vFlag;
         }
 
@@ -62,9 +69,16 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@mp_fk_id_empresa", GlobalVariables.id_empresaUsuarioLogado));
             cmd.Parameters.Add(new NpgsqlParameter("@id_material_produto_fabricante", elementList.id_material_produto_fabricante));
 
-            bool vFlag = cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                bool vFlag = cmd.ExecuteNonQuery() > 0;
 
-            return vFlag;
+                return vFlag;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         //--------------------------------------------------------------------------------------------------
@@ -82,9 +96,16 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@excluir", excluir));
             cmd.Parameters.Add(new NpgsqlParameter("@id_material_produto_fabricante", elementList.id_material_produto_fabricante));
 
-            bool vFlag = cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                bool vFlag = cmd.ExecuteNonQuery() > 0;
 
-            return vFlag;
+                return vFlag;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -246,6 +267,7 @@ namespace LANLENOR
         // Consulta MI
         public List<GetSetGlobal> consulta(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
             String Excluir = "0";
             String Ativar = "1";
 

@@ -32,6 +32,8 @@ namespace LANLENOR
             int excluido = 0;
             int ativo = 1;
 
+            try
+            {
             return (new NpgsqlCommand("INSERT INTO tipo_maquina (tima_nome, tima_comentario, tima_excluir, tima_ativo, " +
                                                                                           "tima_fk_id_login_senha, tima_fk_id_company) values "+
                                                              "(@tima_nome, @tima_comentario, @tima_excluir, @tima_ativo, " +
@@ -48,6 +50,11 @@ namespace LANLENOR
                     new NpgsqlParameter("@tima_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado)
                 }
             }.ExecuteNonQuery() > 0);
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
          
         public bool alterar(GetSetManagement.GetSetGlobal elementList)
@@ -65,7 +72,14 @@ namespace LANLENOR
                 }
             };
             ins.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-            return (ins.ExecuteNonQuery() > 0);
+            try
+            {
+                return (ins.ExecuteNonQuery() > 0);
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
 
         }
        
@@ -86,7 +100,14 @@ namespace LANLENOR
                 }
             };
             ins.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-            return (ins.ExecuteNonQuery() > 0);
+            try
+            {
+                return (ins.ExecuteNonQuery() > 0);
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
 
         }
 
@@ -245,6 +266,7 @@ namespace LANLENOR
 
         public List<GetSetManagement.GetSetGlobal> consulta(string filtro)
         {
+            vGetSetG = new List<GetSetManagement.GetSetGlobal>();
             int excluido = 0;
             int ativar = 1;
 

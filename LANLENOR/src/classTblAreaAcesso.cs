@@ -82,7 +82,14 @@ namespace LANLENOR
                     }
             };
 
-            return vNpgsqlCommand.ExecuteNonQuery() > 0;
+            try
+            {
+                return vNpgsqlCommand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool agregar__(GetSetGlobal elementList)
@@ -237,7 +244,14 @@ namespace LANLENOR
             vNpgsqlCommand.Parameters.Add(new NpgsqlParameter("@aa_nome", elementList.aa_nome));
             vNpgsqlCommand.Parameters.Add(new NpgsqlParameter("@aa_comentario", elementList.aa_comentario));
 
-            return vNpgsqlCommand.ExecuteNonQuery() > 0;
+            try
+            {
+                return vNpgsqlCommand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool excluir___(GetSetGlobal elementList) //escluir o grupo
@@ -258,7 +272,14 @@ namespace LANLENOR
                 }
             };
 
-            return vNpgsqlCommand.ExecuteNonQuery() > 0;
+            try
+            {
+                return vNpgsqlCommand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool f_EhAreaReservadaAdministrador(int idAreaAcesso)
@@ -839,6 +860,7 @@ namespace LANLENOR
         /// <returns></returns>
         public List<GetSetGlobal> consulta(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
             int ga_excluir = 0;
             int ga_ativo = 1;
 

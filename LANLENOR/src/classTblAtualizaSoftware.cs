@@ -118,7 +118,14 @@ namespace LANLENOR
       // Owner and company always come from the session globals, never from elementList.
       cmd.Parameters.Add(new NpgsqlParameter("@sbd_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado));
       cmd.Parameters.Add(new NpgsqlParameter("@sbd_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado));
-      return cmd.ExecuteNonQuery() > 0;
+      try
+      {
+        return cmd.ExecuteNonQuery() > 0;
+      }
+      finally
+      {
+        mConexion.closeConexionPostgreSQL();
+      }
     }
 
     /// <summary>
@@ -149,7 +156,14 @@ namespace LANLENOR
       // For a bool, true gives 1 and false gives 0.
       cmd.Parameters.Add(new NpgsqlParameter("@sbd_ativar", Convert.ToInt32(elementList.sbd_ativar_bd)));
 
-      return cmd.ExecuteNonQuery() > 0;
+      try
+      {
+        return cmd.ExecuteNonQuery() > 0;
+      }
+      finally
+      {
+        mConexion.closeConexionPostgreSQL();
+      }
     }
 
     /// <summary>
@@ -176,7 +190,14 @@ namespace LANLENOR
       cmd.Parameters.Add(new NpgsqlParameter("@id_setup_banco_dados", elementList.id_setup_banco_dados));
       cmd.Parameters.Add(new NpgsqlParameter("@sbd_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado));
 
-      return cmd.ExecuteNonQuery() > 0;
+      try
+      {
+        return cmd.ExecuteNonQuery() > 0;
+      }
+      finally
+      {
+        mConexion.closeConexionPostgreSQL();
+      }
     }
 
     /// <summary>
@@ -200,7 +221,14 @@ namespace LANLENOR
       cmd.Parameters.Add(new NpgsqlParameter("@id_setup_banco_dados", elementList.id_setup_banco_dados));
       cmd.Parameters.Add(new NpgsqlParameter("@sbd_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado));
 
-      return cmd.ExecuteNonQuery() > 0;
+      try
+      {
+        return cmd.ExecuteNonQuery() > 0;
+      }
+      finally
+      {
+        mConexion.closeConexionPostgreSQL();
+      }
     }
 
     /// <summary>
@@ -209,6 +237,7 @@ namespace LANLENOR
     /// <param name="filtro">Filtro a ser aplicado na consulta</param>
     public List<GetSetGlobal> consulta(String filtro)
     {
+      vGetSetG = new List<GetSetGlobal>();
       int excluir = 0;
       int ativar = 1;
 
@@ -276,8 +305,8 @@ namespace LANLENOR
             if (Ativar == 1) ConsultaSetupBancoDados.sbd_ativar = "Activo"; else if (Ativar == 0) ConsultaSetupBancoDados.sbd_ativar = "No Activo";
 
           };
-          // Rows are appended to the list held in the field. A second call on the same instance
-          // therefore returns the earlier rows followed by the new ones.
+          // Rows are added to the list held in the field, which each call starts anew, so a
+          // second call on the same instance returns only its own rows.
           vGetSetG.Add(ConsultaSetupBancoDados);
 
         }

@@ -68,7 +68,14 @@ namespace LANLENOR
                 }
             };
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
         /// <summary>
         /// The company filter makes updates to another company's client affect no rows, which
@@ -89,7 +96,14 @@ namespace LANLENOR
             };
 
             cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
         /// <summary>
         /// Soft delete: the row stays and only cli_excluir becomes 1, so recuperarExcluidoCliente
@@ -110,7 +124,14 @@ namespace LANLENOR
             };
             cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -291,6 +312,7 @@ namespace LANLENOR
         public List<GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
             int excluirCliente = 0;
+            mGetSetGlobal = new List<GetSetGlobal>();
             string queryCommand =
                 @"SELECT
                                   login_password.id_login_password,
@@ -368,8 +390,7 @@ namespace LANLENOR
                 mConexion.closeConexionPostgreSQL();
             }
 
-            // Rows are added to the instance list mGetSetGlobal, so repeated calls on the same
-            // instance return earlier results as well.
+            // Rows are added to the instance list mGetSetGlobal, which each call starts anew.
             return mGetSetGlobal;
         }
 

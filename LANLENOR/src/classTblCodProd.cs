@@ -316,8 +316,15 @@ namespace LANLENOR
                 }
             };
 
-            // This method does not close the connection, unlike the query methods in this class.
-            return comandoINSERT.ExecuteNonQuery() > 0;
+            // The connection is closed in finally, as in the query methods of this class.
+            try
+            {
+                return comandoINSERT.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -349,7 +356,14 @@ namespace LANLENOR
             comandoALTERAR.Parameters.Add(new NpgsqlParameter("@cp_fk_id_familia_maquina", elementList.cp_fk_id_familia_maquina));
             comandoALTERAR.Parameters.Add(new NpgsqlParameter("@cp_comentario", elementList.cp_comentario));
 
-            return comandoALTERAR.ExecuteNonQuery() > 0;
+            try
+            {
+                return comandoALTERAR.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -369,7 +383,14 @@ namespace LANLENOR
             };
             duplicateCheckCmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return duplicateCheckCmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return duplicateCheckCmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -486,11 +507,11 @@ namespace LANLENOR
 
         /// <summary>
         /// Inner joins drop any code whose client, product or machine family, or machine type row
-        /// is missing. Results are appended to the shared vGetSetG list, so calling this again on
-        /// the same instance returns earlier results as well.
+        /// is missing. Results go to the shared vGetSetG list, which each call starts anew.
         /// </summary>
         public List<GetSetGlobal> consultaGetSetGlobal___(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
             int excluir = 0;
             int ativar = 1;
 
@@ -647,11 +668,12 @@ namespace LANLENOR
 
         /// <summary>
         /// Left joins keep codes whose related rows are missing or belong to another company; their
-        /// names come back as empty strings. The results are also appended to the shared vGetSetG
-        /// list.
+        /// names come back as empty strings. The results go to the shared vGetSetG list, which
+        /// each call starts anew.
         /// </summary>
         public List<GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
             int excluir = 0;
             int ativar = 1;
 

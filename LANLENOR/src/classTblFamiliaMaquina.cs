@@ -50,7 +50,14 @@ namespace LANLENOR
                 }
             };
 
-            return Insert.ExecuteNonQuery() > 0;
+            try
+            {
+                return Insert.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool alterar(GetSetGlobal elementList)
@@ -69,7 +76,14 @@ namespace LANLENOR
             Insert.Parameters.Add(new NpgsqlParameter("@fmaq_nome", elementList.fmaq_nome));
             Insert.Parameters.Add(new NpgsqlParameter("@fmaq_comentario", elementList.fmaq_comentario));
 
-            return Insert.ExecuteNonQuery() > 0;
+            try
+            {
+                return Insert.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool excluir(GetSetGlobal elementList)
@@ -89,7 +103,14 @@ namespace LANLENOR
             };
             Insert.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return Insert.ExecuteNonQuery() > 0;
+            try
+            {
+                return Insert.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -252,6 +273,7 @@ namespace LANLENOR
 
         public List<GetSetGlobal> consulta(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
 
             int excluir = 0;
             int ativar = 1;
@@ -466,6 +488,7 @@ namespace LANLENOR
 
         public List<GetSetGlobal> consulta___(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
 
             int excluir = 0;
             int ativar = 1;

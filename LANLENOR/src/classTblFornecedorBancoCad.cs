@@ -221,6 +221,8 @@ namespace LANLENOR
         {
 			// This runs outside any transaction, so app.id_login_password is not set for this
 			// write. It also sets no owner and none of the optional fields.
+			try
+			{
 			return new NpgsqlCommand("INSERT INTO fornecedor_banco (fba_banco_nome, fba_numero_conta, fba_ativo, fba_excluir, fba_fk_id_empresa, fba_fk_id_login_password) values (@fba_banco_nome, @fba_numero_conta, @fba_ativo, @fba_excluir, @fba_fk_id_empresa, @fba_fk_id_login_password);", mConexion.getConexionPostgreSQL())
 			{
 				Parameters =
@@ -233,6 +235,11 @@ namespace LANLENOR
 				new NpgsqlParameter("@fba_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
 			}
 				}.ExecuteNonQuery() > 0;
+			}
+			finally
+			{
+				mConexion.closeConexionPostgreSQL();
+			}
 		}
 
         /// <summary>
@@ -464,12 +471,12 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// Rows are appended to the mGetSetGlobal field, so repeated calls on the same instance
-        /// accumulate the results of earlier calls.
+        /// Rows are added to the mGetSetGlobal field, which each call starts anew.
         /// </summary>
         public List<GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
             int excluirFornecedorBanco = 0; // 0 = não deletado
+            mGetSetGlobal = new List<GetSetGlobal>();
 
             string query =
                     "SELECT" +

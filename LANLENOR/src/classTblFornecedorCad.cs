@@ -30,8 +30,7 @@ namespace LANLENOR
             // One connection helper per instance; every method opens it through
             // getConexionPostgreSQL and closes it when done.
             mConexion = new ConexionNpgsqlPostgreSQL();
-            // This list is filled only by consultaGetSetGlobal and keeps its rows for the life of
-            // the instance.
+            // This list is filled only by consultaGetSetGlobal, which starts it anew on each call.
             mGetSetGlobal = new List<GetSetGlobal>();
         }
         #endregion
@@ -250,10 +249,17 @@ namespace LANLENOR
                 }
             };
 
-            // Assign the value to the result variable
-            bool result = cmd.ExecuteNonQuery() > 0;
-            // Return the value
-            return result;
+            try
+            {
+                // Assign the value to the result variable
+                bool result = cmd.ExecuteNonQuery() > 0;
+                // Return the value
+                return result;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         // Fills the params shared by INSERT and UPDATE. The code (for_codigo) is NOT set here.
@@ -310,7 +316,14 @@ namespace LANLENOR
                 PreencherParametrosFornecedor(cmd, elementList);
                 cmd.Parameters.AddWithValue("@id_fornecedor", elementList.id_fornecedor);
                 cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-                return cmd.ExecuteNonQuery() > 0;
+                try
+                {
+                    return cmd.ExecuteNonQuery() > 0;
+                }
+                finally
+                {
+                    mConexion.closeConexionPostgreSQL();
+                }
             }
         }
 
@@ -331,8 +344,15 @@ namespace LANLENOR
             };
             cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            bool result = cmd.ExecuteNonQuery() > 0;
-            return result;
+            try
+            {
+                bool result = cmd.ExecuteNonQuery() > 0;
+                return result;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         // Helpers de leitura segura do reader (NULL -> "" ou null para int?).
@@ -538,6 +558,7 @@ namespace LANLENOR
         public List<GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
             int excluirFornecedor = 0;
+            mGetSetGlobal = new List<GetSetGlobal>();
 
             string sql = @"SELECT
                                   COALESCE(login_password.id_login_password, 0) AS id_login_password,
@@ -622,8 +643,7 @@ namespace LANLENOR
                     GetSetGItem.lp_fk_id_area_acesso = GetSetGItem.id_area_acesso;
                     GetSetGItem.lp_fk_id_posto_acesso = GetSetGItem.id_posto_acesso;
                     GetSetGItem.lp_fk_id_grupo_acesso = GetSetGItem.id_grupo_acesso;
-                    // mGetSetGlobal is an instance field, so each call on the same instance
-                    // appends to the rows added by earlier calls.
+                    // mGetSetGlobal is an instance field, started anew at the top of each call.
                     mGetSetGlobal.Add(GetSetGItem);
                 }
 

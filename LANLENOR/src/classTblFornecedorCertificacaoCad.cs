@@ -271,7 +271,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@fce_fk_id_empresa", gv.GlobalVariables.id_empresaUsuarioLogado));
             cmd.Parameters.Add(new NpgsqlParameter("@fce_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado));
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -298,7 +305,14 @@ namespace LANLENOR
                 cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 // The company filter means an id belonging to another company updates nothing and
                 // returns false.
-                return cmd.ExecuteNonQuery() > 0;
+                try
+                {
+                    return cmd.ExecuteNonQuery() > 0;
+                }
+                finally
+                {
+                    mConexion.closeConexionPostgreSQL();
+                }
             }
         }
 
@@ -320,7 +334,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@id_fornecedor_certificacao", elementList.id_fornecedor_certificacao));
             cmd.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -506,6 +527,7 @@ namespace LANLENOR
         public List<GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
             int excluirFornecedorCertificacao = 0;
+            mGetSetGlobal = new List<GetSetGlobal>();
 
             string query = @"SELECT
                                   COALESCE(login_password.id_login_password, 0) AS id_login_password,
@@ -590,8 +612,7 @@ namespace LANLENOR
                     c.lp_fk_id_posto_acesso = c.id_posto_acesso;
                     c.lp_fk_id_grupo_acesso = c.id_grupo_acesso;
 
-                    // Rows are appended to the instance list, so a second call on the same
-                    // instance returns the earlier rows as well.
+                    // Rows are added to the instance list, which each call starts anew.
                     mGetSetGlobal.Add(c);
                 }
                 reader.Close();

@@ -180,9 +180,16 @@ namespace LANLENOR
         }
             };
 
-            int result = mCommand.ExecuteNonQuery();
+            try
+            {
+                int result = mCommand.ExecuteNonQuery();
 
-            return result > 0 ? true : false;
+                return result > 0 ? true : false;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
 
         }
         // update
@@ -206,7 +213,14 @@ namespace LANLENOR
                 PreencherParametrosEndereco(mCommand, elementList);
                 mCommand.Parameters.AddWithValue("@id_fornecedor_endereco", elementList.id_fornecedor_endereco);
                 mCommand.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-                return mCommand.ExecuteNonQuery() > 0;
+                try
+                {
+                    return mCommand.ExecuteNonQuery() > 0;
+                }
+                finally
+                {
+                    mConexion.closeConexionPostgreSQL();
+                }
             }
 
         }
@@ -225,9 +239,16 @@ namespace LANLENOR
                 Connection = mConexion.getConexionPostgreSQL()
             };
             mCommand.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-            int result = mCommand.ExecuteNonQuery();
+            try
+            {
+                int result = mCommand.ExecuteNonQuery();
 
-            return result > 0 ? true : false;
+                return result > 0 ? true : false;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
 
 
 

@@ -84,7 +84,14 @@ namespace LANLENOR
             vSql.Parameters.Add(new NpgsqlParameter("@ga_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado));
             vSql.Parameters.Add(new NpgsqlParameter("@ga_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado));
 
-            vRetorno = vSql.ExecuteNonQuery() > 0;
+            try
+            {
+                vRetorno = vSql.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
             return vRetorno;
 
         }
@@ -101,7 +108,14 @@ namespace LANLENOR
             vSql.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
             vSql.Parameters.Add(new NpgsqlParameter("@ga_nome", elementList.ga_nome));
             vSql.Parameters.Add(new NpgsqlParameter("@ga_comentario", elementList.ga_comentario));
-            return vSql.ExecuteNonQuery() > 0;
+            try
+            {
+                return vSql.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         //excluir
@@ -115,8 +129,15 @@ namespace LANLENOR
                 " UPDATE grupo_acesso SET ga_excluir = @ga_excluir WHERE id_grupo_acesso = @id_grupo_acesso";
 
 
+            try
+            {
             return new NpgsqlCommand(vComando, mConexion.getConexionPostgreSQL()) { Parameters = { new NpgsqlParameter("@ga_excluir", vExclui), new NpgsqlParameter("@id_grupo_acesso", elementList.id_grupo_acesso) } }.
                 ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
         public bool f_EhGrupoReservadoAdministrador(int idGrupoAcesso)
         {
@@ -470,6 +491,7 @@ namespace LANLENOR
 
         public List<GetSetGlobal> consulta(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
             int vExcluir = 0;
             int vAtivo = 1;
             GetSetGlobal vData;

@@ -48,7 +48,14 @@ namespace LANLENOR
                 new NpgsqlParameter("@fmaq_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado)
             });
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool alterar(GetSetGlobal elementList)//Alterar
@@ -61,7 +68,14 @@ namespace LANLENOR
                 new NpgsqlParameter("@fmaq_nome", elementList.fmaq_nome ),
                 new NpgsqlParameter("@fmaq_comentario", elementList.fmaq_comentario )
             });
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool excluir(GetSetGlobal elementList) //Excluir
@@ -78,11 +92,19 @@ namespace LANLENOR
                 new NpgsqlParameter("@id_familia_maquina", elementList.id_familia_maquina)
             });
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public List<GetSetGlobal> consulta(string filtro)//Filtro Macho
         {
+            vGetSetG = new List<GetSetGlobal>();
             int falso = 0;
             int verdadeiro = 1;
 
@@ -320,6 +342,7 @@ namespace LANLENOR
 
         public List<GetSetGlobal> consulta___(string filtro)//Filtro Macho
         {
+            vGetSetG = new List<GetSetGlobal>();
             int falso = 0;
             int verdadeiro = 1;
 

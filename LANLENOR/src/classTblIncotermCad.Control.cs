@@ -56,11 +56,13 @@ namespace LANLENOR
         }
 
         /// <summary>
-        /// Same insert as agregarIncoterm, but with no error handling and no closing of the
-        /// connection. Exceptions reach the caller.
+        /// Same insert as agregarIncoterm, but with no error handling; the connection is closed in
+        /// finally. Exceptions reach the caller.
         /// </summary>
         public bool agregarIncoterm__(GetSetManagement.GetSetGlobal elementList)
         {
+            try
+            {
             return new NpgsqlCommand("INSERT INTO incoterm (inc_sigla, inc_nome, inc_ativo, inc_excluir, inc_fk_id_empresa, inc_fk_id_login_password) values (@inc_sigla, @inc_nome, @inc_ativo, @inc_excluir, @inc_fk_id_empresa, @inc_fk_id_login_password);", mConexion.getConexionPostgreSQL())
             {
                 Parameters = {
@@ -72,6 +74,11 @@ namespace LANLENOR
                      new NpgsqlParameter("@inc_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
                 }
             }.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -90,7 +97,14 @@ namespace LANLENOR
 
             };
             command.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-            return command.ExecuteNonQuery() > 0;
+            try
+            {
+                return command.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -109,7 +123,14 @@ namespace LANLENOR
                 }
             };
             command.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-            return command.ExecuteNonQuery() > 0;
+            try
+            {
+                return command.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>

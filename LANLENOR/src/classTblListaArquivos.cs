@@ -64,8 +64,15 @@ namespace LANLENOR
                     new NpgsqlParameter("@fmaq_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado)
                 }
             };
-            int retorno = cmd.ExecuteNonQuery();
-            return (retorno > 0);
+            try
+            {
+                int retorno = cmd.ExecuteNonQuery();
+                return (retorno > 0);
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         //--------------------Update
@@ -86,8 +93,15 @@ namespace LANLENOR
                     new NpgsqlParameter("@fmaq_comentario", elementList.fmaq_comentario)
                 }
             };
-            int retorno = cmd.ExecuteNonQuery();
-            return (retorno > 0);
+            try
+            {
+                int retorno = cmd.ExecuteNonQuery();
+                return (retorno > 0);
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         // ------------DELETE (2023-11-29 Usando como excluido=true) -------------------
@@ -107,13 +121,21 @@ namespace LANLENOR
                     new NpgsqlParameter("@id_familia_maquina", elementList.id_familia_maquina)
                 }
             };
-            int retorno = cmd.ExecuteNonQuery();
-            return (retorno > 0);
+            try
+            {
+                int retorno = cmd.ExecuteNonQuery();
+                return (retorno > 0);
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         //------------------Select
         public List<GetSetGlobal> consulta(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
             int excluir = 0; // 0 - pendente / 1 - Excluido
             int ativar = 1; //0 - desativado / 1 - ativado
 
@@ -354,6 +376,7 @@ namespace LANLENOR
 
         public List<GetSetGlobal> consulta___(string filtro)
         {
+            vGetSetG = new List<GetSetGlobal>();
             int excluir = 0; // 0 - pendente / 1 - Excluido
             int ativar = 1; //0 - desativado / 1 - ativado
 

@@ -342,6 +342,7 @@ namespace LANLENOR.Visual
 
             public List<GetSetGlobal> consulta(string filtro)
             {
+                vGetSetG = new List<GetSetGlobal>();
                 int excluir = 0;
                 int ativar = 1;
 

@@ -1140,7 +1140,14 @@ namespace LANLENOR.Visual
                 sqlComand.Parameters.Add(new NpgsqlParameter("@arquivo_contador_alteracao", contadorAlteracaoArquivo));
                 sqlComand.Parameters.Add(new NpgsqlParameter("@arquivo_upload_crypto", gv.GlobalVariables.g_getCurrentServerTimeCryptography));
             }   
-            return sqlComand.ExecuteNonQuery() > 0;
+            try
+            {
+                return sqlComand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool excluirPermanente(GetSetGlobal elementList)
@@ -1312,6 +1319,7 @@ namespace LANLENOR.Visual
         public List<GetSetGlobal> consultaListaStatusStopDownloadArquivo(int idArquivo)
         {
             int fExclui = 0;
+            vGetSetConsultaStopUpload = new List<GetSetGlobal>();
             string SQL = $"SELECT  dt.arquivo_stop_download, dt.arquivo_nome_arquivo, dt.arquivo_timestamp FROM arquivo dt " +
                 $" WHERE  dt.id_arquivo = @idArquivo AND dt.arquivo_excluir = @excluir " +
                 $"AND dt.arquivo_fk_id_company = @idEmpresa";
@@ -1703,6 +1711,8 @@ namespace LANLENOR.Visual
             }
 
             NpgsqlConnection conn = mConexion.getConexionPostgreSQL();
+            try
+            {
             if (conn.State != ConnectionState.Open)
             {
                 await conn.OpenAsync();
@@ -1932,6 +1942,11 @@ namespace LANLENOR.Visual
                         SQLDR.Close();
                     }
                 } // fim do using do cmdTotal
+            }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
             return (vGetSetG, totalRegistros, qnt);
         }
@@ -2302,6 +2317,7 @@ namespace LANLENOR.Visual
         public List<GetSetGlobal> consultaUsuario(string filtro)
         {
             int fExclui = 0;
+            vGetSetConsultaUsuario = new List<GetSetGlobal>();
             int fAtivar = 1;
             string SQL =
                         $"SELECT login_password.id_login_password, " +
@@ -2751,6 +2767,10 @@ namespace LANLENOR.Visual
                 catch (NpgsqlException ex)
                 {
                     Console.WriteLine("Erro ao acessar o banco de dados: " + ex.Message);
+                }
+                finally
+                {
+                    mConexion.closeConexionPostgreSQL();
                 }
             }
 

@@ -59,8 +59,8 @@ namespace LANLENOR
             }
         }
         /// <summary>
-        /// Does not close the connection and does not catch exceptions, so any failure reaches the
-        /// caller.
+        /// Does not catch exceptions, so any failure reaches the caller; the connection is closed
+        /// in finally.
         /// </summary>
         public bool agregarCliente__(GetSetGlobal elementList)
         {
@@ -76,7 +76,14 @@ namespace LANLENOR
                  new NpgsqlParameter("@cli_fk_id_login_password", gv.GlobalVariables.idUsuarioLogado)
               }
             };
-            return npgCommand.ExecuteNonQuery() > 0;
+            try
+            {
+                return npgCommand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
         public bool alteraCliente(GetSetGlobal elementList)
         {
@@ -91,7 +98,14 @@ namespace LANLENOR
                 }
             };
             npgCommand.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-            return npgCommand.ExecuteNonQuery() > 0;
+            try
+            {
+                return npgCommand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
         public bool excluirCliente(GetSetGlobal elementList)
         {
@@ -106,7 +120,14 @@ namespace LANLENOR
                 }
             };
             npgCommand.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
-            return npgCommand.ExecuteNonQuery() > 0;
+            try
+            {
+                return npgCommand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
         public GetSetGlobal consultarClientePorId(int idCliente)
         {

@@ -49,7 +49,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@fmaq_fk_id_login_password", GlobalVariables.idUsuarioLogado));
             cmd.Parameters.Add(new NpgsqlParameter("@fmaq_fk_id_company", GlobalVariables.id_empresaUsuarioLogado));
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool alterar(GetSetGlobal elementList)
@@ -62,7 +69,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@fmaq_nome", elementList.fmaq_nome));
             cmd.Parameters.Add(new NpgsqlParameter("@fmaq_comentario", elementList.fmaq_comentario));
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool excluir(GetSetGlobal elementList)
@@ -76,7 +90,14 @@ namespace LANLENOR
 			cmd.Parameters.Add(new NpgsqlParameter("@excluir", vExcluir));
 			cmd.Parameters.Add(new NpgsqlParameter("@id_familia_maquina", elementList.id_familia_maquina));
 
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
 
@@ -232,6 +253,7 @@ namespace LANLENOR
         {
             int vExcluir = 0;
             int vAtivar = 1;
+            vGetSetG = new List<GetSetGlobal>();
 
             string sqlCommand = @"SELECT
                                   login_password.id_login_password,
@@ -432,6 +454,7 @@ namespace LANLENOR
         {
             int vExcluir = 0;
             int vAtivar = 1;
+            vGetSetG = new List<GetSetGlobal>();
 
             string sqlCommand = @"SELECT
                                   login_password.id_login_password,

@@ -16,8 +16,7 @@ namespace LANLENOR
     {
         private ConexionNpgsqlPostgreSQL mConexion;
         /// <summary>
-        /// consultaGetSetGlobal appends to this list and never clears it, so a second call on the
-        /// same instance returns the earlier rows as well as the new ones.
+        /// consultaGetSetGlobal fills this list, starting from an empty list on each call.
         /// </summary>
         private List<GetSetManagement.GetSetGlobal> mGetSetGlobal;
 
@@ -68,8 +67,8 @@ namespace LANLENOR
         //Método para agregar una moeda.
         public bool agregarMoeda__(GetSetManagement.GetSetGlobal elementList)
         {
-            // Same insert and fixed flags as agregarMoeda, but with no error handling and without
-            // closing the connection afterwards.
+            // Same insert and fixed flags as agregarMoeda, but with no error handling; the
+            // connection is closed in finally.
             string query = "INSERT INTO moeda (mo_codigo, mo_nome, mo_ativo, mo_excluir, mo_fk_id_empresa, mo_fk_id_login_password) " +
                 "values (@mo_codigo, @mo_nome, @mo_ativo, @mo_excluir, @mo_fk_id_empresa, @mo_fk_id_login_password);";
 
@@ -87,7 +86,14 @@ namespace LANLENOR
             };
 
 
-            return command.ExecuteNonQuery() > 0;
+            try
+            {
+                return command.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         //Método para alterar moeda.
@@ -109,7 +115,14 @@ namespace LANLENOR
             };
             comandoAtualizaMoeda.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return comandoAtualizaMoeda.ExecuteNonQuery() > 0;
+            try
+            {
+                return comandoAtualizaMoeda.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
 
@@ -131,7 +144,14 @@ namespace LANLENOR
             };
             comandoExcluirMoeda.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return comandoExcluirMoeda.ExecuteNonQuery() > 0;
+            try
+            {
+                return comandoExcluirMoeda.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
 
@@ -309,6 +329,7 @@ namespace LANLENOR
         public List<GetSetManagement.GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
             int excluirMoeda = 0;
+            mGetSetGlobal = new List<GetSetManagement.GetSetGlobal>();
 
             string strQuery = @"SELECT
                                   COALESCE(login_password.id_login_password, 0) AS id_login_password,

@@ -43,6 +43,8 @@ namespace LANLENOR
 
             // Each row is inserted on its own command with no transaction, so a failure partway
             // leaves the earlier rows already saved.
+            try
+            {
             foreach (DataGridViewRow row in dgvDatos.Rows)
             {
                 // Ignora a linha se ela for a linha de novo registro (linha vazia no final)
@@ -91,6 +93,11 @@ namespace LANLENOR
                     }
                 }
             }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
             // Holds only the outcome of the last insert executed, since each row overwrites it. An
             // empty grid, or one holding only the new-record row, returns false without touching
             // the database.
@@ -106,8 +113,7 @@ namespace LANLENOR
         /// <returns>Retorna "true" para sucesso, ao contrário retorna "false"</returns>  
         public bool alterar(GetSetGlobal elementList)
         {
-            // The connection returned here is not closed by this method; closing it is left to the
-            // connection class or to a later call.
+            // The connection returned here is closed in finally once the update has run.
             NpgsqlCommand cmd = new NpgsqlCommand("UPDATE role_permissao_sistema " +
                 "SET rps_ponto_acesso = @rps_ponto_acesso, rps_tipo = @rps_tipo, rps_acessar = @rps_acessar, rps_somente_leitura = @rps_somente_leitura, rps_agregar = @rps_agregar, " +
                 "rps_alterar = @rps_alterar, rps_excluir = @rps_excluir, rps_excluir_permanente = @rps_excluir_permanente WHERE id_role_permissao_sistema = @id_role_permissao_sistema", mConexion.getConexionPostgreSQL());
@@ -122,7 +128,14 @@ namespace LANLENOR
             cmd.Parameters.AddWithValue("@id_role_permissao_sistema", elementList.id_role_permissao_sistema);
             // Returns false when no row has the given id, which happens for an id of 0 or one
             // already removed.
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -148,7 +161,14 @@ namespace LANLENOR
                         }
             };
             // True only when a row with that id was found and flagged.
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
        
         /// <summary>
@@ -167,7 +187,14 @@ namespace LANLENOR
             };
 
             // Executa o comando e verifica se pelo menos uma linha foi afetada
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
         /// <summary>
         /// Returns true when at least one permission row exists for the group id given in valor.
@@ -226,6 +253,7 @@ namespace LANLENOR
             // (0).
             int excluir = 0;  // Declara a variável como 0
             int ativar = 1;  // Declara a variável como 1
+            vGetSetG = new List<GetSetGlobal>();
 
             string select = "SELECT " +
                 "role_permissao_sistema.id_role_permissao_sistema, role_permissao_sistema.rps_ponto_acesso, role_permissao_sistema.rps_tipo, role_permissao_sistema.rps_acessar, " +
@@ -314,8 +342,7 @@ namespace LANLENOR
                 mConexion.closeConexionPostgreSQL();  // Fecha a conexão com o banco
             }
 
-            // vGetSetG is a field filled by appending, so calling consulta again on the same
-            // instance returns the earlier rows as well as the new ones.
+            // vGetSetG is started anew on each call, so only this call's rows are returned.
             return vGetSetG;  // Retorna os dados
         }
     }

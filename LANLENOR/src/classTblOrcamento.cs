@@ -58,7 +58,15 @@ namespace LANLENOR
             new NpgsqlParameter("@fmaq_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado)
         }
             };
-            int rowsAffected = npgsqlCommand.ExecuteNonQuery();
+            int rowsAffected;
+            try
+            {
+                rowsAffected = npgsqlCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
             if (rowsAffected > 0)
             {
                 return true;
@@ -86,7 +94,15 @@ namespace LANLENOR
             new NpgsqlParameter("@fmaq_comentario", elementList.fmaq_comentario)
         }
             };
-            int rowsAffected = npgsqlCommand.ExecuteNonQuery();
+            int rowsAffected;
+            try
+            {
+                rowsAffected = npgsqlCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
             if (rowsAffected > 0)
             {
                 return true;
@@ -119,7 +135,15 @@ namespace LANLENOR
             new NpgsqlParameter("@id_familia_maquina", elementList.id_familia_maquina)
         }
             };
-            int rowsAffected = npgsqlCommand.ExecuteNonQuery();
+            int rowsAffected;
+            try
+            {
+                rowsAffected = npgsqlCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
             if (rowsAffected > 0)
             {
                 return true;
@@ -299,6 +323,7 @@ namespace LANLENOR
 
             int excluir = 0;
             int ativar = 1;
+            vGetSetG = new List<LANLENOR.GetSetManagement.GetSetGlobal>();
             string _select = @"SELECT
                                   login_password.id_login_password,
                                   familia_maquina.id_familia_maquina,
@@ -545,6 +570,7 @@ namespace LANLENOR
         {
             int excluir = 0;
             int ativar = 1;
+            vGetSetG = new List<LANLENOR.GetSetManagement.GetSetGlobal>();
             string _select = @"SELECT
                                   login_password.id_login_password,
                                   familia_maquina.id_familia_maquina,

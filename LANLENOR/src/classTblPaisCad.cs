@@ -106,7 +106,14 @@ namespace LANLENOR
                 }
             };
 
-            return mCommand.ExecuteNonQuery() > 0;
+            try
+            {
+                return mCommand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -127,7 +134,14 @@ namespace LANLENOR
             };
             mCommand.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return mCommand.ExecuteNonQuery() > 0;
+            try
+            {
+                return mCommand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>
@@ -148,7 +162,14 @@ namespace LANLENOR
             };
             mCommand.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
 
-            return mCommand.ExecuteNonQuery() > 0;
+            try
+            {
+                return mCommand.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         /// <summary>

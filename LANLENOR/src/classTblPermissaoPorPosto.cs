@@ -21,7 +21,7 @@ namespace LANLENOR
         private BD.ConexionNpgsqlPostgreSQL mConexion;
 
         /// <summary>
-        /// The result lists are created once per instance and are never cleared here.
+        /// Each list method starts its result list anew on every call.
         /// </summary>
         private List<GetSetManagement.GetSetGlobal> vGetSetG;
         private List<GetSetManagement.GetSetGlobal> vGetSetAreaAcesso;
@@ -245,6 +245,7 @@ namespace LANLENOR
             //Default excluir and ativar values
             int excluirDefault = 0;
             int ativarDefault = 1;
+            vGetSetPostoAcesso = new List<GetSetManagement.GetSetGlobal>();
 
             string query = "SELECT DISTINCT rpp_id_posto_acesso, rpp_r_posto_acesso " +
                    "FROM role_permissao_posto " +
@@ -274,8 +275,6 @@ namespace LANLENOR
                     GetSetManagement.GetSetGlobal resultando = new GetSetManagement.GetSetGlobal();
                     resultando.rpp_id_posto_acesso = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("rpp_id_posto_acesso")));
                     resultando.rpp_r_posto_acesso = reader.GetString(reader.GetOrdinal("rpp_r_posto_acesso"));
-                    // Rows are appended to a list kept on the instance, so calling this again on
-                    // the same object returns the earlier rows plus the new ones.
                     vGetSetPostoAcesso.Add(resultando);
                 }
                 reader.Close();
@@ -540,6 +539,7 @@ namespace LANLENOR
             //Defaukt postoAcesso values
             int _excluir = 0;
             int _ativar = 1;
+            vGetSetG = new List<GetSetManagement.GetSetGlobal>();
 
             string query = "SELECT " +
                 "role_permissao_posto.id_role_permissao_posto, " +
@@ -616,8 +616,6 @@ namespace LANLENOR
                     resultando.rpp_somente_leitura_arq_nao_ativo = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("rpp_somente_leitura_arq_nao_ativo")));
                     resultando.rpp_id_area_acesso = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("rpp_id_area_acesso")));
                     resultando.rpp_id_posto_acesso = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("rpp_id_posto_acesso")));
-                    // Rows go into the instance list shared with consultaListaFull, so results
-                    // from both methods pile up in one list for the life of this object.
                     vGetSetG.Add(resultando);
                 }
 
@@ -644,6 +642,7 @@ namespace LANLENOR
             //Defaukt postoAcesso values
             int _excluir = 0;
             int _ativar = 1;
+            vGetSetG = new List<GetSetManagement.GetSetGlobal>();
 
             string query = "SELECT " +
                 "role_permissao_posto.id_role_permissao_posto, " +
@@ -701,8 +700,6 @@ namespace LANLENOR
                     resultando.rpp_somente_leitura_arq_nao_ativo = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("rpp_somente_leitura_arq_nao_ativo")));
                     resultando.rpp_id_area_acesso = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("rpp_id_area_acesso")));
                     resultando.rpp_id_posto_acesso = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("rpp_id_posto_acesso")));
-                    // Appends to the same instance list that consulta fills, so each call's rows
-                    // are added after those already held.
                     vGetSetG.Add(resultando);
                 }
 
@@ -790,6 +787,7 @@ namespace LANLENOR
             //Defaukt postoAcesso values
             int _excluir = 0;
             int _ativar = 1;
+            vGetSetAreaAcesso = new List<GetSetManagement.GetSetGlobal>();
 
             string query = "SELECT " +
                                "area_acesso.id_area_acesso, " +
@@ -825,8 +823,6 @@ namespace LANLENOR
                     // GetString throws when aa_comentario is null, so each area needs a comment
                     // value to be listed.
                     resultando.aa_comentario = reader.GetString(reader.GetOrdinal("aa_comentario"));
-                    // Appends to an instance list, so repeated calls on one object return each
-                    // area once per call.
                     vGetSetAreaAcesso.Add(resultando);
                 }
 

@@ -47,6 +47,8 @@ namespace LANLENOR
             // One INSERT runs per grid row, skipping the placeholder new row. resp reflects only
             // the last insert, so an earlier failure can be hidden by a later success. With an
             // empty grid, the method returns false.
+            try
+            {
             foreach (DataGridViewRow row in dgvDatos.Rows)
             {
                 if (!row.IsNewRow)
@@ -95,6 +97,11 @@ namespace LANLENOR
                     }
                 }
             }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
             return resp;
         }
 
@@ -108,6 +115,8 @@ namespace LANLENOR
             string cs = "UPDATE role_permissao_sistema SET rps_acessar = @rps_acessar, rps_somente_leitura = @rps_somente_leitura, rps_agregar = @rps_agregar, rps_alterar = @rps_alterar, rps_excluir = @rps_excluir, rps_excluir_permanente = @rps_excluir_permanente, rps_recuperar = @rps_recuperar WHERE rps_id_parte_sistema = @rps_id_parte_sistema AND rps_id_grupo_acesso = @rps_id_grupo_acesso AND rps_id_company = @idEmpresaLogada";
             bool resp = false;
 
+            try
+            {
             NpgsqlConnection conexao_sql = mConexion.getConexionPostgreSQL();
             using (NpgsqlCommand comando_sql = new NpgsqlCommand(cs, conexao_sql))
             {
@@ -122,6 +131,11 @@ namespace LANLENOR
                 comando_sql.Parameters.AddWithValue("@rps_id_grupo_acesso", elementList.rps_id_grupo_acesso);
                 comando_sql.Parameters.AddWithValue("@idEmpresaLogada", gv.GlobalVariables.id_empresaUsuarioLogado);
                 resp = comando_sql.ExecuteNonQuery() > 0;
+            }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
             return resp;
         }
@@ -143,7 +157,14 @@ namespace LANLENOR
                 }
             };
 
-            return comando_sql.ExecuteNonQuery() > 0;
+            try
+            {
+                return comando_sql.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
 
@@ -508,6 +529,10 @@ namespace LANLENOR
             {
                 ErroHelper.Mostrar(ex, "Erro ao verificar valor no banco de dados");
             }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
 
             return resp;
         }
@@ -518,6 +543,7 @@ namespace LANLENOR
         {
             int ast = 0;
             int clt = 1;
+            vGetSetRolePermissaoSistema = new List<GetSetGlobal>();
 
             string cs = "SELECT role_permissao_sistema.id_role_permissao_sistema, role_permissao_sistema.rps_r_parte_sistema, role_permissao_sistema.rps_r_grupo_acesso, role_permissao_sistema.rps_acessar, role_permissao_sistema.rps_somente_leitura, role_permissao_sistema.rps_agregar, role_permissao_sistema.rps_alterar, role_permissao_sistema.rps_excluir, role_permissao_sistema.rps_excluir_permanente, role_permissao_sistema.rps_recuperar, role_permissao_sistema.rps_id_parte_sistema, role_permissao_sistema.rps_id_grupo_acesso FROM role_permissao_sistema ";
 
@@ -572,9 +598,6 @@ namespace LANLENOR
 
 
 
-                    // This adds to the instance-wide list, which is never cleared here. Calling
-                    // consulta or consultaListaFull more than once on the same instance appends to
-                    // the earlier results.
                     vGetSetRolePermissaoSistema.Add(el);
                 }
 
@@ -599,6 +622,7 @@ namespace LANLENOR
         {
             int ast = 0;
             int clt = 1;
+            vGetSetRolePermissaoSistema = new List<GetSetGlobal>();
 
             // The group id is concatenated into the SQL as a quoted literal. Only the active and
             // deleted flags are bound as parameters.
@@ -741,6 +765,7 @@ namespace LANLENOR
         {
             int ast = 0;
             bool clt = true;
+            vGetSetParteSistema = new List<GetSetGlobal>();
 
             string cs = "SELECT sia_parte_sistema.id_sia_parte_sistema, sia_parte_sistema.sps_nome, sia_parte_sistema.sps_comentario FROM sia_parte_sistema WHERE sia_parte_sistema.sps_ativo = @ativar AND sia_parte_sistema.sps_excluir = @excluir AND sia_parte_sistema.sps_fk_id_company = '" + gv.GlobalVariables.id_empresaUsuarioLogado.ToString() + "' ORDER BY sia_parte_sistema.sps_sequencia ASC";
 
@@ -770,8 +795,6 @@ namespace LANLENOR
 
 
 
-                    // This appends to the instance-wide list without clearing it, so repeated
-                    // calls return accumulated modules.
                     vGetSetParteSistema.Add(el);
                 }
 

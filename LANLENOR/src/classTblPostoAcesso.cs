@@ -89,7 +89,14 @@ namespace LANLENOR
                 command.Parameters.Add(new NpgsqlParameter("@pa_fk_id_login_password", GlobalVariables.idUsuarioLogado));
                 command.Parameters.Add(new NpgsqlParameter("@pa_fk_id_company", GlobalVariables.id_empresaUsuarioLogado));
                 
-                return command.ExecuteNonQuery() > 0;
+                try
+                {
+                    return command.ExecuteNonQuery() > 0;
+                }
+                finally
+                {
+                    mConexion.closeConexionPostgreSQL();
+                }
             }
         }
 
@@ -107,7 +114,14 @@ namespace LANLENOR
 
             command.Parameters.Add(new NpgsqlParameter("@pa_nome", elementList.pa_nome));
             command.Parameters.Add(new NpgsqlParameter("@pa_comentario", elementList.pa_comentario));
-            return command.ExecuteNonQuery() > 0;
+            try
+            {
+                return command.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         //EXCLUIR INFORMAÇÕES SELECIONADAS
@@ -123,7 +137,14 @@ namespace LANLENOR
                     new NpgsqlParameter("@id_posto_acesso", elementList.id_posto_acesso)
                 }
             };
-            return command.ExecuteNonQuery() > 0;
+            try
+            {
+                return command.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool f_EhPostoReservadoAdministrador(int idPostoAcesso)
@@ -505,6 +526,7 @@ namespace LANLENOR
         {
             int pa_excluir = 0;
             int pa_ativo = 1;
+            vGetSetG = new List<GetSetGlobal>();
             string querySelect = @"SELECT
                                   posto_acesso.id_posto_acesso,
                                   posto_acesso.pa_nome,

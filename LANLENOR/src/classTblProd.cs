@@ -53,9 +53,16 @@ namespace LANLENOR
                 }
             };
 
-            // This returns true when at least one row is inserted. Connection closing is left to
-            // the caller, because only consultaGetSetGlobal calls closeConexionPostgreSQL.
-            return std.ExecuteNonQuery() > 0;
+            // This returns true when at least one row is inserted. The connection is closed in
+            // finally.
+            try
+            {
+                return std.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool alteraGetSetGlobal(GetSetGlobal elementList)
@@ -88,7 +95,14 @@ namespace LANLENOR
             };
 
             // This returns false when no row has the given id.
-            return std.ExecuteNonQuery() > 0;
+            try
+            {
+                return std.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool excluirGetSetGlobal(GetSetGlobal elementList)
@@ -108,13 +122,21 @@ namespace LANLENOR
                 }
             };
 
-            return std.ExecuteNonQuery() > 0;
+            try
+            {
+                return std.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public List<GetSetGlobal> consultaGetSetGlobal(string filtro)
         {
             int n0 = 0;
             int n1 = 1;
+            vGetSetG = new List<GetSetGlobal>();
 
             string std = "SELECT " +
                          "codigo_produto.cp_id_codigo_produto, " +
@@ -224,9 +246,7 @@ namespace LANLENOR
             {
                 mConexion.closeConexionPostgreSQL();
             }
-            // vGetSetG is a field filled with Add and never cleared, so a second call on the same
-            // instance returns the earlier rows plus the new ones. Create a fresh classTblProd per
-            // search, or results will repeat.
+            // vGetSetG is started anew on each call, so only this search's rows are returned.
             return vGetSetG;
         }
     }

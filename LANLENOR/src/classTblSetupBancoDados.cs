@@ -132,8 +132,8 @@ namespace LANLENOR
             int excluir = 0;
             int ativar = 1;
 
-            // No try/catch here, so Npgsql errors reach the caller. This method also does not
-            // close the connection.
+            // No catch here, so Npgsql errors reach the caller. The connection is closed in
+            // finally.
             Npgsql.NpgsqlCommand cmdString = new Npgsql.NpgsqlCommand(vSQL, mConexion.getConexionPostgreSQL())
             {
                 Parameters =
@@ -153,9 +153,16 @@ namespace LANLENOR
                     }
             };
             // Returns true only if a row was written.
-            if (cmdString.ExecuteNonQuery() > 0)
+            try
             {
-                bStatus = true;
+                if (cmdString.ExecuteNonQuery() > 0)
+                {
+                    bStatus = true;
+                }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
 
             return bStatus;
@@ -191,9 +198,16 @@ namespace LANLENOR
             // sbd_ativar_bd is expected as 0 or 1, the same values the readers produce.
             cmdString.Parameters.Add(new Npgsql.NpgsqlParameter("@sbd_ativar", Convert.ToInt32(elementList.sbd_ativar_bd)));
 
-            if (cmdString.ExecuteNonQuery() > 0)
+            try
             {
-                bStatus = true;
+                if (cmdString.ExecuteNonQuery() > 0)
+                {
+                    bStatus = true;
+                }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
 
             return bStatus;
@@ -224,9 +238,16 @@ namespace LANLENOR
                     new Npgsql.NpgsqlParameter("@sbd_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado),
                 }
             };
-            if (cmdString.ExecuteNonQuery() > 0)
+            try
             {
-                bStatus = true;
+                if (cmdString.ExecuteNonQuery() > 0)
+                {
+                    bStatus = true;
+                }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
 
             return bStatus;
@@ -253,9 +274,16 @@ namespace LANLENOR
                     new Npgsql.NpgsqlParameter("@sbd_fk_id_company", gv.GlobalVariables.id_empresaUsuarioLogado),
                 }
             };
-            if (cmdString.ExecuteNonQuery() > 0)
+            try
             {
-                bStatus = true;
+                if (cmdString.ExecuteNonQuery() > 0)
+                {
+                    bStatus = true;
+                }
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
             }
 
             return bStatus;

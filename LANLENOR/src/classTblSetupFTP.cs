@@ -140,7 +140,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@sftp_excluir", excluir));
             cmd.Parameters.Add(new NpgsqlParameter("@sftp_fk_id_login_password", GlobalVariables.idUsuarioLogado));
             cmd.Parameters.Add(new NpgsqlParameter("@sftp_fk_id_company", GlobalVariables.id_empresaUsuarioLogado));
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool alterar(GetSetGlobal elementList)
@@ -167,7 +174,14 @@ namespace LANLENOR
             cmd.Parameters.Add(new NpgsqlParameter("@sftp_ativar", elementList.sftp_ativar_bd));
 
             //Retorno de valor
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool excluir(GetSetGlobal elementList)
@@ -187,7 +201,14 @@ namespace LANLENOR
             }
             };
             //Retorno de valor
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public bool excluirPermanente(GetSetGlobal elementList)
@@ -201,7 +222,14 @@ namespace LANLENOR
             }
             };
             //Retorno de valor
-            return cmd.ExecuteNonQuery() > 0;
+            try
+            {
+                return cmd.ExecuteNonQuery() > 0;
+            }
+            finally
+            {
+                mConexion.closeConexionPostgreSQL();
+            }
         }
 
         public GetSetGlobal consultarSetupFTPPorId(int idSetupFTP)

@@ -513,9 +513,9 @@ namespace LANLENOR.Visual.graficoSonda
                 {
                     var linhas = ConsultarPaginaGridBanco(offset, 200);
                     if (contextoUi != null)
-                        contextoUi.Post(_ => AplicarPaginaNoCacheSeAtual(geracao, paginaIndex, offset, linhas), null);
+                        contextoUi.Post(_ => AplicarPaginaNoCache(geracao, paginaIndex, offset, linhas), null);
                     else
-                        AplicarPaginaNoCacheSeAtual(geracao, paginaIndex, offset, linhas);
+                        AplicarPaginaNoCache(geracao, paginaIndex, offset, linhas);
                 }
                 catch (Exception)
                 {
@@ -680,8 +680,9 @@ namespace LANLENOR.Visual.graficoSonda
         /// <summary>
         /// Writes a fetched page into the cache on the UI thread. Rows outside the current cache
         /// bounds are dropped, which covers pages that return after a reset has shrunk the cache.
+        /// A page asked before the last reset (another generation) is dropped whole.
         /// </summary>
-        private void AplicarPaginaNoCache(int paginaIndex, int offset, List<string[]> linhas)
+        private void AplicarPaginaNoCache(int geracao, int paginaIndex, int offset, List<string[]> linhas)
         {
             if (dgvDatosDesgasteTempo.IsDisposed)
             {
@@ -690,6 +691,11 @@ namespace LANLENOR.Visual.graficoSonda
 
             Action aplicar = () =>
             {
+                if (geracao != _geracaoPaginasGrid)
+                {
+                    return;
+                }
+
                 try
                 {
                     if (linhas != null)
@@ -763,42 +769,6 @@ namespace LANLENOR.Visual.graficoSonda
         }
 
         private int _geracaoPaginasGrid;
-
-        /// <summary>
-        /// Applies a page on the UI thread only if no reset happened since it was requested.
-        /// </summary>
-        private void AplicarPaginaNoCacheSeAtual(int geracao, int paginaIndex, int offset, List<string[]> linhas)
-        {
-            if (dgvDatosDesgasteTempo.IsDisposed)
-            {
-                return;
-            }
-
-            Action aplicar = () =>
-            {
-                if (geracao != _geracaoPaginasGrid)
-                {
-                    return;
-                }
-
-                AplicarPaginaNoCache(paginaIndex, offset, linhas);
-            };
-
-            if (dgvDatosDesgasteTempo.InvokeRequired)
-            {
-                try
-                {
-                    dgvDatosDesgasteTempo.BeginInvoke(aplicar);
-                }
-                catch (InvalidOperationException)
-                {
-                }
-            }
-            else
-            {
-                aplicar();
-            }
-        }
 
         private void GarantirPaginaParaLinha(int rowIndex)
         {

@@ -694,7 +694,7 @@ namespace LANLENOR.Visual._1_testevalidacao
             var familiaFormatFirewallEmail = File.ReadAllText(ListaFamilias);
 
             var ExempolFormatFirewallEmail = @"C:\Downloads\arquivosDeTeste\excel\exemplo_format.json";
-            var formatExemplo = File.ReadAllText(ListaFamilias);
+            var formatExemplo = File.ReadAllText(ExempolFormatFirewallEmail);
 
             var prompt = $"Você recebeu o seguinte e-mail de um cliente:\n\nDe: {email.From}\nAssunto: {email.Subject}\nConteúdo: {email.TextBody}\n\nResponda de maneira apropriada.";
             var chatGPTHandler = new ChatGPTHandler();
@@ -713,7 +713,7 @@ namespace LANLENOR.Visual._1_testevalidacao
                     new { role = "system", content = "familia de produto base = " + familiaFormatFirewallEmail + ". Esta lista é tudo o que temos. Se caso um produto solicitado não for compativel com alguma familia ele deve ser desconsiderado." },
                     new { role = "system", content = "Busque a melhor correlação possivel antes de desconsiderar algum email. Por exemplo: Botas de segurança poderiam ser associadas a familia Seguridad." },
                     new { role = "system", content = "Emails que estam em mesma familia podem ser considerados, independete que o tipo de produto seja diferente."},
-                    new { role = "system", content = "Como debe ser o formato do arquivo para listaEmailsDeFornecedor = " + ExempolFormatFirewallEmail + ". "},
+                    new { role = "system", content = "Como debe ser o formato do arquivo para listaEmailsDeFornecedor = " + formatExemplo + ". "},
                     new { role = "system", content = "Toda a resposta deve ser um JSON válido, sem formatações como ```json ou qualquer outro tipo de marcação de código." },
                     new { role = "system", content = "Divida a resposta em uma variáveis usando JSON puro." },
                     new { role = "system", content = "(listaEmailsDeFornecedor): Escreva em espanhol. Crie um json com nome de chave listaEmailsDeFornecedor, contendo os emails que podem ser associados as familia de produto base (email), produto (producto) e quantidade (cantidad)." },

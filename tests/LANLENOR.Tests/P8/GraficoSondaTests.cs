@@ -207,6 +207,33 @@ namespace LANLENOR.Tests.P8
             }
         }
 
+        // Over 5000 readings are drawn as one fast series; a reading after a gap still sits at its own time.
+        [Fact]
+        public void GraficoDoSensorComMaisDe5000LeiturasPoeCadaLeituraNaSuaHora()
+        {
+            _sessao.Aplicar();
+            string sensor = "S" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Tela.Valor("INSERT INTO \"pacoteInfoDesgaste\" (pid_timestamp_utc, pid_id_empresa, pid_id_sensor_software, pid_nome_sensor_software, pid_dado_atual, pid_status) " +
+                "SELECT @t + make_interval(mins => i) + CASE WHEN i >= 1000 THEN interval '30 days' ELSE interval '0' END, @e, @s, @s, i, 'OK' " +
+                "FROM generate_series(0, 5000) i", ("t", new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc)), ("e", _sessao.IdEmpresa), ("s", sensor));
+            try
+            {
+                var quando = (DateTime)Tela.Valor("SELECT pid_timestamp_utc FROM \"pacoteInfoDesgaste\" WHERE pid_id_sensor_software = @s AND pid_dado_atual = 3000", ("s", sensor));
+                using (var tela = new Tela(new LANLENOR.Visual.graficoSensor.graficoSensor()))
+                {
+                    ScottPlot.Plot plot = tela.Campo<ScottPlot.WinForms.FormsPlot>("gspDesgasteTempo").Plot;
+                    plot.GetImage(800, 600);
+                    ScottPlot.DataPoint ponto = plot.GetPlottables().OfType<ScottPlot.IGetNearest>().Single()
+                        .GetNearestX(new ScottPlot.Coordinates(quando.ToOADate(), 3000), plot.RenderManager.LastRender, 800);
+                    Assert.Equal(3000.0, ponto.Y);
+                }
+            }
+            finally
+            {
+                Tela.Valor("DELETE FROM \"pacoteInfoDesgaste\" WHERE pid_id_sensor_software = @s", ("s", sensor));
+            }
+        }
+
         // The column picker opens with a list long enough to scroll; its footer link "show all" does what it says.
         [Fact]
         public void RodapeDoSeletorDeColunasMostraTodasComAListaRolavel()

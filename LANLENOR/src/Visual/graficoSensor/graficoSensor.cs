@@ -24,7 +24,7 @@ namespace LANLENOR.Visual.graficoSensor
         
         /// <summary>
         /// Series at or below this count are drawn as a scatter with markers. Larger series use
-        /// Signal or an adaptive SignalXY.
+        /// SignalXY, plain or (after a zoom or resize) adaptive.
         /// </summary>
         private const int LIMIAR_SCATTER_SIGNAL = 5000;
 
@@ -457,7 +457,7 @@ namespace LANLENOR.Visual.graficoSensor
         /// <summary>
         /// Plots the combined series. This path runs when no row had a sensor id. Up to
         /// LIMIAR_SCATTER_SIGNAL points it draws a scatter with real timestamps. Above that it
-        /// draws a Signal with an assumed constant rate.
+        /// draws a SignalXY, also with real timestamps.
         /// </summary>
         private void PlotarDados()
         {
@@ -502,11 +502,9 @@ namespace LANLENOR.Visual.graficoSensor
         }
 
         /// <summary>
-        /// Signal needs a fixed sample rate. It is derived from the mean spacing. Example: 10001
-        /// points over 10000 s gives 1 s per point, so a spacing of 1/86400 day on the OADate
-        /// axis. Equal timestamps fall back to a scatter. Irregular gaps are flattened, so x
-        /// positions are approximate. Two points are required so that the divisor (Count - 1) is
-        /// non-zero.
+        /// SignalXY takes the real timestamps as OADate x values (ascending, as loaded), so
+        /// irregular gaps stay where they are. Equal timestamps fall back to a scatter. Two points
+        /// are required so that the divisor (Count - 1) is non-zero.
         /// </summary>
         private void PlotarComoSignal(double[] valoresY)
         {
@@ -523,12 +521,7 @@ namespace LANLENOR.Visual.graficoSensor
                 PlotarComoScatter(ConverterDateTimeParaDoubleArray(_listaTimestamps), valoresY);
                 return;
             }
-            double periodoDias = segundosMedio / 86400.0;
-            
-            var signal = gspDesgasteTempo.Plot.Add.Signal(valoresY, periodoDias);
-            // XOffset is set to the first timestamp in OADate days, so the series starts at the
-            // right date on the DateTime axis.
-            signal.Data.XOffset = primeiroTimestamp.ToOADate();
+            gspDesgasteTempo.Plot.Add.SignalXY(ConverterDateTimeParaDoubleArray(_listaTimestamps), valoresY);
         }
 
         private void OcultarAbasDesabilitadas()

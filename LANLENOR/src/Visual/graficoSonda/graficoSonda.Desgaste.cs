@@ -351,13 +351,7 @@ namespace LANLENOR.Visual.graficoSonda {
             if (_listaTimestamps.Count < 2)
                 return;
 
-            DateTime primeiraData = _listaTimestamps[0];
-            double intervalo = (_listaTimestamps[_listaTimestamps.Count - 1] - primeiraData).TotalSeconds /
-                               (_listaTimestamps.Count - 1);
-            double samplePeriod = intervalo / 86400.0;
-
-            Signal sinal = gspDesgasteTempo.Plot.Add.Signal(valoresY, samplePeriod);
-            sinal.Data.XOffset = primeiraData.ToOADate();
+            gspDesgasteTempo.Plot.Add.SignalXY(ConverterDateTimeParaDoubleArray(_listaTimestamps), valoresY);
         }
 
         #endregion

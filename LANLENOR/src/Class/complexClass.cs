@@ -500,7 +500,7 @@ namespace LANLENOR.Class
 			string stSQL;
 			NpgsqlDataReader Result = null;
 
-			stSQL = "SELECT pa.id_posto_acesso, pa.pa_nome, pa.pa_comentario FROM posto_acesso pa WHERE CAST(pa.pa_ativo AS INTEGER) = @ativar AND CAST(pa.pa_excluir AS INTEGER) = @excluir AND pa.pa_fk_id_login_password = '" + id_empresaUsuarioLogado.ToString() + "' ORDER BY pa.id_posto_acesso ASC";
+			stSQL = "SELECT pa.id_posto_acesso, pa.pa_nome, pa.pa_comentario FROM posto_acesso pa WHERE CAST(pa.pa_ativo AS INTEGER) = @ativar AND CAST(pa.pa_excluir AS INTEGER) = @excluir AND pa.pa_fk_id_company = '" + id_empresaUsuarioLogado.ToString() + "' ORDER BY pa.id_posto_acesso ASC";
 			try
 			{
 				var comando = new NpgsqlCommand(stSQL.ToString())

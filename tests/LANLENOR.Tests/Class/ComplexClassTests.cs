@@ -72,5 +72,13 @@ namespace LANLENOR.Tests.Class
             Assert.Equal(StatusExclusaoPermanente.Sucesso, excluida.Status);
             Assert.Equal(0L, Escalar("SELECT COUNT(*) FROM area_acesso WHERE id_area_acesso = @id", new NpgsqlParameter("@id", id)));
         }
+
+        [Fact]
+        public void ListaOsPostosDaEmpresaLogada()
+        {
+            var postos = new complexClass().f_BuscaPosto();
+
+            Assert.Contains(postos, p => p.id_sia_parte_sistema == mSessao.IdPostoAcesso);
+        }
     }
 }

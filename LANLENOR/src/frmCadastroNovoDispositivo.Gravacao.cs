@@ -347,7 +347,8 @@ namespace LANLENOR
 
                 string query = $@"SELECT COUNT(*) FROM registro_dispositivo
                                WHERE {condicoes}
-                                 AND rd_id_empresa = @rd_id_empresa";
+                                 AND rd_id_empresa = @rd_id_empresa
+                                 AND rd_excluir = false";
 
                 using (NpgsqlCommand cmd = new NpgsqlCommand(query, conn))
                 {

@@ -128,6 +128,38 @@ namespace LANLENOR.Tests.P6
             Assert.Equal(0, Roteiro.SemResposta);
         }
 
+        /// <summary>A deleted record of the same probe, order, product, version and serial does not block a new one.</summary>
+        [Fact]
+        public void RegistraDeNovoUmaSondaExcluida()
+        {
+            mSessao.Aplicar();
+            string marca = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string sonda = "S-" + marca;
+            Roteiro.Valor("INSERT INTO registro_dispositivo (rd_id_arquivo, rd_id_modelo, rd_id_sonda, rd_id_ordem_compra, rd_id_codigo_produto, " +
+                "rd_versao_produto, rd_numero_serie, rd_id_empresa, rd_excluir) VALUES ('ARQ-ANTIGO', 'VOL-1', @p0, 7, 8, 'V1', @p1, @p2, true)",
+                sonda, "SN-" + marca, mSessao.IdEmpresa);
+            frmCadastroNovoDispositivo tela = null;
+            Roteiro.Rodar(() => Abrir(() => new frmCadastroNovoDispositivo()),
+                () => (tela = Roteiro.Janela<frmCadastroNovoDispositivo>()) != null && tela.Visible,
+                () =>
+                {
+                    Escrever(tela, "txtIdArquivo", "ARQ-" + marca);
+                    Escrever(tela, "txtIdModelo", "VOL-1");
+                    Escrever(tela, "txtIdSonda", sonda);
+                    Escrever(tela, "txtNomeSonda", "sonda " + marca);
+                    Escrever(tela, "txtIdOrdemCompra", "7");
+                    Escrever(tela, "txtIdProduto", "8");
+                    Escrever(tela, "txtVersionProducto", "V1");
+                    Escrever(tela, "txtNumeroSerie", "SN-" + marca);
+                    Roteiro.Responder(DialogResult.Yes);
+                    Roteiro.Campo<ToolStripButton>(tela, "tsbAdicinar").PerformClick();
+                    return true;
+                },
+                () => { tela.Close(); return true; });
+            Assert.Equal(1L, Roteiro.Valor("SELECT COUNT(*) FROM registro_dispositivo WHERE rd_id_sonda = @p0 AND rd_excluir = false", sonda));
+            Assert.Equal(0, Roteiro.SemResposta);
+        }
+
         [Fact]
         public void RenomeiaOApelidoDeUmaEntradaDoDispositivo()
         {

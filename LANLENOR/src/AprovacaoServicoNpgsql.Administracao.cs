@@ -156,8 +156,8 @@ namespace LANLENOR
 
         // Leitura confidencial de anexos da lista oficial
         // ----------------------------------------------------------------------
-        // So o solicitante, os responsaveis do ciclo e o administrador da empresa
-        // obtem a lista. Falha de leitura do banco nega o acesso.
+        // So o solicitante, os responsaveis de um ciclo do arquivo e o administrador
+        // da empresa obtem a lista. Falha de leitura do banco nega o acesso.
         public AprovacaoArquivosDaLista ObterArquivosDaListaDoArquivo(int idArquivo, int idUsuario, int idEmpresa)
         {
             lock (mTravaOperacao)
@@ -168,22 +168,28 @@ namespace LANLENOR
                     conexao = mConexion.getConexionPostgreSQL();
 
                     // Um unico comando coleta, para o arquivo, a empresa da lista (do processo
-                    // quando houver, senao a do proprio arquivo), a identidade do
-                    // solicitante e o numero de participacoes do chamador nas
-                    // responsabilidades do ciclo.
+                    // quando houver, senao a do proprio arquivo), se o chamador e o
+                    // solicitante de algum ciclo e o numero de participacoes do chamador
+                    // nas responsabilidades dos ciclos do arquivo.
                     bool arquivoExiste = false;
                     int empresaDoProcesso = 0;
                     bool chamadorSolicitante = false;
                     bool chamadorParticipa = false;
                     using (NpgsqlCommand cmd = new NpgsqlCommand(
                         " SELECT a.arquivo_fk_id_company, " +
-                        "        COALESCE(p.aap_fk_id_solicitante, 0) AS solicitante, " +
+                        "        EXISTS (SELECT 1 FROM public.arquivo_aprovacao_ciclo c2 " +
+                        "                  JOIN public.arquivo_aprovacao_processo p2 " +
+                        "                    ON p2.id_arquivo_aprovacao_processo = c2.aac_fk_id_processo " +
+                        "                 WHERE c2.aac_fk_id_arquivo = a.id_arquivo " +
+                        "                   AND p2.aap_fk_id_solicitante = @idUsuario) AS solicitante, " +
                         "        COALESCE(p.aap_fk_id_company, a.arquivo_fk_id_company) AS empresa_processo, " +
                         "        (SELECT COUNT(*) " +
                         "           FROM public.arquivo_aprovacao_grupo g " +
                         "           JOIN public.arquivo_aprovacao_responsabilidade r " +
                         "             ON r.aar_fk_id_grupo = g.id_arquivo_aprovacao_grupo " +
-                        "          WHERE g.aag_fk_id_ciclo = c.id_arquivo_aprovacao_ciclo " +
+                        "           JOIN public.arquivo_aprovacao_ciclo c2 " +
+                        "             ON c2.id_arquivo_aprovacao_ciclo = g.aag_fk_id_ciclo " +
+                        "          WHERE c2.aac_fk_id_arquivo = a.id_arquivo " +
                         "            AND r.aar_fk_id_usuario = @idUsuario) AS participacoes " +
                         "   FROM public.arquivo a " +
                         "   LEFT JOIN public.arquivo_aprovacao_ciclo c ON c.aac_fk_id_arquivo = a.id_arquivo " +
@@ -199,7 +205,7 @@ namespace LANLENOR
                             {
                                 arquivoExiste = true;
                                 empresaDoProcesso = Convert.ToInt32(leitor.GetValue(leitor.GetOrdinal("empresa_processo")));
-                                chamadorSolicitante = Convert.ToInt32(leitor.GetValue(leitor.GetOrdinal("solicitante"))) == idUsuario;
+                                chamadorSolicitante = leitor.GetBoolean(leitor.GetOrdinal("solicitante"));
                                 chamadorParticipa = Convert.ToInt32(leitor.GetValue(leitor.GetOrdinal("participacoes"))) > 0;
                             }
                         }

@@ -149,7 +149,7 @@ namespace LANLENOR
                     bool participa = false;
 
                     string sql = @" SELECT x.aaia_estado, x.aaia_nome_remoto, x.aaia_hash_sha256, x.aaia_nome_original,
-        p.aap_fk_id_solicitante, p.aap_fk_id_company,
+        x.aaia_fk_id_ciclo, p.aap_fk_id_solicitante, p.aap_fk_id_company,
         (SELECT COUNT(*)
            FROM public.arquivo_aprovacao_grupo g
            JOIN public.arquivo_aprovacao_responsabilidade r
@@ -176,6 +176,7 @@ namespace LANLENOR
                                     "aaia_nome_original"));
                                 hash = TextoOuVazio(reader, reader.GetOrdinal(
                                     "aaia_hash_sha256"));
+                                idCiclo = reader.GetInt32(reader.GetOrdinal("aaia_fk_id_ciclo"));
                                 idEmpresaDoAnexo = reader.GetInt32(
                                     reader.GetOrdinal("aap_fk_id_company"));
                                 eSolicitante = reader.GetInt32(

@@ -78,6 +78,38 @@ namespace LANLENOR.Tests.P4
         }
 
         [Fact]
+        public void ResponsavelDeQualquerCicloDoArquivoObtemAListaDoArquivo()
+        {
+            // A file with a second approval cycle, whose approver is another user.
+            EnvioAprovacao envio = mCenario.EnvioAtivo("ciclos", out int aprovador);
+            int segundo = mCenario.CriarUsuario("ciclo2");
+            object ciclo = Escalar("INSERT INTO arquivo_aprovacao_ciclo (aac_fk_id_processo, aac_fk_id_arquivo, aac_numero_ciclo, aac_estado) " +
+                "VALUES (@p, @a, 2, 'PREPARADO') RETURNING id_arquivo_aprovacao_ciclo", P("p", envio.IdProcesso), P("a", envio.IdArquivo));
+            object grupo = Escalar("INSERT INTO arquivo_aprovacao_grupo (aag_fk_id_ciclo) VALUES (@c) RETURNING id_arquivo_aprovacao_grupo", P("c", ciclo));
+            Escalar("INSERT INTO arquivo_aprovacao_responsabilidade (aar_fk_id_grupo, aar_fk_id_usuario, aar_nivel, aar_estado) VALUES (@g, @u, 0, 'AGUARDANDO')",
+                P("g", grupo), P("u", segundo));
+            var servico = new AprovacaoServicoNpgsql();
+
+            Assert.True(servico.ObterArquivosDaListaDoArquivo(envio.IdArquivo, aprovador, mSessao.IdEmpresa).Autorizado);
+            Assert.True(servico.ObterArquivosDaListaDoArquivo(envio.IdArquivo, segundo, mSessao.IdEmpresa).Autorizado);
+        }
+
+        [Fact]
+        public void DownloadDoAnexoVinculadoDevolveOCicloDoAnexo()
+        {
+            // The row a linked observation attachment leaves (tests cannot prepare one: no storage quota).
+            EnvioAprovacao envio = mCenario.EnvioAtivo("baixar", out int aprovador);
+            object idAnexo = Escalar("INSERT INTO arquivo_aprovacao_interacao_anexo (aaia_fk_id_ciclo, aaia_fk_id_usuario, aaia_estado, aaia_nome_remoto, " +
+                "aaia_nome_original, aaia_hash_sha256) VALUES (@c, @u, 'VINCULADO', 'remoto_foto.png', 'foto.png', @h) RETURNING id_arquivo_aprovacao_interacao_anexo",
+                P("c", envio.IdCiclo), P("u", aprovador), P("h", Hash(new byte[0])));
+
+            AprovacaoDownloadInfo info = new AprovacaoServicoNpgsql().ObterDownloadAnexo((int)idAnexo, aprovador, mSessao.IdEmpresa);
+
+            Assert.True(info.Autorizado);
+            Assert.Equal(envio.IdCiclo, info.IdCiclo);
+        }
+
+        [Fact]
         public void AnexoDaObservacaoEhRecusadoSemCotaDeArmazenamentoDaEmpresa()
         {
             // The company's FTP quota comes from its licence record, which tests never write: the

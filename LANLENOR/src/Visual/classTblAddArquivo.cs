@@ -2353,7 +2353,7 @@ namespace LANLENOR.Visual
                 if (filtro != "")
                 {
                     SQL += " WHERE " +
-                        $" (login_password.id_login_password LIKE @Filtro OR " +
+                        $" (CAST(login_password.id_login_password AS TEXT) LIKE @Filtro OR " +
                         $"login_password.lp_login LIKE @Filtro OR " +
                         $"pessoa.pessoa_nome LIKE @Filtro OR " +
                         $"pessoa.pessoa_sobrenome LIKE @Filtro OR " +

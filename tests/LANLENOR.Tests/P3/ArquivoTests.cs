@@ -151,5 +151,15 @@ namespace LANLENOR.Tests.P3
             Assert.Equal("PREPARADO", Tela.Escalar("SELECT c.aac_estado FROM arquivo_aprovacao_ciclo c JOIN arquivo a ON a.id_arquivo = c.aac_fk_id_arquivo " +
                 "WHERE a.arquivo_codigo_arquivo = @c AND a.arquivo_necessita_aprovacao = 1", ("@c", codigo)));
         }
+
+        [Fact]
+        public void BuscaDeUsuariosComFiltroEncontraOUsuario()
+        {
+            using (var tela = new Tela())
+            {
+                var usuarios = new classTblAddArquivo().consultaUsuario(mSessao.Sobrenome);
+                Assert.Contains(usuarios, u => u.id_login_password == mSessao.IdLoginPassword);
+            }
+        }
     }
 }

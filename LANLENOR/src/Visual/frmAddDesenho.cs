@@ -528,7 +528,10 @@ namespace LANLENOR.Visual
                 var groupBox = groupBoxes[i];
 
                 groupBox.Location = new Point(gb_info_produto.Location.X, gb_info_produto.Location.Y + (gb_info_produto.Height + gap) * i);
+                string sufixoAnterior = groupBox.Name.Replace("groupBox", "");
                 groupBox.Name = "groupBox" + (i + 1).ToString();
+                foreach (Control controle in groupBox.Controls)
+                    controle.Name = controle.Name.Substring(0, controle.Name.Length - sufixoAnterior.Length) + (i + 1).ToString();
                 groupBox.Text = String.Format(LanguageManager.T("tx_b5dfe5bdec"), i + 1);
 
                 // Atualiza o nome e o texto do label dentro do groupBox

@@ -161,5 +161,23 @@ namespace LANLENOR.Tests.P3
                 Assert.Contains(usuarios, u => u.id_login_password == mSessao.IdLoginPassword);
             }
         }
+
+        [Fact]
+        public void PlanoMostraAoSalvarOBlocoDeInformacaoQueFicaAposExcluirOutro()
+        {
+            using (var tela = new Tela())
+            {
+                var form = new frmAddDesenho();
+                form.Show();
+                Tela.Processar();
+                Tela.Campo<ToolStripButton>(form, "toolStrip_btn_add_info").PerformClick();
+                Tela.Campo<ToolStripButton>(form, "toolStrip_btn_add_info").PerformClick();
+                var blocos = Tela.Campo<System.Collections.Generic.List<GroupBox>>(form, "groupBoxes");
+                blocos[2].Controls["textBox3"].Text = "bloco restante";
+                ((Button)blocos[1].Controls["btnDelete2"]).PerformClick();
+                Tela.Campo<ToolStripButton>(form, "toolStrip_btn_SalvarEnviar").PerformClick();
+                Assert.Contains("bloco restante", tela.Mensagens);
+            }
+        }
     }
 }

@@ -135,9 +135,12 @@ namespace LANLENOR
             complexClass.aplicarCorSelecaoLinhaDataGrid(dgvDatos);
             // Atribui o valor da propriedade pública
             this.SendCellValuesToParent = sendCellValuesToParent;
+            txt_Descricao.KeyPress += new KeyPressEventHandler(txt_Descricao_KeyPress);
+            dgvDatos.CellDoubleClick += new DataGridViewCellEventHandler(dgv_CellDoubleClick);
             mclassTblAreaAcesso = new classTblAreaAcesso();
             elementList = new GetSetGlobal();
             vGetSetG = new List<GetSetGlobal>();
+            this.cargar();
         }
 
         #endregion

@@ -1220,6 +1220,10 @@ namespace LANLENOR
             {
                 elementList.id_familia_maquina = Int32.Parse(txt_Id.Text.Trim());//Este valor deve ser convertido em número "int" do C#
             }
+            else
+            {
+                elementList.id_familia_maquina = 0;
+            }
             elementList.fmaq_nome = txt_Descricao.Text.Trim();
             elementList.fmaq_comentario = txt_Comentario.Text.Trim();
 

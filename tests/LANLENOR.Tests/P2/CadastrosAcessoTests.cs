@@ -1,11 +1,13 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using LANLENOR.Tests.Infra;
 using Xunit;
 
 namespace LANLENOR.Tests.P2
 {
-    /// <summary>Access areas, access groups and stations, each opened as the Sistema menu opens it.</summary>
+    /// <summary>Access areas, access groups and stations, each opened as the Sistema menu opens it (and Modelo_1, the machine-family template form no menu opens).</summary>
     public class CadastrosAcessoTests : IClassFixture<SessaoTeste>
     {
         private readonly SessaoTeste _sessao;
@@ -69,6 +71,41 @@ namespace LANLENOR.Tests.P2
             Assert.Equal(1L, Tela.Valor("SELECT COUNT(*) FROM role_permissao_posto WHERE rpp_id_area_acesso = @a AND rpp_id_posto_acesso = @p", ("a", id), ("p", _sessao.IdPostoAcesso)));
             // The area screen refuses a name that any area, even a deleted one, holds: no conflict to recover from.
             CicloCompleto(new frmAreaAcesso { ExecuteCellDoubleClick = false }, "area_acesso", "aa", false);
+        }
+
+        [Fact]
+        public void SeletorDeAreaDeAcessoListaEDevolveALinhaDoDuploClique()
+        {
+            _sessao.Aplicar();
+            var seletor = new frmAreaAcesso(true);
+            string escolhida = null;
+            seletor.rowSelected += (s, e) => escolhida = e.dgvCell_0;
+            using (Tela tela = new Tela(seletor).Mostrar())
+            {
+                DataGridView dgv = tela.Campo<DataGridView>("dgvDatos");
+                int linha = dgv.Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[0].Value) == _sessao.IdAreaAcesso.ToString()).Index;
+                typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(dgv, new object[] { new DataGridViewCellEventArgs(0, linha) });
+            }
+            Assert.Equal(_sessao.IdAreaAcesso.ToString(), escolhida);
+        }
+
+        [Fact]
+        public void FamiliaDeMaquinaComCamposLimposNaoAlteraALinhaEscolhidaAntes()
+        {
+            _sessao.Aplicar();
+            string marca = "F " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            using (Tela tela = new Tela(new Modelo_1 { ExecuteCellDoubleClick = false }).Mostrar())
+            {
+                tela.Escrever("txt_Descricao", marca);
+                tela.Clicar("tsbAdicinar", DialogResult.Yes);
+                int id = Id("familia_maquina", "fmaq", marca, _sessao.IdEmpresa);
+                tela.SelecionarLinha(id);
+                tela.Clicar("tsbClearUpload");
+                tela.Escrever("txt_Descricao", "OUTRA " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant());
+                tela.Clicar("tsbAlterar", DialogResult.Yes);
+                Assert.Equal(marca, Tela.Valor("SELECT fmaq_nome FROM familia_maquina WHERE id_familia_maquina = @id", ("id", id)));
+            }
         }
 
         [Fact]

@@ -767,6 +767,8 @@ namespace LANLENOR
         {
             if (txt_frmCliente_Id.Text.Trim() != "")
                 elementList.cli_id_client = int.Parse(txt_frmCliente_Id.Text.Trim());
+            else
+                elementList.cli_id_client = 0;
             elementList.cli_nome = txtDescricao.Text;
             elementList.cli_unidade = txtUnidade.Text;
         }

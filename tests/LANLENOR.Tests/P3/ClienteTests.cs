@@ -80,6 +80,23 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void ComOsCamposLimposAlterarNaoMudaOClienteEscolhidoAntes()
+        {
+            string nome = Tela.Unico("ESCOLHIDO ANTES");
+            int id = NovoCliente(nome);
+            using (var tela = new Tela())
+            {
+                frmCliente form = AbrirPeloMenu();
+                Selecionar(form, nome);
+                Tela.Campo<ToolStripButton>(form, "tsbClearUpload").PerformClick();
+                Tela.Campo<TextBox>(form, "txtDescricao").Text = Tela.Unico("DIGITADO");
+                tela.Responder(DialogResult.Yes);
+                Tela.Campo<ToolStripButton>(form, "tsbAlterar").PerformClick();
+                Assert.Equal(nome, Tela.Escalar("SELECT cli_nome FROM client WHERE cli_id_client = @c", ("@c", id)));
+            }
+        }
+
+        [Fact]
         public void RecuperarClienteCujoNomeVoltouAUsoPedeOutroNome()
         {
             string nome = Tela.Unico("REPETIDO");

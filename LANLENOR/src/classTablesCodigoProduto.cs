@@ -95,8 +95,8 @@ namespace LANLENOR
             {
                 if (filtro != "")
                 {
-                    mySqlSelect = mySqlSelect + "WHERE codigo_produto.cp_id_codigo_produto LIKE @filtro " +
-                        "OR codigo_produto.cp_codigo_produto LIKE @filtro AND codigo_produto.cp_excluir = @excluir AND codigo_produto.cp_ativo = @ativar " +
+                    mySqlSelect = mySqlSelect + "WHERE (codigo_produto.cp_id_codigo_produto LIKE @filtro " +
+                        "OR codigo_produto.cp_codigo_produto LIKE @filtro) AND codigo_produto.cp_excluir = @excluir AND codigo_produto.cp_ativo = @ativar " +
                         "AND codigo_produto.cp_fk_id_company = @idEmpresa";
                 }
                 else

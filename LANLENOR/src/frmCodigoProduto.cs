@@ -161,6 +161,10 @@ namespace LANLENOR
             {
                 mcodigoProduto.cp_id_codigo_produto = Int32.Parse(txtIdCodigoProduto.Text.Trim());
             }
+            else
+            {
+                mcodigoProduto.cp_id_codigo_produto = 0;
+            }
 
             mcodigoProduto.cp_codigo_produto = txtDescricaoCodigoProduto.Text.Trim();
         }

@@ -171,6 +171,59 @@ namespace LANLENOR.Tests.P3
             }
         }
 
+        private static object MySqlEscalar(string sql, params (string Nome, object Valor)[] parametros)
+        {
+            var ajustes = ConfigurationManager.AppSettings;
+            using (var conexao = new MySqlConnection($"Server={ajustes["MySqlHost"]};Database={ajustes["MySqlDatabase"]};Uid={ajustes["MySqlUser"]};Pwd={ajustes["MySqlPassword"]}"))
+            {
+                conexao.Open();
+                var comando = new MySqlCommand(sql, conexao);
+                foreach (var p in parametros) comando.Parameters.AddWithValue(p.Nome, p.Valor);
+                return comando.ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void BuscaPeloIdNoCadastroAntigoNaoMostraCodigoExcluido()
+        {
+            object id = MySqlEscalar("INSERT INTO codigo_produto (cp_codigo_produto, cp_fk_id_company, cp_excluir) VALUES (@c, @e, 1); SELECT LAST_INSERT_ID()",
+                ("@c", Tela.Unico("EXCLUIDO")), ("@e", mSessao.IdEmpresa));
+            using (var tela = new Tela())
+            {
+                var form = new frmCodigoProduto();
+                form.Show();
+                Tela.Processar();
+                Tela.Campo<TextBox>(form, "txtBuscarCodigoProduto").Text = id.ToString();
+                Tela.Processar();
+                Assert.DoesNotContain(Tela.Campo<DataGridView>(form, "dgv_frmCliente_ListaCliente").Rows.Cast<DataGridViewRow>(), r => Equals(System.Convert.ToString(r.Cells[0].Value), id.ToString()));
+            }
+        }
+
+        [Fact]
+        public void NoCadastroAntigoAlterarComOsCamposLimposNaoMudaOCodigoAlteradoAntes()
+        {
+            string codigo = Tela.Unico("ALTERADO");
+            object id = MySqlEscalar("INSERT INTO codigo_produto (cp_codigo_produto, cp_fk_id_company) VALUES (@c, @e); SELECT LAST_INSERT_ID()",
+                ("@c", Tela.Unico("ANTES")), ("@e", mSessao.IdEmpresa));
+            using (var tela = new Tela())
+            {
+                var form = new frmCodigoProduto();
+                form.Show();
+                Tela.Processar();
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgv_frmCliente_ListaCliente"), r => Equals(System.Convert.ToString(r.Cells[0].Value), id.ToString()));
+                Tela.Campo<TextBox>(form, "txtDescricaoCodigoProduto").Text = codigo;
+                tela.Responder(DialogResult.Yes);
+                Clicar(form, "tsbAlterar");
+                Tela.Processar();
+                Clicar(form, "tsbClearUpload");
+                Tela.Campo<TextBox>(form, "txtDescricaoCodigoProduto").Text = Tela.Unico("DIGITADO");
+                tela.Responder(DialogResult.Yes);
+                Clicar(form, "tsbAlterar");
+                Tela.Processar();
+            }
+            Assert.Equal(codigo, MySqlEscalar("SELECT cp_codigo_produto FROM codigo_produto WHERE cp_id_codigo_produto = @i", ("@i", id)));
+        }
+
         [Fact]
         public void ListaDeArquivosGravaSeusItensEAoSerExcluidaDeVezLevaOsItens()
         {

@@ -619,8 +619,8 @@ namespace LANLENOR.Visual
 
         public string ClientName
         {
-            get { return this.txtIdentificadorCliente.Text; }
-            set { this.txtIdentificadorCliente.Text = value; }
+            get { return this.txtClientName.Text; }
+            set { this.txtClientName.Text = value; }
         }
 
         #endregion

@@ -220,11 +220,15 @@ namespace LANLENOR.Visual
                     if (gv.GlobalVariables.g_HabilitaAtualizacaoGeral == 1 &&
                         gv.GlobalVariables.g_HabilitaUltimaVersao == 1)
                     {
-                        if (gv.GlobalVariables.g_SoftwareVersaoPrincipal < gv.GlobalVariables.g_AtualizaSoftwareVersaoPrincipal ||
-                            gv.GlobalVariables.g_SoftwareVersaoMenor < gv.GlobalVariables.g_AtualizaSoftwareVersaoMenor ||
-                            gv.GlobalVariables.g_SoftwareVersaoParche < gv.GlobalVariables.g_AtualizaSoftwareVersaoParche ||
-                            gv.GlobalVariables.g_SoftwareVersaoBuild < gv.GlobalVariables.g_AtualizaSoftwareVersaoBuild ||
-                            gv.GlobalVariables.g_SoftwareVersaoRevision < gv.GlobalVariables.g_AtualizaSoftwareVersaoRevision)
+                        if ((gv.GlobalVariables.g_SoftwareVersaoPrincipal,
+                            gv.GlobalVariables.g_SoftwareVersaoMenor,
+                            gv.GlobalVariables.g_SoftwareVersaoParche,
+                            gv.GlobalVariables.g_SoftwareVersaoBuild,
+                            gv.GlobalVariables.g_SoftwareVersaoRevision).CompareTo((gv.GlobalVariables.g_AtualizaSoftwareVersaoPrincipal,
+                            gv.GlobalVariables.g_AtualizaSoftwareVersaoMenor,
+                            gv.GlobalVariables.g_AtualizaSoftwareVersaoParche,
+                            gv.GlobalVariables.g_AtualizaSoftwareVersaoBuild,
+                            gv.GlobalVariables.g_AtualizaSoftwareVersaoRevision)) < 0)
                         {
                             gv.GlobalVariables.g_AtivarAtualizacao = 1;
                         }

@@ -106,6 +106,48 @@ namespace LANLENOR.Tests.P1
         }
 
         [Fact]
+        public void RenovarSessaoNaoOfereceVersaoPublicadaMaisAntigaQueAInstalada()
+        {
+            int idVersao;
+            using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
+            {
+                controle.Open();
+                // Published 2.9.0.0.0: a lower major number than the installed 3.4.0.0.0, a higher minor.
+                using (var comando = new NpgsqlCommand(
+                    "INSERT INTO sia_controle_versao (scv_atualizacao_obrigatoria, scv_ativar_atualizacao, scv_ativar_video, scv_versao_principal, " +
+                    "scv_versao_menor, scv_versao_parche, scv_versao_build, scv_versao_revisao, scv_estado_desenvolvimento) " +
+                    "VALUES (0, 1, 0, 2, 9, 0, 0, 0, 'Beta') RETURNING id_sia_controle_versao", controle))
+                    idVersao = Convert.ToInt32(comando.ExecuteScalar());
+            }
+            try
+            {
+                using (var dialogos = new Dialogos())
+                {
+                    var principal = PrincipalTests.Abrir(mSessao);
+                    gv.GlobalVariables.g_SoftwareVersaoPrincipal = 3;
+                    gv.GlobalVariables.g_SoftwareVersaoMenor = 4;
+                    gv.GlobalVariables.g_SoftwareVersaoParche = gv.GlobalVariables.g_SoftwareVersaoBuild = gv.GlobalVariables.g_SoftwareVersaoRevision = 0;
+                    gv.GlobalVariables.g_AtivarAtualizacao = 1;
+                    PrincipalTests.Campo<System.Windows.Forms.ToolStripMenuItem>(principal, "tsmiRenovarSessao").PerformClick();
+                    Assert.True(Dialogos.Esperar(() => dialogos.Textos.Contains("mb_65273b346b")));
+                    Assert.Equal(0, gv.GlobalVariables.g_AtivarAtualizacao);
+                }
+            }
+            finally
+            {
+                using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
+                {
+                    controle.Open();
+                    using (var comando = new NpgsqlCommand("DELETE FROM sia_controle_versao WHERE id_sia_controle_versao = @id", controle))
+                    {
+                        comando.Parameters.AddWithValue("id", idVersao);
+                        comando.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void VersaoSemVideoNemNotasLidaComTextosVazios()
         {
             int idVersao;

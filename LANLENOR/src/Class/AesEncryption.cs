@@ -1,16 +1,18 @@
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
 namespace LANLENOR.Class
 {
     /// <summary>
-    /// Key and IV both come from the same fixed password and salt, so the same input always gives
-    /// the same output, and Decrypt only reverses output from this class.
+    /// The key comes from the password and salt of App.config; each Encrypt takes a new random IV and
+    /// writes it before the ciphertext, so the same input gives a different output every time, and
+    /// Decrypt reads the IV from there and only reverses output from this class.
     /// </summary>
     public static class AesEncryption
     {
-        private static string _password = "SuaSenhaAqui";
-        private static byte[] _salt = Encoding.UTF8.GetBytes("UmSaltAleatorioAqui");
+        private static string _password = System.Configuration.ConfigurationManager.AppSettings["AesPassword"];
+        private static byte[] _salt = Encoding.UTF8.GetBytes(System.Configuration.ConfigurationManager.AppSettings["AesSalt"]);
 
         public static byte[] Encrypt(string plainText)
         {
@@ -18,15 +20,13 @@ namespace LANLENOR.Class
             {
                 using (var key = new Rfc2898DeriveBytes(_password, _salt))
                 {
-                    // The key and IV must be taken in this order, 32 bytes then 16, because each
-                    // GetBytes call continues the derived stream; Decrypt has to do the same.
                     aesAlg.Key = key.GetBytes(32);
-                    aesAlg.IV = key.GetBytes(16);
+                    aesAlg.GenerateIV();
 
                     using (var encryptor = aesAlg.CreateEncryptor())
                     {
                         var plainBytes = Encoding.UTF8.GetBytes(plainText);
-                        return encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
+                        return aesAlg.IV.Concat(encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length)).ToArray();
                     }
                 }
             }
@@ -39,13 +39,13 @@ namespace LANLENOR.Class
                 using (var key = new Rfc2898DeriveBytes(_password, _salt))
                 {
                     aesAlg.Key = key.GetBytes(32);
-                    aesAlg.IV = key.GetBytes(16);
+                    aesAlg.IV = cipherBytes.Take(16).ToArray();
 
                     using (var decryptor = aesAlg.CreateDecryptor())
                     {
                         // Throws CryptographicException when the input wasn't produced by Encrypt,
                         // since the padding check fails.
-                        var plainBytes = decryptor.TransformFinalBlock(cipherBytes, 0, cipherBytes.Length);
+                        var plainBytes = decryptor.TransformFinalBlock(cipherBytes, 16, cipherBytes.Length - 16);
                         return Encoding.UTF8.GetString(plainBytes);
                     }
                 }

@@ -153,6 +153,17 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void CifraDoMesmoInstanteMudaACadaVezEDecifraDeVolta()
+        {
+            // The instant that getServerTime.GetCurrentServerTimeCryptography encrypts to name an upload.
+            string instante = DateTime.Now.ToString("o");
+            byte[] primeira = LANLENOR.Class.AesEncryption.Encrypt(instante);
+            byte[] segunda = LANLENOR.Class.AesEncryption.Encrypt(instante);
+            Assert.NotEqual(primeira, segunda);
+            Assert.Equal(instante, LANLENOR.Class.AesEncryption.Decrypt(segunda));
+        }
+
+        [Fact]
         public void BuscaDeUsuariosComFiltroEncontraOUsuario()
         {
             using (var tela = new Tela())

@@ -46,7 +46,7 @@ namespace LANLENOR.BD
                                 {
                                     Console.WriteLine($"Conexión reutilizada do pool. Thread ID: {conexionTest.ServerThread}");
                                 }
-                                ConexionSIAControle = conexionTest;
+                                ConexionSIAControle = new MySqlConnection(cadenaConexionSIAControle);
                                 return; // Saída do loop caso a conexão seja bem-sucedida
                             }
                         }

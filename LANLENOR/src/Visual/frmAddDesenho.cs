@@ -54,8 +54,8 @@ namespace LANLENOR.Visual
 
         public string ClientName
         {
-            get { return txtIdentificadorCliente.Text; }
-            set { txtIdentificadorCliente.Text = value; }
+            get { return txtClientName.Text; }
+            set { txtClientName.Text = value; }
         }
 
         private List<FtpSetting> _inputParameters = new List<FtpSetting>();

@@ -503,8 +503,8 @@ namespace LANLENOR.Visual.graficoSensor
 
         /// <summary>
         /// SignalXY takes the real timestamps as OADate x values (ascending, as loaded), so
-        /// irregular gaps stay where they are. Equal timestamps fall back to a scatter. Two points
-        /// are required so that the divisor (Count - 1) is non-zero.
+        /// irregular gaps stay where they are. Equal first and last timestamps fall back to a
+        /// scatter. Fewer than two points draw nothing.
         /// </summary>
         private void PlotarComoSignal(double[] valoresY)
         {
@@ -513,15 +513,13 @@ namespace LANLENOR.Visual.graficoSensor
                 return;
             }
 
-            DateTime primeiroTimestamp = _listaTimestamps[0];
-            TimeSpan intervaloTotal = _listaTimestamps[_listaTimestamps.Count - 1] - primeiroTimestamp;
-            double segundosMedio = intervaloTotal.TotalSeconds / (_listaTimestamps.Count - 1);
-            if (segundosMedio <= 0)
+            double[] valoresX = ConverterDateTimeParaDoubleArray(_listaTimestamps);
+            if (_listaTimestamps[_listaTimestamps.Count - 1] <= _listaTimestamps[0])
             {
-                PlotarComoScatter(ConverterDateTimeParaDoubleArray(_listaTimestamps), valoresY);
+                PlotarComoScatter(valoresX, valoresY);
                 return;
             }
-            gspDesgasteTempo.Plot.Add.SignalXY(ConverterDateTimeParaDoubleArray(_listaTimestamps), valoresY);
+            gspDesgasteTempo.Plot.Add.SignalXY(valoresX, valoresY);
         }
 
         private void OcultarAbasDesabilitadas()

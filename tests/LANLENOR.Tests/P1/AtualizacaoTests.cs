@@ -76,15 +76,7 @@ namespace LANLENOR.Tests.P1
                 AtualizacaoAgendador.AtualizacaoPronta -= avisar;
                 AtualizacaoAgendador.Cancelar();
                 DefinirInstalacao(null);
-                using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
-                {
-                    controle.Open();
-                    using (var comando = new NpgsqlCommand("DELETE FROM sia_controle_versao WHERE id_sia_controle_versao = @id", controle))
-                    {
-                        comando.Parameters.AddWithValue("id", idVersao);
-                        comando.ExecuteNonQuery();
-                    }
-                }
+                ExcluirVersao(idVersao);
                 Directory.Delete(raiz, true);
             }
         }
@@ -108,17 +100,8 @@ namespace LANLENOR.Tests.P1
         [Fact]
         public void RenovarSessaoNaoOfereceVersaoPublicadaMaisAntigaQueAInstalada()
         {
-            int idVersao;
-            using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
-            {
-                controle.Open();
-                // Published 2.9.0.0.0: a lower major number than the installed 3.4.0.0.0, a higher minor.
-                using (var comando = new NpgsqlCommand(
-                    "INSERT INTO sia_controle_versao (scv_atualizacao_obrigatoria, scv_ativar_atualizacao, scv_ativar_video, scv_versao_principal, " +
-                    "scv_versao_menor, scv_versao_parche, scv_versao_build, scv_versao_revisao, scv_estado_desenvolvimento) " +
-                    "VALUES (0, 1, 0, 2, 9, 0, 0, 0, 'Beta') RETURNING id_sia_controle_versao", controle))
-                    idVersao = Convert.ToInt32(comando.ExecuteScalar());
-            }
+            // Published 2.9.0.0.0: a lower major number than the installed 3.4.0.0.0, a higher minor.
+            int idVersao = InserirVersao("0, 1, 0, 2, 9, 0, 0, 0, 'Beta'");
             try
             {
                 using (var dialogos = new Dialogos())
@@ -135,31 +118,14 @@ namespace LANLENOR.Tests.P1
             }
             finally
             {
-                using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
-                {
-                    controle.Open();
-                    using (var comando = new NpgsqlCommand("DELETE FROM sia_controle_versao WHERE id_sia_controle_versao = @id", controle))
-                    {
-                        comando.Parameters.AddWithValue("id", idVersao);
-                        comando.ExecuteNonQuery();
-                    }
-                }
+                ExcluirVersao(idVersao);
             }
         }
 
         [Fact]
         public void VersaoSemVideoNemNotasLidaComTextosVazios()
         {
-            int idVersao;
-            using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
-            {
-                controle.Open();
-                using (var comando = new NpgsqlCommand(
-                    "INSERT INTO sia_controle_versao (scv_atualizacao_obrigatoria, scv_ativar_atualizacao, scv_ativar_video, scv_versao_principal, " +
-                    "scv_versao_menor, scv_versao_parche, scv_versao_build, scv_versao_revisao, scv_estado_desenvolvimento) " +
-                    "VALUES (0, 0, 0, 0, 0, 0, 0, 0, 'Beta') RETURNING id_sia_controle_versao", controle))
-                    idVersao = Convert.ToInt32(comando.ExecuteScalar());
-            }
+            int idVersao = InserirVersao("0, 0, 0, 0, 0, 0, 0, 0, 'Beta'");
             try
             {
                 var versao = new LANLENOR.Visual.FormLogin4.classAuxLogin().sc_ControleVersao();
@@ -169,14 +135,32 @@ namespace LANLENOR.Tests.P1
             }
             finally
             {
-                using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
+                ExcluirVersao(idVersao);
+            }
+        }
+
+        private static int InserirVersao(string valores)
+        {
+            using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
+            {
+                controle.Open();
+                using (var comando = new NpgsqlCommand(
+                    "INSERT INTO sia_controle_versao (scv_atualizacao_obrigatoria, scv_ativar_atualizacao, scv_ativar_video, scv_versao_principal, " +
+                    "scv_versao_menor, scv_versao_parche, scv_versao_build, scv_versao_revisao, scv_estado_desenvolvimento) " +
+                    "VALUES (" + valores + ") RETURNING id_sia_controle_versao", controle))
+                    return Convert.ToInt32(comando.ExecuteScalar());
+            }
+        }
+
+        private static void ExcluirVersao(int idVersao)
+        {
+            using (var controle = new NpgsqlConnection(SessaoTeste.ConexaoControle))
+            {
+                controle.Open();
+                using (var comando = new NpgsqlCommand("DELETE FROM sia_controle_versao WHERE id_sia_controle_versao = @id", controle))
                 {
-                    controle.Open();
-                    using (var comando = new NpgsqlCommand("DELETE FROM sia_controle_versao WHERE id_sia_controle_versao = @id", controle))
-                    {
-                        comando.Parameters.AddWithValue("id", idVersao);
-                        comando.ExecuteNonQuery();
-                    }
+                    comando.Parameters.AddWithValue("id", idVersao);
+                    comando.ExecuteNonQuery();
                 }
             }
         }

@@ -161,14 +161,7 @@ namespace LANLENOR.Tests.P3
                 Clicar(form, "tsbAdicinar");
                 Tela.Esperar(() => Tela.Campo<DataGridView>(form, "dgv_frmCliente_ListaCliente").Rows.Cast<DataGridViewRow>().Any(r => Equals(r.Cells[1].Value, codigo)));
             }
-            var ajustes = ConfigurationManager.AppSettings;
-            using (var conexao = new MySqlConnection($"Server={ajustes["MySqlHost"]};Database={ajustes["MySqlDatabase"]};Uid={ajustes["MySqlUser"]};Pwd={ajustes["MySqlPassword"]}"))
-            {
-                conexao.Open();
-                var comando = new MySqlCommand("SELECT cp_fk_id_company FROM codigo_produto WHERE cp_codigo_produto = @c", conexao);
-                comando.Parameters.AddWithValue("@c", codigo);
-                Assert.Equal(mSessao.IdEmpresa, System.Convert.ToInt32(comando.ExecuteScalar()));
-            }
+            Assert.Equal(mSessao.IdEmpresa, System.Convert.ToInt32(MySqlEscalar("SELECT cp_fk_id_company FROM codigo_produto WHERE cp_codigo_produto = @c", ("@c", codigo))));
         }
 
         private static object MySqlEscalar(string sql, params (string Nome, object Valor)[] parametros)

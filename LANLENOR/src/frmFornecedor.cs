@@ -1282,6 +1282,8 @@ namespace LANLENOR
         {
             if (txtIdFornecedor.Text.Trim() != "")
                 elementList.id_fornecedor = int.Parse(txtIdFornecedor.Text.Trim());
+            else
+                elementList.id_fornecedor = 0;
 
             elementList.for_razao_social = txtRazaoSocial.Text.Trim();
             elementList.for_nome_comercial = txtNomeComercial.Text.Trim();

@@ -88,6 +88,29 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void ComOsCamposLimposAlterarNaoMudaOFornecedorEscolhidoAntes()
+        {
+            string razao = Tela.Unico("ESCOLHIDO ANTES");
+            using (var tela = new Tela())
+            {
+                var form = new frmFornecedor();
+                form.Show();
+                Tela.Processar();
+                Tela.Campo<TextBox>(form, "txtRazaoSocial").Text = razao;
+                Tela.Campo<CheckBox>(form, "chkProvisorio").Checked = true;
+                tela.Responder(DialogResult.Yes);
+                Tela.Campo<ToolStripButton>(form, "tsbAdicinar").PerformClick();
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgvDatos"), r => r.Cells.Cast<DataGridViewCell>().Any(c => Equals(c.Value, razao)));
+                Tela.Campo<ToolStripButton>(form, "tsbClearUpload").PerformClick();
+                Tela.Campo<TextBox>(form, "txtRazaoSocial").Text = Tela.Unico("DIGITADO");
+                Tela.Campo<CheckBox>(form, "chkProvisorio").Checked = true;
+                tela.Responder(DialogResult.Yes);
+                Tela.Campo<ToolStripButton>(form, "tsbAlterar").PerformClick();
+                Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM fornecedor WHERE for_razao_social = @r", ("@r", razao)));
+            }
+        }
+
+        [Fact]
         public void ContaBancariaMostraATraducaoDaEmpresaQuandoOPaisTemTambemATraducaoGlobal()
         {
             string cultura = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;

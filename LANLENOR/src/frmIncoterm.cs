@@ -972,6 +972,10 @@ namespace LANLENOR
             {
                 elementList.id_incoterm = int.Parse(txtIdIncoterm.Text.Trim());
             }
+            else
+            {
+                elementList.id_incoterm = 0;
+            }
             elementList.inc_sigla = txtDescricao.Text;
             elementList.inc_nome = txtUnidade.Text;
         }

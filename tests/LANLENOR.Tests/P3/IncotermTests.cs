@@ -24,5 +24,26 @@ namespace LANLENOR.Tests.P3
                 Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM incoterm WHERE inc_sigla = @s", ("@s", sigla)));
             }
         }
+
+        [Fact]
+        public void ComOsCamposLimposAlterarNaoMudaOIncotermEscolhidoAntes()
+        {
+            string sigla = Tela.Unico("ANTES");
+            using (var tela = new Tela())
+            {
+                var form = new frmIncoterm();
+                form.Show();
+                Tela.Processar();
+                Tela.Campo<TextBox>(form, "txtDescricao").Text = sigla;
+                tela.Responder(DialogResult.Yes);
+                Tela.Campo<ToolStripButton>(form, "tsbAdicinar").PerformClick();
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgvDatos"), r => System.Convert.ToString(r.Cells["Incoterm"].Value) == sigla);
+                Tela.Campo<ToolStripButton>(form, "tsbClearUpload").PerformClick();
+                Tela.Campo<TextBox>(form, "txtDescricao").Text = Tela.Unico("DIGITADO");
+                tela.Responder(DialogResult.Yes);
+                Tela.Campo<ToolStripButton>(form, "tsbAlterar").PerformClick();
+                Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM incoterm WHERE inc_sigla = @s", ("@s", sigla)));
+            }
+        }
     }
 }

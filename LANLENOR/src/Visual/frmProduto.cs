@@ -118,8 +118,8 @@ namespace LANLENOR.Visual
 
                 uploadWorker.RunWorkerCompleted += (sender, e) =>
                 {
-                    // Exibir mensagem de conclusão
-                    lbl_Status.Text = "Upload complete!";
+                    // Exibir mensagem de conclusão, ou a falha do envio
+                    lbl_Status.Text = e.Error == null ? "Upload complete!" : "Upload failed: " + e.Error.Message;
                 };
 
                 // Iniciar o worker para realizar o upload
@@ -346,8 +346,11 @@ namespace LANLENOR.Visual
                 GroupBox groupBox = groupBoxes[i];
                 groupBox.Location = new Point(gb_info_produto.Location.X, gb_info_produto.Location.Y + (gb_info_produto.Height + spacing) * i);
 
-                // Update the name and text of the group box
+                // Update the name and text of the group box, and the suffix of its controls
+                string sufixoAnterior = groupBox.Name.Replace("groupBox", "");
                 groupBox.Name = "groupBox" + (i + 1).ToString();
+                foreach (Control controle in groupBox.Controls)
+                    controle.Name = controle.Name.Substring(0, controle.Name.Length - sufixoAnterior.Length) + (i + 1).ToString();
                 groupBox.Text = "Group Box " + (i + 1).ToString();
 
                 // Update the label texts

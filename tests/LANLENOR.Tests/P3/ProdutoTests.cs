@@ -218,6 +218,43 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void ProdutoMostraAoSalvarOBlocoQueFicaAposExcluirOutro()
+        {
+            using (var tela = new Tela())
+            {
+                var form = new LANLENOR.Visual.frmProduto();
+                form.Show();
+                Tela.Processar();
+                Clicar(form, "toolStrip_btn_add_info");
+                Clicar(form, "toolStrip_btn_add_info");
+                var blocos = Tela.Campo<System.Collections.Generic.List<GroupBox>>(form, "groupBoxes");
+                blocos[2].Controls["textBox3"].Text = "bloco restante";
+                ((Button)blocos[1].Controls["btnDelete2"]).PerformClick();
+                Clicar(form, "toolStrip_btn_SalvarEnviar");
+                Assert.Contains("bloco restante", tela.Mensagens);
+            }
+        }
+
+        [Fact]
+        public void ProdutoNaoDizQueOEnvioTerminouQuandoOArquivoNaoPodeSerLido()
+        {
+            string arquivo = Path.Combine(Path.GetTempPath(), Tela.Unico("produto").Replace(" ", "_") + ".txt");
+            File.WriteAllText(arquivo, "desenho");
+            using (new Tela())
+            {
+                var form = new LANLENOR.Visual.frmProduto();
+                form.Show();
+                Tela.Processar();
+                P5.Tela.Responder(() => Tela.Campo<Button>(form, "btnUpload_1").PerformClick(), P5.Tela.EscolherArquivo(arquivo));
+                File.Delete(arquivo);
+                Clicar(form, "toolStrip_btn_send_upload");
+                var status = Tela.Campo<Label>(form, "lbl_Status");
+                Tela.Esperar(() => !status.Text.StartsWith("Uploaded"));
+                Assert.NotEqual("Upload complete!", status.Text);
+            }
+        }
+
+        [Fact]
         public void ListaDeArquivosGravaSeusItensEAoSerExcluidaDeVezLevaOsItens()
         {
             object idTipo = Tela.Escalar("INSERT INTO tipo_desenho (tide_nome, tide_comentario, tide_ativo, tide_excluir, tide_id_client, tide_fk_id_company) " +

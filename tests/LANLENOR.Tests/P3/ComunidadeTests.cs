@@ -31,6 +31,25 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void AoAbrirOBotaoDaPublicacaoJaApoiadaOfereceRetirarOApoio()
+        {
+            // Em destaque e na primeira ordem: é a linha corrente ao abrir.
+            int idScp = (int)Controle("INSERT INTO sia_controle_publicacao (scp_titulo, scp_resumo, scp_tipo, scp_status, scp_publicado, scp_permite_voto, scp_destaque, scp_ordem) " +
+                "VALUES (@t, 'resumo', 'melhoria', 'planejado', true, true, true, -1000000) RETURNING id_scp", ("@t", Tela.Unico("APOIADA")));
+            Controle("INSERT INTO sia_controle_publicacao_voto (scv_fk_id_scp, scv_id_empresa, scv_id_login_password) VALUES (@s, @e, @u)",
+                ("@s", idScp), ("@e", mSessao.IdEmpresa), ("@u", mSessao.IdLoginPassword));
+            using (new Tela())
+            {
+                var form = new frmComunidade();
+                form.Show();
+                Tela.Processar();
+                var roadmap = Tela.Campo<DataGridView>(form, "dgvRoadmap");
+                Assert.Equal(idScp.ToString(), System.Convert.ToString(roadmap.CurrentRow.Cells[Tela.Campo<DataGridViewColumn>(form, "colIdScp").Index].Value));
+                Assert.Equal(LANLENOR.Class.LanguageManager.T("frmComunidade_btnApoiar_Retirar"), Tela.Campo<Button>(form, "btnApoiar").Text);
+            }
+        }
+
+        [Fact]
         public void UsuarioApoiaERetiraApoioAUmaPublicacaoEEnviaFeedbackComOLog()
         {
             LANLENOR.Class.ErroHelper.RegistrarInfo("ComunidadeTests", "linha de log");

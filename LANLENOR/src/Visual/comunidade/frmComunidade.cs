@@ -552,6 +552,8 @@ namespace LANLENOR.Visual.comunidade
             colSolicitudes.HeaderText = LANLENOR.Class.LanguageManager.T("frmComunidade_colSolicitudes_HeaderText");
             lblRoadmapVazio.Text = LANLENOR.Class.LanguageManager.T("frmComunidade_lblRoadmapVazio_Text");
             btnApoiar.Text = LANLENOR.Class.LanguageManager.T("frmComunidade_btnApoiar_Text");
+            // Retirar em vez de apoiar quando o usuario ja apoia a publicacao selecionada.
+            MostrarDetalheRoadmap();
 
             lblTipo.Text = LANLENOR.Class.LanguageManager.T("frmComunidade_lblTipo_Text");
             lblAssunto.Text = LANLENOR.Class.LanguageManager.T("frmComunidade_lblAssunto_Text");

@@ -255,7 +255,7 @@ namespace LANLENOR.Visual._1_testevalidacao
                                             if (listaEmails == null || listaEmails.Count == 0)
                                             {
                                                 Console.WriteLine("Erro: A lista de fornecedores está vazia ou não foi encontrada.");
-                                                return;
+                                                listaEmails = new JArray(); // nada a cotar neste e-mail; o monitoramento segue
                                             }
 
                                             // Processar cada item no array

@@ -181,8 +181,8 @@ namespace LANLENOR.Visual
                                          "pessoa_id_empresa = @pessoa_id_empresa, " +
                                          "pessoa_ativar = @pessoa_ativar, " +
                                          "pessoa_excluir = @pessoa_excluir " +
-                                            "WHERE fk_pessoa_id_login_password = @fk_pessoa_id_login_password; " +
-                                            "SELECT LAST_INSERT_ID();", this.mConexion.getConexionPostgreSQL());
+                                            "WHERE fk_pessoa_id_login_password = @fk_pessoa_id_login_password " +
+                                            "RETURNING id_pessoa;", this.mConexion.getConexionPostgreSQL());
 
 
                 cmd.Parameters.Add(new NpgsqlParameter("@fk_pessoa_id_login_password", elementList.fk_pessoa_id_login_password));
@@ -196,9 +196,10 @@ namespace LANLENOR.Visual
                 cmd.Parameters.Add(new NpgsqlParameter("@pessoa_ativar", ativar));
                 cmd.Parameters.Add(new NpgsqlParameter("@pessoa_excluir", excluir));
 
-                int queryReturn = cmd.ExecuteNonQuery();
+                object idPessoa = cmd.ExecuteScalar(); // RETURNING gives the updated row's id (null when no row matched); the UPDATE runs once
 
-                int idLastPessoa = Convert.ToInt32(cmd.ExecuteScalar());
+                int queryReturn = idPessoa != null ? 1 : 0;
+                int idLastPessoa = Convert.ToInt32(idPessoa);
 
                 if (cmd.Connection != null)
                 {

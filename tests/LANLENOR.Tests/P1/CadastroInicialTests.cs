@@ -58,5 +58,25 @@ namespace LANLENOR.Tests.P1
                 Assert.Equal(1, Contar("SELECT COUNT(*) FROM login_password WHERE lower(lp_login) = lower(@email)", email));
             }
         }
+
+        [Fact]
+        public void CadastroInicialDaPessoaPeloLoginAtualizaAPessoaEDevolveSeuId()
+        {
+            string email = "cadastro." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@lanlenor.local";
+            using (new Dialogos())
+            {
+                using (Form tela = Preencher(email, "segredo"))
+                    ((Button)tela.Controls.Find("btnCadastrar", true)[0]).PerformClick();
+                var pessoa = new LANLENOR.GetSetManagement.GetSetGlobal
+                {
+                    fk_pessoa_id_login_password = (int)Contar("SELECT id_login_password FROM login_password WHERE lp_login = @email", email),
+                    pessoa_nome = "Outra", pessoa_sobrenome = "Pessoa", pessoa_email = email
+                };
+
+                int[] resultado = new FormLogin4.classAuxLogin().alterarCadastroInicialPessoa(pessoa);
+
+                Assert.Equal(new[] { 1, (int)Contar("SELECT id_pessoa FROM pessoa WHERE pessoa_email = @email AND pessoa_nome = 'Outra'", email) }, resultado);
+            }
+        }
     }
 }

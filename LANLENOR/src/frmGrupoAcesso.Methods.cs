@@ -129,6 +129,11 @@ namespace LANLENOR
 
             /* forca cliente enviar o valor da linha selecionada ao formulario pai*/
             SendCellValuesToParent = sendCellValuesToParent;
+            this.txt_Descricao.KeyPress += new KeyPressEventHandler(txt_Descricao_KeyPress);
+            this.dgvDatos.CellDoubleClick += new DataGridViewCellEventHandler(dgv_CellDoubleClick);
+            mclassTblGrupoAcesso = new classTblGrupoAcesso();
+            elementList = new GetSetManagement.GetSetGlobal();
+            vGetSetG = new List<GetSetManagement.GetSetGlobal>();
         }
 
         /// <summary>

@@ -160,6 +160,10 @@ namespace LANLENOR
             {
                 elementList.id_grupo_acesso = int.Parse(this.txt_Id.Text.Trim());
             }
+            else
+            {
+                elementList.id_grupo_acesso = 0;
+            }
 
             elementList.ga_nome = this.txt_Descricao.Text.Trim();
             elementList.ga_comentario = this.txt_Comentario.Text.Trim();

@@ -116,6 +116,49 @@ namespace LANLENOR.Tests.P2
         }
 
         [Fact]
+        public void SeletorDeGrupoDeAcessoListaEDevolveALinhaDoDuploClique()
+        {
+            _sessao.Aplicar();
+            var seletor = new frmGrupoAcesso(true);
+            string escolhido = null;
+            seletor.rowSelected += (s, e) => escolhido = e.dgvCell_0;
+            using (Tela tela = new Tela(seletor).Mostrar())
+            {
+                // The rows come from a worker; wait for them as Tela.SelecionarLinha does.
+                for (int i = 0; i < 100 && !tela.TemLinha(_sessao.IdGrupoAcesso); i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                    Application.DoEvents();
+                }
+                DataGridView dgv = tela.Campo<DataGridView>("dgvDatos");
+                int linha = dgv.Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[0].Value) == _sessao.IdGrupoAcesso.ToString()).Index;
+                typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(dgv, new object[] { new DataGridViewCellEventArgs(0, linha) });
+            }
+            Assert.Equal(_sessao.IdGrupoAcesso.ToString(), escolhido);
+        }
+
+        [Fact]
+        public void GrupoDeAcessoComCamposLimposNaoAlteraOGrupoEscolhidoAntes()
+        {
+            _sessao.Aplicar();
+            string marca = "G " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            using (Tela tela = new Tela(new frmGrupoAcesso { ExecuteCellDoubleClick = false }).Mostrar())
+            {
+                tela.Escrever("txt_Descricao", marca);
+                tela.Clicar("tsbAdicinar", DialogResult.Yes);
+                int id = Id("grupo_acesso", "ga", marca, _sessao.IdEmpresa);
+                tela.SelecionarLinha(id);
+                tela.Escrever("txt_Descricao", marca + " 2");
+                tela.Clicar("tsbAlterar", DialogResult.Yes);
+                // The save cleared the fields; a name typed into them with no row chosen alters nothing.
+                tela.Escrever("txt_Descricao", "OUTRO " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant());
+                tela.Clicar("tsbAlterar", DialogResult.Yes);
+                Assert.Equal(marca + " 2", Tela.Valor("SELECT ga_nome FROM grupo_acesso WHERE id_grupo_acesso = @id", ("id", id)));
+            }
+        }
+
+        [Fact]
         public void PostoDeAcessoCompletaCiclo()
         {
             _sessao.Aplicar();

@@ -281,6 +281,13 @@ namespace LANLENOR
             // Padroniza a cor de seleção das linhas do grid (verde claro <-> cinza).
             LANLENOR.Class.complexClass.aplicarCorSelecaoLinhaDataGrid(this.dgvDatos);
             this.SendCellValuesToParent = sendCellValuesToParent;
+            this.txtDescricao.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.txt_Descricao_KeyPress);
+            this.dgvDatos.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgv_CellDoubleClick);
+            mclassTblGrupoFuncional = new classTblGrupoFuncional();
+            elementList = new LANLENOR.GetSetManagement.GetSetGlobal();
+            vGetSetG = new List<LANLENOR.GetSetManagement.GetSetGlobal>();
+            this.agvTemporariaUsuario.KeyDown += new System.Windows.Forms.KeyEventHandler(this.agvTemporariaUsuario_KeyDownRemocao);
+            this.dgvDatos.SelectionChanged += new System.EventHandler(this.dgvDatos_SelectionChangedGrupoFuncional);
         }
 
 

@@ -52,5 +52,19 @@ namespace LANLENOR.Tests.P2
                 Assert.Equal(0, Tela.Valor("SELECT gf_excluir FROM grupo_funcional WHERE id_grupo_funcional = @g", ("g", id)));
             }
         }
+
+        [Fact]
+        public void GrupoFuncionalAbertoComoSeletorMostraOGrupoDaLinhaClicada()
+        {
+            _sessao.Aplicar();
+            int id = Convert.ToInt32(Tela.Valor("INSERT INTO grupo_funcional (gf_nome_grupo_funcional, gf_objetivo, gf_ativar, gf_excluir, gf_id_usuario, gf_fk_id_company) " +
+                "VALUES (@n, 'objetivo do seletor', 1, 0, @u, @e) RETURNING id_grupo_funcional",
+                ("n", "GF " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant()), ("u", _sessao.IdLoginPassword), ("e", _sessao.IdEmpresa)));
+            using (Tela tela = new Tela(new frmGrupoFuncional(true)).Mostrar())
+            {
+                tela.SelecionarLinha(id);
+                Assert.Equal("objetivo do seletor", tela.Campo<TextBox>("txtObjetivo").Text);
+            }
+        }
     }
 }

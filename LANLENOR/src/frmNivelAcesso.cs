@@ -80,6 +80,11 @@ namespace LANLENOR
         {
             InitializeComponent();
             this.SendCellValuesToParent = sendCellValuesToParent;
+            txtGrupoAcesso.KeyPress += new KeyPressEventHandler(txt_Descricao_KeyPress);
+            dgvDatos.CellDoubleClick += new DataGridViewCellEventHandler(dgv_CellDoubleClick);
+            mclassTblNivelAcesso = new classTblNivelAcesso();
+            elementList = new GetSetGlobal();
+            vGetSetG = new List<GetSetGlobal>();
         }
         public double ChildFormOpacity { get; set; }
         public bool PanelEditVisible { get; set; }

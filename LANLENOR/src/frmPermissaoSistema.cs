@@ -81,6 +81,17 @@ namespace LANLENOR
             InitializeComponent();
 
             SendCellValuesToParent = sendCellValuesToParent;
+            txtDescricao.KeyPress += new KeyPressEventHandler(txt_Descricao_KeyPress);
+            dgvDatos.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgv_CellDoubleClick);
+
+            mclassTblPermissaoSistema = new classTblPermissaoSistema();
+            elementList = new LANLENOR.GetSetManagement.GetSetGlobal();
+            vGetSetRolePermissaoSistema = new List<LANLENOR.GetSetManagement.GetSetGlobal>();
+            vGetSetParteSistema = new List<LANLENOR.GetSetManagement.GetSetGlobal>();
+            vGetSetGrupoAcesso = new List<LANLENOR.GetSetManagement.GetSetGlobal>();
+
+            // Load init default values
+            cargar("1");
         }
         public frmPermissaoSistema()
         {
@@ -586,8 +597,8 @@ namespace LANLENOR
                             elementList.rps_id_grupo_acesso = Convert.ToInt16(dgvDatos.Rows[i].Cells["idGrupoAcesso"].Value);
                             if (elementList.rps_id_grupo_acesso == 0)
                             {
-                                cargarDatosFormLoad();
-                                cargar("");
+                                mclassTblPermissaoSistema.fa_InserirNovoPostoAcessoAux(idGrupoAcessoAlterar, txtDescricao.Text, elementList.id_sia_parte_sistema, elementList.rps_r_parte_sistema);
+                                elementList.rps_id_grupo_acesso = idGrupoAcessoAlterar;
                                 if (!mclassTblPermissaoSistema.alterar(elementList))
                                 {
                                     flagAlterar = false;

@@ -80,5 +80,57 @@ namespace LANLENOR.Tests.P2
                 Assert.Equal(0L, Tela.Valor(contagem + "true", ("g", grupo), ("p", parte)));
             }
         }
+
+        [Fact]
+        public void AlterarComParteSemPermissaoDoGrupoGravaTodasAsLinhasMarcadas()
+        {
+            _sessao.Aplicar();
+            int grupo = Novo("grupo_acesso", "ga");
+            const string contagem = "SELECT COUNT(*) FROM role_permissao_sistema WHERE rps_id_grupo_acesso = @g AND rps_id_parte_sistema = @p AND rps_acessar = 1";
+            using (Tela tela = new Tela(new frmPermissaoSistema { ExecuteCellDoubleClick = false }).Mostrar())
+            {
+                tela.Escrever("txtDescricao", "P");
+                tela.Escrever("txtId", grupo);
+                tela.Clicar("tsbAdicinar", DialogResult.Yes, DialogResult.OK);
+                DataGridView grade = tela.Campo<DataGridView>("dgvDatos");
+                int primeira = Convert.ToInt32(grade.Rows[0].Cells["idParteDoSistema"].Value);
+                int ultima = Convert.ToInt32(grade.Rows[grade.Rows.Count - 1].Cells["idParteDoSistema"].Value);
+                // A module added after the group got its rules: the grid shows it with group 0.
+                Tela.Valor("DELETE FROM role_permissao_sistema WHERE rps_id_grupo_acesso = @g AND rps_id_parte_sistema = @p", ("g", grupo), ("p", primeira));
+                tela.Clicar("tsbAtualizarForm");
+                Marcar(grade, "idParteDoSistema", primeira, "acessar");
+                Marcar(grade, "idParteDoSistema", ultima, "acessar");
+                tela.Clicar("tsbAlterar", DialogResult.Yes);
+                Assert.Equal(1L, Tela.Valor(contagem, ("g", grupo), ("p", primeira)));
+                Assert.Equal(1L, Tela.Valor(contagem, ("g", grupo), ("p", ultima)));
+            }
+        }
+
+        [Fact]
+        public void SeletoresDeNivelEDePermissaoListamEDevolvemALinhaDoDuploClique()
+        {
+            _sessao.Aplicar();
+            string escolhido = null;
+            var nivel = new frmNivelAcesso(true);
+            nivel.rowSelected += (s, e) => escolhido = e.dgvCell_2;
+            Assert.Equal(DuploCliqueNaPrimeiraLinha(nivel, 2), escolhido);
+
+            var permissao = new frmPermissaoSistema(true);
+            permissao.rowSelected += (s, e) => escolhido = e.dgvCell_0;
+            Assert.Equal(DuploCliqueNaPrimeiraLinha(permissao, 0), escolhido);
+        }
+
+        /// <summary>Opens the selector, double-clicks its first row; returns that row's cell as the grid shows it.</summary>
+        private static string DuploCliqueNaPrimeiraLinha(Form seletor, int coluna)
+        {
+            using (Tela tela = new Tela(seletor).Mostrar())
+            {
+                DataGridView dgv = tela.Campo<DataGridView>("dgvDatos");
+                string celula = Convert.ToString(dgv.Rows[0].Cells[coluna].Value);
+                typeof(DataGridView).GetMethod("OnCellDoubleClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(dgv, new object[] { new DataGridViewCellEventArgs(0, 0) });
+                return celula;
+            }
+        }
     }
 }

@@ -14,11 +14,11 @@ namespace LANLENOR.BD
         {
 
             int maxAttempts = 5;  // Número máximo de tentativas de reconexão
-            int attempt = 0;
 
             // Scanear configurações disponíveis
             foreach (var conexao in conexoes)
             {
+                int attempt = 0;
                 while (attempt < maxAttempts)
                 {
                     try
@@ -58,7 +58,9 @@ namespace LANLENOR.BD
                         if (attempt >= maxAttempts)
                         {
                             Console.WriteLine("Número máximo de tentativas atingido.");
-                            throw new Exception("Não foi possível estabelecer a conexão com o banco de dados.", ex);
+                            if (conexao.Equals(conexoes[conexoes.Count - 1])) // só a última configuração encerra; as anteriores passam à seguinte
+                                throw new Exception("Não foi possível estabelecer a conexão com o banco de dados.", ex);
+                            break;
                         }
                         Thread.Sleep(2000); // Espera 2 segundos antes de tentar reconectar
                     }

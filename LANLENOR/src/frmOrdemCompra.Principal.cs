@@ -1142,6 +1142,7 @@ namespace LANLENOR
             txtNomeCliente.Text = "";
             txtComentario.Text = "";
             elementList.oc_id_cliente = 0;
+            elementList.id_ordem_compra = 0;
             this.dtpDataOrdemCompra.Format = DateTimePickerFormat.Custom;
             this.dtpDataOrdemCompra.CustomFormat = " ";
             this.dtpDataRecebimento.Format = DateTimePickerFormat.Custom;

@@ -53,6 +53,19 @@ namespace LANLENOR.Tests.P5
         }
 
         [Fact]
+        public void ComOFormularioLimpoExcluirNaoApagaAOrdemEscolhidaAntes()
+        {
+            int ordem = Ordem(mSessao, Cliente(mSessao));
+            using (var form = Abrir())
+            {
+                ClicarLinha(form, "dgvDatos", "id_ordem_compra", ordem);
+                Campo<ToolStripButton>(form, "tsbClearUpload").PerformClick();
+                Responder(() => Campo<ToolStripButton>(form, "tsbExcluir").PerformClick(), DialogResult.Yes);
+                Assert.Equal(0, Coluna("oc_excluir", ordem));
+            }
+        }
+
+        [Fact]
         public void RecuperarComCodigoJaEmUsoPedeNovoCodigo()
         {
             int cliente = Cliente(mSessao);

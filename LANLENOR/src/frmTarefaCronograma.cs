@@ -1247,6 +1247,10 @@ namespace LANLENOR
             {
                 elementList.id_tarefa_cronograma = int.Parse(txtIdTarefaCronograma.Text.Trim());
             }
+            else
+            {
+                elementList.id_tarefa_cronograma = 0;
+            }
 
             elementList.tcr_nome = txtTarefa.Text;
             elementList.tcr_etapa = txtEtapa.Text;

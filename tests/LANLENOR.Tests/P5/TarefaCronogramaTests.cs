@@ -63,6 +63,21 @@ namespace LANLENOR.Tests.P5
         }
     
         [Fact]
+        public void ComOIdLimpoExcluirNaoApagaATarefaEscolhidaAntes()
+        {
+            string tarefa = "RETIFICA " + Marca();
+            int id = Tarefa(mSessao, tarefa);
+            using (var form = Abrir())
+            {
+                ClicarLinha(form, "dgvDatos", "Id", id);
+                Campo<ToolStripButton>(form, "tsbClearUpload").PerformClick();
+                Preencher(form, "", "OUTRA " + Marca(), "");
+                Responder(() => Campo<ToolStripButton>(form, "tsbExcluir").PerformClick(), DialogResult.Yes, DialogResult.OK);
+                Assert.Equal(0, Escalar("SELECT tcr_excluir FROM tarefa_cronograma WHERE id_tarefa_cronograma = @id", ("@id", id)));
+            }
+        }
+
+        [Fact]
         public void NomeQuaseIgualAUmaTarefaExistenteBloqueiaAGravacao()
         {
             string tarefa = "SOLDAGEM " + Marca();

@@ -127,6 +127,8 @@ namespace LANLENOR.Visual
 
                 worker.RunWorkerCompleted += (sender, e) =>
                 {
+                    if (e.Error != null)
+                        ErroHelper.Mostrar(e.Error, "frm_solicitud_cotizacion.UploadFile");
                     lbl_Status.Text = LanguageManager.T("");
                 };
 
@@ -569,7 +571,10 @@ namespace LANLENOR.Visual
             {
                 var groupBox = groupBoxes[i];
                 groupBox.Location = new System.Drawing.Point(gb_info_produto.Location.X, gb_info_produto.Location.Y + (gb_info_produto.Height + spacing) * i);
+                string sufixoAnterior = groupBox.Name.Replace("groupBox", "");
                 groupBox.Name = "groupBox" + (i + 1).ToString();
+                foreach (Control controle in groupBox.Controls)
+                    controle.Name = controle.Name.Substring(0, controle.Name.Length - sufixoAnterior.Length) + (i + 1).ToString();
                 groupBox.Text = string.Format(LanguageManager.T("tx_b5dfe5bdec"), i + 1);
 
                 // Atualizar o nome e texto do label no groupBox

@@ -56,5 +56,40 @@ namespace LANLENOR.Tests.P5
             }
             Assert.Equal("pedido de cotacao", BaixarDoFtp(nome));
         }
+
+        [Fact]
+        public void EnvioRecusadoPeloServidorFtpAvisaOUsuario()
+        {
+            string arquivo = Path.Combine(Path.GetTempPath(), "sc-" + Marca() + ".txt");
+            File.WriteAllText(arquivo, "pedido de cotacao");
+            using (var form = new frm_solicitud_cotizacion())
+            {
+                form.Show();
+                Campo<TextBox>(form, "txtPassword").Text = "senha errada";
+                Responder(() => Campo<Button>(form, "btnUpload_1").PerformClick(), EscolherArquivo(arquivo));
+                var avisos = Responder(() =>
+                {
+                    Campo<ToolStripButton>(form, "toolStrip_btn_send_upload").PerformClick();
+                    Esperar(() => Campo<Label>(form, "lbl_Status").Text == "", 20000);
+                }, DialogResult.OK);
+                Assert.Single(avisos);
+            }
+        }
+
+        [Fact]
+        public void SalvarMostraOBlocoQueFicaAposExcluirOutro()
+        {
+            using (var form = new frm_solicitud_cotizacion())
+            {
+                form.Show();
+                Campo<ToolStripButton>(form, "toolStrip_btn_add_info").PerformClick();
+                Campo<ToolStripButton>(form, "toolStrip_btn_add_info").PerformClick();
+                var blocos = Campo<System.Collections.Generic.List<GroupBox>>(form, "groupBoxes");
+                blocos[2].Controls["textBox3"].Text = "bloco restante";
+                ((Button)blocos[1].Controls["btnDelete2"]).PerformClick();
+                // Save shows one box per block with a description: here only the remaining one.
+                Assert.Single(Responder(() => Campo<ToolStripButton>(form, "toolStrip_btn_SalvarEnviar").PerformClick(), DialogResult.OK));
+            }
+        }
     }
 }

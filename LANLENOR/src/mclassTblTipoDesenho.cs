@@ -212,6 +212,7 @@ namespace LANLENOR
         {
             int excluir = 0;
             int ativar = 1;
+            vGetSetG = new List<GetSetGlobal>();
 
             string strquery = "SELECT tipo_desenho.id_tipo_desenho, tipo_desenho.tide_nome, tipo_desenho.tide_excluir, tipo_desenho.tide_ativo, area_acesso.id_area_acesso, grupo_acesso.id_grupo_acesso, posto_acesso.id_posto_acesso FROM tipo_desenho INNER JOIN login_password ON tipo_desenho.tide_id_client = login_password.id_login_password INNER JOIN area_acesso ON login_password.lp_fk_id_area_acesso = area_acesso.id_area_acesso INNER JOIN grupo_acesso ON login_password.lp_fk_id_grupo_acesso = grupo_acesso.id_grupo_acesso INNER JOIN posto_acesso ON login_password.lp_fk_id_posto_acesso = posto_acesso.id_posto_acesso ";
             NpgsqlDataReader rdr = null;

@@ -135,6 +135,17 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void ConsultaDeTiposDeArquivoRepetidaNaoDuplicaAsLinhas()
+        {
+            string nome = Tela.Unico("TIPO ARQ");
+            Tela.Escalar("INSERT INTO tipo_desenho (tide_nome, tide_comentario, tide_ativo, tide_excluir, tide_id_client, tide_fk_id_company) VALUES (@n, '', 1, 0, @u, @e)",
+                ("@n", nome), ("@u", mSessao.IdLoginPassword), ("@e", mSessao.IdEmpresa));
+            var tipos = new mclassTblTipoDesenho();
+            tipos.consulta(nome);
+            Assert.Single(tipos.consulta(nome));
+        }
+
+        [Fact]
         public void TipoDeMaquinaSoEhExcluidoDeVezSemCodigoDeProdutoQueOUse()
         {
             string tipo = Tela.Unico("TIPO MAQ");

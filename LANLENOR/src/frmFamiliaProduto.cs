@@ -900,6 +900,8 @@ namespace LANLENOR
             //ID
             if (this.txt_Id.Text.Trim() != "")
                 elementList.id_familia_produto = int.Parse(txt_Id.Text.Trim());
+            else
+                elementList.id_familia_produto = 0;
                         
             //Nome da familia de produtos
             elementList.fprod_nome = txt_Descricao.Text.Trim();

@@ -1091,6 +1091,10 @@ namespace LANLENOR
             {
                 elementList.id_fornecedor_banco = int.Parse(txtIdFornecedorBanco.Text.Trim());
             }
+            else
+            {
+                elementList.id_fornecedor_banco = 0;
+            }
             elementList.fba_fk_id_fornecedor = _idFornecedor;
             elementList.fba_banco_nome = txtBancoNome.Text.Trim();
             elementList.fba_titular = txtTitular.Text.Trim();

@@ -1006,6 +1006,10 @@ namespace LANLENOR
             {
                 elementList.id_fornecedor_endereco = int.Parse(txtIdFornecedorEndereco.Text.Trim());
             }
+            else
+            {
+                elementList.id_fornecedor_endereco = 0;
+            }
             elementList.fen_tipo = SlugSelecionado(cboTipo, SLUGS_TIPO_ENDERECO);
             elementList.fen_endereco = txtEndereco.Text.Trim();
             elementList.fen_complemento = txtComplemento.Text.Trim();

@@ -940,6 +940,10 @@ namespace LANLENOR
             {
                 elementList.id_material_produto_fabricante = Int32.Parse(txt_Id.Text.Trim());
             }
+            else
+            {
+                elementList.id_material_produto_fabricante = 0;
+            }
             elementList.mp_nome = txt_Descricao.Text.Trim();
         }
         //_____________________________________________________________/

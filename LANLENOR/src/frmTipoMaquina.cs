@@ -1012,6 +1012,10 @@ namespace LANLENOR
             {
                 elementList.id_tipo_maquina = int.Parse(txt_Id.Text.Trim());
             }
+            else
+            {
+                elementList.id_tipo_maquina = 0;
+            }
 
             elementList.tima_nome = txt_Descricao.Text.Trim();
             elementList.tima_comentario = txt_Comentario.Text.Trim();

@@ -134,6 +134,76 @@ namespace LANLENOR.Tests.P3
             }
         }
 
+        /// <summary>Picks the row and saves it unchanged (the form clears itself), fills the panel again and deletes: with the id box empty nothing may be deleted.</summary>
+        private void SalvarPreencherEExcluir(Tela tela, Form form, string coluna, object id, System.Action preencher)
+        {
+            Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgvDatos"), Com(coluna, id));
+            tela.Responder(DialogResult.Yes);
+            Clicar(form, "tsbAlterar");
+            preencher();
+            tela.Responder(DialogResult.Yes);
+            Clicar(form, "tsbExcluir");
+        }
+
+        [Fact]
+        public void DepoisDeSalvarExcluirComOIdVazioNaoApagaOCadastroSalvo()
+        {
+            object familia = Tela.Escalar("INSERT INTO familia_produto (fprod_nome, fprod_ativo, fprod_excluir, fprod_id_login_senha, fprod_fk_id_empresa) VALUES (@n, '1', '0', @u, @e) RETURNING id_familia_produto",
+                ("@n", Tela.Unico("FAMILIA")), ("@u", mSessao.IdLoginPassword), ("@e", mSessao.IdEmpresa));
+            object material = Tela.Escalar("INSERT INTO material_produto_fabricante (mp_nome, mp_comentario, mp_ativo, mp_excluir, mp_id_login_senha, mp_fk_id_empresa) VALUES (@n, '', '1', '0', @u, @e) RETURNING id_material_produto_fabricante",
+                ("@n", Tela.Unico("MATERIAL")), ("@u", mSessao.IdLoginPassword), ("@e", mSessao.IdEmpresa));
+            object tipo = Tela.Escalar("INSERT INTO tipo_maquina (tima_nome, tima_comentario, tima_ativo, tima_excluir, tima_fk_id_login_senha, tima_fk_id_company) VALUES (@n, '', 1, 0, @u, @e) RETURNING id_tipo_maquina",
+                ("@n", Tela.Unico("TIPO MAQ")), ("@u", mSessao.IdLoginPassword), ("@e", mSessao.IdEmpresa));
+            using (var tela = new Tela())
+            {
+                var familias = new frmFamiliaProduto { ExecuteCellDoubleClick = false };
+                familias.Show();
+                SalvarPreencherEExcluir(tela, familias, "Id", familia, () => Tela.Campo<TextBox>(familias, "txt_Descricao").Text = Tela.Unico("DIGITADA"));
+                frmMatInterno materiais = Abrir<frmMatInterno>();
+                SalvarPreencherEExcluir(tela, materiais, "Col1", material, () => Tela.Campo<TextBox>(materiais, "txt_Descricao").Text = Tela.Unico("DIGITADO"));
+                var tipos = new frmTipoMaquina { ExecuteCellDoubleClick = false };
+                tipos.Show();
+                SalvarPreencherEExcluir(tela, tipos, "Col1", tipo, () => Tela.Campo<TextBox>(tipos, "txt_Descricao").Text = Tela.Unico("DIGITADO"));
+            }
+            Assert.Equal("0", Tela.Escalar("SELECT fprod_excluir FROM familia_produto WHERE id_familia_produto = @i", ("@i", familia)));
+            Assert.Equal("0", Tela.Escalar("SELECT mp_excluir FROM material_produto_fabricante WHERE id_material_produto_fabricante = @i", ("@i", material)));
+            Assert.Equal(0, Tela.Escalar("SELECT tima_excluir FROM tipo_maquina WHERE id_tipo_maquina = @i", ("@i", tipo)));
+        }
+
+        [Fact]
+        public void DepoisDeSalvarExcluirComOIdVazioNaoApagaOEnderecoNemAContaSalvos()
+        {
+            int idFornecedor = NovoFornecedor();
+            string codigoMoeda = Tela.Unico("B").Replace(" ", "").Substring(0, 8);
+            object idMoeda = Tela.Escalar("INSERT INTO moeda (mo_codigo, mo_nome, mo_ativo, mo_excluir, mo_fk_id_empresa, mo_fk_id_login_password) " +
+                "VALUES (@c, 'M', 1, 0, @e, @u) RETURNING id_moeda", ("@c", codigoMoeda), ("@e", mSessao.IdEmpresa), ("@u", mSessao.IdLoginPassword));
+            object endereco = Tela.Escalar("INSERT INTO fornecedor_endereco (fen_fk_id_fornecedor, fen_tipo, fen_endereco, fen_cidade, fen_principal, fen_ativo, fen_excluir, fen_fk_id_empresa, fen_fk_id_login_password) " +
+                "VALUES (@f, 'fiscal', 'RUA ANTES 1', 'CIDADE', 0, 1, 0, @e, @u) RETURNING id_fornecedor_endereco", ("@f", idFornecedor), ("@e", mSessao.IdEmpresa), ("@u", mSessao.IdLoginPassword));
+            object conta = Tela.Escalar("INSERT INTO fornecedor_banco (fba_fk_id_fornecedor, fba_banco_nome, fba_numero_conta, fba_fk_id_moeda, fba_principal, fba_ativo, fba_excluir, fba_fk_id_empresa, fba_fk_id_login_password) " +
+                "VALUES (@f, 'BANCO ANTES', '111', @m, 0, 1, 0, @e, @u) RETURNING id_fornecedor_banco", ("@f", idFornecedor), ("@m", idMoeda), ("@e", mSessao.IdEmpresa), ("@u", mSessao.IdLoginPassword));
+            using (var tela = new Tela())
+            {
+                var enderecos = new frmFornecedorEndereco(idFornecedor, "FORN");
+                enderecos.Show();
+                SalvarPreencherEExcluir(tela, enderecos, "Id", endereco, () =>
+                {
+                    Tela.Campo<TextBox>(enderecos, "txtEndereco").Text = "RUA DIGITADA 2";
+                    Tela.Campo<ComboBox>(enderecos, "cboTipo").SelectedIndex = 0;
+                });
+                var banco = new frmFornecedorBanco(idFornecedor, "FORN");
+                banco.Show();
+                SalvarPreencherEExcluir(tela, banco, "Id", conta, () =>
+                {
+                    Tela.Campo<TextBox>(banco, "txtBancoNome").Text = "BANCO DIGITADO";
+                    Tela.Campo<TextBox>(banco, "txtNumeroConta").Text = "222";
+                    tela.AoAbrir<frmMoeda>(seletor => Tela.DuploClique(Tela.Campo<DataGridView>(seletor, "dgvDatos"), r => (string)r.Cells[1].Value == codigoMoeda));
+                    Tela.Campo<Button>(banco, "btnMoeda").PerformClick();
+                });
+            }
+            Assert.Equal(0, Tela.Escalar("SELECT fen_excluir FROM fornecedor_endereco WHERE id_fornecedor_endereco = @i", ("@i", endereco)));
+            Assert.Equal(0, Tela.Escalar("SELECT fba_excluir FROM fornecedor_banco WHERE id_fornecedor_banco = @i", ("@i", conta)));
+        }
+
         [Fact]
         public void ConsultaDeTiposDeArquivoRepetidaNaoDuplicaAsLinhas()
         {

@@ -139,6 +139,10 @@ namespace LANLENOR
             InitializeComponent();
             complexClass.aplicarCorSelecaoLinhaDataGrid(dgvDatos);
             SendCellValuesToParent = sendCellValuesToParent;
+            dgvDatos.CellDoubleClick += new DataGridViewCellEventHandler(dgv_CellDoubleClick);
+            mclassTblMatInterno = new classTablesMatInterno();
+            elementList = new GetSetGlobal();
+            vGetSetG = new List<GetSetGlobal>();
         }
 
         public double ChildFormOpacity { get; set; }

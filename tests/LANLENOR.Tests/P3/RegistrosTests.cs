@@ -205,6 +205,22 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void SeletorDeMaterialDoConstrutorComSinalDevolveALinhaDoDuploClique()
+        {
+            object material = Tela.Escalar("INSERT INTO material_produto_fabricante (mp_nome, mp_comentario, mp_ativo, mp_excluir, mp_id_login_senha, mp_fk_id_empresa) VALUES (@n, '', '1', '0', @u, @e) RETURNING id_material_produto_fabricante",
+                ("@n", Tela.Unico("MATERIAL")), ("@u", mSessao.IdLoginPassword), ("@e", mSessao.IdEmpresa));
+            string escolhido = null;
+            var seletor = new frmMatInterno(true);
+            seletor.rowSelected += (s, e) => escolhido = e.dgvCell_0;
+            using (var tela = new Tela())
+            {
+                tela.AoAbrir<frmMatInterno>(f => Tela.DuploClique(Tela.Campo<DataGridView>(f, "dgvDatos"), Com("Col1", material)));
+                seletor.ShowDialog();
+            }
+            Assert.Equal(material.ToString(), escolhido);
+        }
+
+        [Fact]
         public void ConsultaDeTiposDeArquivoRepetidaNaoDuplicaAsLinhas()
         {
             string nome = Tela.Unico("TIPO ARQ");

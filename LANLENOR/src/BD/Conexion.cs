@@ -45,6 +45,11 @@ namespace LANLENOR.BD
             {
                 string valorEncriptado = LerValorEncriptadoDoArquivo(filePath2);
                 string conexaoInfo = Desencriptar(valorEncriptado, chaveTexto);
+                if (conexaoInfo == null || conexaoInfo.Split('|').Length < 4) // arquivo ilegível, vazio, corrompido ou chave errada
+                {
+                    System.Windows.Forms.MessageBox.Show(Class.LanguageManager.T(""), Class.LanguageManager.T("mb_4059b0251f"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    return;
+                }
                 server = ObterServer(conexaoInfo);
                 database = ObterDatabase(conexaoInfo);
                 user = ObterUser(conexaoInfo);

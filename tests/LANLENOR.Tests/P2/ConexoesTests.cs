@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Windows.Forms;
 using LANLENOR.Tests.Infra;
 using Xunit;
@@ -68,6 +69,27 @@ namespace LANLENOR.Tests.P2
             {
                 tela.Clicar("btnTestarConexao", DialogResult.OK);
                 Assert.Equal(new[] { "SIA" }, tela.Titulos);
+            }
+        }
+
+        [Fact]
+        public void ArquivoDeConexaoCifradoVazioAvisaSemQuebrar()
+        {
+            // The path the connection reads: under Mono, a file of that name in the working folder. An empty
+            // file is moved there, as MONO_IOMAP maps the backslashes when writing but not in File.Exists.
+            string arquivo = @"C:\Downloads\config_2.txt";
+            File.Move(Path.GetTempFileName(), arquivo);
+            try
+            {
+                using (Tela tela = new Tela(new Form()).Mostrar())
+                {
+                    new LANLENOR.BD.Conexion();
+                    Assert.Equal(1, tela.Dialogos);
+                }
+            }
+            finally
+            {
+                File.Delete(arquivo);
             }
         }
     }

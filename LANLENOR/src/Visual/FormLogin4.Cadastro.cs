@@ -379,7 +379,7 @@ namespace LANLENOR.Visual
                 {
                     if (filtro != "")
                     {
-                        comando = comando + " WHERE  (login_password.id_login_password LIKE @filtro " +
+                        comando = comando + " WHERE  (CAST(login_password.id_login_password AS TEXT) LIKE @filtro " +
                         "OR login_password.lp_login LIKE @filtro " +
                         "OR pessoa.pessoa_nome LIKE @filtro " +
                         "OR pessoa.pessoa_sobrenome LIKE @filtro " +
@@ -417,7 +417,7 @@ namespace LANLENOR.Visual
                         element.id_area_acesso = dr.GetInt32(dr.GetOrdinal("id_area_acesso"));
                         element.aa_nome = dr.GetString(dr.GetOrdinal("aa_nome"));
                         element.aa_comentario = dr.GetString(dr.GetOrdinal("aa_comentario"));
-                        element.lp_ts_salve = dr.GetString(dr.GetOrdinal("lp_ts_salve"));
+                        element.lp_ts_salve = Convert.ToString(dr.GetValue(dr.GetOrdinal("lp_ts_salve")));
 
                         vGetSetG.Add(element);
                     }

@@ -7,8 +7,15 @@ using Xunit;
 
 namespace LANLENOR.Tests.P1
 {
-    public class CadastroInicialTests
+    public class CadastroInicialTests : IClassFixture<SessaoTeste>
     {
+        private readonly SessaoTeste mSessao;
+
+        public CadastroInicialTests(SessaoTeste sessao)
+        {
+            mSessao = sessao;
+        }
+
         private static Form Preencher(string email, string senha)
         {
             // As the login's "fazer cadastro" link opens it (modal there; shown here so the test drives it).
@@ -76,6 +83,18 @@ namespace LANLENOR.Tests.P1
                 int[] resultado = new FormLogin4.classAuxLogin().alterarCadastroInicialPessoa(pessoa);
 
                 Assert.Equal(new[] { 1, (int)Contar("SELECT id_pessoa FROM pessoa WHERE pessoa_email = @email AND pessoa_nome = 'Outra'", email) }, resultado);
+            }
+        }
+
+        [Fact]
+        public void BuscaDeUsuariosPeloTextoAchaOLoginDaEmpresa()
+        {
+            mSessao.Aplicar();
+            using (new Dialogos())
+            {
+                var logins = new FormLogin4.classAuxLogin().consulta(mSessao.Login);
+
+                Assert.Contains(logins, l => l.id_login_password == mSessao.IdLoginPassword);
             }
         }
     }

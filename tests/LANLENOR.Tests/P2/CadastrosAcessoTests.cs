@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using LANLENOR.Tests.Infra;
 using Xunit;
@@ -81,12 +79,7 @@ namespace LANLENOR.Tests.P2
             string escolhida = null;
             seletor.rowSelected += (s, e) => escolhida = e.dgvCell_0;
             using (Tela tela = new Tela(seletor).Mostrar())
-            {
-                DataGridView dgv = tela.Campo<DataGridView>("dgvDatos");
-                int linha = dgv.Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[0].Value) == _sessao.IdAreaAcesso.ToString()).Index;
-                typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(dgv, new object[] { new DataGridViewCellEventArgs(0, linha) });
-            }
+                tela.DuploClique(tela.Linha(_sessao.IdAreaAcesso));
             Assert.Equal(_sessao.IdAreaAcesso.ToString(), escolhida);
         }
 
@@ -123,18 +116,7 @@ namespace LANLENOR.Tests.P2
             string escolhido = null;
             seletor.rowSelected += (s, e) => escolhido = e.dgvCell_0;
             using (Tela tela = new Tela(seletor).Mostrar())
-            {
-                // The rows come from a worker; wait for them as Tela.SelecionarLinha does.
-                for (int i = 0; i < 100 && !tela.TemLinha(_sessao.IdGrupoAcesso); i++)
-                {
-                    System.Threading.Thread.Sleep(50);
-                    Application.DoEvents();
-                }
-                DataGridView dgv = tela.Campo<DataGridView>("dgvDatos");
-                int linha = dgv.Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[0].Value) == _sessao.IdGrupoAcesso.ToString()).Index;
-                typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(dgv, new object[] { new DataGridViewCellEventArgs(0, linha) });
-            }
+                tela.DuploClique(tela.Linha(_sessao.IdGrupoAcesso));
             Assert.Equal(_sessao.IdGrupoAcesso.ToString(), escolhido);
         }
 

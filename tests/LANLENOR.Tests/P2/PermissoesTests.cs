@@ -127,8 +127,7 @@ namespace LANLENOR.Tests.P2
             {
                 DataGridView dgv = tela.Campo<DataGridView>("dgvDatos");
                 string celula = Convert.ToString(dgv.Rows[0].Cells[coluna].Value);
-                typeof(DataGridView).GetMethod("OnCellDoubleClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(dgv, new object[] { new DataGridViewCellEventArgs(0, 0) });
+                tela.DuploClique(0);
                 return celula;
             }
         }

@@ -65,17 +65,28 @@ namespace LANLENOR.Tests.P2
         public void SelecionarLinha(object id, string grid = "dgvDatos")
         {
             DataGridView dgv = Campo<DataGridView>(grid);
+            DataGridViewRow linha = dgv.Rows[Linha(id, grid)];
+            dgv.CurrentCell = linha.Cells[0];
+            linha.Selected = true;
+            Invocar("dgvDatos_CellClick", dgv, new DataGridViewCellEventArgs(0, linha.Index));
+        }
+
+        /// <summary>Index of the grid row whose first cell is the id, once the grid shows it.</summary>
+        public int Linha(object id, string grid = "dgvDatos")
+        {
             for (int i = 0; i < 100 && !TemLinha(id, grid); i++)
             {
                 // frmGrupoAcesso loads its pages on a worker and hands them to the grid later.
                 System.Threading.Thread.Sleep(50);
                 Application.DoEvents();
             }
-            DataGridViewRow linha = dgv.Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[0].Value) == Convert.ToString(id));
-            dgv.CurrentCell = linha.Cells[0];
-            linha.Selected = true;
-            Invocar("dgvDatos_CellClick", dgv, new DataGridViewCellEventArgs(0, linha.Index));
+            return Campo<DataGridView>(grid).Rows.Cast<DataGridViewRow>().First(r => Convert.ToString(r.Cells[0].Value) == Convert.ToString(id)).Index;
         }
+
+        /// <summary>Double-clicks a grid row as the user does (the grid raises CellDoubleClick).</summary>
+        public void DuploClique(int linha, string grid = "dgvDatos")
+            => typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(Campo<DataGridView>(grid), new object[] { new DataGridViewCellEventArgs(0, linha) });
 
         public bool TemLinha(object id, string grid = "dgvDatos")
             => Campo<DataGridView>(grid).Rows.Cast<DataGridViewRow>().Any(r => Convert.ToString(r.Cells[0].Value) == Convert.ToString(id));

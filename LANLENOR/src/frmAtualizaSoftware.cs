@@ -437,8 +437,8 @@ namespace LANLENOR
                 {
                     Console.WriteLine("Arquivo de atualização encontrado. Iniciando a instalação...");
                     Process process = Process.Start(caminhoDaAtualizacao);
-                    process.WaitForExit();  // Aguarda o término da execução do instalador
-                    Console.WriteLine($"Instalador finalizado com código de saída: {process.ExitCode}");
+                    // Não aguarda o instalador: ao retornar, tsbAtualizarSoftware_Click fecha o programa e libera os arquivos que ele substitui
+                    Console.WriteLine($"Instalador iniciado (processo {process.Id}); o programa será fechado para a instalação.");
                 }
                 else
                 {

@@ -778,9 +778,8 @@ namespace LANLENOR
                 {
                     Console.WriteLine("Arquivo de atualização encontrado. Iniciando a instalação...");
                     var procInstalador = System.Diagnostics.Process.Start(caminhoDaAtualizacao);
-                    // Aguarda o instalador terminar
-                    procInstalador.WaitForExit();
-                    Console.WriteLine($"Instalador finalizado com código de saída: {procInstalador.ExitCode}");
+                    // Não aguarda o instalador: ao retornar, tsbAtualizarSoftware_Click fecha o programa e libera os arquivos que ele substitui
+                    Console.WriteLine($"Instalador iniciado (processo {procInstalador.Id}); o programa será fechado para a instalação.");
                 }
                 else
                 {

@@ -880,6 +880,11 @@ namespace LANLENOR.Visual
 
                 try
                 {
+                    // Remove a extração anterior: ExtractToDirectory não sobrescreve arquivos existentes
+                    if (Directory.Exists(pastaDestino))
+                    {
+                        Directory.Delete(pastaDestino, true);
+                    }
                     if (!Directory.Exists(pastaDestino))
                     {
                         Directory.CreateDirectory(pastaDestino);

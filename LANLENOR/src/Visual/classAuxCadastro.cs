@@ -29,6 +29,9 @@ namespace LANLENOR.Visual
             int isAtivo = 1;
             int tipo_usuario = 1;
 
+            // Login, pessoa e login_empresa numa transação: se um passo falha, ela é desfeita ao sair sem Commit e nenhum login fica órfão
+            using NpgsqlTransaction transacao = this.mConexion.getConexionPostgreSQL().BeginTransaction();
+
             //Primeiro grava na tabela  Login Password
             NpgsqlCommand sqlCommandInsert = new NpgsqlCommand("INSERT INTO login_password " +
             "( lp_login, " +
@@ -73,6 +76,7 @@ namespace LANLENOR.Visual
 
             agregarLoginEmpresa(elementList, resultInserts);
 
+            transacao.Commit();
             mConexion.closeConexionPostgreSQL();
 
             return resultInserts > 0 ? true : false;
@@ -168,7 +172,7 @@ namespace LANLENOR.Visual
             int resultInserts2 = Convert.ToInt32(sqlCommandInsert2.ExecuteNonQuery());
 
             MessageBox.Show("resultAgregarLoginEmpresa = " + resultInserts2);
-            mConexion.closeConexionPostgreSQL();
+            // a conexão fica aberta: agregar confirma a transação e a fecha
 
             return resultInserts2 > 0 ? true : false;
         }

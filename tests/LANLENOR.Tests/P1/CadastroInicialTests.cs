@@ -67,6 +67,23 @@ namespace LANLENOR.Tests.P1
         }
 
         [Fact]
+        public void CadastroCujoLoginEmpresaFalhaNaoDeixaOLoginGravado()
+        {
+            string email = "cadastro." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@lanlenor.local";
+            var novo = new LANLENOR.GetSetManagement.GetSetGlobal
+            {
+                lp_login = email, lp_password = "segredo", pessoa_nome = "Nova", pessoa_sobrenome = "Pessoa", pessoa_email = email,
+                // an id login_empresa already holds (the session's), so the last insert fails
+                id_login_empresa = (int)Contar("SELECT le.id_login_empresa FROM login_empresa le JOIN login_password lp " +
+                    "ON lp.id_login_password = le.logemp_fk_id_login_password WHERE lp.lp_login = @email", mSessao.Login)
+            };
+            using (new Dialogos())
+                Assert.Throws<PostgresException>(() => new classAuxCadastro().agregar(novo));
+
+            Assert.Equal(0, Contar("SELECT COUNT(*) FROM login_password WHERE lp_login = @email", email));
+        }
+
+        [Fact]
         public void CadastroInicialDaPessoaPeloLoginAtualizaAPessoaEDevolveSeuId()
         {
             string email = "cadastro." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@lanlenor.local";

@@ -25,19 +25,19 @@ namespace LANLENOR.BD
                 {
                     if (line.StartsWith("txtserver"))
                     {
-                        server = line.Split('=')[1].Trim().Trim('"');
+                        server = line.Split(new[] { '=' }, 2)[1].Trim().Trim('"');
                     }
                     else if (line.StartsWith("txtdatabase"))
                     {
-                        database = line.Split('=')[1].Trim().Trim('"');
+                        database = line.Split(new[] { '=' }, 2)[1].Trim().Trim('"');
                     }
                     else if (line.StartsWith("txtuser"))
                     {
-                        user = line.Split('=')[1].Trim().Trim('"');
+                        user = line.Split(new[] { '=' }, 2)[1].Trim().Trim('"');
                     }
                     else if (line.StartsWith("txtpassword"))
                     {
-                        password = line.Split('=')[1].Trim().Trim('"');
+                        password = line.Split(new[] { '=' }, 2)[1].Trim().Trim('"');
                     }
                 }
             }
@@ -178,7 +178,7 @@ namespace LANLENOR.BD
 
         private static string ObterPassword(string conexaoInfo)
         {
-            return conexaoInfo.Split('|')[3]; // Password é o quarto item
+            return conexaoInfo.Split(new[] { '|' }, 4)[3]; // Password é o quarto item (e o resto, que pode conter '|')
         } // ObterPassword()
     } // Conexion class
 } // SIA.BD

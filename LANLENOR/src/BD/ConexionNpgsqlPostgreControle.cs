@@ -26,10 +26,10 @@ namespace LANLENOR.BD
         private void InicializarConexion()
         {
             int maxAttempts = 5;
-            int attempt = 0;
 
             foreach (var conexao in conexoesPostgreControle)
             {
+                int attempt = 0;
                 while (attempt < maxAttempts)
                 {
                     try
@@ -52,7 +52,9 @@ namespace LANLENOR.BD
                         TratarErroConexion(attempt, maxAttempts, ex);
                         if (attempt >= maxAttempts)
                         {
-                            throw new Exception("Nao foi possivel estabelecer a conexao com o banco de dados PostgreSQL (admin_siacontrol).", ex);
+                            if (conexao.Equals(conexoesPostgreControle[conexoesPostgreControle.Count - 1])) // só a última configuração encerra; as anteriores passam à seguinte
+                                throw new Exception("Nao foi possivel estabelecer a conexao com o banco de dados PostgreSQL (admin_siacontrol).", ex);
+                            break;
                         }
                         Thread.Sleep(2000);
                     }

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
+using System.Data;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using LANLENOR.Tests.Infra;
 using Xunit;
@@ -91,6 +95,54 @@ namespace LANLENOR.Tests.P2
             {
                 File.Delete(arquivo);
             }
+        }
+
+        /// <summary>Writes a connection file under the name the connection reads and returns the password it takes from it.</summary>
+        private static object SenhaLida(string nome, string[] linhas)
+        {
+            // File.Exists takes the name as it stands, the reader the path MONO_IOMAP maps it to: the lines go to both.
+            string arquivo = @"C:\Downloads\" + nome, lido = "C:/Downloads/" + nome, temporario = Path.GetTempFileName();
+            Directory.CreateDirectory(Path.GetDirectoryName(lido));
+            File.WriteAllText(lido, string.Join("\n", linhas));
+            File.WriteAllText(temporario, string.Join("\n", linhas));
+            File.Move(temporario, arquivo);
+            try
+            {
+                var conexao = new LANLENOR.BD.Conexion();
+                return typeof(LANLENOR.BD.Conexion).GetField("password", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(conexao);
+            }
+            finally
+            {
+                File.Delete(arquivo);
+                File.Delete(lido);
+            }
+        }
+
+        [Fact]
+        public void ArquivoDeConexaoSimplesGuardaASenhaComSinalDeIgual()
+        {
+            Assert.Equal("ab=cd", SenhaLida("config_1.txt", new[] { "txtserver = \"localhost\"", "txtdatabase = \"base\"", "txtuser = \"usuario\"", "txtpassword = \"ab=cd\"" }));
+        }
+
+        [Fact]
+        public void ArquivoDeConexaoCifradoGuardaASenhaComBarraVertical()
+        {
+            // Encrypted as the update screen writes it.
+            Assert.Equal("ab|cd", SenhaLida("config_2.txt", new[] { new frmAtualizaSoftware(false).ConcatenarEEncriptar("localhost", "base", "usuario", "ab|cd") }));
+        }
+
+        [Fact]
+        public void ConexaoDeControleUsaAConfiguracaoSeguinteQuandoAPrimeiraFalha()
+        {
+            // Built without its constructor, so that the list of configurations can be set before the search runs.
+            var conexao = (LANLENOR.BD.ConexionNpgsqlPostgreControle)FormatterServices.GetUninitializedObject(typeof(LANLENOR.BD.ConexionNpgsqlPostgreControle));
+            var ajustes = ConfigurationManager.AppSettings;
+            var valida = (ajustes["DbHost"], ajustes["DbNameControle"], ajustes["DbUser"], ajustes["DbPassword"]);
+            typeof(LANLENOR.BD.ConexionPostgreControle).GetField("conexoesPostgreControle", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(conexao, new List<(string, string, string, string)> { (valida.Item1, "base_inexistente", valida.Item3, valida.Item4), valida });
+            typeof(LANLENOR.BD.ConexionNpgsqlPostgreControle).GetMethod("InicializarConexion", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(conexao, null);
+            Assert.Equal(ConnectionState.Open, conexao.getConexionPostgreControle().State);
+            conexao.closeConexionPostgreControle();
         }
     }
 }

@@ -338,6 +338,8 @@ namespace LANLENOR
         {
             if (this.txt_Id.Text.Trim() != "")
                 this.elementList.id_area_acesso = int.Parse(this.txt_Id.Text.Trim());
+            else
+                this.elementList.id_area_acesso = 0;
 
             this.elementList.aa_nome = this.txt_Descricao.Text.Trim();
             this.elementList.aa_comentario = this.txt_Comentario.Text.Trim();

@@ -84,6 +84,26 @@ namespace LANLENOR.Tests.P2
         }
 
         [Fact]
+        public void AreaDeAcessoComCamposLimposNaoAlteraAAreaEscolhidaAntes()
+        {
+            _sessao.Aplicar();
+            string marca = "L " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            using (Tela tela = new Tela(new frmAreaAcesso { ExecuteCellDoubleClick = false }).Mostrar())
+            {
+                tela.Escrever("txt_Descricao", marca);
+                tela.Clicar("tsbAdicinar", DialogResult.Yes);
+                int id = Id("area_acesso", "aa", marca, _sessao.IdEmpresa);
+                tela.SelecionarLinha(id);
+                tela.Escrever("txt_Descricao", marca + " 2");
+                tela.Clicar("tsbAlterar", DialogResult.Yes);
+                // The save cleared the fields; a name typed into them with no row chosen alters nothing.
+                tela.Escrever("txt_Descricao", "OUTRA " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant());
+                tela.Clicar("tsbAlterar", DialogResult.Yes);
+                Assert.Equal(marca + " 2", Tela.Valor("SELECT aa_nome FROM area_acesso WHERE id_area_acesso = @id", ("id", id)));
+            }
+        }
+
+        [Fact]
         public void FamiliaDeMaquinaComCamposLimposNaoAlteraALinhaEscolhidaAntes()
         {
             _sessao.Aplicar();

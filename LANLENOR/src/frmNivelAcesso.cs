@@ -545,7 +545,7 @@ namespace LANLENOR
                     {
                         DataGridViewCheckBoxCell cellReadQ = (DataGridViewCheckBoxCell)dgvDatos.Rows[e.RowIndex].Cells[col];
                         cellReadQ.ReadOnly = rps_somente_leituraReadQ;
-                        if (!rps_somente_leituraReadQ)
+                        if (rps_somente_leituraReadQ)
                         {
                             cellReadQ.Value = false;
                         }

@@ -107,6 +107,19 @@ namespace LANLENOR.Tests.P2
         }
 
         [Fact]
+        public void NivelDeAcessoSomenteLeituraDesmarcaAsPermissoesDeGravacao()
+        {
+            _sessao.Aplicar();
+            using (Tela tela = new Tela(new frmNivelAcesso { ExecuteCellDoubleClick = false }).Mostrar())
+            {
+                DataGridViewRow linha = tela.Campo<DataGridView>("dgvDatos").Rows[0];
+                linha.Cells["agregarGrupoAcesso"].Value = true;
+                linha.Cells["leitura"].Value = true;
+                Assert.False(Convert.ToBoolean(linha.Cells["agregarGrupoAcesso"].Value));
+            }
+        }
+
+        [Fact]
         public void SeletoresDeNivelEDePermissaoListamEDevolvemALinhaDoDuploClique()
         {
             _sessao.Aplicar();

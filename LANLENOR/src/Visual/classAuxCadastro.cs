@@ -104,7 +104,8 @@ namespace LANLENOR.Visual
             "pessoa_ativar = @pessoa_ativar, " +
             "pessoa_excluir = @pessoa_excluir " +
             "WHERE " +
-            "fk_pessoa_id_login_password = @fk_pessoa_id_login_password;", this.mConexion.getConexionPostgreSQL())
+            "fk_pessoa_id_login_password = @fk_pessoa_id_login_password " +
+            "RETURNING id_pessoa;", this.mConexion.getConexionPostgreSQL())
             {
                 Parameters =
                 {
@@ -121,8 +122,9 @@ namespace LANLENOR.Visual
                 }
             };
 
-            int resultUpdate3 = sqlCommandUpdate3.ExecuteNonQuery();
-            int idPessoaLast = Convert.ToInt32(sqlCommandUpdate3.ExecuteScalar());
+            object idPessoa = sqlCommandUpdate3.ExecuteScalar(); // RETURNING gives the updated row's id (null when no row matched); the UPDATE runs once
+            int resultUpdate3 = idPessoa != null ? 1 : 0;
+            int idPessoaLast = Convert.ToInt32(idPessoa);
 
             results[0] = resultUpdate3 > 0 ? 1 : 0;
             results[1] = idPessoaLast;

@@ -84,7 +84,7 @@ namespace LANLENOR.Tests.P1
         }
 
         [Fact]
-        public void CadastroInicialDaPessoaPeloLoginAtualizaAPessoaEDevolveSeuId()
+        public void CadastroInicialDaPessoaPeloLoginEPeloCadastroAtualizaAPessoaEDevolveSeuId()
         {
             string email = "cadastro." + Guid.NewGuid().ToString("N").Substring(0, 8) + "@lanlenor.local";
             using (new Dialogos())
@@ -100,6 +100,7 @@ namespace LANLENOR.Tests.P1
                 int[] resultado = new FormLogin4.classAuxLogin().alterarCadastroInicialPessoa(pessoa);
 
                 Assert.Equal(new[] { 1, (int)Contar("SELECT id_pessoa FROM pessoa WHERE pessoa_email = @email AND pessoa_nome = 'Outra'", email) }, resultado);
+                Assert.Equal(resultado, new classAuxCadastro().alterarCadastroInicialPessoa(pessoa));
             }
         }
 

@@ -88,12 +88,12 @@ namespace LANLENOR.Visual._1_testevalidacao
                             await Task.Delay(30000); // Verifica a cada 30 segundos
                             await inbox.StatusAsync(StatusItems.Count);
 
-                            if (inbox.Count > ultimoEmailCount)
+                            while (inbox.Count > ultimoEmailCount) // cada e-mail chegado desde o último processado, do mais antigo ao mais novo
                             {
                                 Console.WriteLine("Novo e-mail detectado!");
 
-                                // Obter o último e-mail
-                                var message = await inbox.GetMessageAsync(inbox.Count - 1);
+                                // Obter o próximo e-mail novo
+                                var message = await inbox.GetMessageAsync(ultimoEmailCount);
 
                                 // Extrair os remetentes e destinatários
                                 string? fromAddress = message.From.Mailboxes.FirstOrDefault()?.Address;
@@ -368,7 +368,7 @@ namespace LANLENOR.Visual._1_testevalidacao
                                     }
                                 }
 
-                                ultimoEmailCount = inbox.Count;
+                                ultimoEmailCount++;
                             }
                         }
 

@@ -849,6 +849,9 @@ namespace LANLENOR
 
         private void tsbAdicinar_Click(object sender, EventArgs e)
         {
+            // Valida se algum dado foi inserido
+            if (!validaDados()) return;
+
             if (MessageBox.Show(Class.LanguageManager.T("mb_19dbfdaab8"),
                 Class.LanguageManager.T(""),
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2).Equals(DialogResult.Yes))
@@ -1118,7 +1121,7 @@ namespace LANLENOR
             }
 
             LANLENOR.Class.complexClass c = new LANLENOR.Class.complexClass();
-            if (c.excluirPermanente("familia_produto", "id_familia_produto", idFamiliaProduto))
+            if (c.excluirPermanenteComGuardaVinculos("familia_produto", "id_familia_produto", idFamiliaProduto, _mapaVinculosInternosFamiliaProduto).Status == LANLENOR.Class.StatusExclusaoPermanente.Sucesso)
             {
                 cargar("");
                 limparDatos();

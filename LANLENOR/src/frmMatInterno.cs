@@ -1143,7 +1143,7 @@ namespace LANLENOR
                 return;
             }
 
-            if (new complexClass().excluirPermanente("material_produto_fabricante", "id_material_produto_fabricante", idMatInterno))
+            if (new complexClass().excluirPermanenteComGuardaVinculos("material_produto_fabricante", "id_material_produto_fabricante", idMatInterno, _mapaVinculosInternosMaterial).Status == StatusExclusaoPermanente.Sucesso)
             {
                 cargar(string.Empty);
                 limparDatos();

@@ -134,6 +134,20 @@ namespace LANLENOR.Tests.P3
             }
         }
 
+        [Fact]
+        public void FamiliaDeProdutoSemNomeNaoEhAdicionada()
+        {
+            using (var tela = new Tela())
+            {
+                var familias = new frmFamiliaProduto { ExecuteCellDoubleClick = false };
+                familias.Show();
+                Tela.Processar(800);
+                tela.Responder(DialogResult.Yes);
+                Clicar(familias, "tsbAdicinar");
+            }
+            Assert.Equal(0L, Tela.Escalar("SELECT COUNT(*) FROM familia_produto WHERE fprod_nome = '' AND fprod_fk_id_empresa = @e", ("@e", mSessao.IdEmpresa)));
+        }
+
         /// <summary>Picks the row and saves it unchanged (the form clears itself), fills the panel again and deletes: with the id box empty nothing may be deleted.</summary>
         private void SalvarPreencherEExcluir(Tela tela, Form form, string coluna, object id, System.Action preencher)
         {
@@ -304,6 +318,40 @@ namespace LANLENOR.Tests.P3
                 Clicar(form, "tsbRecuperarExcluido");
                 Assert.Equal(novoNome, Tela.Escalar("SELECT tide_nome FROM tipo_desenho WHERE id_tipo_desenho = @i AND tide_excluir = 0", ("@i", id)));
             }
+        }
+
+        [Fact]
+        public void FamiliaEMaterialExcluidosComNomeEmUsoNaoSaoApagadosDeVezComVinculos()
+        {
+            string familia = Tela.Unico("FAMILIA");
+            string material = Tela.Unico("MATERIAL");
+            object idFamilia = null, idMaterial = null;
+            for (int excluir = 1; excluir >= 0; excluir--)
+            {
+                object f = Tela.Escalar("INSERT INTO familia_produto (fprod_nome, fprod_ativo, fprod_excluir, fprod_id_login_senha, fprod_fk_id_empresa) VALUES (@n, '1', @x, @u, @e) RETURNING id_familia_produto",
+                    ("@n", familia), ("@x", excluir.ToString()), ("@u", mSessao.IdLoginPassword), ("@e", mSessao.IdEmpresa));
+                object m = Tela.Escalar("INSERT INTO material_produto_fabricante (mp_nome, mp_comentario, mp_ativo, mp_excluir, mp_id_login_senha, mp_fk_id_empresa) VALUES (@n, '', '1', @x, @u, @e) RETURNING id_material_produto_fabricante",
+                    ("@n", material), ("@x", excluir.ToString()), ("@u", mSessao.IdLoginPassword), ("@e", mSessao.IdEmpresa));
+                idFamilia = idFamilia ?? f;
+                idMaterial = idMaterial ?? m;
+            }
+            Tela.Escalar("INSERT INTO codigo_produto (cp_codigo_produto_1, cp_fk_id_familia_produto, cp_fk_id_company, cp_ativo, cp_excluir) VALUES ('F', @f, @e, 1, 0)", ("@f", idFamilia), ("@e", mSessao.IdEmpresa));
+            Tela.Escalar("INSERT INTO produto_ordem_compra (poc_fk_id_material_produto_fabricante) VALUES (@m)", ("@m", idMaterial));
+            using (var tela = new Tela())
+            {
+                var familias = new frmFamiliaProduto { ExecuteCellDoubleClick = false };
+                familias.Show();
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(familias, "dgvDatos"), Com("Id", idFamilia));
+                // Não recuperar com outro nome; excluir de vez.
+                tela.Responder(DialogResult.No, DialogResult.Yes);
+                Clicar(familias, "tsbRecuperarExcluido");
+                frmMatInterno materiais = Abrir<frmMatInterno>();
+                Tela.ClicarLinha(Tela.Campo<DataGridView>(materiais, "dgvDatos"), Com("Col1", idMaterial));
+                tela.Responder(DialogResult.No, DialogResult.Yes);
+                Clicar(materiais, "tsbRecuperarExcluido");
+            }
+            Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM familia_produto WHERE id_familia_produto = @i", ("@i", idFamilia)));
+            Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM material_produto_fabricante WHERE id_material_produto_fabricante = @i", ("@i", idMaterial)));
         }
 
         [Fact]

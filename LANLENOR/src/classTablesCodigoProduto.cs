@@ -115,7 +115,7 @@ namespace LANLENOR
                 while (result.Read())
                 {
                     CodigoProduto mcodigoProduto = new CodigoProduto();
-                    mcodigoProduto.cp_id_codigo_produto = result.GetInt16("cp_id_codigo_produto");
+                    mcodigoProduto.cp_id_codigo_produto = result.GetInt32("cp_id_codigo_produto");
                     mcodigoProduto.cp_codigo_produto = result.GetString("cp_codigo_produto");
                     mcodigoProdutos.Add(mcodigoProduto);
                 }

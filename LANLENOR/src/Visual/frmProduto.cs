@@ -96,7 +96,7 @@ namespace LANLENOR.Visual
                             bytesRead = fileStream.Read(buffer, 0, buffer.Length);
                             uploadStream.Write(buffer, 0, bytesRead);
                             currentBytesRead += bytesRead;
-                            double progress = (currentBytesRead / totalBytesRead * 100.0);
+                            double progress = totalBytesRead > 0 ? (currentBytesRead / totalBytesRead * 100.0) : 100.0;
                             uploadWorker.ReportProgress((int)progress);
                         }
 

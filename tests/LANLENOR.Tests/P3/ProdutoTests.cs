@@ -193,6 +193,15 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void CadastroAntigoListaCodigoDeIdAcimaDe32767()
+        {
+            string codigo = Tela.Unico("ALTO");
+            MySqlEscalar("INSERT INTO codigo_produto (cp_id_codigo_produto, cp_codigo_produto, cp_fk_id_company) " +
+                "SELECT GREATEST(COALESCE(MAX(cp_id_codigo_produto), 0) + 1, 40000), @c, @e FROM codigo_produto", ("@c", codigo), ("@e", mSessao.IdEmpresa));
+            Assert.Contains(new classTablesCodigoProduto().consultaCodigoProduto(codigo), c => c.cp_codigo_produto == codigo);
+        }
+
+        [Fact]
         public void NoCadastroAntigoAlterarComOsCamposLimposNaoMudaOCodigoAlteradoAntes()
         {
             string codigo = Tela.Unico("ALTERADO");
@@ -251,6 +260,25 @@ namespace LANLENOR.Tests.P3
                 var status = Tela.Campo<Label>(form, "lbl_Status");
                 Tela.Esperar(() => !status.Text.StartsWith("Uploaded"));
                 Assert.NotEqual("Upload complete!", status.Text);
+            }
+        }
+
+        [Fact]
+        public void ProdutoEnviaArquivoVazioAteOFim()
+        {
+            string arquivo = Path.Combine(Path.GetTempPath(), Tela.Unico("vazio").Replace(" ", "_") + ".txt");
+            File.WriteAllText(arquivo, "");
+            using (new Tela())
+            {
+                var form = new LANLENOR.Visual.frmProduto();
+                form.Show();
+                Tela.Processar();
+                P5.Tela.Responder(() => Tela.Campo<Button>(form, "btnUpload_1").PerformClick(), P5.Tela.EscolherArquivo(arquivo));
+                Clicar(form, "toolStrip_btn_send_upload");
+                var status = Tela.Campo<Label>(form, "lbl_Status");
+                Tela.Esperar(() => status.Text.StartsWith("Upload "));
+                Assert.Equal("Upload complete!", status.Text);
+                Assert.Equal(100, Tela.Campo<ProgressBar>(form, "progressBar").Value);
             }
         }
 

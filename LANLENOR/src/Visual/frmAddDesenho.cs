@@ -97,7 +97,7 @@ namespace LANLENOR.Visual
 
                             totalRead += byteRead;
 
-                            double position = totalRead / total * 100;
+                            double position = total > 0 ? totalRead / total * 100 : 100;
                             bwUploader.ReportProgress((int)position);
                         }
                     }
@@ -116,7 +116,7 @@ namespace LANLENOR.Visual
                 };
                 bwUploader.RunWorkerCompleted += (sender, e) =>
                 {
-                    lbl_Status.Text = LanguageManager.T("");
+                    lbl_Status.Text = e.Error == null ? LanguageManager.T("") : "Upload failed: " + e.Error.Message;
                 };
                 bwUploader.RunWorkerAsync(inputParameter);
             }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using LANLENOR.Tests.Infra;
@@ -133,6 +134,39 @@ namespace LANLENOR.Tests.P3
                 Tela.Campo<Button>(desenho, "btnOpenFrmCliente").PerformClick();
                 Assert.Equal(nome, Tela.Campo<TextBox>(desenho, "txtClientName").Text);
                 Assert.Equal(id.ToString(), Tela.Campo<TextBox>(desenho, "txtIdentificadorCliente").Text);
+            }
+        }
+
+        // Picks the file on the drawing prototype, lets the test change it (delete it), then sends it.
+        private static frmAddDesenho EnviarPeloPrototipo(string conteudo, System.Action<string> antesDeEnviar = null)
+        {
+            string arquivo = Path.Combine(Path.GetTempPath(), Tela.Unico("desenho").Replace(" ", "_") + ".txt");
+            File.WriteAllText(arquivo, conteudo);
+            var desenho = new frmAddDesenho();
+            desenho.Show();
+            P5.Tela.Responder(() => Tela.Campo<Button>(desenho, "btnUpload_1").PerformClick(), P5.Tela.EscolherArquivo(arquivo));
+            antesDeEnviar?.Invoke(arquivo);
+            Tela.Campo<ToolStripButton>(desenho, "toolStrip_btn_send_upload").PerformClick();
+            return desenho;
+        }
+
+        [Fact]
+        public void PrototipoDeDesenhoAvisaQuandoOEnvioFalha()
+        {
+            using (new Tela())
+            {
+                var status = Tela.Campo<Label>(EnviarPeloPrototipo("desenho", File.Delete), "lbl_Status");
+                Tela.Esperar(() => status.Text.StartsWith("Upload failed"));
+            }
+        }
+
+        [Fact]
+        public void PrototipoDeDesenhoEnviaArquivoVazioAte100PorCento()
+        {
+            using (new Tela())
+            {
+                var barra = Tela.Campo<ProgressBar>(EnviarPeloPrototipo(""), "progressBar");
+                Tela.Esperar(() => barra.Value == 100);
             }
         }
 

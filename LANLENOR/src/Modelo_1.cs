@@ -1397,7 +1397,7 @@ namespace LANLENOR
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != System.Windows.Forms.DialogResult.Yes)
                 return;
 
-            if (new complexClass().excluirPermanente("familia_maquina", "id_familia_maquina", idRegistro))
+            if (new complexClass().excluirPermanenteComGuardaVinculos("familia_maquina", "id_familia_maquina", idRegistro, _mapaVinculosInternosRegistro).Status == StatusExclusaoPermanente.Sucesso)
             {
                 cargar();
                 limparDatos();

@@ -428,7 +428,7 @@ namespace LANLENOR
                 != DialogResult.Yes) return;
 
             complexClass ca = new complexClass();
-            if (ca.excluirPermanente("client", "cli_id_client", idCliente))
+            if (ca.excluirPermanenteComGuardaVinculos("client", "cli_id_client", idCliente, _mapaVinculosInternosCliente).Status == StatusExclusaoPermanente.Sucesso)
             {
                 cargar();
                 LimpiarDatosCliente();

@@ -530,8 +530,7 @@ namespace LANLENOR
                 return;
             }
 
-            if (this.mclassTblAreaAcesso.excluirPermanente(this.elementList)
-                && this.mclassTblAreaAcesso.ExcluirLinhasPorIdAreaAcessoPermissaoPosto(idAreaAcesso))
+            if (new complexClass().excluirPermanenteComGuardaVinculos("area_acesso", "id_area_acesso", idAreaAcesso, _mapaVinculosInternosAreaAcesso, _associacoesExclusaoAreaAcesso).Status == StatusExclusaoPermanente.Excluido)
             {
                 this.cargar();
                 this.limparDatos();

@@ -390,8 +390,7 @@ namespace LANLENOR
                 return;
             }
 
-            if (mclassTblGrupoAcesso.excluirPermanente(elementList)
-                && mclassTblGrupoAcesso.ExcluirLinhasPorIdGrupoAcessoPermissaoSistema(idGrupoAcesso))
+            if (new complexClass().excluirPermanenteComGuardaVinculos("grupo_acesso", "id_grupo_acesso", idGrupoAcesso, _mapaVinculosInternosGrupoAcesso, _associacoesExclusaoGrupoAcesso).Status == StatusExclusaoPermanente.Sucesso)
             {
                 this.cargar();
                 this.limparDatos();

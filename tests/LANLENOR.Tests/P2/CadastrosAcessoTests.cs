@@ -161,6 +161,32 @@ namespace LANLENOR.Tests.P2
         }
 
         [Fact]
+        public void AreaEGrupoExcluidosComNomeEmUsoNaoSaoApagadosDeVezComVinculos()
+        {
+            _sessao.Aplicar();
+            string nome = "V " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            var casos = new (Func<Form> form, string tabela, string prefixo)[]
+            {
+                (() => new frmAreaAcesso { ExecuteCellDoubleClick = false }, "area_acesso", "aa"),
+                (() => new frmGrupoAcesso { ExecuteCellDoubleClick = false }, "grupo_acesso", "ga"),
+            };
+            foreach (var caso in casos)
+            {
+                // A deleted row and an active one with its name; a device registration still points at the deleted one.
+                object id = Tela.Valor($"INSERT INTO {caso.tabela} ({caso.prefixo}_nome, {caso.prefixo}_comentario, {caso.prefixo}_ativo, {caso.prefixo}_excluir, {caso.prefixo}_fk_id_login_password, {caso.prefixo}_fk_id_company) " +
+                    "VALUES (@n, '', 1, 1, @u, @e), (@n, '', 1, 0, @u, @e) RETURNING id_" + caso.tabela, ("n", nome), ("u", _sessao.IdLoginPassword), ("e", _sessao.IdEmpresa));
+                Tela.Valor($"INSERT INTO registro_dispositivo (rd_id_{caso.tabela}, rd_id_empresa) VALUES (@i, @e)", ("i", id), ("e", _sessao.IdEmpresa));
+                using (Tela tela = new Tela(caso.form()).Mostrar())
+                {
+                    tela.SelecionarLinha(id);
+                    // Do not recover under a new name; delete for good.
+                    tela.Clicar("tsbRecuperarExcluido", DialogResult.No, DialogResult.Yes);
+                }
+                Assert.Equal(1L, Tela.Valor($"SELECT COUNT(*) FROM {caso.tabela} WHERE id_{caso.tabela} = @i", ("i", id)));
+            }
+        }
+
+        [Fact]
         public void PostoDeAcessoCompletaCiclo()
         {
             _sessao.Aplicar();

@@ -161,21 +161,23 @@ namespace LANLENOR.Tests.P2
         }
 
         [Fact]
-        public void AreaEGrupoExcluidosComNomeEmUsoNaoSaoApagadosDeVezComVinculos()
+        public void AreaGrupoEFamiliaDeMaquinaExcluidosComNomeEmUsoNaoSaoApagadosDeVezComVinculos()
         {
             _sessao.Aplicar();
             string nome = "V " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
-            var casos = new (Func<Form> form, string tabela, string prefixo)[]
+            const string registro = "INSERT INTO registro_dispositivo (rd_id_{0}, rd_id_empresa) VALUES (@i, @e)";
+            var casos = new (Func<Form> form, string tabela, string prefixo, string vinculo)[]
             {
-                (() => new frmAreaAcesso { ExecuteCellDoubleClick = false }, "area_acesso", "aa"),
-                (() => new frmGrupoAcesso { ExecuteCellDoubleClick = false }, "grupo_acesso", "ga"),
+                (() => new frmAreaAcesso { ExecuteCellDoubleClick = false }, "area_acesso", "aa", registro),
+                (() => new frmGrupoAcesso { ExecuteCellDoubleClick = false }, "grupo_acesso", "ga", registro),
+                (() => new Modelo_1 { ExecuteCellDoubleClick = false }, "familia_maquina", "fmaq", "INSERT INTO codigo_produto (cp_codigo_produto_1, cp_fk_id_familia_maquina, cp_fk_id_company, cp_ativo, cp_excluir) VALUES ('M', @i, @e, 1, 0)"),
             };
             foreach (var caso in casos)
             {
-                // A deleted row and an active one with its name; a device registration still points at the deleted one.
+                // A deleted row and an active one with its name; a device registration or product code still points at the deleted one.
                 object id = Tela.Valor($"INSERT INTO {caso.tabela} ({caso.prefixo}_nome, {caso.prefixo}_comentario, {caso.prefixo}_ativo, {caso.prefixo}_excluir, {caso.prefixo}_fk_id_login_password, {caso.prefixo}_fk_id_company) " +
                     "VALUES (@n, '', 1, 1, @u, @e), (@n, '', 1, 0, @u, @e) RETURNING id_" + caso.tabela, ("n", nome), ("u", _sessao.IdLoginPassword), ("e", _sessao.IdEmpresa));
-                Tela.Valor($"INSERT INTO registro_dispositivo (rd_id_{caso.tabela}, rd_id_empresa) VALUES (@i, @e)", ("i", id), ("e", _sessao.IdEmpresa));
+                Tela.Valor(string.Format(caso.vinculo, caso.tabela), ("i", id), ("e", _sessao.IdEmpresa));
                 using (Tela tela = new Tela(caso.form()).Mostrar())
                 {
                     tela.SelecionarLinha(id);

@@ -935,7 +935,7 @@ namespace LANLENOR
             if (MessageBox.Show(LanguageManager.T("mb_bb9ba22983"), GlobalVariables.g_TextoGeralMensagem, MessageBoxButtons.YesNo,
                 MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
                 return;
-            if (new complexClass().excluirPermanente("client", "cli_id_client", idCliente))
+            if (new complexClass().excluirPermanenteComGuardaVinculos("client", "cli_id_client", idCliente, _mapaVinculosInternosCliente).Status == StatusExclusaoPermanente.Sucesso)
             {
                 cargar("");
                 LimpiarDatosCliente();

@@ -1168,7 +1168,7 @@ namespace LANLENOR
             if (r != DialogResult.Yes) return;
 
             complexClass helper = new complexClass();
-            if (helper.excluirPermanente("incoterm", "id_incoterm", idIncoterm))
+            if (helper.excluirPermanenteComGuardaVinculos("incoterm", "id_incoterm", idIncoterm, _mapaVinculosInternosIncoterm).Status == StatusExclusaoPermanente.Sucesso)
             {
                 cargar();
                 LimpiarDatosIncoterm();

@@ -1221,7 +1221,7 @@ namespace LANLENOR
                 return;
             }
 
-            if (new complexClass().excluirPermanente("pais", "id_pais", idPais))
+            if (new complexClass().excluirPermanenteComGuardaVinculos("pais", "id_pais", idPais, _mapaVinculosInternosPais).Status == Class.StatusExclusaoPermanente.Sucesso)
             {
                 cargar("");
                 LimpiarDatosPais();

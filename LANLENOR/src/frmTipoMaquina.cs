@@ -1310,7 +1310,7 @@ namespace LANLENOR
             }
 
             complexClass objClassComplexClass = new complexClass();
-            if (objClassComplexClass.excluirPermanente("tipo_maquina", "id_tipo_maquina", idTipoMaquina))
+            if (objClassComplexClass.excluirPermanenteComGuardaVinculos("tipo_maquina", "id_tipo_maquina", idTipoMaquina, _mapaVinculosInternosTipoMaquina).Status == StatusExclusaoPermanente.Sucesso)
             {
                 cargar();
                 limparDatos();

@@ -355,6 +355,49 @@ namespace LANLENOR.Tests.P3
         }
 
         [Fact]
+        public void ClientePaisTipoDeMaquinaEIncotermExcluidosComNomeEmUsoNaoSaoApagadosDeVezComVinculos()
+        {
+            // Table, id column, insert of a row named @n (@x: deleted), a row that points at @i, the screen.
+            var casos = new (string Tabela, string Id, string Linha, string Vinculo, System.Func<Form> Abrir)[]
+            {
+                ("client", "cli_id_client", "(cli_nome, cli_unidade, cli_ativo, cli_excluir, cli_fk_empresa, cli_fk_id_login_password) VALUES (@n, 'U', 1, @x, @e, @u)",
+                    "INSERT INTO codigo_produto (cp_codigo_produto_1, cp_fk_id_cliente, cp_fk_id_company, cp_ativo, cp_excluir) VALUES ('C', @i, @e, 1, 0)",
+                    () => new frmCliente { ExecuteCellDoubleClick = false }),
+                ("pais", "id_pais", "(pai_nome, pai_iso2, pai_ativo, pai_excluir, pai_fk_id_empresa, pai_fk_id_login_password) VALUES (@n, 'ZZ', 1, @x, @e, @u)",
+                    "INSERT INTO pais_traducao (ptr_fk_id_pais, ptr_cultura, ptr_nome, ptr_excluir, ptr_fk_id_empresa) VALUES (@i, 'xx', 'P', 0, @e)",
+                    () => new frmPais { ExecuteCellDoubleClick = false }),
+                ("tipo_maquina", "id_tipo_maquina", "(tima_nome, tima_comentario, tima_ativo, tima_excluir, tima_fk_id_login_senha, tima_fk_id_company) VALUES (@n, '', 1, @x, @u, @e)",
+                    "INSERT INTO codigo_produto (cp_codigo_produto_1, cp_fk_id_tipo_maquina, cp_fk_id_company, cp_ativo, cp_excluir) VALUES ('T', @i, @e, 1, 0)",
+                    () => new frmTipoMaquina { ExecuteCellDoubleClick = false }),
+                ("incoterm", "id_incoterm", "(inc_sigla, inc_nome, inc_ativo, inc_excluir, inc_fk_id_empresa, inc_fk_id_login_password) VALUES (@n, 'I', 1, @x, @e, @u)",
+                    "INSERT INTO cliente_info_auxiliar (cia_fk_id_incoterm, cia_fk_id_empresa) VALUES (@i, @e)",
+                    () => new frmIncoterm { ExecuteCellDoubleClick = false }),
+            };
+            foreach (var caso in casos)
+            {
+                string nome = Tela.Unico("REG");
+                object id = null;
+                for (int excluir = 1; excluir >= 0; excluir--)
+                {
+                    object novo = Tela.Escalar("INSERT INTO " + caso.Tabela + " " + caso.Linha + " RETURNING " + caso.Id,
+                        ("@n", nome), ("@x", excluir), ("@e", mSessao.IdEmpresa), ("@u", mSessao.IdLoginPassword));
+                    id = id ?? novo;
+                }
+                Tela.Escalar(caso.Vinculo, ("@i", id), ("@e", mSessao.IdEmpresa));
+                using (var tela = new Tela())
+                {
+                    Form form = caso.Abrir();
+                    form.Show();
+                    Tela.ClicarLinha(Tela.Campo<DataGridView>(form, "dgvDatos"), r => System.Convert.ToString(r.Cells[0].Value) == id.ToString());
+                    // Não recuperar com outro nome; excluir de vez.
+                    tela.Responder(DialogResult.No, DialogResult.Yes);
+                    Clicar(form, "tsbRecuperarExcluido");
+                }
+                Assert.Equal(1L, Tela.Escalar("SELECT COUNT(*) FROM " + caso.Tabela + " WHERE " + caso.Id + " = @i", ("@i", id)));
+            }
+        }
+
+        [Fact]
         public void UnidadeCadastradaPeloMenuRecusaSimboloRepetidoEAUnidadeComumNaoSeAltera()
         {
             string simbolo = Tela.Unico("U").Replace(" ", "").Substring(0, 8);

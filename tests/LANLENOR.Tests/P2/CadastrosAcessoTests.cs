@@ -84,26 +84,6 @@ namespace LANLENOR.Tests.P2
         }
 
         [Fact]
-        public void AreaDeAcessoComCamposLimposNaoAlteraAAreaEscolhidaAntes()
-        {
-            _sessao.Aplicar();
-            string marca = "L " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
-            using (Tela tela = new Tela(new frmAreaAcesso { ExecuteCellDoubleClick = false }).Mostrar())
-            {
-                tela.Escrever("txt_Descricao", marca);
-                tela.Clicar("tsbAdicinar", DialogResult.Yes);
-                int id = Id("area_acesso", "aa", marca, _sessao.IdEmpresa);
-                tela.SelecionarLinha(id);
-                tela.Escrever("txt_Descricao", marca + " 2");
-                tela.Clicar("tsbAlterar", DialogResult.Yes);
-                // The save cleared the fields; a name typed into them with no row chosen alters nothing.
-                tela.Escrever("txt_Descricao", "OUTRA " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant());
-                tela.Clicar("tsbAlterar", DialogResult.Yes);
-                Assert.Equal(marca + " 2", Tela.Valor("SELECT aa_nome FROM area_acesso WHERE id_area_acesso = @id", ("id", id)));
-            }
-        }
-
-        [Fact]
         public void FamiliaDeMaquinaComCamposLimposNaoAlteraALinhaEscolhidaAntes()
         {
             _sessao.Aplicar();
@@ -141,22 +121,30 @@ namespace LANLENOR.Tests.P2
         }
 
         [Fact]
-        public void GrupoDeAcessoComCamposLimposNaoAlteraOGrupoEscolhidoAntes()
+        public void AreaEGrupoDeAcessoComCamposLimposNaoAlteramALinhaEscolhidaAntes()
         {
             _sessao.Aplicar();
-            string marca = "G " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
-            using (Tela tela = new Tela(new frmGrupoAcesso { ExecuteCellDoubleClick = false }).Mostrar())
+            var casos = new (Func<Form> form, string tabela, string prefixo)[]
             {
-                tela.Escrever("txt_Descricao", marca);
-                tela.Clicar("tsbAdicinar", DialogResult.Yes);
-                int id = Id("grupo_acesso", "ga", marca, _sessao.IdEmpresa);
-                tela.SelecionarLinha(id);
-                tela.Escrever("txt_Descricao", marca + " 2");
-                tela.Clicar("tsbAlterar", DialogResult.Yes);
-                // The save cleared the fields; a name typed into them with no row chosen alters nothing.
-                tela.Escrever("txt_Descricao", "OUTRO " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant());
-                tela.Clicar("tsbAlterar", DialogResult.Yes);
-                Assert.Equal(marca + " 2", Tela.Valor("SELECT ga_nome FROM grupo_acesso WHERE id_grupo_acesso = @id", ("id", id)));
+                (() => new frmAreaAcesso { ExecuteCellDoubleClick = false }, "area_acesso", "aa"),
+                (() => new frmGrupoAcesso { ExecuteCellDoubleClick = false }, "grupo_acesso", "ga"),
+            };
+            foreach (var caso in casos)
+            {
+                string marca = "L " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+                using (Tela tela = new Tela(caso.form()).Mostrar())
+                {
+                    tela.Escrever("txt_Descricao", marca);
+                    tela.Clicar("tsbAdicinar", DialogResult.Yes);
+                    int id = Id(caso.tabela, caso.prefixo, marca, _sessao.IdEmpresa);
+                    tela.SelecionarLinha(id);
+                    tela.Escrever("txt_Descricao", marca + " 2");
+                    tela.Clicar("tsbAlterar", DialogResult.Yes);
+                    // The save cleared the fields; a name typed into them with no row chosen alters nothing.
+                    tela.Escrever("txt_Descricao", "OUTRA " + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant());
+                    tela.Clicar("tsbAlterar", DialogResult.Yes);
+                    Assert.Equal(marca + " 2", Tela.Valor($"SELECT {caso.prefixo}_nome FROM {caso.tabela} WHERE id_{caso.tabela} = @id", ("id", id)));
+                }
             }
         }
 

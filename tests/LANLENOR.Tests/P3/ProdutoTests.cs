@@ -244,20 +244,26 @@ namespace LANLENOR.Tests.P3
             }
         }
 
+        // Picks the file on the product prototype, lets the test change it (delete it), then sends it.
+        private static LANLENOR.Visual.frmProduto EnviarPeloProduto(string conteudo, System.Action<string> antesDeEnviar = null)
+        {
+            string arquivo = Path.Combine(Path.GetTempPath(), Tela.Unico("produto").Replace(" ", "_") + ".txt");
+            File.WriteAllText(arquivo, conteudo);
+            var form = new LANLENOR.Visual.frmProduto();
+            form.Show();
+            Tela.Processar();
+            P5.Tela.Responder(() => Tela.Campo<Button>(form, "btnUpload_1").PerformClick(), P5.Tela.EscolherArquivo(arquivo));
+            antesDeEnviar?.Invoke(arquivo);
+            Clicar(form, "toolStrip_btn_send_upload");
+            return form;
+        }
+
         [Fact]
         public void ProdutoNaoDizQueOEnvioTerminouQuandoOArquivoNaoPodeSerLido()
         {
-            string arquivo = Path.Combine(Path.GetTempPath(), Tela.Unico("produto").Replace(" ", "_") + ".txt");
-            File.WriteAllText(arquivo, "desenho");
             using (new Tela())
             {
-                var form = new LANLENOR.Visual.frmProduto();
-                form.Show();
-                Tela.Processar();
-                P5.Tela.Responder(() => Tela.Campo<Button>(form, "btnUpload_1").PerformClick(), P5.Tela.EscolherArquivo(arquivo));
-                File.Delete(arquivo);
-                Clicar(form, "toolStrip_btn_send_upload");
-                var status = Tela.Campo<Label>(form, "lbl_Status");
+                var status = Tela.Campo<Label>(EnviarPeloProduto("desenho", File.Delete), "lbl_Status");
                 Tela.Esperar(() => !status.Text.StartsWith("Uploaded"));
                 Assert.NotEqual("Upload complete!", status.Text);
             }
@@ -266,15 +272,9 @@ namespace LANLENOR.Tests.P3
         [Fact]
         public void ProdutoEnviaArquivoVazioAteOFim()
         {
-            string arquivo = Path.Combine(Path.GetTempPath(), Tela.Unico("vazio").Replace(" ", "_") + ".txt");
-            File.WriteAllText(arquivo, "");
             using (new Tela())
             {
-                var form = new LANLENOR.Visual.frmProduto();
-                form.Show();
-                Tela.Processar();
-                P5.Tela.Responder(() => Tela.Campo<Button>(form, "btnUpload_1").PerformClick(), P5.Tela.EscolherArquivo(arquivo));
-                Clicar(form, "toolStrip_btn_send_upload");
+                var form = EnviarPeloProduto("");
                 var status = Tela.Campo<Label>(form, "lbl_Status");
                 Tela.Esperar(() => status.Text.StartsWith("Upload "));
                 Assert.Equal("Upload complete!", status.Text);

@@ -168,8 +168,10 @@ namespace LANLENOR.Tests.P3
         {
             using (var tela = new Tela())
             {
-                var usuarios = new classTblAddArquivo().consultaUsuario(mSessao.Sobrenome);
-                Assert.Contains(usuarios, u => u.id_login_password == mSessao.IdLoginPassword);
+                var busca = new classTblAddArquivo();
+                busca.consultaUsuario(mSessao.Sobrenome);
+                var usuarios = busca.consultaUsuario(mSessao.Sobrenome);
+                Assert.Single(usuarios, u => u.id_login_password == mSessao.IdLoginPassword);
             }
         }
 

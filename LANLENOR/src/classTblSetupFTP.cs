@@ -60,7 +60,7 @@ namespace LANLENOR
         public bool fa_verificaDuplicadoNomeBancoDados(string valor)
         {
             bool rec = false;
-            NpgsqlCommand cmd = new NpgsqlCommand("SELECT COUNT(*) FROM setup_ftp WHERE f_norm_texto(sbd_nome_banco_dados) = f_norm_texto(@valor)", mConexion.getConexionPostgreSQL());
+            NpgsqlCommand cmd = new NpgsqlCommand("SELECT COUNT(*) FROM setup_banco_dados WHERE f_norm_texto(sbd_nome_banco_dados) = f_norm_texto(@valor)", mConexion.getConexionPostgreSQL());
             cmd.Parameters.Add(new NpgsqlParameter("@valor", valor));            
             try
             {

@@ -725,6 +725,7 @@ namespace LANLENOR
 
         private void tsbAdicinar_Click(object sender, EventArgs e)
         {
+            if (!validaDados()) return;
             if (MessageBox.Show(LanguageManager.T("mb_19dbfdaab8"), LanguageManager.T(""), MessageBoxButtons.YesNo,
                 MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
                 return;

@@ -34,6 +34,10 @@ namespace LANLENOR.Tests.P2
                 tela.Escrever("txt_NomeBancoDados", "outro");
                 tela.Clicar("tsbAdicinar", DialogResult.OK);
                 Assert.Equal(1, tela.Dialogos);
+
+                // Um nome de banco ja gravado e visto como repetido pela checagem da classe de FTP.
+                Tela.Valor("INSERT INTO setup_banco_dados (sbd_nome_banco_dados, sbd_fk_id_company) VALUES (@n, @e)", ("n", nome), ("e", _sessao.IdEmpresa));
+                Assert.True(new classTblSetupFTP().fa_verificaDuplicadoNomeBancoDados(nome));
             }
             Assert.Equal(0L, Tela.Valor("SELECT COUNT(*) FROM setup_banco_dados WHERE sbd_nome_conexao = @n", ("n", nome)));
         }

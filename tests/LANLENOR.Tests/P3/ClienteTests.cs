@@ -46,6 +46,13 @@ namespace LANLENOR.Tests.P3
             using (var tela = new Tela())
             {
                 frmCliente form = AbrirPeloMenu();
+                // Sem nome, adicionar nao grava o cliente.
+                string unidade = Tela.Unico("UNIDADE");
+                Tela.Campo<TextBox>(form, "txtUnidade").Text = unidade;
+                tela.Responder(DialogResult.Yes);
+                Tela.Campo<ToolStripButton>(form, "tsbAdicinar").PerformClick();
+                Assert.Equal(0L, Tela.Escalar("SELECT COUNT(*) FROM client WHERE cli_unidade = @u", ("@u", unidade)));
+
                 Tela.Campo<TextBox>(form, "txtDescricao").Text = nome;
                 Tela.Campo<TextBox>(form, "txtUnidade").Text = "UNIDADE 1";
                 tela.Responder(DialogResult.Yes);

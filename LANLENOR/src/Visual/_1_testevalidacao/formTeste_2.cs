@@ -87,6 +87,11 @@ namespace LANLENOR.Visual._1_testevalidacao
                         {
                             await Task.Delay(30000); // Verifica a cada 30 segundos
                             await inbox.StatusAsync(StatusItems.Count);
+                            // E-mails apagados ou movidos para fora da caixa baixam a contagem; os novos contam a partir dela
+                            if (inbox.Count < ultimoEmailCount)
+                            {
+                                ultimoEmailCount = inbox.Count;
+                            }
 
                             while (inbox.Count > ultimoEmailCount) // cada e-mail chegado desde o último processado, do mais antigo ao mais novo
                             {
@@ -242,7 +247,7 @@ namespace LANLENOR.Visual._1_testevalidacao
 
                                             // 1. Remover marcações de horário e de código da resposta
                                             string cleanedFamiliaFornecedor = Regex.Replace(processedMessageFamiliaFornecedor, @"\d{2}:\d{2}:\d{2}:\d{3}\s*", "");
-                                            cleanedFamiliaFornecedor = Regex.Replace(cleanedFamiliaFornecedor, "```json", "").Trim();
+                                            cleanedFamiliaFornecedor = Regex.Replace(cleanedFamiliaFornecedor, "```(json)?", "").Trim();
 
                                             string correctedString = cleanedFamiliaFornecedor.Replace("'", "\"");
 

@@ -226,6 +226,26 @@ namespace LANLENOR.Tests.P8
                     ScottPlot.DataPoint ponto = plot.GetPlottables().OfType<ScottPlot.IGetNearest>().Single()
                         .GetNearestX(new ScottPlot.Coordinates(quando.ToOADate(), 3000), plot.RenderManager.LastRender, 800);
                     Assert.Equal(3000.0, ponto.Y);
+
+                    // A grid page whose query fails (here cancelled while it waits) shows the error once,
+                    // and asking for its cells again does not run the query again.
+                    DataGridView grade = tela.Campo<DataGridView>("dgvDatosDesgasteTempo");
+                    tela.Esperar(() => tela.Campo<HashSet<int>>("_paginasEmCarregamento").Count == 0, "pagina 0");
+                    using (var bloqueio = new Npgsql.NpgsqlConnection(Infra.SessaoTeste.ConexaoPrincipal))
+                    {
+                        bloqueio.Open();
+                        using (var transacao = bloqueio.BeginTransaction())
+                        {
+                            new Npgsql.NpgsqlCommand("LOCK TABLE \"pacoteInfoDesgaste\"", bloqueio, transacao).ExecuteNonQuery();
+                            Assert.Equal(string.Empty, grade.Rows[grade.RowCount - 1].Cells[0].Value);
+                            long canceladas = 0;
+                            tela.Esperar(() => (canceladas += (long)Tela.Valor("SELECT count(pg_cancel_backend(pid)) FROM pg_stat_activity " +
+                                "WHERE @eu = ANY(pg_blocking_pids(pid))", ("eu", bloqueio.ProcessID))) == 1, "consulta da pagina");
+                        }
+                    }
+                    tela.Esperar(() => tela.Textos.Count == 1, "erro da pagina");
+                    Assert.Equal(string.Empty, grade.Rows[grade.RowCount - 1].Cells[0].Value);
+                    Assert.Empty(tela.Campo<HashSet<int>>("_paginasEmCarregamento"));
                 }
             }
             finally

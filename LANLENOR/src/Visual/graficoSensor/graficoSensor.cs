@@ -1246,11 +1246,30 @@ namespace LANLENOR.Visual.graficoSensor
                         AplicarPaginaNoCache(paginaIndex, offset, linhas);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    lock (_lockPaginas)
+                    // A page that fails counts as loaded (its rows stay blank), so repainting its
+                    // cells does not run the failing query again; the next grid load asks again.
+                    System.Threading.SendOrPostCallback falhou = delegate
                     {
-                        _paginasEmCarregamento.Remove(paginaIndex);
+                        if (geracao != _geracaoGrid)
+                        {
+                            return;
+                        }
+                        lock (_lockPaginas)
+                        {
+                            _paginasEmCarregamento.Remove(paginaIndex);
+                            _paginasCarregadas.Add(paginaIndex);
+                        }
+                        ErroHelper.Mostrar(ex, "Erro ao consultar dados do grid");
+                    };
+                    if (contextoUi != null)
+                    {
+                        contextoUi.Post(falhou, null);
+                    }
+                    else
+                    {
+                        falhou(null);
                     }
                 }
             });

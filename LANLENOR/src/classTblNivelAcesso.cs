@@ -271,13 +271,15 @@ namespace LANLENOR
 
             try
             {
+                // Only rows written by this screen carry an access point and type; the per-module rows
+                // of the system permission screen (and of activation) leave them empty and are skipped.
                 // Verifica se o filtro está vazio
                 if (filtro != "")
                 {
                     // Adiciona ao select o filtro com o id coletado na tela 
                     select += " WHERE  role_permissao_sistema.rps_id_grupo_acesso = @filtro AND " +
                                     "role_permissao_sistema.rps_ativar_role = @ativar AND role_permissao_sistema.rps_excluir_role = @excluir " +
-                                    "AND role_permissao_sistema.rps_id_company = @idCompany";
+                                    "AND role_permissao_sistema.rps_id_company = @idCompany AND role_permissao_sistema.rps_ponto_acesso IS NOT NULL";
 
                 }
                 else
@@ -285,7 +287,7 @@ namespace LANLENOR
                     // Adiciona ao select o filtro
                     select += " WHERE  " +
                                   "role_permissao_sistema.rps_ativar_role = @ativar AND role_permissao_sistema.rps_excluir_role = @excluir " +
-                                    "AND role_permissao_sistema.rps_id_company = @idCompany";
+                                    "AND role_permissao_sistema.rps_id_company = @idCompany AND role_permissao_sistema.rps_ponto_acesso IS NOT NULL";
 
 
                 }

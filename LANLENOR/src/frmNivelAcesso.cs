@@ -249,8 +249,8 @@ namespace LANLENOR
                     dgvDatos.Rows.Add(
                         vGetSetG[i].id_role_permissao_sistema,//0
                         vGetSetG[i].ga_nome,//1
-                        menu[i],//2
-                        menu2[i],//3
+                        vGetSetG[i].rps_ponto_acesso,//2
+                        vGetSetG[i].rps_tipo,//3
                         vGetSetG[i].rps_acessar,//4
                         vGetSetG[i].rps_somente_leitura,//5
                         vGetSetG[i].rps_agregar,//6
@@ -305,6 +305,12 @@ namespace LANLENOR
 
         private void tsbAdicinar_Click(object sender, EventArgs e)
         {
+            if (txtIdGrupoAcesso.Text.Trim() == "")
+            {
+                MessageBox.Show(LanguageManager.T(""));
+                return;
+            }
+
             dgvDatos.EndEdit();
             DeselectDataGridViewCells(dgvDatos);
             cargarDatos();
@@ -410,6 +416,12 @@ namespace LANLENOR
         }
         void tsbExcluir_Click(object sender, EventArgs e)
         {
+            if (txtIdGrupoAcesso.Text.Trim() == "")
+            {
+                MessageBox.Show(LanguageManager.T(""));
+                return;
+            }
+
             cargarDatos();
             int id = Convert.ToInt32(txtIdGrupoAcesso.Text);
             if (mclassTblNivelAcesso.ExcluirLinhasPorIdGrupoAcesso(id))

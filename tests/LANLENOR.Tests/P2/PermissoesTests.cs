@@ -120,6 +120,31 @@ namespace LANLENOR.Tests.P2
         }
 
         [Fact]
+        public void NivelDeAcessoComCamposLimposListaOsGruposENaoAgregaNemExclui()
+        {
+            _sessao.Aplicar();
+            int[] grupos = { Novo("grupo_acesso", "ga"), Novo("grupo_acesso", "ga") };
+            using (Tela tela = new Tela(new frmNivelAcesso { ExecuteCellDoubleClick = false }).Mostrar())
+            {
+                // Each group gets its levels as the group picker fills the fields.
+                foreach (int grupo in grupos)
+                {
+                    tela.Escrever("txtIdGrupoAcesso", grupo);
+                    tela.Escrever("txtGrupoAcesso", "P");
+                    tela.Clicar("tsbAdicinar", DialogResult.OK);
+                }
+                // Cleared fields list the levels of every group; Add and Delete then write nothing.
+                object antes = Tela.Valor("SELECT COUNT(*) FROM role_permissao_sistema");
+                tela.Clicar("tsbClearUpload");
+                DataGridView grade = tela.Campo<DataGridView>("dgvDatos");
+                Assert.All(grupos, g => Assert.Contains(grade.Rows.Cast<DataGridViewRow>(), r => Convert.ToInt32(r.Cells["idGrupoAcesso"].Value) == g));
+                tela.Clicar("tsbAdicinar", DialogResult.OK);
+                tela.Clicar("tsbExcluir", DialogResult.OK);
+                Assert.Equal(antes, Tela.Valor("SELECT COUNT(*) FROM role_permissao_sistema"));
+            }
+        }
+
+        [Fact]
         public void SeletoresDeNivelEDePermissaoListamEDevolvemALinhaDoDuploClique()
         {
             _sessao.Aplicar();
